@@ -1,0 +1,8 @@
+namespace Jalriren.VO {
+    /// <summary>
+    /// Holds no data yet.
+    /// </summary>
+    public class AbilityNameMasterVO
+    { 
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Jalriren.Core;
+using Jalriren.VO;
+using Jalriren.Utils;
+
+namespace Jalriren.VO
+{
+    /// <summary>
+    /// Points earned from one enemy kind in an event battle.
+    /// </summary>
+    public class EventEnemyPointResultVO
+    {
+        public string enemy_name;
+        public int point;
+        public int count;
+    }
+}
