@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Jalriren.Core;
-using Jalriren.Enums;
 using Jalriren.Util;
 using Jalriren.Battle;
 using Jalriren.Core.AssetBundle;

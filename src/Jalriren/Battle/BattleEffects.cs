@@ -3,7 +3,6 @@ using Jalriren.Core;
 using Jalriren.Core.AssetBundle;
 using Jalriren.SwfMovieClip;
 using Jalriren.VO;
-using Jalriren.VO.Spine;
 using UnityEngine;
 
 namespace Jalriren.Battle {

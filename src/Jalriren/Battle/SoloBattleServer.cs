@@ -5,7 +5,6 @@ using UnityEngine;
 using Jalriren.Util;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Data;
 using Jalriren.Battle;
 using Jalriren.Battle.Solo;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.Util;
-using Jalriren.Constants;
 using Jalriren.VO;
 using Beebyte.Obfuscator;
 

@@ -5,7 +5,6 @@ using LitJson;
 using System.Collections.Generic;
 using Jalriren.VO;
 using Jalriren.Util;
-using Jalriren.Input;
 using System;
 using UnityEngine.SceneManagement;
 using System.Linq;

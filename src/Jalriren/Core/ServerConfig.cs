@@ -3,7 +3,6 @@ using LitJson;
 using System.Security.Cryptography;
 using System.Text;
 using System;
-using P31RestKit;
 using Ionic.Zip;
 using System.IO;
 using Jalriren.Util;

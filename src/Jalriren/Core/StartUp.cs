@@ -1,7 +1,6 @@
 using UnityEngine;
 using LitJson;
 using Ionic.Zip;
-using P31RestKit;
 using Jalriren.Util;
 using Jalriren.VO;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using LitJson;
 using Jalriren.Core;
-using Jalriren.Module;
 using Jalriren.VO;
 
 

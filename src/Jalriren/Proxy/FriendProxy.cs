@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using LitJson;
 using Jalriren.Core;
-using Jalriren.Module;
 using Jalriren.VO;
 
 namespace Jalriren.Proxy

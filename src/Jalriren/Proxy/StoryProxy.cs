@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 using LitJson;
 using UniRx;
 

@@ -4,7 +4,6 @@ using UnityEngine;
 
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 
 using LitJson;
 using UniRx;

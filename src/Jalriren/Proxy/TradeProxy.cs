@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 using LitJson;
 
 namespace Jalriren.Proxy

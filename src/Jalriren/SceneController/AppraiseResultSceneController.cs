@@ -6,7 +6,6 @@ using Jalriren.Effect;
 using Jalriren.Util;
 using Jalriren.UI;
 using UnityEngine.UI;
-using Map;
 
 namespace Jalriren.SceneController {
 	/// <summary>

@@ -1,5 +1,3 @@
-using Jalriren.C.Extensions;
-using Jalriren.Constants;
 using Jalriren.Core;
 using Jalriren.UI;
 using Jalriren.Util;

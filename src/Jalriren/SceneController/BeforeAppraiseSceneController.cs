@@ -6,7 +6,6 @@ using Scenes.ItemMenu.Appraisement;
 using Jalriren.UI;
 using Jalriren.Util;
 using UnityEngine.UI;
-using Map;
 
 namespace Jalriren.SceneController {
 	/// <summary>

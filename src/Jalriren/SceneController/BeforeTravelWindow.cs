@@ -1,7 +1,6 @@
 using Jalriren.Core;
 using Jalriren.UI;
 using Jalriren.VO;
-using GameUtil;
 using UnityEngine;
 using UnityEngine.UI;
 

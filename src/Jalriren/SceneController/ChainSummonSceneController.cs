@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.GameResource;
 using Jalriren.UI;
 using Jalriren.VO;
 using UniLinq;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalriren.Extension;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

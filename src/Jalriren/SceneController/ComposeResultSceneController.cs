@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Extension;
 using Jalriren.UI;
 using Jalriren.VO;
 using UniLinq;

@@ -8,7 +8,6 @@ using UniLinq;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Sound;
-using Jalriren.Constant;
 
 namespace Jalriren.SceneController
 {

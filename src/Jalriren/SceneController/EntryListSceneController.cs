@@ -6,7 +6,6 @@ using Jalriren.VO;
 using Jalriren.Core;
 using Jalriren.SceneController;
 using Jalriren.UI;
-using Jalriren.Scenes.MainMenu.HomeMenu;
 using Jalriren.Util;
 using System.Linq;
 

@@ -1,7 +1,6 @@
 using Jalriren.Core;
 using Jalriren.UI;
 using Jalriren.VO;
-using P31RestKit;
 using System;
 using System.Collections.Generic;
 using System.Linq;

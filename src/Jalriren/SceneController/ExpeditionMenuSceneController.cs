@@ -2,7 +2,6 @@ using UnityEngine;
 using Jalriren.VO;
 using Scenes.ExpeditionMenu;
 using Jalriren.Core;
-using Jalriren.Interaction;
 
 namespace Jalriren.SceneController
 {

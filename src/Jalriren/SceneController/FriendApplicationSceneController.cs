@@ -1,4 +1,3 @@
-using Jalriren.Extension;
 using Jalriren.UI;
 using Jalriren.VO;
 using System;
@@ -6,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Core;
-using Jalriren.Asset;
 
 namespace Jalriren.SceneController
 {

@@ -4,7 +4,6 @@ using Jalriren.Core;
 using Jalriren.Sound;
 using Jalriren.VO;
 using Jalriren.UI;
-using Jalriren.API.Response;
 using Scenes.SummonMenu.Gold;
 
 namespace Jalriren.SceneController {

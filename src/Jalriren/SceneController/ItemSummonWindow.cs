@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Jalriren.Core;
-using Jalriren.Domain;
 using Jalriren.Proxy;
 using Jalriren.Util;
 using Jalriren.SceneController;

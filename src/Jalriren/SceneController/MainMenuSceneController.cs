@@ -9,7 +9,6 @@ using Jalriren.UI;
 using Jalriren.VO;
 using Jalriren.Battle.Solo;
 using Jalriren.SwfMovieClip;
-using Jalriren.Battle.Raid;
 using Scenes.MainMenu;
 using UniRx;
 

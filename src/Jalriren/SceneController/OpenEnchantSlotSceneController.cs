@@ -5,7 +5,6 @@ using Jalriren.UI;
 using Jalriren.VO;
 using Jalriren.Core;
 using System.Collections.Generic;
-using Jalriren.Api;
 using Scenes.EquipmentMenu.OpenEnchantSlot;
 using Jalriren.Effect;
 using Scenes.EquipmentMenu;

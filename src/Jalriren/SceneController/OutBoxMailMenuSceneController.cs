@@ -1,10 +1,6 @@
-using Jalriren.C.Invoke;
-using Jalriren.C.Network;
-using Jalriren.Constants;
 using Jalriren.Core;
 using Jalriren.Util;
 using Jalriren.VO;
-using Jalriren.WS.API;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

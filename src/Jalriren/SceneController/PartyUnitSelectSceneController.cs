@@ -5,9 +5,7 @@ using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.UI;
 using Jalriren.Util;
-using Jalriren.WebAPI;
 using Jalriren.SwfMovieClip;
-using Jalriren.UI.Window;
 using Jalriren.Sound;
 
 namespace Jalriren.SceneController

@@ -1,8 +1,6 @@
 namespace Jalriren.SceneController
 {
     using Jalriren.Core;
-    using Jalriren.Model;
-    using Jalriren.Network.Entities;
     using Jalriren.Util;
     using Jalriren.VO;
     using Scenes.ExpeditionMenu.Solo;

@@ -1,13 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using Jalriren.Core;
-using Jalriren.Menu;
-using Jalriren.Net;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Jalriren.VO;
 using Jalriren.Util;
-using Jalriren.View;
 using LitJson;
 using UniLinq;
 

@@ -7,13 +7,8 @@ using Jalriren.UI;
 using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.Util;
-using Jalriren.Net;
-using Jalriren.View;
 using Prime31;
 using Scenes.ShopMenu;
-using Jalriren.UIViewController;
-using Jalriren.Menu.Page;
-using Jalriren.Menu;
 
 
 namespace Jalriren.SceneController

@@ -1,5 +1,4 @@
 using System;
-using Jalriren.Anima;
 using Jalriren.Core;
 using Jalriren.Effect;
 using Jalriren.UI;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalriren.Anima;
 using Jalriren.Core;
 using Jalriren.VO;
 using UnityEngine;

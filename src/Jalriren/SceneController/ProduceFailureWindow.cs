@@ -1,5 +1,4 @@
 using System;
-using Jalriren.Anima;
 using Jalriren.VO;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using Jalriren.UI;
 using Jalriren.VO;
 using Jalriren.Core;
 using Jalriren.Proxy;
-using Jalriren.Enum;
 
 namespace Jalriren.SceneController
 {

@@ -1,6 +1,3 @@
-using Jalriren.C.Extensions;
-using Jalriren.C.Invoke;
-using Jalriren.Constants;
 using Jalriren.Core;
 using Jalriren.Util;
 using Jalriren.VO;

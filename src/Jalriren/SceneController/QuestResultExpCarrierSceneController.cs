@@ -8,10 +8,7 @@ using UnityEngine.EventSystems;
 using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.UI;
-using Jalriren.Repository;
-using Jalriren.Constants;
 using Jalriren.Util;
-using RestClient = P31RestKit.RestClient;
 using Scenes.ExpeditionMenu.Result;
 
 namespace Jalriren.SceneController {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AChild.Bridge;
 using Jalriren.VO;
 using UniLinq;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Jalriren.Util;
 using Jalriren.VO;
 using Jalriren.UI;
 using LitJson;
-using Scenes.MainMenu.Popup.BuffListDialogMenu;
 using UniLinq;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AChild.Bridge;
 using Jalriren.Core;
 using Jalriren.VO;
 using Scenes.School.Raidmatching;

@@ -11,7 +11,6 @@ using Scenes.School.CribNotes;
 using UnityEngine.UI;
 using UniLinq;
 using UniRx;
-using UniRx.Toolkit;
 using UniRx.Triggers;
 
 namespace Jalriren.SceneController

@@ -1,12 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Domain;
 using Jalriren.Proxy;
-using Jalriren.Scenes.UnitDetails;
 using Jalriren.SceneController;
 using Jalriren.Sound;
 using Jalriren.Util;

@@ -1,4 +1,3 @@
-using Jalriren.Anima;
 using Jalriren.UI;
 using Jalriren.VO;
 using UnityEngine;

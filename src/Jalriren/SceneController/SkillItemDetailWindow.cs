@@ -5,7 +5,6 @@ using Jalriren.VO;
 using Jalriren.Core;
 using Scenes.ItemMenu.ItemsList;
 using Scenes.ItemMenu;
-using Scenes.ItemMenu.List.Button;
 using Scenes.ItemMenu.List.Window;
 
 namespace Jalriren.SceneController {

@@ -4,9 +4,7 @@ namespace Jalriren.SceneController {
   using UnityEngine;
   using UnityEngine.SceneManagement;
   using UnityEngine.UI;
-  using P31.RestKit;
   using Jalriren.Core;
-  using Jalriren.Window;
   using Jalriren.VO;
   using Scenes.SummonMenu.Gold;
 

@@ -2,11 +2,9 @@ namespace Jalriren.SceneController {
   using System.Collections.Generic;
   using UnityEngine;
   using UnityEngine.SceneManagement;
-  using P31.RestKit;
   using Jalriren.Core;
   using Jalriren.Sound;
   using Jalriren.VO;
-  using Jalriren.Debug;
 
   public class SummonResultSceneController : SceneControllerBase {
     private List<UnitVO> _unitVOs;

@@ -3,10 +3,8 @@ using Jalriren.VO;
 namespace Jalriren.SceneController {
   using UnityEngine;
   using UnityEngine.SceneManagement;
-  using P31.RestKit;
   using Jalriren.Core;
   using Jalriren.Sound;
-    using Jalriren.Debug;
     using Jalriren.Effect;
 
     public class SummonSceneController : SceneControllerBase {

@@ -7,7 +7,6 @@ using UniRx;
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;
 using Jalriren.VO;
-using Jalriren.UI.Window;
 using Jalriren.Sound;
 using Jalriren.Util;
 using Jalriren.SwfMovieClip;

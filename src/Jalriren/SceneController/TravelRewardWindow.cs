@@ -1,6 +1,5 @@
 using Jalriren.UI;
 using Jalriren.VO;
-using GameUtil;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,4 @@
 using Jalriren.Battle;
-using Jalriren.Battle.Render;
-using Jalriren.Battle.Scene;
-using Jalriren.Battle.Skill;
 using Jalriren.Battle.Unit;
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;

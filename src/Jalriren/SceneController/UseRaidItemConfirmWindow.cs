@@ -1,4 +1,3 @@
-using AChild.Script.Localization;
 using Jalriren.UI;
 using Jalriren.VO;
 using System;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Jalriren.Extension;
 using Jalriren.SceneController;
 using Jalriren.VO;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.VO;
-using Jalriren.Master;
 using Jalriren.Util;
 
 namespace Jalriren.UI {

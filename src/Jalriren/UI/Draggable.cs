@@ -4,7 +4,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using UniRx.Diagnostics;
 
 namespace Jalriren.UI
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System;
-using Jalriren.Debuger;
 
 
 namespace Jalriren.UI

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using System.Collections.Generic;
-using DG.Tweening;
 
 namespace Jalriren.UI {
 	public class RadarGraph : MonoBehaviour {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 
 namespace Jalriren.UI {
     public class ScaleFadeIn : MonoBehaviour {

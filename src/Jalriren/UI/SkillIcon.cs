@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Jalriren.Extension;
 using Jalriren.VO;
 
 namespace Jalriren.UI {

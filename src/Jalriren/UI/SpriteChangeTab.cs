@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using System;
-using Jalriren.Extension;
 
 namespace Jalriren.UI {
     /// <summary>

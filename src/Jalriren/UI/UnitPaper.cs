@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Core;
-using Jalriren.Extension;
 using Jalriren.VO;
 
 

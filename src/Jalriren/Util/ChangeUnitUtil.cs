@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Jalriren.Core;
-using Jalriren.Extension;
 using Jalriren.VO;
 
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Jalriren.Core;
-using Jalriren.Extension;
 using Jalriren.LocalDebug;
 using Jalriren.VO;
 

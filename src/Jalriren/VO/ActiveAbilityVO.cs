@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;
-using Jalriren.Extension;
 using Jalriren.Util;
 
 

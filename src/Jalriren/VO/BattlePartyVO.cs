@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalriren.Core;
 using Jalriren.Battle;
 using Jalriren.Battle.BattleInfo;
-using Jalriren.Battle.BattleProgress;
 using Jalriren.Util;
 
 namespace Jalriren.VO

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

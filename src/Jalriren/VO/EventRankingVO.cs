@@ -1,4 +1,3 @@
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

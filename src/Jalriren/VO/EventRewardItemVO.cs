@@ -1,7 +1,6 @@
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

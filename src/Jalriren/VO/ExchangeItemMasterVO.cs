@@ -1,5 +1,4 @@
 using System;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

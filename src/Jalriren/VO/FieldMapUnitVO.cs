@@ -2,7 +2,6 @@ using UnityEngine;
 using UniRx;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 using Jalriren.SwfMovieClip;
 
 namespace Jalriren.VO

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalriren.Core;
 using Jalriren.VO;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

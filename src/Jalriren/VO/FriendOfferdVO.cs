@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Jalriren.Core;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

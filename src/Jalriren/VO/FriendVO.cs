@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using Jalriren.Core;
-using Jalriren.Utils;
-using Jalriren.KLib.UI;
 using Jalriren.VO;
 
 namespace Jalriren.VO

@@ -1,5 +1,4 @@
 using Jalriren.VO;
-using Jalriren.Utils;
 
 namespace Jalriren.VO
 {

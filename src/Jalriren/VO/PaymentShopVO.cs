@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalriren.Common;
 
 namespace Jalriren.VO
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
-using Jalriren.Common;
 using Jalriren.Core;
 using Jalriren.Core.AssetBundle;
-using Jalriren.Core.UserData;
 using Jalriren.Util;
 
 namespace Jalriren.VO

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Jalriren.Extension;
 using Jalriren.Core;
-using Jalriren.Net;
 using Jalriren.VO;
-using Jalriren.View;
 using LitJson;
 using Prime31;
 

@@ -3,12 +3,7 @@ using System.Linq;
 using Jalriren.Core;
 using Jalriren.Battle.UI;
 using Jalriren.UI;
-using Jalriren.Quest;
-using Jalriren.Client;
 using Jalriren.VO;
-using Jalriren.Network;
-using Jalriren.Utils.Game.Control;
-using Jalriren.Utils.SheetData;
 using Jalriren.Battle.Unit;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
 using System.Collections.Generic;
-using Jalriren.Utils.SheetData;
 using Jalriren.VO;
 using Jalriren.UI;
 

@@ -2,29 +2,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.Core;
 using System.Linq;
-using Jalriren.Quest;
 using System;
-using DG.Tweening;
 using Jalriren.Sound;
-using Jalriren.Event;
-using Jalriren.UI.Event;
-using Jalriren.Utils.SheetData;
 using Jalriren.VO;
-using NLMessageBox;
-using Jalriren.Utils.Game.Control;
 using LitJson;
 using Jalriren.Effect;
-using Jalriren.Define;
-using Jalriren.VoyageFelloship;
-using Jalriren.UI.Menu;
-using Jalriren.WorldMap.Main.Click.Detail;
 using Jalriren.UI;
 using Jalriren.UI.Battle;
-using Jalriren.NLUtils.Analytics;
-using Jalriren.Utils;
-using Jalriren.UI.ConnectingModal;
-using Jalriren.Utils.Task;
-using Toast;
 
 
 namespace Jalriren.Battle.UI {

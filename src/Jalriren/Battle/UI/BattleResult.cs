@@ -1,15 +1,10 @@
 using UnityEngine;
 using Jalriren.Core;
 using System;
-using Jalriren.Client;
 using LitJson;
-using Jalriren.Quest;
 using Jalriren.Battle.UI;
 using Jalriren.UI;
 using Jalriren.VO;
-using Jalriren.Network;
-using Jalriren.Utils.Game;
-using Jalriren.Clock;
 
 
 namespace Jalriren.Battle.UI {

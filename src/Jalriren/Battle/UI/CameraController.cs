@@ -2,7 +2,6 @@ using UnityEngine;
 using Jalriren.Core;
 using Jalriren.Battle.Unit;
 using Jalriren.Battle;
-using Cutin;
 
 namespace Jalriren.Battle.UI
 {

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 
 using Jalriren.UI;
 using Jalriren.Core;
-using Jalriren.Battle.BattleSystem.State;
 using Jalriren.VO;
-using Jalriren.Battle.Const;
 using Jalriren.Battle.Unit;
 using Jalriren.Battle.BattleInfo;
 

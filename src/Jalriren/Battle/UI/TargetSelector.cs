@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Jalriren.Util;
 using Jalriren.VO;
-using Jalriren.Globals;
-using Jalriren.Extensions;
 using Jalriren.UI.Com;
 using Jalriren.Battle.Unit;
 using UnityEngine;

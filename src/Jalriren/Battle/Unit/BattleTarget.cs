@@ -3,7 +3,6 @@ using UnityEngine;
 using Jalriren.Core;
 using Jalriren.Util;
 using Jalriren.VO;
-using Jalriren.Events;
 using Jalriren.Battle.UI;
 
 namespace Jalriren.Battle.Unit

@@ -1,9 +1,7 @@
-using Jalriren.Data;
 using Jalriren.VO;
 using Jalriren.Util;
 using Jalriren.Core;
 using Jalriren.UI;
-using Jalriren.UI.Popup;
 using Jalriren.Battle.UI;
 using UnityEngine;
 

@@ -2,14 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Jalriren.Core;
-using Jalriren.Core.UI;
 using Jalriren.VO;
-using Jalriren.Model;
 using Jalriren.Battle.BattleInfo;
 using Jalriren.SwfMovieClip;
-using UnityEngine.Assertions;
 using Jalriren.Util;
-using Jalriren.UI.MovieClip;
 using UnityEngine.UI;
 
 namespace Jalriren.Battle.Unit

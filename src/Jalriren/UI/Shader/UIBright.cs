@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
-using DG.Tweening;
 namespace Jalriren.UI.Shader{
     public class  UIBright : MonoBehaviour {
 

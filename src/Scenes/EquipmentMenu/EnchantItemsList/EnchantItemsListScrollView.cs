@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Ionic.Zlib;
-using Jalriren.AsNodeName;
 using Jalriren.UI;
 using Jalriren.VO;
-using Jalriren.Json;
 using LitJson;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Jalriren.Battle;
-using Jalriren.Battle.Weakened;
 using Jalriren.Core.AssetBundle;
 
 namespace Scenes.ExpeditionMenu.Battle

@@ -4,13 +4,10 @@ namespace Scenes.ExpeditionMenu.Result
     using Jalriren.Util;
     using Jalriren.VO;
     using Jalriren.SceneController;
-    using Jalriren.Network.Entities;
     using UnityEngine;
     using UnityEngine.UI;
     using System;
-    using Jalriren.Model;
     using Jalriren.Core;
-    using Jalriren.Dialog;
     using Jalriren.Sound;
     using Jalriren.Battle.UI;
     using UnityEngine.SceneManagement;

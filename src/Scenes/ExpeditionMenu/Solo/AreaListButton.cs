@@ -1,8 +1,6 @@
 namespace Scenes.ExpeditionMenu.Solo
 {
     using Jalriren.Core;
-    using Jalriren.Data;
-    using Jalriren.Model;
     using Jalriren.SceneController;
     using Jalriren.VO;
     using UniRx;

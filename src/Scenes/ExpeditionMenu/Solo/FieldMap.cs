@@ -1,7 +1,6 @@
 namespace Scenes.ExpeditionMenu.Solo
 {
     using Jalriren.UI;
-    using FieldPoints;
     using Jalriren.VO;
     using UnityEngine;
     using UnityEngine.UI;

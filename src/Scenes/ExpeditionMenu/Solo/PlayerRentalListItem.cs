@@ -1,7 +1,6 @@
 namespace Scenes.ExpeditionMenu.Solo
 {
     using Jalriren.Core;
-    using Jalriren.Model;
     using Jalriren.SceneController;
     using Jalriren.UI;
     using Jalriren.VO;

@@ -1,6 +1,5 @@
 namespace Scenes.ExpeditionMenu.Solo
 {
-    using Jalriren.Model;
     using Jalriren.UI;
     using Jalriren.VO;
     using UnityEngine;

@@ -3,7 +3,6 @@ using Jalriren.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using Jalriren.VO;
-using Jalriren.System;
 using Jalriren.UI;
 using Jalriren.Core.AssetBundle;
 

@@ -10,7 +10,6 @@ using Jalriren.Util;
 using Jalriren.UI;
 using Jalriren.SceneController;
 using Jalriren.Proxy;
-using Jalriren.MasterDataManager;
 
 namespace Scenes.School.BuyEquipmentsInShop
 {

@@ -1,6 +1,5 @@
 using Jalriren.UI;
 using Jalriren.VO;
-using P31RestKit;
 using System.Collections.Generic;
 using UnityEngine;
 

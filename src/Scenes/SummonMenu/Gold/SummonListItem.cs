@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Jalriren.Core;
-using Jalriren.Resource;
 using Jalriren.VO;
-using Assets.Scripts.Jalriren.Core.Manager;
 using Jalriren.Util;
 using Jalriren.SceneController;
 

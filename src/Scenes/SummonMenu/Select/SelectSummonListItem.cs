@@ -6,7 +6,6 @@ using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.Util;
 using Jalriren.Proxy;
-using Jalriren.Attribute;
 using Jalriren.SceneController;
 using Jalriren.UI;
 

@@ -1,5 +1,4 @@
 using Jalriren.UI;
-using Jalriren.Unit;
 using Jalriren.VO;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using Jalriren.VO;
 using Jalriren.Core;
 using Jalriren.Util;
 using Jalriren.UI;
-using Jalriren.UI.Window;
 
 namespace Scenes.UnitMenu.TravelUnitsList
 {
