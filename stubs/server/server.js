@@ -1,0 +1,388 @@
+// Stand-in for the game's server, which is not rebuilt: a plain HTTP/JSON + Faye server on 127.0.0.1 that
+// lets the client run. One process serves the access point, the auth calls, the API, the asset-bundle host,
+// the site pages of the web views and Faye (/faye for chat, /battle for matching and raids).
+// State lives in memory, seeded from data.json (or --data FILE); changes last until the process ends.
+// Usage: node server.js --port N [--data FILE] [--maintenance [api]]
+// Maintenance ("maintenance": true or "api" in the data file, --maintenance [api], or at run time
+// POST /debug/maintenance?mode=on|api|off): every /api/ reply carries head.status 102 with the message, and
+// unless the mode is "api" the access point also answers status_num 4 (MAINTENANCE).
+'use strict';
+const http = require('http');
+const fs = require('fs');
+const path = require('path');
+const crypto = require('crypto');
+const faye = require('faye');
+
+const args = process.argv.slice(2);
+const arg = (name, def) => { const i = args.indexOf(name); return i >= 0 ? args[i + 1] : def; };
+const port = parseInt(arg('--port', '3000'), 10);
+const data = JSON.parse(fs.readFileSync(path.resolve(arg('--data', path.join(__dirname, 'data.json'))), 'utf8'));
+const mi = args.indexOf('--maintenance');
+let maintenance = mi >= 0 ? (args[mi + 1] === 'api' ? 'api' : true) : data.maintenance || false;
+const host = 'http://127.0.0.1:' + port;
+const masters = data.masters;
+
+const tokens = {};	// access_token -> uuid
+const STATS = ['hp', 'mp', 'strength', 'intellect', 'agility', 'dexterity', 'mind'];
+
+class ApiError extends Error {
+	constructor(status, message) { super(message); this.status = status; }
+}
+
+// ---------------------------------------------------------------- state helpers
+
+const jobOf = code => masters.job_masters.find(j => j.code === code) || { code: code, name: '', kind: 0 };
+const itemOf = code => data.items.find(i => i.code === code) || masters.soul_items.find(i => i.code === code);
+const randomHex = n => crypto.randomBytes(n).toString('hex');
+const jstDate = () => new Date(Date.now() + 9 * 3600e3).toISOString().slice(0, 10);
+
+function nextId(list) {
+	let max = 0;
+	for (const u of Object.values(data.players)) for (const x of list(u) || []) max = Math.max(max, x.id || 0);
+	return max + 1;
+}
+
+function faceName(unit) {
+	return unit.player_unit ? unit.hair + '_0' : '0_' + unit.job_code;
+}
+
+function nextExp(group, level) {
+	const row = masters.job_level_masters.find(r => r.exp_group === group && r.level === level);
+	return row ? row.next_exp : 0;
+}
+
+function slotOf(party, unitId) {
+	return party ? party.units.indexOf(unitId) : -1;
+}
+
+function unitJson(u, unit) {
+	const job = jobOf(unit.job_code);
+	const level = unit.job_level || 1;
+	const face = faceName(unit);
+	const current = u.parties.find(p => p.index === u.current_party);
+	const slot = slotOf(current, unit.id);
+	const json = {
+		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
+		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
+		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
+		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
+		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
+		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
+		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
+		description: job.description || '', flavor_text: job.flavor_text || '', guide_serif: job.guide_serif || '',
+		is_summon_new: false, in_mikoshi: false, story_master_code: 0, release_level_cap_story_master_code: 0,
+		magic_limit_count: 3, skill_limit_count: 3, passive_limit_count: 3,
+		active_abilities: [], passive_abilities: []
+	};
+	for (const k of STATS) {
+		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
+		json[k] = v;
+		json['base_' + k] = v;
+		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
+	}
+	return json;
+}
+
+function partyJson(u, party) {
+	return {
+		id: u.player.id * 10 + party.index, index: party.index, current: party.index === u.current_party,
+		support_unit_id: party.support_unit_id || 0,
+		unit_info: [0, 1, 2, 3].map(i => ({ unit_index: i, unit_id: party.units[i] == null ? null : party.units[i] }))
+	};
+}
+
+function playerJson(u) {
+	const p = u.player;
+	const heroine = u.units.find(x => x.player_unit) || {};
+	return Object.assign({}, p, {
+		player_ch: '/players/' + p.id, player_battle_ch: '/players/' + p.id + '/battle', player_private_chat_ch: '/players/' + p.id + '/chat',
+		unit_id: heroine.id || 0, chip_path: 'gameobject/char_chip/c_' + faceName(heroine) + '_0001',
+		job_level_total: u.units.reduce((s, x) => s + (x.job_level || 1), 0),
+		at_home: true, at_town: false, mail_unread: false, has_unread_mail: false, status: 0, in_legion: false, legion_status: 0,
+		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
+		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
+		soloBattleTutorialComplete: p.tutorial_step >= 99,
+		emotion: { emotion: 0, emotion_comment: '' },
+		configs: u.configs || (u.configs = {
+			se_volume: 5, bgm_volume: 5, main_volume: 5, battle_effect_type: 0, chat_filter_world: true, chat_filter_field: true,
+			chat_filter_legion: true, chat_filter_recruit: true, chat_filter_group0: true, chat_filter_group1: true, chat_filter_group2: true,
+			publish_garden: false, garden_training_se: true
+		})
+	});
+}
+
+function itemJson(stack, index) {
+	return Object.assign({ id: index + 1, num: stack.num, total_num: stack.num, item_index: index }, itemOf(stack.code));
+}
+
+function addItem(list, code, num) {
+	const stack = list.find(s => s.code === code);
+	if (stack) stack.num += num; else list.push({ code: code, num: num });
+}
+
+function loginBonusJson(u, received) {
+	const conf = data.login_bonus.normal;
+	const now = new Date(Date.now() + 9 * 3600e3);
+	const days = new Date(Date.UTC(now.getUTCFullYear(), now.getUTCMonth() + 1, 0)).getUTCDate();
+	const list = [];
+	for (let d = 1; d <= days; d++) {
+		const r = Object.assign({ day_count: d }, conf.rewards[(d - 1) % conf.rewards.length]);
+		if (r.reward_type === 7) r.reward_master = itemOf(r.reward_item_code);
+		list.push(r);
+	}
+	return {
+		kind: 1, day_count: u.login_bonus.day_count, days_of_month: days, bonus_description: conf.bonus_description,
+		job_code: conf.job_code, message: conf.message, is_receive: received, bonus_list: list
+	};
+}
+
+// The first call of a (Japan) day grants that day's reward; the streak restarts each month.
+function receiveLoginBonus(u) {
+	const lb = u.login_bonus || (u.login_bonus = { day_count: 0, last_received: null });
+	const today = jstDate();
+	if (lb.last_received === today) return { normal_bonus: loginBonusJson(u, false) };
+	lb.day_count = lb.last_received && lb.last_received.slice(0, 7) === today.slice(0, 7) ? lb.day_count + 1 : 1;
+	lb.last_received = today;
+	const rewards = data.login_bonus.normal.rewards;
+	const r = rewards[(lb.day_count - 1) % rewards.length];
+	if (r.reward_type === 11) u.player.money += r.reward_count;
+	else if (r.reward_type === 10) u.player.point += r.reward_count;
+	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+	return { normal_bonus: loginBonusJson(u, true) };
+}
+
+function createPlayer(u, body) {
+	const name = typeof body.name === 'string' ? body.name.trim() : '';
+	if (!name) throw new ApiError(1, '名前を入力してください。');
+	if (u.player) throw new ApiError(1, 'プレイヤーは作成済みです。');
+	const job = masters.job_masters.find(j => j.code === body.job_code && !j.shikihime);
+	if (!job) throw new ApiError(1, '職業が正しくありません。');
+	const tpl = data.new_player;
+	const unitId = nextId(x => x.units);
+	const id = nextId(x => x.player ? [x.player] : []);
+	u.player = Object.assign({ id: id, name: name, display_id: 100000 + id, invite_code: randomHex(3).toUpperCase() }, tpl.player);
+	u.units = [{ id: unitId, job_code: job.code, player_unit: true, hair: (body.hair_style | 0) + (body.hair_color | 0), job_level: 1, exp: 0 }]
+		.concat(tpl.shikihime.map((code, i) => ({ id: unitId + 1 + i, job_code: code, job_level: 1, exp: 0 })));
+	u.parties = [0, 1, 2].map(i => ({ index: i, units: i === 0 ? u.units.map(x => x.id).concat([null, null, null]).slice(0, 4) : [null, null, null, null], support_unit_id: 0 }));
+	u.current_party = 0;
+	u.bag = tpl.bag.map(s => Object.assign({}, s));
+	u.cellar = [];
+	u.souls = [];
+	if (body.transfer_code) u.transfer_code = body.transfer_code;
+	if (body.transfer_pass) u.transfer_password = body.transfer_pass;
+	return {};
+}
+
+function loginReply(u, token) {
+	return {
+		api_host: host, faye_url: host + '/faye', battle_faye_url: host + '/battle', assets_version: data.assets_version,
+		access_token: token, game_type: data.game_type, transfer_code: u.transfer_code, transfer_password: u.transfer_password
+	};
+}
+
+function assetBundleMasters() {
+	const names = new Set(data.asset_bundles);
+	const faces = [];
+	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
+	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
+	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const s of data.stories) {
+		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
+		for (const sc of s.scenes) { names.add('gameobject/story_bg/' + sc.story_master_code); if (sc.bgm_name) names.add('gameobject/bgm/' + sc.bgm_name); }
+	}
+	return Array.from(names).map((name, i) => {
+		const crc = String(parseInt(crypto.createHash('md5').update(name).digest('hex').slice(0, 8), 16));
+		const type = name.startsWith('texture2d/') ? 'Texture2D' : name.startsWith('textasset/') ? 'TextAsset' : name.startsWith('audioclip/') ? 'AudioClip' : 'GameObject';
+		return { id: i + 1, asset_bundle_name: name, asset_name: name.split('/').pop(), type: type, crc_ios: crc, crc_android: crc };
+	});
+}
+
+function downloadSceneMasters() {
+	return masters.job_masters.filter(j => j.shikihime).map((j, i) => ({
+		sort_order: i + 1, job_code: j.code, guide_serif: j.guide_serif || '', job_kind: j.kind, flavor_text: j.flavor_text || '', job_name: j.name
+	}));
+}
+
+function storyJson(s, withScenes) {
+	const json = Object.assign({}, s);
+	delete json.scenes;
+	if (withScenes) json.scenes = s.scenes;
+	return json;
+}
+
+// ---------------------------------------------------------------- routes
+// Each handler gets { user, body, query, params } and returns the reply body. `auth` says whether the
+// token header must name a user, `player` whether that user must have created a player.
+
+const routes = [];
+const route = (method, pattern, opts, handler) => routes.push({ method: method, re: new RegExp('^' + pattern + '$'), opts: opts, handler: handler });
+
+route('POST', '/api/users/login', {}, c => {
+	const u = data.players[c.body.uuid];
+	if (!u) throw new ApiError(2, 'ユーザーが見つかりません。');
+	const token = randomHex(16);
+	tokens[token] = c.body.uuid;
+	return loginReply(u, token);
+});
+route('POST', '/api/users/register', {}, c => {
+	const uuid = c.body.uuid;
+	if (typeof uuid !== 'string' || !uuid) throw new ApiError(1, 'uuidがありません。');
+	if (data.players[uuid]) throw new ApiError(1, '登録済みです。');
+	const u = data.players[uuid] = { transfer_code: String(10000000 + crypto.randomInt(90000000)), transfer_password: randomHex(4), player: null };
+	const token = randomHex(16);
+	tokens[token] = uuid;
+	return loginReply(u, token);
+});
+route('GET', '/api/games/asset_bundle_masters\\.json', {}, () => ({ asset_bundle_masters: assetBundleMasters(), download_scene_masters: downloadSceneMasters() }));
+
+route('POST', '/api/games/init\\.json', { auth: true }, c => {
+	c.user.client_id = randomHex(16);
+	return { client_id: c.user.client_id, player_created: !!c.user.player };
+});
+route('GET', '/api/games/masters\\.json', { auth: true }, () => {
+	const json = Object.assign({}, masters.game_info, masters);
+	delete json.game_info;
+	json.asset_bundle_masters = assetBundleMasters();
+	return json;
+});
+
+route('POST', '/api/players\\.json', { auth: true }, c => createPlayer(c.user, c.body));
+route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
+	client_id: c.user.client_id || (c.user.client_id = randomHex(16)), player_created: !!c.user.player
+}));
+route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
+route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
+route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+	const latest = data.informations.map(i => i.date).sort().pop();
+	return {
+		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
+		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
+	};
+});
+route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => ({
+	is_receive: false, friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0,
+	point: c.user.player.friend_gacha_point, gacha_count: Math.floor(c.user.player.friend_gacha_point / 200)
+}));
+route('POST', '/api/players/receive_login_bonus\\.json', { auth: true, player: true }, c => receiveLoginBonus(c.user));
+
+const allUnits = c => c.user.units.map(x => unitJson(c.user, x));
+route('GET', '/api/units\\.json', { auth: true, player: true }, allUnits);
+route('GET', '/api/units/update_units\\.json', { auth: true, player: true }, allUnits);
+route('GET', '/api/units/detail\\.json', { auth: true, player: true }, allUnits);
+route('GET', '/api/units/party_units\\.json', { auth: true, player: true }, c =>
+	c.user.units.filter(x => c.user.parties.some(p => slotOf(p, x.id) >= 0)).map(x => unitJson(c.user, x)));
+route('GET', '/api/units/party\\.json', { auth: true, player: true }, c => c.user.parties.map(p => partyJson(c.user, p)));
+
+route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
+	const u = c.user;
+	const bagLimit = 50, cellarLimit = 200;
+	return {
+		bag: { real_limit_quantity: bagLimit, used_space: u.bag.length, free_space: bagLimit - u.bag.length, items_without_zero: u.bag.filter(s => s.num > 0).map(itemJson) },
+		cellar: {
+			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
+			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
+		},
+		important_items: [], trades: [], souls: u.souls.map(itemJson)
+	};
+});
+route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);
+route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, () => data.shop_items.map(s => {
+	const json = Object.assign({}, s);
+	delete json.code;
+	json.master = itemOf(s.code);
+	return json;
+}));
+route('POST', '/api/quests/npc\\.json', { auth: true, player: true }, c => ({
+	current_quest_count: c.user.player.current_quest_count, quests: data.quests.filter(q => q.npc_code === c.body.npc_code)
+}));
+route('GET', '/api/quests/update_item_quests_achieved\\.json', { auth: true, player: true }, () => ({}));
+route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => data.ranking_event);
+route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
+route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
+route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {
+	console.log('client log [' + c.body.scene_name + '] ' + c.body.message);
+	return {};
+});
+route('GET', '/api/stories\\.json', { auth: true, player: true }, () => data.stories.map(s => storyJson(s, false)));
+route('GET', '/api/stories/story_scenes\\.json', { auth: true, player: true }, c => {
+	const s = data.stories.find(x => String(x.code) === c.query.code);
+	if (!s) throw new ApiError(1, 'ストーリーが見つかりません。');
+	return { story: storyJson(s, true), is_achieve_reward: false, first_achievement_point_bonus: 0, open: [] };
+});
+
+// ---------------------------------------------------------------- http
+
+function send(res, code, type, text) {
+	res.writeHead(code, { 'Content-Type': type });
+	res.end(text);
+}
+const sendJson = (res, code, obj) => send(res, code, 'application/json; charset=utf-8', JSON.stringify(obj));
+const envelope = (status, body, message) => ({ response: { head: message === undefined ? { status: status } : { status: status, message: message }, body: body } });
+
+function page(res, title, body) {
+	send(res, 200, 'text/html; charset=utf-8', '<!DOCTYPE html><html><head><meta charset="utf-8"><title>' + title + '</title></head><body><h1>' + title + '</h1>' + body + '</body></html>');
+}
+
+const esc = s => String(s).replace(/[&<>"]/g, ch => ({ '&': '&amp;', '<': '&lt;', '>': '&gt;', '"': '&quot;' })[ch]);
+const PAGES = { '/terms': '利用規約', '/trade': '特定商取引法に基づく表記', '/privacy': '個人情報保護方針', '/licenses': 'ライセンス', '/supports': 'お問い合わせ' };
+
+function handle(req, res, rawBody) {
+	const url = new URL(req.url, host);
+	const p = url.pathname;
+	let m;
+	if (req.method === 'GET' && (m = p.match(/^\/api\/access_points\/(\w+)$/))) {
+		return sendJson(res, 200, maintenance === true
+			? { status_num: 4, message: data.maintenance_message, url: host, asset_url: host }
+			: { status_num: 1, message: '', url: host, asset_url: host });
+	}
+	if (req.method === 'GET' && p.startsWith('/asset_bundles/')) {
+		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name).
+		const [platform, ...rest] = p.slice('/asset_bundles/'.length).split('/');
+		const name = decodeURIComponent(rest.join('/'));
+		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
+		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
+		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);
+	}
+	if (req.method === 'GET' && p === '/informations') {
+		return page(res, 'お知らせ', '<ul>' + data.informations.map(i => '<li><a href="/informations/' + i.id + '">' + esc(i.date) + ' ' + esc(i.title) + '</a></li>').join('') + '</ul>');
+	}
+	if (req.method === 'GET' && (m = p.match(/^\/informations\/(\d+)$/))) {
+		const info = data.informations.find(i => i.id === +m[1]);
+		return info ? page(res, esc(info.title), '<p>' + esc(info.date) + '</p><p>' + esc(info.body) + '</p>') : send(res, 404, 'text/plain', 'not found');
+	}
+	if (req.method === 'GET' && PAGES[p]) return page(res, PAGES[p], '<p>' + PAGES[p] + 'のページです。</p>');
+
+	if (req.method === 'POST' && p === '/debug/maintenance') {
+		const mode = url.searchParams.get('mode');
+		maintenance = mode === 'api' ? 'api' : mode === 'on';
+		return sendJson(res, 200, { maintenance: maintenance });
+	}
+	if (maintenance && p.startsWith('/api/')) return sendJson(res, 200, envelope(102, {}, data.maintenance_message));
+	const r = routes.find(x => x.method === req.method && x.re.test(p));
+	if (!r) return sendJson(res, 404, envelope(1, {}, 'not found: ' + req.method + ' ' + p));
+	let body = {};
+	try { body = rawBody.length ? JSON.parse(rawBody.toString('utf8')) : {}; } catch (e) { body = {}; }
+	const uuid = tokens[req.headers.token];
+	if (r.opts.auth && !uuid) return sendJson(res, 401, envelope(1, {}, 'ログインが必要です。'));
+	const user = uuid && data.players[uuid];
+	try {
+		if (r.opts.player && !user.player) throw new ApiError(2, 'プレイヤーが見つかりません。');
+		const query = Object.fromEntries(url.searchParams);
+		sendJson(res, 200, envelope(0, r.handler({ user: user, body: body, query: query, params: p.match(r.re).slice(1) })));
+	} catch (e) {
+		if (!(e instanceof ApiError)) { console.error(e); e = new ApiError(1, 'サーバーエラー'); }
+		sendJson(res, 200, envelope(e.status, {}, e.message));
+	}
+}
+
+const server = http.createServer((req, res) => {
+	const chunks = [];
+	req.on('data', ch => chunks.push(ch));
+	req.on('end', () => {
+		res.on('finish', () => console.log(req.method + ' ' + req.url + ' ' + res.statusCode));
+		handle(req, res, Buffer.concat(chunks));
+	});
+});
+for (const mount of ['/faye', '/battle']) new faye.NodeAdapter({ mount: mount, timeout: 45 }).attach(server);
+server.listen(port, '127.0.0.1', () => console.log('game server stand-in listening on ' + host + (maintenance ? ' (maintenance: ' + maintenance + ')' : '')));
