@@ -13,4 +13,13 @@ internal static class Extensions
 			action(i);
 		}
 	}
+
+	/// <summary>
+	/// One element picked at random (UnityEngine.Random); default when there is none.
+	/// </summary>
+	public static T RandomAt<T>(this IEnumerable<T> ie)
+	{
+		var list = new List<T>(ie);
+		return list.Count == 0 ? default(T) : list[UnityEngine.Random.Range(0, list.Count)];
+	}
 }

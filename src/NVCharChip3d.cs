@@ -1,5 +1,6 @@
 using UnityEngine;
 using Jalriren.VO;
+using Jalriren.SceneController;
 
 // チャーチップ
 // 3Dレイヤの物

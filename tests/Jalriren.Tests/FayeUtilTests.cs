@@ -1,4 +1,3 @@
-using Jalriren.Faye;
 using Xunit;
 
 namespace Jalriren.Tests
@@ -8,15 +7,15 @@ namespace Jalriren.Tests
 	{
 		[Fact]
 		public void IntToNWritesDigitsThenLetters() {
-			Assert.Equal("0", Util.IntToN(0, 36));
-			Assert.Equal("ff", Util.IntToN(255, 16));
-			Assert.Equal("z", Util.IntToN(35, 36));
-			Assert.Equal("10", Util.IntToN(36, 36));
+			Assert.Equal("0", Faye.Util.IntToN(0, 36));
+			Assert.Equal("ff", Faye.Util.IntToN(255, 16));
+			Assert.Equal("z", Faye.Util.IntToN(35, 36));
+			Assert.Equal("10", Faye.Util.IntToN(36, 36));
 		}
 
 		[Fact]
 		public void IntToNReadsNegativeNumbersAsUnsigned() {
-			Assert.Equal("ffffffff", Util.IntToN(-1, 16));
+			Assert.Equal("ffffffff", Faye.Util.IntToN(-1, 16));
 		}
 	}
 }

@@ -74,7 +74,7 @@ public class RaidBattle : BaseBattle
 		
 		if (this._realtimeBattleProxy != null)
 		{
-			this._realtimeBattleProxy.CloseBattleCh();
+			((Jalriren.Proxy.FayeProxy)this._realtimeBattleProxy).CloseBattleCh();
 		}
 		this._realtimeBattleProxy = null;
 	}

@@ -166,7 +166,7 @@ public class RaidBattleStart : MonoBehaviour {
     {
         var m_promise = new RSG.Utils.Promise<int>();
 
-        App.proxy.battleProxy.EnemyPop(code,
+        App.proxy.battleProxy.EnemyPop(code, 1,
                                         (mode_num) =>
         {
             // The battle channel is opened before the scene load so sync messages can be received
@@ -179,7 +179,7 @@ public class RaidBattleStart : MonoBehaviour {
 
             }
             m_promise.Resolve(1);
-        }
+        }, null
             );
 
         return m_promise;

@@ -250,6 +250,22 @@ namespace Jalriren.Battle
             _soloBattleServer.SetBattleCommand(a_unitVO.battle_index, a_target_unitVO.battle_index);
         }
 
+        public void BattleItemOneCommandCmd( UnitVO a_unitVO, UnitVO a_targetUnitVO, ItemVO a_itemVO )
+        {
+            _soloBattleServer.SetItemCommand(a_unitVO.battle_index, a_targetUnitVO.battle_index, a_itemVO.code);
+        }
+
+        public void BattleItemPartyCommandCmd( UnitVO a_unitVO, ItemVO a_itemVO )
+        {
+            // Party and all targets are sent as target 0, as the raid battle channel does.
+            _soloBattleServer.SetItemCommand(a_unitVO.battle_index, 0, a_itemVO.code);
+        }
+
+        public void BattleItemAllCommandCmd( UnitVO a_unitVO, ItemVO a_itemVO )
+        {
+            _soloBattleServer.SetItemCommand(a_unitVO.battle_index, 0, a_itemVO.code);
+        }
+
         public void BattleAbilityEnemyOneCommandCmd( UnitVO a_unitVO, EnemyUnitVO a_enemyUnitVO, ActiveAbilityVO a_activeAbilityVO )
         {
             // Single-enemy ability: the player target is -1 and the enemy target is the chosen

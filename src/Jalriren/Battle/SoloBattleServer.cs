@@ -123,7 +123,7 @@ namespace Jalriren.Battle
                 /// </summary>
                 List<Jalriren.Battle.Solo.Unit> AllActiveUnits()
                 {
-                        return enemy_units.Where(eu => eu.IsActive).Select(eu => eu as Unit).Concat(player_units.Select(pu => pu as Unit)).ToList();
+                        return enemy_units.Where(eu => eu.IsActive).Select(eu => eu as Solo.Unit).Concat(player_units.Select(pu => pu as Solo.Unit)).ToList();
                 }
 
 		public void Init()
@@ -214,7 +214,7 @@ namespace Jalriren.Battle
 		battle_started_at = start_sec;
 		Utils.Log("battle_started_at: " + battle_started_at, Utils.LogLevel.INFO);
 
-                foreach(Unit u in AllActiveUnits())
+                foreach(Solo.Unit u in AllActiveUnits())
                 {
                     u.StartBattle(start_sec);
                 }
@@ -242,14 +242,14 @@ namespace Jalriren.Battle
 		}
 		// This has to run after the staggering, so init_delay_msec absorbs the extra wait and the
 		// time left to the first turn matches what UntilNextTurnMsec reports.
-		foreach (Unit unit in AllActiveUnits().OrderBy(u => u.next_action_at))
+		foreach (Solo.Unit unit in AllActiveUnits().OrderBy(u => u.next_action_at))
 		{
 			var diff = unit.UntilNextTurnMsec(start_sec) - unit.AtbTotalMsec();
 			unit.init_delay_msec += diff;
 			Utils.Log("until_next_turn: " + unit.UntilNextTurnMsec(start_sec) + " diff: " + diff + " init_delay: " + unit.init_delay_msec + " name: " + unit.name, Utils.LogLevel.INFO);
 		}
 
-                foreach(Unit u in AllActiveUnits())
+                foreach(Solo.Unit u in AllActiveUnits())
                 {
                     u.ApplyAtbAdjust(start_sec);
                 }
@@ -475,6 +475,19 @@ namespace Jalriren.Battle
 			pl_unit.target_battle_index = target_index;
 		}
 
+		/// <summary>
+		/// The unit's next turn is an item turn on target_index (0 for the party); PlayerUnit.Attack
+		/// spends no action on it, so the unit acts again on the next tick.
+		/// </summary>
+		public void SetItemCommand(int battle_index, int target_index, int item_code)
+		{
+			PlayerUnit pl_unit = FindPlayerUnit(battle_index);
+			if (pl_unit == null) return;
+			Utils.Log("SetItemCommand unit:" + pl_unit.NameId + " item_code:" + item_code, Utils.LogLevel.INFO);
+			pl_unit.battle_command = PlayerUnit.CMD_ITEM;
+			pl_unit.target_battle_index = target_index;
+		}
+
 		public void SetSurrenderCommand()
 		{
 			Utils.Log("SetSurrenderCommand()", Utils.LogLevel.INFO);
@@ -575,7 +588,7 @@ namespace Jalriren.Battle
 		bool IsEnemyDefeated { get { return enemy_units.All(u => u.IsDead); } }
 		bool IsPlayerDefeated { get { return player_units.All(u => u.IsDead); } }
 		bool IsOnBattleUnitsDefeated { get { return FindPlayerUnitsOnBattle.All(u => u.IsDead); } }
-		bool IsAllDead(IEnumerable<Unit> units) { return units.All(u => u.IsDead); }
+		bool IsAllDead(IEnumerable<Solo.Unit> units) { return units.All(u => u.IsDead); }
 
 		public IEnumerable<Player> FindPlayersOnBattle { get { return players.Where(u => !u.waiting_flag); } }
 		public IEnumerable<Player> FindPlayersOnWaiting { get { return players.Where(u => u.waiting_flag); } }
@@ -615,39 +628,39 @@ namespace Jalriren.Battle
 			return target_enemy;
 		}
 
-		public List<Unit> SelectTargetsByTargetKind(PlayerUnit player_unit, int target_kind, int target_index)
+		public List<Solo.Unit> SelectTargetsByTargetKind(PlayerUnit player_unit, int target_kind, int target_index)
 		{
-			var targets = new List<Unit>();
+			var targets = new List<Solo.Unit>();
 			switch ((TargetConst.TARGET_TYPE)target_kind)
 			{
 				case TargetConst.TARGET_TYPE.ally_one: // 味方単体
 					PlayerUnit pu = FindPlayerUnit(target_index);
 					// A single ally target must be alive, otherwise the list is empty.
-					if (pu != null && pu.IsAlive) targets = new List<Unit>() { pu };
+					if (pu != null && pu.IsAlive) targets = new List<Solo.Unit>() { pu };
 					break;
 				case TargetConst.TARGET_TYPE.ally_party: // 味方全体
-					targets = player_units.Where(u => u.IsAlive).Select(u => u as Unit).ToList();
+					targets = player_units.Where(u => u.IsAlive).Select(u => u as Solo.Unit).ToList();
 					break;
 				// Waiting and out-of-party units are left out here, unlike ally_party.
 				case TargetConst.TARGET_TYPE.ally_all: // 味方全体(リザーブ以外)
-					targets = player_units.Where(u => u.IsAlive && !u.IsWaiting && u.in_current_party).Select(u => u as Unit).ToList();
+					targets = player_units.Where(u => u.IsAlive && !u.IsWaiting && u.in_current_party).Select(u => u as Solo.Unit).ToList();
 					break;
 				case TargetConst.TARGET_TYPE.ally_self: // 自身
-					targets = new List<Unit>() { player_unit };
+					targets = new List<Solo.Unit>() { player_unit };
 					break;
 				case TargetConst.TARGET_TYPE.ally_dead: // 復活対象
 					// The revive target is returned whether or not it exists, so the list can hold
 					// null.
-					targets = new List<Unit>() { FindPlayerUnit(target_index) };
+					targets = new List<Solo.Unit>() { FindPlayerUnit(target_index) };
 					break;
 				case TargetConst.TARGET_TYPE.ally_all_dead: // 戦闘不能状態の味方全体(リザーブ以外)
-					targets = player_units.Where(u => u.IsDead && !u.IsWaiting && u.in_current_party).Select(u => u as Unit).ToList();
+					targets = player_units.Where(u => u.IsDead && !u.IsWaiting && u.in_current_party).Select(u => u as Solo.Unit).ToList();
 					break;
 				case TargetConst.TARGET_TYPE.enemy_one: // 敵一体
-					targets = new List<Unit>() { TargetEnemy(target_index) };
+					targets = new List<Solo.Unit>() { TargetEnemy(target_index) };
 					break;
 				case TargetConst.TARGET_TYPE.enemy_all: // 敵全体
-					targets = enemy_units.Where(u => u.IsAlive).Select(u => u as Unit).ToList();
+					targets = enemy_units.Where(u => u.IsAlive).Select(u => u as Solo.Unit).ToList();
 					break;
 				default:
 					Utils.LogWarning(string.Format("target invalid.(player_unit: {0}, target_kind: {1}, target_index: {2})", player_unit.NameId, target_kind, target_index));

@@ -73,7 +73,7 @@ namespace Jalriren.Faye
 					Jalriren.Util.Utils.Log ("WebSocket Reconnect Finish.", Jalriren.Util.Utils.LogLevel.INFO, false);
 					UiComBlankModal.Hide ();
 					_transport.ResetRetryCount ();
-					var subscribed = _channels.Values;
+					var subscribed = new List<Channel> (_channels.Values);
 					// Channels are cleared before resubscribing so SerialSubscribe registers each
 					// one afresh.
 					_channels.Clear ();

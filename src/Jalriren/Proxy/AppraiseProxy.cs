@@ -14,18 +14,18 @@ namespace Jalriren.Proxy
 	{
 		public void HasNotReceiveAppraise(Action<Boolean> callback, AppLoader.ErrorCallback error_callback = null)
 		{
-			loader.GetJSON("/api/appraisements/has_not_receive_appraise.json", cb: (JsonData json) => {
+			loader.GetJSON("/api/appraisements/has_not_receive_appraise.json", null, callback: (JsonData json) => {
 				// Any non-empty response body counts as true; only an empty string reports nothing
 				// pending.
 				bool count = !string.IsNullOrEmpty(json.ToString());
 				callback(count);
-			}, error_callback: error_callback);			
+			}, errorCallback: error_callback);			
 		}
 		
 		public void AppraiseItemList(Int32 item_code, Action<AppraisementVO> callback)
 		{
 			Dictionary<String, String> query = new Dictionary<String, String>() { {"code", item_code.ToString()} };
-			loader.GetJSON("/api/appraisements/appraise_item_list.json", query, cb: (JsonData json) => {
+			loader.GetJSON("/api/appraisements/appraise_item_list.json", query, callback: (JsonData json) => {
 				callback(BuildAppraisementVO(json));
 			});
 		}		
@@ -35,38 +35,38 @@ namespace Jalriren.Proxy
 			JsonData json = new JsonData();
 			json["code"] = item_code;
 			json["in_bag"] = in_bag;
-			loader.PostJSON("/api/appraisements/appraise.json", json, cb: (JsonData resultJson) => {
+			loader.PostJSON("/api/appraisements/appraise.json", json, callback: (JsonData resultJson) => {
 				AppraisementResultVO vo = BuildAppraisementResultVO(resultJson);
 				// Player data is reloaded before the callback so the caller sees the state after
 				// the appraisal.
 				App.proxy.playerProxy.LoadSelf(() => {
 					callback(vo);
 				});
-			}, error_callback: error_callback);
+			}, errorCallback: error_callback);
 		}
 		
 		public void Retry(Int32 result_id, Action<AppraisementResultVO> callback, AppLoader.ErrorCallback error_callback = null)
 		{
 			// The result id goes into the path, not the body, so no JSON payload is posted.
-			loader.PostJSON("/api/appraisements/" + result_id.ToString() + "/retry.json", cb: (JsonData json) => {
+			loader.PostJSON("/api/appraisements/" + result_id.ToString() + "/retry.json", callback: (JsonData json) => {
 				App.proxy.playerProxy.LoadSelf(() => {
 					callback(BuildAppraisementResultVO(json));
 				});
-			}, error_callback: error_callback);
+			}, errorCallback: error_callback);
 		}
 		
 		public void Receive(Int32 result_id, Action callback, AppLoader.ErrorCallback error_callback = null)
 		{
-			loader.GetJSON("/api/appraisements/receive.json", cb: (JsonData json) => {
+			loader.GetJSON("/api/appraisements/receive.json", null, callback: (JsonData json) => {
 				// result_id is not sent; the callback runs only after the inventory reload
 				// finishes.
 				App.proxy.inventoryProxy.LoadInventory(callback);
-			}, error_callback: error_callback);
+			}, errorCallback: error_callback);
 		}
 		
 		public void ReloadAppraise(Action<AppraisementVO, AppraisementResultVO> callback)
 		{
-			loader.GetJSON("/api/appraisements/reload_appraise.json", cb: (JsonData json) => {
+			loader.GetJSON("/api/appraisements/reload_appraise.json", null, callback: (JsonData json) => {
 				AppraisementVO appraisementVO = null;
 				AppraisementResultVO resultVO = null;
 				// Either part may be absent, in which case the callback gets null for it.

@@ -11,7 +11,7 @@ namespace Jalriren.Proxy
 		public void List( UnitVO unitVO, Action<List<AvatarVO>> callback )
 		{
 			string url = "/api/units/" + unitVO.id + "/avatars.json";
-			loader.GetJSON( url, cb: (JsonData json) =>{
+			loader.GetJSON( url, null, callback: (JsonData json) =>{
 				List<AvatarVO> avatarVOs = new List<AvatarVO>();
 				for( int i = 0; i < json.Count; ++i ) {
 					AvatarVO vo = new AvatarVO();
@@ -29,7 +29,7 @@ namespace Jalriren.Proxy
 			string url = "/api/units/" + unitVO.id + "/change_avatar.json";
 			JsonData json = new JsonData();
 			json["code"] = avatarVO.avatar_code;
-			loader.PostJSON( url, json, cb: (JsonData _json) => {
+			loader.PostJSON( url, json, callback: (JsonData _json) => {
 				// The response must contain face_name_avatar; the cast assumes a string value.
 				unitVO.face_name_avatar = (string)_json["face_name_avatar"];
 				// Defaults to the chosen avatar's job name; a job_name_avatar in the response
@@ -47,7 +47,7 @@ namespace Jalriren.Proxy
 		public void PutOff( UnitVO unitVO, Action callback = null )
 		{
 			string url = "/api/units/" + unitVO.id + "/remove_avatar.json";
-			loader.PostJSON( url, cb: (JsonData json) => {
+			loader.PostJSON( url, callback: (JsonData json) => {
 				unitVO.face_name_avatar = (string)json["face_name_avatar"];
 				// Cleared unless the server sends a job_name_avatar back.
 				unitVO.job_name_avatar = null;

@@ -5,6 +5,7 @@ using UnityEngine;
 using LitJson;
 using Jalriren.Core;
 using Jalriren.Battle;
+using BattleInfo = Jalriren.Battle.BattleInfo;
 using Jalriren.VO;
 
 namespace Jalriren.Proxy
@@ -95,7 +96,7 @@ namespace Jalriren.Proxy
 
         public void NamedEncountList(Action<List<NamedEncountVO>> callback)
         {
-            loader.GetJSON("/api/battles/name_encount_list.json",
+            loader.GetJSON("/api/battles/name_encount_list.json", null,
                 delegate(JsonData json) {
 
                 List<NamedEncountVO> vos = new List<NamedEncountVO>();
@@ -119,7 +120,7 @@ namespace Jalriren.Proxy
 
         public void Restart(Action<int> callback)
         {
-            loader.GetJSON("/api/battles/restart.json",
+            loader.GetJSON("/api/battles/restart.json", null,
                 delegate(JsonData json) {
 
                 // restart = true is passed to AddOtherBattleParties as battleJoin, so when this
@@ -148,14 +149,13 @@ namespace Jalriren.Proxy
         public void Help(Action callback)
         {
             loader.PostJSON("/api/battles/help.json",
-                postData: null,
+                msg: null,
                 callback: delegate (JsonData json) {
                     callback();
                 },
-                error_callback: delegate (WWW www) {
+                errorCallback: delegate (WWW www) {
                     callback();
-                },
-                allow_despite_of_force_update: false
+                }
             );
         }
 
@@ -176,9 +176,9 @@ namespace Jalriren.Proxy
             }
 
             loader.PostJSON("/api/battles/surrender.json",
-                postData: null,
+                msg: null,
                 callback: json_callback,
-                error_callback: error_callback
+                errorCallback: error_callback
             );
         }
 
@@ -217,16 +217,16 @@ namespace Jalriren.Proxy
             };
 
             loader.PostJSON("/api/battles/enemy_pop.json",
-                            postData: postData,
+                            msg: postData,
                             callback: delegate(JsonData json) {
                                 ParseBattleStart(json, callback);
-                            }, error_callback: errorCallback);
+                            }, errorCallback: errorCallback);
         }
 
         public void Join(int battle_id, Action<int> callback)
         {
             loader.PostJSON(string.Format("/api/battles/{0}/join.json", battle_id),
-                postData: null,
+                msg: null,
                 callback: delegate(JsonData json) {
                     ParseBattleStart(json, callback);
                 }
@@ -241,7 +241,7 @@ namespace Jalriren.Proxy
                 App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
 
             loader.PostJSON("/api/battles/match_join.json",
-                postData: null,
+                msg: null,
                 callback: delegate(JsonData json) {
                     ParseBattleStart(json, callback);
                 }
@@ -259,7 +259,7 @@ namespace Jalriren.Proxy
             bool owner = (App.core.currentBattleVO.owner_id == App.core.playerVO.id);
 
             loader.PostJSON("/api/battles/others.json",
-                postData: jsonData,
+                msg: jsonData,
                 callback: delegate(JsonData json) {
                     // battleJoin = true, so when the owner refreshes, the added players count as
                     // joined.
@@ -488,7 +488,7 @@ namespace Jalriren.Proxy
 
         public void BattleMode(Action<int> callback)
         {
-            loader.GetJSON("/api/battles/battle_mode",
+            loader.GetJSON("/api/battles/battle_mode", null,
                 delegate(JsonData json) {
                 int mode = (int)json["mode"];
                 callback(mode);
@@ -500,7 +500,7 @@ namespace Jalriren.Proxy
             App.core.currentMatchingVO = null;
 
             loader.PostJSON("/api/battles/finish.json",
-                postData: null,
+                msg: null,
                 callback: delegate(JsonData json) {
                     App.proxy.playerProxy.NewArrival(delegate(NewArrivalVO vo) {
                         // The result is read inside the NewArrival callback, so NewArrival is

@@ -14,7 +14,7 @@ namespace Jalriren.Proxy
 
         public void load(Action<JsonData> callback)
         {
-            loader.GetJSON("/api/blocks.json",
+            loader.GetJSON("/api/blocks.json", null,
                 delegate(JsonData json) {
                 callback(json);
             });

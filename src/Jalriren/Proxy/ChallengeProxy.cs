@@ -14,7 +14,7 @@ namespace Jalriren.Proxy
 		
 		public void Load(Action callback, AppLoader.ErrorCallback error_callback)
 		{
-            loader.GetJSON("/api/challenges.json",
+            loader.GetJSON("/api/challenges.json", null,
                 delegate(JsonData json) {
 					
 				UpdateChallengeVOs(json);								
@@ -44,7 +44,7 @@ namespace Jalriren.Proxy
 
 		public void Reset(ChallengeVO challenge, Action callback, AppLoader.ErrorCallback error_callback)
 		{
-			loader.GetJSON("/api/challenges/" + challenge.id + "/reset.json",
+			loader.GetJSON("/api/challenges/" + challenge.id + "/reset.json", null,
 				delegate(JsonData json) {
 
 					UpdateChallengeVOs(json);	

@@ -4,6 +4,7 @@ using Jalriren.VO;
 using Jalriren.Core;
 using LitJson;
 using UnityEngine;
+using UnityEngine.Profiling;
 
 namespace Jalriren.Proxy
 {

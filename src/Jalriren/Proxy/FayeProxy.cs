@@ -4,6 +4,7 @@ using LitJson;
 using System.Collections.Generic;
 using Jalriren.Core;
 using Jalriren.Battle;
+using BattleInfo = Jalriren.Battle.BattleInfo;
 using Jalriren.Util;
 using Jalriren.VO;
 using Jalriren.Faye;
@@ -38,6 +39,9 @@ namespace Jalriren.Proxy
         /// </summary>
         public const int CLIENT_TYPE_BATTLE = 1;
         public const int CLIENT_TYPE_CHAT = 2;
+        public static class ErrorID {
+            public const int chat = CLIENT_TYPE_CHAT;
+        }
         
         private FayeClient _battleClient;
         private ChatFayeClient _chatClient;
@@ -534,7 +538,7 @@ namespace Jalriren.Proxy
 	                        break;
 	                    case "battle_result":
 	                        var resVO = new BattleResultVO(data["info"]);
-	                        battle.BattleResult(resVO);
+	                        battle.BattleResult(resVO, true);
 	                        break;
 	                    case "join":
 		                    Utils.Log("BattleCh join");
@@ -1256,7 +1260,7 @@ namespace Jalriren.Proxy
             }
         }
 
-        public void SetConnectionErrorCallback(Action onConnectionErrorCalback, int clientType = CLIENT_TYPE_BATTLE) {
+        public void SetConnectionErrorCallback(Action onConnectionErrorCalback = null, int clientType = CLIENT_TYPE_BATTLE) {
             switch(clientType) {
                 case CLIENT_TYPE_BATTLE:
                     if (_battleClient != null) {

@@ -30,7 +30,7 @@ namespace Jalriren.Proxy {
                          if (json.Keys.Contains("units")) {
                            // Unit data is updated before the level-up result is built, and vo
                            // stays null when the response has no level_up_info.
-                           App.proxy.unitProxy.UpdateUnitVOs(json["units"]);
+                           App.proxy.unitProxy.UpdateUnitVOs(json["units"], false);
                          }
 
                          if (json.Keys.Contains("level_up_info")) {

@@ -81,6 +81,27 @@ namespace Jalriren.Proxy
 		}
 
 		/// <summary>
+		/// アイテムコマンドの送信
+		/// </summary>
+		public int BattleItemOneCommandCmd (UnitVO a_unitVO, UnitVO a_target_unitVO, ItemVO a_itemVO)
+		{
+			_battleClient.BattleItemOneCommandCmd (a_unitVO, a_target_unitVO, a_itemVO);
+			return 0;
+		}
+
+		public int BattleItemPartyCommandCmd (UnitVO a_unitVO, ItemVO a_itemVO)
+		{
+			_battleClient.BattleItemPartyCommandCmd (a_unitVO, a_itemVO);
+			return 0;
+		}
+
+		public int BattleItemAllCommandCmd (UnitVO a_unitVO, ItemVO a_itemVO)
+		{
+			_battleClient.BattleItemAllCommandCmd (a_unitVO, a_itemVO);
+			return 0;
+		}
+
+		/// <summary>
 		/// スキルコマンドの送信
 		/// </summary>
 		public int BattleAbilityEnemyOneCommandCmd (UnitVO a_unitVO, EnemyUnitVO a_enemyUnitVO, ActiveAbilityVO a_activeAbilityVO)

@@ -115,7 +115,6 @@ namespace Jalriren.SceneController {
 			foreach (ItemVO itemVO in itemVOs) {
 				ItemsListItemVO itemsListItemVO = new ItemsListItemVO ();
 				itemsListItemVO.itemVO = itemVO;
-				itemsListItemVO.itemIconTextures = _itemIconTextures;
 				// The callback forwards the item the list reports, not the captured loop item.
 				itemsListItemVO.callback = (_itemVO) => {
 					OnClickAppriseItemsListItem(_itemVO);

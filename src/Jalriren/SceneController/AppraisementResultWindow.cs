@@ -78,14 +78,14 @@ namespace Jalriren.SceneController {
 			// With neither set, no icon is added and no long-tap handler is assigned.
 			if(_appraisementResultVO.resultItemVO.itemVO != null) {
 				Transform item = Instantiate(_itemIconPrefab);
-				item.GetComponent<ItemIcon>().SetItemIcon(_appraisementResultVO.resultItemVO.itemVO, _itemIconTextures);
+				item.GetComponent<ItemIcon>().SetItemIcon(_appraisementResultVO.resultItemVO.itemVO);
 				item.SetParent(iconParent.transform, false);
 				// The long-tap handler reads the field when it fires, not when it is set, so the
 				// detail shows whatever result is stored at that moment.
 				appraised.GetComponent<LongTap>().onLongTap = () => {
 					ItemDetailWindowBase window = Instantiate(_itemDetailWindowPrefab)
 						.GetComponent<ItemDetailWindowBase>();
-					window.SetData(_appraisementResultVO.resultItemVO.itemVO, _itemIconTextures);
+					window.SetData(_appraisementResultVO.resultItemVO.itemVO);
 					WindowManager.OpenWithModal(window, true);
 				};
 			} else if (_appraisementResultVO.resultItemVO.equipmentVO != null) {

@@ -101,6 +101,58 @@ namespace Jalriren.SceneController
 		}
 
 		/// <summary>
+		/// Downloads into the cache the bundles of the first download (every bundle the masters
+		/// list when the game asks for all assets), PARALLEL_DONWLOAD_COUNT at a time; failed ones
+		/// are tried once more. Then the tutorial resumes at its step, or the main menu opens.
+		/// </summary>
+		public IEnumerator DownloadAssetBundlesCoroutine()
+		{
+			if (!_skipDownload)
+			{
+				AssetBundleVO[] targets = AssetBundleManager.AssetBundleVOs.Values
+					.Where(vo => App.core.isDownloadAllAssets || vo.isFirstDownloadAsset)
+					.ToArray();
+				_loadedAssetBundleCount = 0;
+				_maxAssetBundleCount = targets.Length;
+
+				for (int start = 0; start < targets.Length; start += (int)PARALLEL_DONWLOAD_COUNT)
+				{
+					AssetBundleVO[] batch = targets.Skip(start).Take((int)PARALLEL_DONWLOAD_COUNT).ToArray();
+					_path = batch[0].asset_bundle_name;
+					yield return WaitDownloads(AssetBundleManager.DownloadAssetBundlesAsync(batch));
+				}
+				yield return WaitDownloads(AssetBundleManager.ErrorDownloadRetry());
+			}
+
+			if (App.core.playerVO.is_tutorial)
+			{
+				TutorialManager.Instance.LoadSceneByStep();
+			}
+			else
+			{
+				MainMenuSceneController.OnLoginLoad(() => MainMenuSceneController.Load());
+			}
+		}
+
+		/// <summary>
+		/// Waits until every operation has finished or failed, counting the finished ones.
+		/// </summary>
+		private IEnumerator WaitDownloads(AssetBundleDownloadOperation[] operations)
+		{
+			foreach (var operation in operations)
+			{
+				while (!operation.IsDone() && !operation.IsError())
+				{
+					yield return null;
+				}
+				if (operation.IsDone())
+				{
+					_loadedAssetBundleCount++;
+				}
+			}
+		}
+
+		/// <summary>
 		/// アセットバンドル名リストを4件ずつに分割する
 		/// </summary>
 		public static List<List<string>> DivideAssetNameList(List<string> loadAssetBundleNameList)

@@ -58,7 +58,7 @@ namespace Jalriren.SceneController
                 }
                 else
                 {
-                    WindowManager.OpenWithModal(ConfirmWindow.Build("確認", "変化できる式姫がいません", okText: "閉じる"));
+                    WindowManager.OpenWithModal(ConfirmWindow.Build("確認", "変化できる式姫がいません", confirmButtonLabel: "閉じる"));
                 }
             });
         }
@@ -147,7 +147,7 @@ namespace Jalriren.SceneController
             var unitFaceIcon = _afterAvatarGO.FindDeep("UnitFaceIconSimple", hideLog: true).GetComponent<UnitFaceIcon>();
             unitFaceIcon.Initialize(unitVO, texture);
             // The after slot doubles as the put-off button, so its icon carries the revert label.
-            unitFaceIcon.SetOverTextActive("元に戻す", showMemo: true);
+            unitFaceIcon.SetOverTextActive("元に戻す", true, true);
 
             _afterAvatarGO.FindDeep("Name").GetComponent<Text>().text = unitVO.job_name;
             var movieClipGO = _afterAvatarGO.FindDeep("MovieClip");

@@ -68,7 +68,7 @@ namespace Jalriren.SceneController {
 		}
 
 		void SetBeforeAppraisementItem () {
-			_beforeAppraisementItemGO.GetComponent<ItemInfoGameObject> ().SetData (_itemVO, _itemIconTextures);
+			_beforeAppraisementItemGO.GetComponent<ItemInfoGameObject> ().SetData (_itemVO);
 		}
 
 		void SetRequireMon () {

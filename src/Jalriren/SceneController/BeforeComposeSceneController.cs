@@ -153,7 +153,7 @@ namespace Jalriren.SceneController
 
       onReturnButtonClickDefault = () =>
       {
-        UnitDetailSceneController.Load(_baseUnitVO);
+        UnitDetailSceneController.Load(_baseUnitVO, null, null, false);
       };
     }
 
@@ -248,7 +248,7 @@ namespace Jalriren.SceneController
         unitFaceIconTransform.gameObject.SetActive(true);
 
         UnitFaceIcon unitFaceIcon = unitFaceIconTransform.GetComponent<UnitFaceIcon>();
-        unitFaceIcon.Initialize(unitVO, assetBundleNameToAssetMap[unitVO.face_icon_image_path]);
+        unitFaceIcon.Initialize(unitVO, (Texture2D)assetBundleNameToAssetMap[unitVO.face_icon_image_path]);
 
         unitFaceIcon.onClick += () =>
         {
@@ -360,7 +360,7 @@ namespace Jalriren.SceneController
             var alreadySetFlg = _baseUnitVO.active_abilities != null && _baseUnitVO.active_abilities.FirstOrDefault(vo => vo.is_set && vo.kind == activeAbilityVO.kind) != null;
 
             go.GetComponent<EstimateAbilitiesListItem>()
-            .SetActiveData(activeAbilityVO, assetBundleNameToAssetMap[activeAbilityVO.icon_image_path], _skillIconAsset, _baseUnitVO.AbleToSetActiveAbilityCheck(activeAbilityVO), alreadySetFlg, UpForwardSkillVO);
+            .SetActiveData(activeAbilityVO, (Texture2D)assetBundleNameToAssetMap[activeAbilityVO.icon_image_path], _skillIconAsset, _baseUnitVO.AbleToSetActiveAbilityCheck(activeAbilityVO), alreadySetFlg, UpForwardSkillVO);
           });
       }
     }

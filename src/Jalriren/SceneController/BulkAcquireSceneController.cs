@@ -67,7 +67,7 @@ namespace Jalriren.SceneController
             // The return button goes back to the detail screen of the same unit.
             onReturnButtonClickDefault = () =>
             {
-                UnitDetailSceneController.Load(_unitVO);
+                UnitDetailSceneController.Load(_unitVO, null, null, false);
             };
         }
 
@@ -361,7 +361,7 @@ namespace Jalriren.SceneController
                     {
 
                       WindowManager.OpenWithModal(ConfirmWindow.Build("確認", "一括習得が完了しました。", () => {
-                          UnitDetailSceneController.Load(this._unitVO);
+                          UnitDetailSceneController.Load(this._unitVO, null, null, false);
 
                       }, "閉じる"));
 

@@ -178,7 +178,7 @@ namespace Jalriren.SceneController
             {
                 App.proxy.unitProxy.LoadSelfUnitsDetail(() =>
                 {
-                    UnitDetailSceneController.Load(_unitVO);
+                    UnitDetailSceneController.Load(_unitVO, null, null, false);
                 });
             });
         }

@@ -106,12 +106,12 @@ namespace Jalriren.SceneController {
 		}
 
 		private void BattleStart(int code) {
-			App.proxy.battleProxy.EnemyPop(code, delegate (int mode_num) {
+			App.proxy.battleProxy.EnemyPop(code, _matchingVO.players.Count, delegate (int mode_num) {
 				if (App.core.currentRaidBattle != null) {
 					App.proxy.fayeProxy.OpenBattleCh(App.core.currentBattleVO.id, null);
 					App.core.currentRaidBattle.LoadScene();
 				}
-			});
+			}, www => { });
 		}
 
 		private void MatchBattleJoinStart() {

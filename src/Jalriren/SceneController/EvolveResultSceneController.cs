@@ -196,12 +196,12 @@ namespace Jalriren.SceneController
 					if (_storyVO != null)
 					{
 						StoryManager.Instance.storyPlay(_storyVO, () => {
-							UnitDetailSceneController.Load(_unitVO);
+							UnitDetailSceneController.Load(_unitVO, null, null, false);
 						});
 					}
 					else
 					{
-						UnitDetailSceneController.Load(_unitVO);
+						UnitDetailSceneController.Load(_unitVO, null, null, false);
 					}
 				});
 			});

@@ -129,7 +129,7 @@ namespace Jalriren.SceneController
 
         private void OpenHaveNoQuestItemWindow()
         {
-            var window = Scenes.School.ConfirmWindow.Build(string.Empty, "交換できる品物がありません", SchoolSceneController.Load, "閉じる");
+            var window = ConfirmWindow.Build(string.Empty, "交換できる品物がありません", SchoolSceneController.Load, "閉じる");
             WindowManager.OpenWithModal(window, true);
         }
 

@@ -338,11 +338,11 @@ namespace Jalriren.SceneController
 			{
 				if (tween.showMeritExpText)
 				{
-					concurrentExpTweenChain.insert(0.0f, tween.GetMeritExpTween());
+					concurrentExpTweenChain.insert(0.0f, tween.GetMeritExpTween(1.0f));
 				}
 				else
 				{
-					concurrentExpTweenChain.insert(0.0f, tween.GetExpTween());
+					concurrentExpTweenChain.insert(0.0f, tween.GetExpTween(1.0f));
 				}
 			}
 				

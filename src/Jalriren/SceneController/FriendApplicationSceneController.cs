@@ -34,7 +34,7 @@ namespace Jalriren.SceneController
 		{
 			get
 			{
-				return this.bgmContinued;
+				return bgmContinued;
 			}
 		}
 
@@ -62,11 +62,11 @@ namespace Jalriren.SceneController
 		{
 			base.Awake();
 			// Fills the UI before the scene is shown, so Initialize must be called earlier.
-			this.onBeforeEnter = (Action)Delegate.Combine(this.onBeforeEnter, new Action(delegate()
+			this.onBeforeEnter += new Action(delegate()
 			{
                 this.SetPlayerInfo();
                 this.SetUnitInfo();
-			}));
+			});
 		}
 
         public void Initialize(UnitVO rentalUnitVO, ExpeditionResultVO expeditionResultVO, Action openRankUpWindow, Action openNewAreaDialog)

@@ -74,7 +74,7 @@ namespace Jalriren.SceneController
                 App.proxy.playerProxy.UpdateEmotion(0, val, () => {
                     var confimWindow = ConfirmWindow.Build("確認", "コメントを修正しました。");
                     WindowManager.OpenWithModal(confimWindow);
-                });
+                }, null);
             });
             classChangeButton.onClick.AddListener(Scenes.HeroineMenu.ChangeJobScene.Load);
             rankAreaLongTap.onLongTap = OnLongTapRankArea;

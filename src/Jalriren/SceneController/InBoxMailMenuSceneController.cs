@@ -172,7 +172,7 @@ namespace Jalriren.SceneController
 
       var loginBonusWindow = GameObject.Instantiate(_loginBonusWindowPrefab).GetComponent<LoginBonusWindow>();
       loginBonusWindow.transform.SetParent(goParent.transform, false);
-      loginBonusWindow.Initialize(App.core.loginBonusVO, assetBundleNameToAssetMap, OnClickLoginBonusShikihimeIcon);
+      loginBonusWindow.Initialize(App.core.loginBonusVO, assetBundleNameToAssetMap, OnClickLoginBonusShikihimeIcon, null);
       WindowManager.OpenWithModal(loginBonusWindow, true);
 
     }

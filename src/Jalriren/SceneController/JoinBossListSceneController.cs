@@ -122,18 +122,18 @@ namespace Jalriren.SceneController
 		{
 			base.Awake();
 			_balloonSerif.text = "どの協力戦に参加しますか？「曜日ボーナス」が表示されていると、報酬が多いみたいですよ。";
-			// Handlers are added with Delegate.Combine, which keeps any the base class already
+			// Handlers are added with +=, which keeps any the base class already
 			// registered.
-			onBeforeEnter = (Action)Delegate.Combine(onBeforeEnter, (Action)delegate
+			onBeforeEnter += (Action)delegate
 			{
 				_balloonMove.SetLocalScaleZero();
 				List<PopBossesListItemVO> list = BuildPopBossesListItemVO();
 				_scrollView.Init(list);
-			});
-			onEnterComplete = (Action)Delegate.Combine(onEnterComplete, (Action)delegate
+			};
+			onEnterComplete += (Action)delegate
 			{
 				_balloonMove.StartAnimation();
-			});
+			};
 			onReturnButtonClickDefault = delegate
 			{
 				SchoolSceneController.Load();
@@ -240,7 +240,7 @@ namespace Jalriren.SceneController
 		private void OnClickRaidBossDetailButton(MatchingVO matchingVO, Texture2D iconTexture)
 		{
 			RaidBossDetailWindow component = UnityEngine.Object.Instantiate(_raidBossDetailWindowPrefab).GetComponent<RaidBossDetailWindow>();
-			component.Initialize(matchingVO, iconTexture, _lampTextures, MatchingTypes.Co_Op);
+			component.Initialize(matchingVO, iconTexture, _lampTextures, MatchingVO.DROP_TYPE_BOTH);
 			WindowManager.OpenWithModal(component);
 		}
 

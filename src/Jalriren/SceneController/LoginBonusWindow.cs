@@ -13,6 +13,18 @@ namespace Jalriren.SceneController
     public class LoginBonusWindow : WindowBase
 	{
         /// <summary>
+        /// Login bonus reward types (LoginBonusItemVO.REWARD_TYPE_*): the six equipment slots, an
+        /// item, a character (katagami), a soul core, power and money.
+        /// </summary>
+        private static class RewardType
+        {
+            public const int UR = LoginBonusItemVO.REWARD_TYPE_WEAPON, SSR = LoginBonusItemVO.REWARD_TYPE_SHIELD, SR = LoginBonusItemVO.REWARD_TYPE_ARMOR;
+            public const int R = LoginBonusItemVO.REWARD_TYPE_ARM, C = LoginBonusItemVO.REWARD_TYPE_LOWER_PART, P = LoginBonusItemVO.REWARD_TYPE_ACCESSORY;
+            public const int Coin = LoginBonusItemVO.REWARD_TYPE_ITEM, Unit = LoginBonusItemVO.REWARD_TYPE_KATAGAMI, EnhanceMaterial = LoginBonusItemVO.REWARD_TYPE_SOUL;
+            public const int Siren = LoginBonusItemVO.REWARD_TYPE_POWER, FigForce = LoginBonusItemVO.REWARD_TYPE_MON;
+        }
+
+        /// <summary>
         /// カレンダー親
         /// </summary>
         [SerializeField]

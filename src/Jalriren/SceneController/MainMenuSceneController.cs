@@ -310,7 +310,7 @@ namespace Jalriren.SceneController
                             // the client.
                             App.proxy.soloBattleProxy.AbortRestart();
                             saveData.Reset();
-                        }, "はい", "いいえ", closeOnOverlay: true), true);
+                        }, "はい", "いいえ"), true);
                     }else{
                         saveData.Reset();
                     }
@@ -627,13 +627,13 @@ namespace Jalriren.SceneController
                 if (i == unitIndex)
                 {
                     chipsOnDisc.charChips[i].GetComponent<CharChipOnArea>().SetCharChipMotion(true);
-                    _faceSceneGOs[partyIndex][i].GetComponent<CutInFaceScene>().StartFadeIn();
+                    _faceSceneGOs[partyIndex][i].GetComponent<CutInFaceScene>().StartFadeIn(0.3f);
                     SetUnitInfo(chipsOnDisc.charChips[i].GetComponent<CharChipOnArea>().unitVO);
                 }
                 else
                 {
                     chipsOnDisc.charChips[i].GetComponent<CharChipOnArea>().SetCharChipMotion(false);
-                    _faceSceneGOs[partyIndex][i].GetComponent<CutInFaceScene>().StartFadeOut();
+                    _faceSceneGOs[partyIndex][i].GetComponent<CutInFaceScene>().StartFadeOut(0.3f);
                 }
             }
         }
@@ -766,7 +766,7 @@ namespace Jalriren.SceneController
             }
             _uiIndicator.gameObject.SetActive(true);
 
-            int[] osList = new int[] { (int)EventBannerVO.TerminalType.iOS, (int)EventBannerVO.TerminalType.SMART_PHONE };
+            int[] osList = new int[] { (int)EventBannerVO.OS_TYPE.ios, (int)EventBannerVO.OS_TYPE.all };
             // Banners are shown only when the current time lies strictly inside the begin and end
             // times and the OS type is in osList. DateTime.Now is read again for each check.
             IEnumerable<EventBannerVO> viewEventBannerVOs = App.core.eventBannerVOs.Where(a => a.begin_time < DateTime.Now).Where(a => a.end_time > DateTime.Now).Where(a => osList.Contains(a.os_type));
@@ -783,7 +783,7 @@ namespace Jalriren.SceneController
                 var url = eventBanner.absoluteUrl;
                 var openerType = eventBanner.opener_type;
                 newBanner.GetComponent<Button>().onClick.AddListener(() => {
-                    if (openerType == EventBannerVO.OpenerType.WEB_VIEW)
+                    if (openerType == (int)EventBannerVO.OPENER_TYPE.webview)
                     {
                         App.webView.Show(url, "イベント", true);
                     }

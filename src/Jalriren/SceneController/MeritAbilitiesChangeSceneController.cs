@@ -123,7 +123,7 @@ namespace Jalriren.SceneController
 					MeritTypeSelectSceneController sceneController 
 						= controller as MeritTypeSelectSceneController;
 					sceneController.Initialize(_unitVO);
-				}, isBack: true);
+				});
 			};
 		}
 

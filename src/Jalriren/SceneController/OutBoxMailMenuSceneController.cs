@@ -44,7 +44,7 @@ namespace Jalriren.SceneController {
 				Button questButton = button.GetComponent<Button>();
 				// The immediately invoked lambda gives each button its own copy of vo, so every
 				// listener opens its own mail.
-				questButton.onClick.AddListener(((MailVO mailVO) => { return () => { OnClickMailButton(mailVO); }; })(vo));
+				questButton.onClick.AddListener(((System.Func<MailVO, UnityEngine.Events.UnityAction>)((MailVO mailVO) => { return () => { OnClickMailButton(mailVO); }; }))(vo));
 			}
 		}
 

@@ -251,7 +251,7 @@ namespace Jalriren.SceneController
 		{
 			ConfirmSaveChange(() =>
 			{
-				UnitDetailSceneController.Load(_unitVO);
+				UnitDetailSceneController.Load(_unitVO, null, null, false);
 			});
 		}
 

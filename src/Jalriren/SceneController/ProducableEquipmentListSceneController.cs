@@ -187,13 +187,13 @@ namespace Jalriren.SceneController {
 
 			// update button label
 			switch (_currentStatusType) {
-				case EquipmentInfoGameObject.STATUS_TYPE_BASIC:
+				case UIConstValues.STATUS_TYPE_BASE:
 					SetStatusesChangeButtonLabel("基本能力");
 					break;
-				case EquipmentInfoGameObject.STATUS_TYPE_ATTACK:
+				case UIConstValues.STATUS_TYPE_OFFENSE:
 					SetStatusesChangeButtonLabel("攻撃");
 					break;
-				case EquipmentInfoGameObject.STATUS_TYPE_DEFFENCE:
+				case UIConstValues.STATUS_TYPE_DEFENSE:
 					SetStatusesChangeButtonLabel("防御");
 					break;
 			}

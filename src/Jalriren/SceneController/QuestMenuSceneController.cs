@@ -53,7 +53,7 @@ namespace Jalriren.SceneController {
 					button.interactable = false;
 					if (vo.status == QuestStatus.INCOMPLETE || vo.status == QuestStatus.ACCEPTED) {
 						button.interactable = true;
-						button.onClick.AddListener(((QuestVO questVO) => { return () => { OnClickQuestButton(questVO); }; })(vo));
+						button.onClick.AddListener(((System.Func<QuestVO, UnityEngine.Events.UnityAction>)((QuestVO questVO) => { return () => { OnClickQuestButton(questVO); }; }))(vo));
 					} else if (vo.status == QuestStatus.ACHIEVED) {
 						button.interactable = true;
 						// The id is captured as a string and parsed again on click. A plain int

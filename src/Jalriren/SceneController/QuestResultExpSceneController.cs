@@ -446,11 +446,11 @@ namespace Jalriren.SceneController
             {
                 if (i.showMeritExpText)
                 {
-                    expAddTween.insert(0f, i.GetMeritExpTween());
+                    expAddTween.insert(0f, i.GetMeritExpTween(1.0f));
                 }
                 else
                 {
-                    expAddTween.insert(0f, i.GetExpTween());
+                    expAddTween.insert(0f, i.GetExpTween(1.0f));
                 }
             }
 

@@ -124,13 +124,13 @@ namespace Jalriren.SceneController
 		private RSG.Utils.Promise<int> DebugRaidEnemyPop(int code) {
 			RSG.Utils.Promise<int> p = new RSG.Utils.Promise<int> ();
 			
-			App.proxy.battleProxy.EnemyPop(code, delegate (int mode_num) {
+			App.proxy.battleProxy.EnemyPop(code, 1, delegate (int mode_num) {
 				App.proxy.fayeProxy.OpenBattleCh(App.core.currentBattleVO.id, null);
 				if (App.core.currentRaidBattle != null) {
 					App.core.currentRaidBattle.LoadScene();
 				}
 				p.Resolve(1);
-			});
+			}, www => { });
 			return p;
 		}
 		
@@ -199,16 +199,16 @@ namespace Jalriren.SceneController
 				// the promise is never settled on error.
 				string sysMessage = string.Empty;
 				switch(errorReason) {
-				case JoinMatchingErrorReason.FULL:
+				case (int)MatchingVO.ErrorReason.member_full:
 					sysMessage = "人数が満員に達しています";
 					break;
-				case JoinMatchingErrorReason.EXPEDITION:
+				case (int)MatchingVO.ErrorReason.battle_started:
 					sysMessage = "戦闘出発済の部屋です";
 					break;
-				case JoinMatchingErrorReason.DELETED:
+				case (int)MatchingVO.ErrorReason.no_room:
 					sysMessage = "解散済の部屋です";
 					break;
-				case JoinMatchingErrorReason.NO_OWNER:
+				case (int)MatchingVO.ErrorReason.owner_timeout:
 					sysMessage = "主催者不在のため、この募集は取り消されました";
 					break;
 				}

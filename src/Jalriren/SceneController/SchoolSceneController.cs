@@ -5,6 +5,7 @@ using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.UI;
 using Jalriren.Core.AssetBundle;
+using Jalriren.Proxy;
 using UnityEngine;
 using Jalriren.SwfMovieClip;
 using Scenes.School.CribNotes;
@@ -255,7 +256,7 @@ namespace Jalriren.SceneController
 				{
 					var controller = c as SchoolSceneController;
 					controller.Init(null);
-					WindowManager.OpenWithModal(ConfirmWindow.Build("エラー", "通信エラーが発生しました。", null, "閉じる"), animated: true);
+					WindowManager.OpenWithModal(ConfirmWindow.Build("エラー", "通信エラーが発生しました。", null, "閉じる"), animation: true);
 				},
 				true);
 		}
@@ -462,7 +463,7 @@ namespace Jalriren.SceneController
 			{
 				var window = Instantiate(_nonEquipWarningWoindowPrefab).GetComponent<NonEquipWarningWindow>();
 				window.Initialize(nonEquipUnitVOs, LoadRaidMenu);
-				WindowManager.OpenWithModal(window, animated: true);
+				WindowManager.OpenWithModal(window, animation: true);
 			}
 			else
 			{
@@ -484,7 +485,7 @@ namespace Jalriren.SceneController
 					() => SoloBattleRegionListScene.Load(false, null),
 					"閉じる"
 				);
-				WindowManager.OpenWithModal(window, animated: true);
+				WindowManager.OpenWithModal(window, animation: true);
 			}
 		}
 
@@ -506,7 +507,7 @@ namespace Jalriren.SceneController
 			{
 				var window = Instantiate(_nonEquipWarningWoindowPrefab).GetComponent<NonEquipWarningWindow>();
 				window.Initialize(nonEquipUnitVOs, () => { SoloBattleRegionListScene.Load(false, null); });
-				WindowManager.OpenWithModal(window, animated: true);
+				WindowManager.OpenWithModal(window, animation: true);
 			}
 			else
 			{
@@ -518,7 +519,7 @@ namespace Jalriren.SceneController
 		{
 			CribNotesWindow window = Instantiate(_cribNotesPrefab).GetComponent<CribNotesWindow>();
 			window.Initialize ();
-			WindowManager.OpenWithModal(window, animated: true);
+			WindowManager.OpenWithModal(window, animation: true);
 		}
 		
 		public void OnClicEnemyCatalog() //図鑑へ
@@ -580,7 +581,7 @@ namespace Jalriren.SceneController
 				// The standby flag is also reset on failure, or later live messages would pile up
 				// in the standby list for good.
 				isStandbyChatLoad = false;
-				WindowManager.OpenWithModal(ConfirmWindow.Build("エラー", "通信エラーが発生しました", null, "閉じる"), animated: true);
+				WindowManager.OpenWithModal(ConfirmWindow.Build("エラー", "通信エラーが発生しました", null, "閉じる"), animation: true);
 			});
 		}
 

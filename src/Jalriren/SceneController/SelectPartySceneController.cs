@@ -647,7 +647,7 @@ namespace Jalriren.SceneController
 				texture = FindAsset<Texture2D>(unitVO.face_paper_image_path);
 			}
 
-			var unitInfo = go.FindDeep("PartyUnit").GetComponent<PartyUnitInfo>();
+			var unitInfo = go.FindDeep("PartyUnit").GetComponent<Jalriren.UI.PartyUnitInfo>();
 			unitInfo.SetData(unitVO, texture, aiTypeTextures);
 
 			if (unitEnable)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Jalriren.Sound;
 using Jalriren.VO;
+using Jalriren.Core;
 using UnityEngine;
 
 namespace Jalriren.SceneController {

@@ -78,8 +78,7 @@ namespace Jalriren.SceneController
 						fieldScene.soloBattleField.UpdateUnitsHpAndMpFromSaveData();
 					}
 					fieldScene.onEnterComplete += App.sceneLoader.DisableAllBackground;
-				},
-				forceCachedNotUsed: true
+				}
 			);
 		}
 
@@ -275,8 +274,7 @@ namespace Jalriren.SceneController
 					}, 
 					scene => {
 						(scene as ExpeditionResultExpSceneController).Initialize(expeditionResultVO, -1);
-					},
-					forceCachedNotUsed: true
+					}
 				);
 			} else {
 				SceneLoader.Instance.LoadSceneAsync(
@@ -286,8 +284,7 @@ namespace Jalriren.SceneController
 					}, 
 					scene => {
 						(scene as ExpeditionResultExpCarrierSceneController).Initialize(expeditionResultVO);
-					},
-					forceCachedNotUsed: true
+					}
 				);
 			}
 		}

@@ -167,7 +167,7 @@ public class TapStartSceneController : SceneControllerBase
 
         this.gameObject.FindDeep("Panel", false).SetActive(false);
 
-        var debuglogin = this.gameObject.FindDeep("DebugLogin", true).GetComponent<Jalriren.Scenes.Development.DebugLogin>();
+        var debuglogin = this.gameObject.FindDeep("DebugLogin", true).GetComponent<Scenes.Development.DebugLogin>();
         debuglogin.gameObject.SetActive(true);
     }
 

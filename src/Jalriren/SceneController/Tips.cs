@@ -17,15 +17,15 @@ namespace Jalriren.SceneController
     
         public TipsVO Pick(TipsVO.TipsType tipsType)
         {
-            // Falls back to NORMAL tips when the requested type has none.
+            // Falls back to Default tips when the requested type has none.
             var list = tipsVOList.Where(vo => vo.tips_type == (int)tipsType);
 
             if(list.Count() < 1)
             {
-                list = tipsVOList.Where(vo => vo.tips_type == (int)TipsVO.TipsType.NORMAL);
+                list = tipsVOList.Where(vo => vo.tips_type == (int)TipsVO.TipsType.Default);
             }
 
-            // A new Random each call; with no NORMAL tips either, Next(0, 0) gives 0 and
+            // A new Random each call; with no Default tips either, Next(0, 0) gives 0 and
             // ElementAtOrDefault returns null.
             System.Random r = new System.Random();
             int index = r.Next(0, list.Count());

@@ -5,6 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Jalriren.Core;
 using Jalriren.VO;
+using Jalriren.UI;
 using Scenes.ItemMenu.UseTargetUnitsList;
 using Scenes.ItemMenu;
 

@@ -86,9 +86,9 @@ namespace Jalriren.SceneController
 			{
 				App.proxy.itemProxy.UseToPlayer(_itemVO, ()=>{
 					var itemName = _itemVO.name;
-					ConfirmWindow.Build(string.Empty, itemName.ToString() + "を使用しました", delegate() {
+					WindowManager.OpenWithModal(ConfirmWindow.Build(string.Empty, itemName.ToString() + "を使用しました", delegate() {
 						Jalriren.Core.SceneLoader.Instance.LoadSceneAsync("UseItemList");
-					}).OpenWithModal(true);
+					}), true);
 				});
 			}
 		}

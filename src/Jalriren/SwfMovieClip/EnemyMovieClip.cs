@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UniRx;
 using Jalriren.Battle;
 using Jalriren.Core.AssetBundle;
 using UnityEngine;
@@ -77,7 +78,7 @@ namespace Jalriren.SwfMovieClip
                 Debug.Log("EnemyMovieClip.InitPrefab not found prefab:"+ chipPath);
                 // Falls back to loading from the asset bundle when the battle asset cache does not
                 // have it.
-                AssetBundleManager.Instance.LoadAssetAsync<UnityEngine.Object>(chipPath, (UnityEngine.Object asset) =>
+                AssetBundleManager.Instance.LoadAssetAsync(chipPath, (UnityEngine.Object asset) =>
                 {
                     LoadPrefabOfBoss(asset as GameObject);
 

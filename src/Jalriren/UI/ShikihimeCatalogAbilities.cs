@@ -51,7 +51,7 @@ namespace Jalriren.UI {
                 setActiveAbilitiesListItem.FindDeep("Icon").GetComponent<RawImage>().texture = (Texture2D)controller.assetBundleNameToAssetMap[activeAbilityVO.icon_image_path];
                 // A long tap opens the ability tooltip for this entry.
                 setActiveAbilitiesListItem.GetComponent<LongTap>().onLongTap += () => {
-                    Jalriren.SceneController.ToolTipManager.Open( ActiveAbilityToolTip.Build( activeAbilityVO, isKakusei: true ), isMatching: true );
+                    Jalriren.SceneController.ToolTipManager.Open( ActiveAbilityToolTip.Build( activeAbilityVO, true ), true );
                 };
                 // Parented without keeping the world position, so the item takes the list's
                 // layout.

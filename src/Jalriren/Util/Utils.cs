@@ -18,7 +18,7 @@ namespace Jalriren.Util {
         /// For example 42 with size 5 gives "00042"; longer numbers are never cut, and a negative
         /// number gets zeros before its minus sign.
         /// </summary>
-        public static string ZeroPadding(int number, uint size)
+        public static string ZeroPadding(this int number, uint size)
         {
             var str = number.ToString("D");
             for (; str.Length < size; str = "0" + str) { }
@@ -147,7 +147,7 @@ namespace Jalriren.Util {
         /// Digits are grouped in threes, for example 1234567 gives "1,234,567"; a negative number
         /// gives an empty string because the loop never runs.
         /// </summary>
-        public static string ConvertIntegerToCommaString(int number)
+        public static string ConvertIntegerToCommaString(this int number)
         {
             int keta = 0;
             string num_str = string.Empty;

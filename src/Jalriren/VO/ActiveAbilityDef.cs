@@ -149,6 +149,11 @@ namespace Jalriren.VO
         /// </summary>
         public const int CHARGE_TYPE_IN_BATTLE = 1;		// バトル中（自分からための系）
         public const int CHARGE_TYPE_WAITING = 2;		// バトル中（敵からのアクションでのため）
+        /// <summary>
+        /// Slot names of the charge types: the LB slot takes skills charged in battle, the EX slot
+        /// skills charged beforehand and so usable at once.
+        /// </summary>
+        public enum CHARGE_TYPE { LB = CHARGE_TYPE_IN_BATTLE, Immediately = CHARGE_TYPE_WAITING }
 
 
         /// <summary>

@@ -1,4 +1,5 @@
 using Jalriren.Battle;
+using BattleInfo = Jalriren.Battle.BattleInfo;
 using Jalriren.Util;
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,8 @@ namespace Jalriren.VO
         {
             SOLO,
             RAID,
+            /// <summary>The solo expedition; the same battle as SOLO.</summary>
+            EXPEDITION = SOLO,
         }
 
         /// <summary>変化サマリーを示す値：なし</summary>
@@ -41,6 +44,13 @@ namespace Jalriren.VO
         public const int BATTLE_MODE_FINISHED = 10;
         /// <summary>バトルモードを示す値：回答受付中</summary>
         public const int BATTLE_MODE_ANSWER = 100;
+
+        /// <summary>Modes of a battle start reply (ParseBattleStart), named after the battle modes above.</summary>
+        public const int MODE_BATTLE_START = BATTLE_MODE_BEFORE_START;
+        public const int MODE_BATTLE_CONTINUE = BATTLE_MODE_IN_BATTLE;
+        public const int MODE_BATTLE_FINISH = BATTLE_MODE_FINISHED;
+        public const int MODE_EXPEDITION_BATTLE_CHALLENGE = BATTLE_MODE_ANSWER;
+        public const int MODE_BATTLE_ABORT = BATTLE_MODE_ERROR;
 
 
         /// <summary>

@@ -37,6 +37,18 @@ namespace Jalriren.VO
         public const int LOWER_PART_EQUIPMENT_TYPE_HEAVY = 2;
         public const int LOWER_PART_EQUIPMENT_TYPE_CLOTH = 3;
 
+        /// <summary>
+        /// Equipment slots stored in type (the same numbers as GameInfoVO.ITEM_EQUIP_TYPE_*); the
+        /// arm and lower-part slots are also called others 1 and 2.
+        /// </summary>
+        public const int TYPE_WEAPON    = GameInfoVO.ITEM_EQUIP_TYPE_WEAPON;
+        public const int TYPE_SHIELD    = GameInfoVO.ITEM_EQUIP_TYPE_SHIELD;
+        public const int TYPE_ARMOR     = GameInfoVO.ITEM_EQUIP_TYPE_ARMOR;
+        public const int TYPE_OTHERS1   = GameInfoVO.ITEM_EQUIP_TYPE_ARM;
+        public const int TYPE_OTHERS2   = GameInfoVO.ITEM_EQUIP_TYPE_LOWER_PART;
+        public const int TYPE_ACCESSORY = GameInfoVO.ITEM_EQUIP_TYPE_ACCESSORY;
+        public enum EquipmentType { Weapon = TYPE_WEAPON, Shield = TYPE_SHIELD, Armor = TYPE_ARMOR, Arm = TYPE_OTHERS1, LowerPart = TYPE_OTHERS2, Accessory = TYPE_ACCESSORY }
+
         /// <summary>アイテムの固有ID</summary>
         public int id;
         /// <summary>このアイテムを表すプレイヤーID</summary>

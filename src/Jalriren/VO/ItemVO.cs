@@ -49,6 +49,9 @@ namespace Jalriren.VO
 
 		public const int ITEM_TYPE_DOPING_RANDOM = 91;
 
+		/// <summary>Bread raises one stat by doping_type, like a doping item.</summary>
+		public const int ITEM_TYPE_BREAD = ITEM_TYPE_DOPING;
+
 		public const int ITEM_TYPE_EXP_JOB = 100;
 
 		public const int ITEM_TYPE_EXP_MERIT = 101;

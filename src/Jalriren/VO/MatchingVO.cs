@@ -35,6 +35,10 @@ namespace Jalriren.VO
         public const int STATUS_QUITED = 5;
         public const int STATUS_KICKED = 6;
         public const int STATUS_AFTER_EXPIRED = 10;
+        /// <summary>
+        /// Other names of the statuses: waiting for members, playing, ended.
+        /// </summary>
+        public enum Status { WAITING = STATUS_MATCHING, PLAYNG = STATUS_IN_BATTLE, END = STATUS_AFTER_BATTLE }
 
         // 予約エントリー状態
         public const int RESERVE_STATUS_RESERVING = 1; // 予約待ち

@@ -8,6 +8,11 @@ namespace Jalriren.VO
     /// </summary>
     public class NamedEncountVO
     {
+        /// <summary>
+        /// The player's answer to a named encounter, as posted to named_encount_answer.
+        /// </summary>
+        public enum AnswerType { YES = 1, NO = 2 }
+
         public int id;
         public int battle_id;
         public int member_count;

@@ -45,6 +45,10 @@ namespace Jalriren.VO
         public const int CARRIER_STATUS_NONE = 0;
         public const int CARRIER_STATUS_ONE = 1;
         public const int CARRIER_STATUS_TWO = 2;
+        /// <summary>
+        /// Nicknames of the carrier statuses, by how many parties they allow: one, two, three.
+        /// </summary>
+        public static class Carrier { public const int DOCOMO = CARRIER_STATUS_NONE, AU = CARRIER_STATUS_ONE, SOFTBANK = CARRIER_STATUS_TWO; }
 
         /// <summary>プレイヤーID</summary>
         public int id;

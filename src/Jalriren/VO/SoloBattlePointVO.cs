@@ -29,6 +29,19 @@ namespace Jalriren.VO
         /// <summary>種別：釣りポイント</summary>
         public const int KIND_FISHING = 6;
 
+        /// <summary>
+        /// The field map's names of the same kinds (SoloBattleField numbers them 0 normal, 1 start,
+        /// 2 goal, 3 battle, 4 to 6 reward points): the boss waits at the goal and a decision point
+        /// is a plain point, passable once cleared.
+        /// </summary>
+        public const int POINT_TYPE_DECISION = KIND_NONE;
+        public const int POINT_TYPE_START = KIND_ENTER;
+        public const int POINT_TYPE_MONSTER_BOSS = KIND_EXIT;
+        public const int POINT_TYPE_MONSTER_NORMAL = KIND_ENEMY;
+        public const int POINT_TYPE_TREASURE = KIND_TREASURE;
+        public const int POINT_TYPE_SOUL = KIND_MINING;
+        public const int POINT_TYPE_BOX = KIND_FISHING;
+
         /// <summary>種別ラベル</summary>
         private static string[] KIND_LABEL = new string[]{
             "無",

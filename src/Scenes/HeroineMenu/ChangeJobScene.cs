@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Jalriren.UI;
+using Jalriren.Core;
 using Jalriren.VO;
 using Jalriren.Core.AssetBundle;
 using Jalriren.SceneController;

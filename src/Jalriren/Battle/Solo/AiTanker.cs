@@ -44,7 +44,7 @@ namespace Jalriren.Battle.Solo
                     }
                 }
             }
-            ActiveAbility item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_taunt), 10, new Func<ActiveAbility, int>(AiCommon.order_hate), true);
+            ActiveAbility item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_taunt), 10, new Func<ActiveAbility, int>(this.order_hate), true);
             // A single-target taunt is used only when one enemy is left and exactly one other ally
             // holds its hate, so the taunt pulls that enemy off them.
             if (((enemyNum == 1) && (list2.Count<PlayerUnit>() == 1)) && (item != null))
@@ -52,7 +52,7 @@ namespace Jalriren.Battle.Solo
                 targetUnit = list2.First<PlayerUnit>();
                 return item;
             }
-            ActiveAbility ability2 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_taunt), 11, new Func<ActiveAbility, int>(AiCommon.order_hate), true);
+            ActiveAbility ability2 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_taunt), 11, new Func<ActiveAbility, int>(this.order_hate), true);
             if (ability2 != null)
             {
                 return ability2;
@@ -63,7 +63,7 @@ namespace Jalriren.Battle.Solo
             if (num3 >= 2)
             {
                 // Only heal skills with target kind 3 or 2 are considered here.
-                ActiveAbility ability3 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), new int[] { 3, 2 }, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                ActiveAbility ability3 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), new int[] { 3, 2 }, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability3 != null)
                 {
                     return ability3;
@@ -72,7 +72,7 @@ namespace Jalriren.Battle.Solo
             // When CompareUnitHP holds at 50 for this unit, drain is tried before a self heal.
             if (base.CompareUnitHP(playerUnit, 50f))
             {
-                ActiveAbility ability4 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_drain), new int[] { 10, 11 }, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                ActiveAbility ability4 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_drain), new int[] { 10, 11 }, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability4 != null)
                 {
                     // Target kind 10 needs an explicit enemy; other kinds leave targetUnit null.
@@ -82,7 +82,7 @@ namespace Jalriren.Battle.Solo
                     }
                     return ability4;
                 }
-                ActiveAbility ability5 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), new int[] { 1, 4 }, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                ActiveAbility ability5 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), new int[] { 1, 4 }, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability5 != null)
                 {
                     targetUnit = playerUnit;
@@ -94,7 +94,7 @@ namespace Jalriren.Battle.Solo
             List<PlayerUnit> list3 = battle.player_units.Where<PlayerUnit>(x => x.battle_index != playerUnit.battle_index).Where<PlayerUnit>(x => x.IsAlive).Where<PlayerUnit>(x => base.CompareUnitHP(x, 50f)).ToList<PlayerUnit>();
             if (list3.Any<PlayerUnit>())
             {
-                ActiveAbility ability6 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), 1, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                ActiveAbility ability6 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), 1, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability6 != null)
                 {
                     // real_hp / max_hp is integer division, so every ally below full HP scores 0
@@ -103,8 +103,8 @@ namespace Jalriren.Battle.Solo
                     return ability6;
                 }
             }
-            ActiveAbility ability7 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_hate), 10, new Func<ActiveAbility, int>(AiCommon.order_hate), false);
-            ActiveAbility ability8 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_hate), 11, new Func<ActiveAbility, int>(AiCommon.order_hate), false);
+            ActiveAbility ability7 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_hate), 10, new Func<ActiveAbility, int>(this.order_hate), false);
+            ActiveAbility ability8 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_hate), 11, new Func<ActiveAbility, int>(this.order_hate), false);
             // With one enemy the single-target hate skill comes first; with two or more the kind
             // 11 skill is tried before it.
             if ((enemyNum == 1) && (ability7 != null))
@@ -121,8 +121,8 @@ namespace Jalriren.Battle.Solo
                 targetUnit = battle.TargetEnemy(playerUnit.player.auto_target_battle_index);
                 return ability7;
             }
-            ActiveAbility ability9 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 10, new Func<ActiveAbility, int>(AiCommon.order_hate), false);
-            ActiveAbility ability10 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 11, new Func<ActiveAbility, int>(AiCommon.order_hate), false);
+            ActiveAbility ability9 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 10, new Func<ActiveAbility, int>(this.order_hate), false);
+            ActiveAbility ability10 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 11, new Func<ActiveAbility, int>(this.order_hate), false);
             if ((enemyNum == 1) && (ability9 != null))
             {
                 targetUnit = battle.TargetEnemy(playerUnit.player.auto_target_battle_index);

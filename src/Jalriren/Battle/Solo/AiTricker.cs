@@ -32,7 +32,7 @@ namespace Jalriren.Battle.Solo
             // The multi-target stun is used only when at least two enemies are still unstunned.
             if ((enemyNum >= 2) && (list2.Count >= 2))
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_stun), 11, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_stun), 11, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     return item;
@@ -41,7 +41,7 @@ namespace Jalriren.Battle.Solo
             // enemyNum is already at least 1 here, so this check always holds.
             if (enemyNum >= 1)
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_stun), 10, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_stun), 10, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     // Picks the unstunned enemy with the highest real_hp; if all are stunned, the
@@ -56,7 +56,7 @@ namespace Jalriren.Battle.Solo
             item = null;
             if ((enemyNum >= 2) && (list3.Count >= 2))
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_anti_regene), 11, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_anti_regene), 11, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     return item;
@@ -64,7 +64,7 @@ namespace Jalriren.Battle.Solo
             }
             if (enemyNum >= 1)
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_anti_regene), 10, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_anti_regene), 10, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     targetUnit = list3.OrderByDescending<EnemyUnit, int>(x => x.real_hp).FirstOrDefault<EnemyUnit>();
@@ -77,7 +77,7 @@ namespace Jalriren.Battle.Solo
             item = null;
             if ((enemyNum >= 2) && (list4.Count >= 2))
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_slow), 11, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_slow), 11, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     return item;
@@ -85,7 +85,7 @@ namespace Jalriren.Battle.Solo
             }
             if (enemyNum >= 1)
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_slow), 10, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_slow), 10, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     targetUnit = list4.OrderByDescending<EnemyUnit, int>(x => x.real_hp).FirstOrDefault<EnemyUnit>();
@@ -98,7 +98,7 @@ namespace Jalriren.Battle.Solo
             item = null;
             if ((enemyNum >= 2) && (list5.Count >= 2))
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_offence_down), 11, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_offence_down), 11, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     return item;
@@ -106,7 +106,7 @@ namespace Jalriren.Battle.Solo
             }
             if (enemyNum >= 1)
             {
-                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_offence_down), 10, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                item = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_offence_down), 10, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (item != null)
                 {
                     targetUnit = list5.OrderByDescending<EnemyUnit, int>(x => x.real_hp).FirstOrDefault<EnemyUnit>();
@@ -115,7 +115,7 @@ namespace Jalriren.Battle.Solo
             }
             // Attacks here are ranked by recast time, unlike the defender, which ranks them by
             // hate.
-            ActiveAbility ability5 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 10, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+            ActiveAbility ability5 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 10, new Func<ActiveAbility, int>(this.order_recast_sec), false);
             if ((enemyNum == 1) && (ability5 != null))
             {
                 targetUnit = battle.TargetEnemy(playerUnit.player.auto_target_battle_index);
@@ -125,7 +125,7 @@ namespace Jalriren.Battle.Solo
             // is only the fallback.
             if (enemyNum >= 2)
             {
-                ActiveAbility ability6 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 11, new Func<ActiveAbility, int>(AiCommon.order_recast_sec), false);
+                ActiveAbility ability6 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_attack), 11, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability6 != null)
                 {
                     return ability6;

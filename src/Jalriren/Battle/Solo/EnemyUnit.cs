@@ -429,7 +429,7 @@ namespace Jalriren.Battle.Solo
 		
 		private void OverwriteMutantAttrsFrom(EnemyUnit other)
 		{
-			Utils.CopyField<EnemyUnit>(this, other, MUTANT_ATTRS);
+			Utils.CopyField(this, other, MUTANT_ATTRS);
 		}
 		
 		/// <summary>

@@ -940,7 +940,7 @@ namespace Jalriren.Battle.Solo {
             // The previous HOT is cleared first, so a new cast replaces the running one instead of
             // stacking. The end timer clears both timers.
             ClearHotTimer();
-            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(this, 7));
+            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(this, 7, true));
             hot_timer = Utils.PeriodicTimer(per_sec, () => HotProc(effect_value));
             hot_finish_timer = Utils.OneShotTimer(duration_sec, () => { ClearHotTimer(); });
         }
@@ -950,7 +950,7 @@ namespace Jalriren.Battle.Solo {
                 duration_sec));
             // Same replace-not-stack rule as the HP regen, for MP.
             ClearMpHotTimer();
-            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(this, 22));
+            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(this, 22, true));
             mp_hot_timer = Utils.PeriodicTimer(per_sec, () => MpHotProc(effect_value));
             mp_hot_finish_timer = Utils.OneShotTimer(duration_sec, () => { ClearMpHotTimer(); });
         }
@@ -1107,7 +1107,7 @@ namespace Jalriren.Battle.Solo {
             Utils.Log(string.Format("Skin Start value:{0}", val));
             target.ClearHpMpValue();
             target.SetEffectInfo(ability.effect, 0, 0, ability.name, ability.ability_kind);
-            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(target, 20));
+            battle.soloBattleClient.BuffNotify(ActionUtil.GenerateBuffStartEnd(target, 20, true));
         }
 
         void AbilityRevive(ActiveAbility ability, PlayerUnit target) {

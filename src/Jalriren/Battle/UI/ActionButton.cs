@@ -197,7 +197,7 @@ namespace Jalriren.Battle.UI
         private void CheckInvalidSkill()
         {
             invalidSkill =
-                App.core.currentBattleVO.battleType == BattleType.EXPEDITION
+                App.core.currentBattleVO.battleType == BattleVO.BattleType.EXPEDITION
                 && _activeAbilityVO.charge_type == 2;
             // equipImg is shared by the no-weapon state and the invalid-skill state.
             if (invalidSkill) { equipImg.gameObject.SetActive(true); }

@@ -29,7 +29,7 @@ namespace Jalriren.Battle.UI {
 
         Jalriren.Battle.Unit.OwnBattleUnit[] _carrier1List;
         Jalriren.Battle.Unit.OwnBattleUnit[] _carrier2List;
-        Jalriren.UI.FaceManager _faceManager;
+        Jalriren.Battle.UI.FaceManager _faceManager;
 
 
         int _pos_state = POS_STATE_ONE;
@@ -74,7 +74,7 @@ namespace Jalriren.Battle.UI {
 
 
         public void Init(
-            Jalriren.UI.FaceManager faceManager,
+            Jalriren.Battle.UI.FaceManager faceManager,
             List<PartyVO> partyVOList,
             List<Jalriren.Battle.Unit.OwnBattleUnit> unitVOList) {
 

@@ -1,4 +1,5 @@
 using Jalriren.Battle.UI;
+using Jalriren.Core;
 using Jalriren.UI.Com;
 using Jalriren.VO;
 using System.Collections.Generic;

@@ -603,14 +603,14 @@ namespace Jalriren.Battle.Unit
             if (unitType == 1)
             {
                 unitPlayer = GetUnitPlayer(actor.battle_index);
-                unitPlayer.SyncUnit(actor);
+                unitPlayer.SyncUnit(actor, false);
                 unitPlayer.SetRecoveryHpNum(a_info.value, null, unitPlayer.unitVO.name, 7, true);
                 unitPlayer.BuffCheck();
             }
             else if (unitType == 2)
             {
                 unitEnemy = GetUnitEnemy(actor.battle_index);
-                unitEnemy.SyncUnit(actor);
+                unitEnemy.SyncUnit(actor, false);
                 unitEnemy.SetRecoveryHpNum(a_info.value, null, unitEnemy.enemyUnitVO.name, 7, false);
             }
             // Any type other than 1 reads the enemy name.
@@ -638,7 +638,7 @@ namespace Jalriren.Battle.Unit
             {
                 return;
             }
-            unit.SyncUnit(actor);
+            unit.SyncUnit(actor, false);
             if (actor.unit_type == 1)
             {
                 unit.SetRecoveryMpNum(a_info.value, null, unit.unitVOBase.name, 7, true);
@@ -663,7 +663,7 @@ namespace Jalriren.Battle.Unit
                 PlayerBattleUnit unitPlayer = GetUnitPlayer(actor.battle_index);
                 if (unitPlayer != null)
                 {
-                    unitPlayer.SyncUnit(actor);
+                    unitPlayer.SyncUnit(actor, false);
                     unitPlayer.SetRecoveryHpNum(a_info.value, a_info.ability_name, unitPlayer.unitVO.name, 29, true);
                     unitPlayer.BuffCheck();
                 }
@@ -676,7 +676,7 @@ namespace Jalriren.Battle.Unit
                     EnemyBattleUnit unitEnemy = GetUnitEnemy(actor.battle_index);
                     if (unitEnemy != null)
                     {
-                        unitEnemy.SyncUnit(actor);
+                        unitEnemy.SyncUnit(actor, false);
                         unitEnemy.SetRecoveryHpNum(a_info.value, a_info.ability_name, unitEnemy.enemyUnitVO.name, 29, false);
                     }
                 }
@@ -697,7 +697,7 @@ namespace Jalriren.Battle.Unit
                 unitPlayer = GetUnitPlayer(actor.battle_index);
                 if (unitPlayer != null)
                 {
-                    unitPlayer.SyncUnit(actor);
+                    unitPlayer.SyncUnit(actor, false);
                     unitPlayer.SetDamageNum(a_info.value, string.Empty, unitPlayer.unitVO.name, 12, true, 1, 0, false, false, true);
                     unitPlayer.BuffCheck();
                 }
@@ -707,7 +707,7 @@ namespace Jalriren.Battle.Unit
                 unitEnemy = GetUnitEnemy(actor.battle_index);
                 if (unitEnemy != null)
                 {
-                    unitEnemy.SyncUnit(actor);
+                    unitEnemy.SyncUnit(actor, false);
                     unitEnemy.SetDamageNum(a_info.value, string.Empty, unitEnemy.enemyUnitVO.name, 12, false, 1, 0, false, false, true);
                 }
             }

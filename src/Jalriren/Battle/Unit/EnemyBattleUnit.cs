@@ -153,7 +153,7 @@ namespace Jalriren.Battle.Unit
 		public override void Attack(Action onFinish)
 		{
 			if(_abilityName != string.Empty){
-				_battleSkillWord.ShowAndFadeOut(_abilityName,0,false);
+				_battleSkillWord.ShowAndFadeOut(_abilityName,0,false,0,null);
 			}
 
 			_unitMovieClip.GotoAndPlay(
@@ -180,7 +180,7 @@ namespace Jalriren.Battle.Unit
 		{
 			// Must be reactivated before the base revival runs, since DeadFadeOut left parts
 			// inactive.
-			gameObject.SetActive(true);
+			this.gameObject.SetActive(true);
 			base.Reraise(real_hp);
 
 			this.unitName.gameObject.SetActive(true);

@@ -539,7 +539,7 @@ namespace Jalriren.Battle.Unit
 		/// </summary>
 		public void SetInitPosition(int a_no, int a_party_index) {
 			
-			Vector3 p = App.core.currentBattleVO.battleType == BattleVO.BATTLE_TYPE.SOLO ? _unitPositionsSolo[a_no] : _unitPositions[a_no];
+			Vector3 p = App.core.currentBattleVO.battleType == BattleVO.BattleType.SOLO ? _unitPositionsSolo[a_no] : _unitPositions[a_no];
 			_basePosition = new Vector3(p.x, p.y, p.z);
 			transform.parent.position = new Vector3(p.x, p.y, p.z);
 			_party_index = a_party_index;

@@ -1,4 +1,5 @@
 using Jalriren.Battle;
+using BattleInfo = Jalriren.Battle.BattleInfo;
 using Jalriren.VO;
 
 namespace Jalriren.UI.Battle

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Jalriren.Battle;
+using BattleInfo = Jalriren.Battle.BattleInfo;
 using Jalriren.Core.AssetBundle;
 
 namespace Scenes.ExpeditionMenu.Battle

@@ -98,24 +98,24 @@ namespace Scenes.ExpeditionMenu.Result
 			// on a reused cell.
 			switch( friendCandidateVO.friend_status )
 			{
-			case FriendStatus.NOT_FRIEND:
+			case FriendCandidateVO.NONE:
 				_warningMessageText.text = string.Empty;
 				break;
 				
-			case FriendStatus.FRIEND_APPLICATION:
+			case FriendCandidateVO.SEND_OFFER:
 				_warningMessageText.text = "フレンド申請済です。";
 				break;
 				
-			case FriendStatus.FRIEND_APPLICATION_UPPER_LIMIT:
+			case FriendCandidateVO.FULL_OFFER:
 				_warningMessageText.text = "相手のフレンド承認待ち数がいっぱいです。";
 				break;
 				
-			case FriendStatus.FRIEND:
+			case FriendCandidateVO.FRIEND:
 				_warningMessageText.text = "フレンド登録済みです。";
 				break;
 			}
 			
-			if( friendCandidateVO.friend_status == FriendStatus.FRIEND )//フレンド登録済み
+			if( friendCandidateVO.friend_status == FriendCandidateVO.FRIEND )//フレンド登録済み
 			{
 				_friendTagGO.SetActive( true );
 				// Only rows that are already friends get the special background material; the
@@ -131,7 +131,7 @@ namespace Scenes.ExpeditionMenu.Result
 
 		private bool AbleToSelected( )
 		{
-			return friendCandidateVO.friend_status == FriendStatus.NOT_FRIEND;
+			return friendCandidateVO.friend_status == FriendCandidateVO.NONE;
 		}
 	}
 }

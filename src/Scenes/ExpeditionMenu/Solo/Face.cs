@@ -586,7 +586,7 @@ namespace Scenes.ExpeditionMenu.Solo
 			UnitDetailSceneController.Load(unitVO, list, delegate
 			{
 				SoloBattleFieldScene.LoadAfterDetail();
-			}, isBattlePreparation: true);
+			}, true);
 		}
 
 		private UnitVO GetUnitVO(int index)

@@ -54,19 +54,19 @@ namespace Scenes.ExpeditionMenu.Solo
             // NONE hides every control. ONE wires only open and close. Only TWO sets up the arrows
             // and the sliding face list, so _rtFaceList is set only in that case.
             switch (App.core.playerVO.carrier) {
-            case Const.Carrier.NONE:
+            case PlayerVO.CARRIER_STATUS_NONE:
                 carrierButton.gameObject.SetActive(false);
                 carrierCloseButton.gameObject.SetActive(false);
                 leftArrow.gameObject.SetActive(false);
                 rightArrow.gameObject.SetActive(false);
                 break;
-            case Const.Carrier.ONE:
+            case PlayerVO.CARRIER_STATUS_ONE:
                 carrierButton.onClick.AddListener(OnClick);
                 carrierCloseButton.onClick.AddListener(OnClick);
                 leftArrow.gameObject.SetActive(false);
                 rightArrow.gameObject.SetActive(false);
                 break;
-            case Const.Carrier.TWO:
+            case PlayerVO.CARRIER_STATUS_TWO:
                 carrierButton.onClick.AddListener(OnClick);
                 carrierCloseButton.onClick.AddListener(OnClick);
                 leftArrow.onClick.AddListener(OnClickLeftArrow);
@@ -205,7 +205,7 @@ namespace Scenes.ExpeditionMenu.Solo
             carrierCloseButton.gameObject.SetActive(true);
             carrierButton.gameObject.SetActive(false);
             // The arrows are only shown for two groups. With ONE they stay hidden from Start.
-            if (App.core.playerVO.carrier == Const.Carrier.TWO) { UpdateArrowState(_pos_state); }
+            if (App.core.playerVO.carrier == PlayerVO.CARRIER_STATUS_TWO) { UpdateArrowState(_pos_state); }
         }
 
         private void ChangeCurrentCarrier(int pos_state)

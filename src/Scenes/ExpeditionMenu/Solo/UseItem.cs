@@ -87,7 +87,7 @@ namespace Scenes.ExpeditionMenu.Solo
 				var confirmWindow = ConfirmWindow.Build(
 					"アイテム使用上限です", 
 					item.num.ToString(),
-					labelCancel: "閉じる");
+					confirmButtonLabel: "閉じる");
 				WindowManager.OpenWithModal(confirmWindow);			
 				InitItemButtons();
 			
@@ -96,7 +96,7 @@ namespace Scenes.ExpeditionMenu.Solo
 			}
 			if (item.num <= 0)
 			{
-				var confirmWindow = ConfirmWindow.Build("アイテムが不足しています", item.num.ToString(), labelCancel: "閉じる");
+				var confirmWindow = ConfirmWindow.Build("アイテムが不足しています", item.num.ToString(), confirmButtonLabel: "閉じる");
 				WindowManager.OpenWithModal(confirmWindow);
 				InitItemButtons();					
 				return;

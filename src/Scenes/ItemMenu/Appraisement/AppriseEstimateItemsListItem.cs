@@ -35,7 +35,7 @@ namespace Scenes.ItemMenu.Appraisement {
 				itemNameText.GetComponent<Text> ().text = _appraisementResultItemVO.itemVO.name;
 
 				Transform itemIcon = Instantiate (_itemIconPrefab);
-				itemIcon.GetComponent<ItemIcon> ().SetItemIcon (_appraisementResultItemVO.itemVO, itemIconTextures);
+				itemIcon.GetComponent<ItemIcon> ().SetItemIcon (_appraisementResultItemVO.itemVO);
 				itemIcon.SetParent (iconParent.transform, false);
 
 			} else if (_appraisementResultItemVO.equipmentVO != null) {

@@ -207,7 +207,7 @@ namespace Scenes.Shared.RaidWatch
             button.onClick.AddListener(() =>
             {
                 OnClickRaidWatchButton();
-                SoloBattleRegionListScene.Load();
+                SoloBattleRegionListScene.Load(false);
             });
         }
 

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using LitJson;
+
+namespace Jalriren.Faye {
+	/// <summary>
+	/// One Bayeux message, or the data of one: keys are set as msg["channel"] = ..., values may be
+	/// strings, numbers, bools, lists, arrays or nested Messages.
+	/// </summary>
+	public class Message : Dictionary<string, object> {
+		public string ToJson() {
+			return JsonMapper.ToJson(this);
+		}
+	}
+}
