@@ -1,0 +1,181 @@
+// Stand-in for Unity's player: the program that starts the game. Unity would load the scene list of the build,
+// open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
+//  - the scene table is every non-abstract scene controller class, by its sceneName;
+//  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
+//    EffectManager and EventSystem under it; what the code looks up under App by name (SceneLoader, canvases,
+//    managers, ...) is found as open blanks (see stubs/UnityEngine/Core/Open.cs);
+//  - the user's taps are commands, one a line, from standard input or the file given as the argument:
+//      tap NAME              press the active Button/Toggle named NAME (else the object's IPointerClickHandler)
+//      call TYPE.METHOD ARGS  a public method of the active TYPE component, or a static one (what a scene file would
+//                            have wired to a button); arguments are converted to the parameter types
+//      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
+//      screen                print what the screen shows, one line each:
+//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
+//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
+//      quit                  end (so does the end of the input); lines starting with # are comments
+//    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
+//    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
+//    printed by the engine stand-in ("[Error] ...", "[Exception] ..."), go to standard output in their place.
+// Servers are reached only through UNITY_HOST_MAP (stubs/UnityEngine/Core/WWW.cs); data stays in UNITY_DATA_DIR.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Jalriren.Core;
+using Jalriren.Effect;
+using Jalriren.SceneController;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program {
+	const float SettleSeconds = 60f;
+	static readonly Assembly game = typeof(App).Assembly;
+
+	static int Main (string[] args) {
+		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+		bool echo = args.Length > 0 || Console.IsInputRedirected;
+		Console.SetError(Console.Out);
+		Start();
+		Settle();
+		string line;
+		while (!Engine.QuitRequested && (line = input.ReadLine()) != null) {
+			line = line.Trim();
+			if (line == "" || line.StartsWith("#")) continue;
+			if (echo) Console.WriteLine("> " + line);
+			string[] words = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			string rest = line.Substring(words[0].Length).Trim();
+			switch (words[0]) {
+			case "tap": Tap(rest); Settle(); break;
+			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
+			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "wait": Wait(rest); break;
+			case "screen": Screen(); break;
+			case "quit": Engine.Quit(); return 0;
+			default: Console.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		if (Engine.QuitRequested) Console.WriteLine("the game quit");
+		Engine.Quit();
+		return 0;
+	}
+
+	static System.Type Find (string name) {
+		return game.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name);
+	}
+
+	// The scene table and the first scene, as the player's build settings and Initialize's scene file give them.
+	static void Start () {
+		foreach (System.Type t in game.GetTypes()) {
+			if (t.IsAbstract || !typeof(SceneControllerBase).IsAssignableFrom(t)) continue;
+			string sceneName = ((SceneControllerBase)RuntimeHelpers.GetUninitializedObject(t)).sceneName;
+			if (!string.IsNullOrEmpty(sceneName)) Engine.RegisterScene(sceneName, t);
+		}
+		GameObject app = Engine.AddSceneObject("App", typeof(App));
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(EventSystem) })
+			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
+		Engine.LoadScene("Initialize");
+	}
+
+	static void Settle () {
+		if (!Engine.RunUntilIdle(SettleSeconds)) Console.WriteLine("still busy after " + SettleSeconds + " s");
+	}
+
+	static void Wait (string seconds) {
+		float s;
+		if (seconds == "") { Settle(); return; }
+		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("wait: not a number of seconds: " + seconds); return; }
+		for (float end = Time.realtimeSinceStartup + s; Time.realtimeSinceStartup < end; ) Engine.RunUntilIdle(end - Time.realtimeSinceStartup);
+	}
+
+	// Active objects, depth first in hierarchy order.
+	static IEnumerable<GameObject> Active () {
+		foreach (GameObject root in Engine.Roots) foreach (GameObject g in Walk(root)) yield return g;
+	}
+
+	static IEnumerable<GameObject> Walk (GameObject go) {
+		if (go == null || !go.activeInHierarchy) yield break;
+		yield return go;
+		for (int i = 0; i < go.transform.childCount; i++) foreach (GameObject g in Walk(go.transform.GetChild(i).gameObject)) yield return g;
+	}
+
+	static T Live<T> (GameObject go) where T : Component {
+		return go.GetComponents<T>().FirstOrDefault(c => !(c is Behaviour b) || b.isActiveAndEnabled);
+	}
+
+	static bool Clickable (Component c) { return c is IPointerClickHandler && (!(c is Behaviour b) || b.isActiveAndEnabled); }
+
+	static void Tap (string name) {
+		GameObject[] named = Active().Where(g => g.name == name).ToArray();
+		GameObject target = named.FirstOrDefault(g => g.GetComponents<Component>().Any(c => Clickable(c) && (c is Button || c is Toggle)))
+			?? named.FirstOrDefault(g => g.GetComponents<Component>().Any(Clickable));
+		if (target == null) { Console.WriteLine("tap: no active button, toggle or click handler named " + name); return; }
+		Selectable s = Live<Selectable>(target);
+		if (s != null && !s.IsInteractable()) { Console.WriteLine("tap: " + name + " is not interactable"); return; }
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+	}
+
+	static void Call (string what, string[] args) {
+		int dot = what.LastIndexOf('.');
+		System.Type type = dot > 0 ? Find(what.Substring(0, dot)) : null;
+		if (type == null) { Console.WriteLine("call: no class " + (dot > 0 ? what.Substring(0, dot) : what)); return; }
+		string methodName = what.Substring(dot + 1);
+		foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)) {
+			ParameterInfo[] ps = m.GetParameters();
+			if (m.Name != methodName || args.Length > ps.Length || args.Length < ps.Count(p => !p.IsOptional)) continue;
+			object[] values = new object[ps.Length];
+			try {
+				for (int i = 0; i < ps.Length; i++) values[i] = i < args.Length ? Convert(args[i], ps[i].ParameterType) : ps[i].DefaultValue;
+			} catch (Exception) { continue; }
+			object target = null;
+			if (!m.IsStatic) {
+				target = UnityEngine.Object.FindObjectOfType(type);
+				if (target == null) { Console.WriteLine("call: no active " + type.Name); return; }
+			}
+			try { m.Invoke(target, values); } catch (TargetInvocationException e) {
+				Console.WriteLine("call: " + what + " failed: " + e.InnerException);
+			}
+			return;
+		}
+		Console.WriteLine("call: no public method " + what + " taking " + args.Length + " argument(s) of those values");
+	}
+
+	static object Convert (string value, System.Type type) {
+		if (type.IsEnum) return Enum.Parse(type, value, true);
+		return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+	}
+
+	static void Type (string name, string text) {
+		InputField field = Active().Select(g => g.name == name ? Live<InputField>(g) : null).FirstOrDefault(f => f != null);
+		if (field == null) { Console.WriteLine("type: no active input field named " + name); return; }
+		field.ActivateInputField();
+		field.text = text;
+		field.DeactivateInputField();
+	}
+
+	static void Screen () {
+		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
+		if (windows != null)
+			foreach (Transform w in windows.transform)
+				if (w.gameObject.activeInHierarchy) foreach (WindowBase c in w.GetComponents<WindowBase>()) Console.WriteLine("window " + c.GetType().Name);
+		foreach (GameObject g in Active()) {
+			foreach (Component c in g.GetComponents<Component>()) {
+				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
+				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));
+				else if (c is Toggle tg) Console.WriteLine("toggle " + g.name + " " + (tg.isOn ? "on" : "off"));
+				else if (c is InputField f) Console.WriteLine("input " + g.name + " " + Quote(f.text));
+				else if (c is Button bt && bt.IsInteractable()) Console.WriteLine("button " + g.name);
+			}
+		}
+	}
+
+	static string Quote (string s) {
+		return "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "") + "\"";
+	}
+}
