@@ -2,8 +2,9 @@
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
 //  - the scene table is every non-abstract scene controller class, by its sceneName;
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager and EventSystem under it; what the code looks up under App by name (SceneLoader, canvases,
-//    managers, ...) is found as open blanks (see stubs/UnityEngine/Core/Open.cs);
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
+//    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
+//    stubs/UnityEngine/Core/Open.cs);
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME              press the active Button/Toggle named NAME (else the object's IPointerClickHandler)
 //      call TYPE.METHOD ARGS  a public method of the active TYPE component, or a static one (what a scene file would
@@ -77,7 +78,7 @@ static class Program {
 			if (!string.IsNullOrEmpty(sceneName)) Engine.RegisterScene(sceneName, t);
 		}
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
-		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(EventSystem) })
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
 		Engine.LoadScene("Initialize");
 	}

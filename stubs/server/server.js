@@ -233,6 +233,14 @@ route('POST', '/api/users/register', {}, c => {
 	tokens[token] = uuid;
 	return loginReply(u, token);
 });
+// Device transfer: the account holding code + password moves to the new device's uuid (a retry finds it there).
+route('POST', '/api/users/hang_over.json', {}, c => {
+	const uuid = c.body.uuid;
+	const old = Object.keys(data.players).find(k => data.players[k].transfer_code === String(c.body.code) && data.players[k].transfer_password === String(c.body.password));
+	if (typeof uuid !== 'string' || !uuid || !old) throw new ApiError(1, '機種変更コードまたはパスワードが正しくありません。');
+	if (old !== uuid) { data.players[uuid] = data.players[old]; delete data.players[old]; }
+	return {};
+});
 route('GET', '/api/games/asset_bundle_masters\\.json', {}, () => ({ asset_bundle_masters: assetBundleMasters(), download_scene_masters: downloadSceneMasters() }));
 
 route('POST', '/api/games/init\\.json', { auth: true }, c => {

@@ -219,7 +219,11 @@ namespace UnityEngine.UI {
 		Vector2 dragStartContent, dragStartPointer;
 		bool dragging;
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+		// An open ScrollRect (see Open.cs) gets a blank child "Content", as its scene or prefab file would wire one.
+		public RectTransform content {
+			get { if (m_Content == null && gameObject.isOpen) m_Content = transform.Find("Content") as RectTransform; return m_Content; }
+			set { m_Content = value; }
+		}
 		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
 		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
 		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
