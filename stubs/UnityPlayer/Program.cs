@@ -4,7 +4,8 @@
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
-//    stubs/UnityEngine/Core/Open.cs);
+//    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
+//    one disc per party, 3, each with a chip per party slot, 4) are given by Engine.SetArrayLength;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME              press the active Button/Toggle named NAME (else the object's IPointerClickHandler)
 //      call TYPE.METHOD ARGS  a public method of the active TYPE component, or a static one (what a scene file would
@@ -77,6 +78,8 @@ static class Program {
 			string sceneName = ((SceneControllerBase)RuntimeHelpers.GetUninitializedObject(t)).sceneName;
 			if (!string.IsNullOrEmpty(sceneName)) Engine.RegisterScene(sceneName, t);
 		}
+		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
+		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -76,7 +76,7 @@ function unitJson(u, unit) {
 	};
 	for (const k of STATS) {
 		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
-		json[k] = v;
+		json[k] = 0;	// the bonus part (the client adds it to base_ for total_)
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
 	}
@@ -186,6 +186,7 @@ function assetBundleMasters() {
 	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
 	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
 		for (const sc of s.scenes) { names.add('gameobject/story_bg/' + sc.story_master_code); if (sc.bgm_name) names.add('gameobject/bgm/' + sc.bgm_name); }
@@ -195,6 +196,18 @@ function assetBundleMasters() {
 		const type = name.startsWith('texture2d/') ? 'Texture2D' : name.startsWith('textasset/') ? 'TextAsset' : name.startsWith('audioclip/') ? 'AudioClip' : 'GameObject';
 		return { id: i + 1, asset_bundle_name: name, asset_name: name.split('/').pop(), type: type, crc_ios: crc, crc_android: crc };
 	});
+}
+
+// A character chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
+const CHIP_LABELS = ['stay', 'walk', 'item', 'astay', 'attack', 'magic', 'down', 'up', 'run', 'fishing', 'search']
+	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f'],
+		[1, 2, 3, 4, 5, 6].flatMap(i => ['win_f_' + i, 'astay_b_' + i, 'astay_f_' + i, 'attack_b_' + i, 'magic_b_' + i]));
+function chipMotion(name) {
+	return {
+		resourceType: 'chip', header: { name: name, scaling: 1, minBoundX: -32, maxBoundX: 32, minBoundY: -64, maxBoundY: 0, maxWidth: 64, maxHeight: 64, textureWidth: 64, textureHeight: 64 },
+		patterns: [{ tx: 0, ty: 0, width: 64, height: 64 }],
+		motions: CHIP_LABELS.map(l => ({ name: l, totalFrames: 30, frames: [{ frame: 0, pattern: 0, anchorx: 32, anchory: 64 }], events: [] }))
+	};
 }
 
 function downloadSceneMasters() {
@@ -345,11 +358,13 @@ function handle(req, res, rawBody) {
 			: { status_num: 1, message: '', url: host, asset_url: host });
 	}
 	if (req.method === 'GET' && p.startsWith('/asset_bundles/')) {
-		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name).
+		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name);
+		// a character chip's also carries its motion text.
 		const [platform, ...rest] = p.slice('/asset_bundles/'.length).split('/');
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
 		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
+		if (vo && name.startsWith('gameobject/char_chip/')) vo.motion = chipMotion(vo.asset_name);
 		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);
 	}
 	if (req.method === 'GET' && p === '/informations') {

@@ -9,11 +9,12 @@ namespace Jalriren.Tests
 {
 	// Runs the built player (stubs/UnityPlayer, built beside the tests) as a user runs the game: a fresh data folder,
 	// every server name mapped to 127.0.0.1:port, the user's commands on standard input. Returns what it printed
-	// (standard output, then standard error).
+	// (standard output, then standard error). Given a data folder, it uses and keeps that one (a later start of the
+	// game on the same device).
 	public static class Player
 	{
-		public static string Run(string commands, int port) {
-			string data = Directory.CreateTempSubdirectory("player-").FullName;
+		public static string Run(string commands, int port, string dataFolder = null) {
+			string data = dataFolder ?? Directory.CreateTempSubdirectory("player-").FullName;
 			try {
 				var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "UnityPlayer.dll")) {
 					RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
@@ -28,7 +29,7 @@ namespace Jalriren.Tests
 					return output.Result + errors.Result;
 				}
 			} finally {
-				Directory.Delete(data, true);
+				if (dataFolder == null) Directory.Delete(data, true);
 			}
 		}
 

@@ -1,6 +1,7 @@
 // Stand-in for Unity's engine: assets (Texture, Sprite, Material, Shader, Font, AudioClip, TextAsset, Mesh,
 // ScriptableObject), Resources and AssetBundle. There are no asset files: loads give blank assets of the asked kind
-// (prefabs are "open", see Open.cs), the same object for the same path while the engine runs.
+// (prefabs are "open", see Open.cs), the same object for the same path while the engine runs. A bundle keeps its
+// downloaded body; a prefab loaded from it takes that body as its file (see Open.cs).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -143,6 +144,7 @@ namespace UnityEngine {
 
 	public sealed class AssetBundle : Object {
 		internal string url = "";
+		internal byte[] data;
 		internal AssetBundle () { }
 
 		public T LoadAsset<T> (string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
@@ -150,7 +152,11 @@ namespace UnityEngine {
 			string n = name.Substring(name.LastIndexOf('/') + 1);
 			int dot = n.LastIndexOf('.');
 			if (dot > 0) n = n.Substring(0, dot);
-			return Resources.Cached(url + "#" + name, type, () => Open.BlankAsset(type, n));
+			return Resources.Cached(url + "#" + name, type, () => {
+				Object o = Open.BlankAsset(type, n);
+				if (o is GameObject go) go.fileData = data;
+				return o;
+			});
 		}
 		public AssetBundleRequest LoadAssetAsync (string name) { return LoadAssetAsync(name, typeof(Object)); }
 		public AssetBundleRequest LoadAssetAsync<T> (string name) { return LoadAssetAsync(name, typeof(T)); }

@@ -77,6 +77,7 @@ namespace UnityEngine {
 		internal bool isAsset;      // a prefab or asset-bundle object: not in any scene, never gets messages
 		internal bool isOpen;       // made by the stand-in for an absent scene or prefab (see Open.cs)
 		internal int openDepth;
+		internal byte[] fileData;   // an asset-bundle prefab: its bundle's body (see Open.cs)
 
 		public GameObject () : this("New Game Object") { }
 		public GameObject (string name) : this(name, false) { }
@@ -138,7 +139,12 @@ namespace UnityEngine {
 			return l.Count > 0 ? l[0] : Open.BlankComponent(this, type);
 		}
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T> (bool includeInactive) { List<T> l = new List<T>(); Collect(this, typeof(T), true, includeInactive, l); return l.ToArray(); }
+		public T[] GetComponentsInChildren<T> (bool includeInactive) {
+			List<T> l = new List<T>();
+			Collect(this, typeof(T), true, includeInactive, l);
+			if (l.Count == 0 && tf.childCount == 0 && Open.BlankComponent(this, typeof(T)) is T blank) l.Add(blank);
+			return l.ToArray();
+		}
 		public void GetComponentsInChildren<T> (bool includeInactive, List<T> result) { result.Clear(); Collect(this, typeof(T), true, includeInactive, result); }
 		public Component[] GetComponentsInChildren (Type type, bool includeInactive = false) { List<Component> l = new List<Component>(); Collect(this, type, true, includeInactive, l); return l.ToArray(); }
 

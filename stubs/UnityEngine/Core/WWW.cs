@@ -175,7 +175,7 @@ namespace UnityEngine {
 				if (!done || result.error != null) return null;
 				if (bundle == null) {
 					string path = new Uri(requestUrl, UriKind.RelativeOrAbsolute).IsAbsoluteUri ? new Uri(requestUrl).AbsolutePath : requestUrl;
-					bundle = new AssetBundle { url = requestUrl, name = Path.GetFileName(path) };
+					bundle = new AssetBundle { url = requestUrl, name = Path.GetFileName(path), data = bytes };
 				}
 				return bundle;
 			}
