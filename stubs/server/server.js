@@ -359,12 +359,14 @@ function handle(req, res, rawBody) {
 	}
 	if (req.method === 'GET' && p.startsWith('/asset_bundles/')) {
 		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name);
-		// a character chip's also carries its motion text.
+		// a character chip's also carries its motion text, a sound's the class of its sound data.
 		const [platform, ...rest] = p.slice('/asset_bundles/'.length).split('/');
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
 		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
 		if (vo && name.startsWith('gameobject/char_chip/')) vo.motion = chipMotion(vo.asset_name);
+		if (vo && name.startsWith('gameobject/bgm/')) vo.components = ['BGMData'];
+		if (vo && name.startsWith('gameobject/se/')) vo.components = ['SEData'];
 		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);
 	}
 	if (req.method === 'GET' && p === '/informations') {

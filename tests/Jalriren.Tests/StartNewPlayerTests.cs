@@ -5,8 +5,9 @@ namespace Jalriren.Tests
 {
 	// The start job for a device with no player yet (issue 8): at the title the start tap opens the terms, agreeing
 	// asks about data transfer, "yes" resolves the access point and the asset-bundle masters and opens PlayerCreate;
-	// there the name is checked, and deciding registers the user, creates the player, polls until it exists, logs in
-	// and plays the tutorial's opening story. A server under maintenance (status 102) sends the user back to the title.
+	// there hair, job and name are chosen (a name under two characters is refused), and deciding in the confirmation
+	// registers the user, creates the player, polls until it exists, logs in and plays the opening story, then the
+	// tutorial story. A server under maintenance (status 102) sends the user back to the title.
 	public class StartNewPlayerTests
 	{
 		const string ToPlayerCreate = "call TapStartSceneController.OnClick\ncall TermsWindow.OnClickAgreeButton\ntap YesButton\n";
@@ -24,15 +25,27 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
-		public void NewPlayerIsCreatedAndTheOpeningStoryPlays() {
+		public void NewPlayerIsCreatedAndTheTutorialStoryPlays() {
 			using (var server = new GameServer()) {
-				string output = Player.Run(ToPlayerCreate + "screen\ntype _inputField 晴明\ncall PlayerCreateSceneController.OnClickDecide\nscreen\nquit\n", server.Port);
+				string output = Player.Run(ToPlayerCreate + "screen\n"
+					+ "tap _hairStyleTogglesGroup\ntap _hairColorTogglesGroup\ncall PlayerCreateSceneController.CharSelectToJobSelect\n"
+					+ "tap _jobTogglesGroup\ncall PlayerCreateSceneController.CharSelectToNameInput\ntype _inputField 晴明\n"
+					+ "call PlayerCreateSceneController.OpenPlayerCreateConfirmWindow\nscreen\n"
+					+ "call PlayerCreateConfirmWindow.OnClickDecideButton\nscreen\ntap _skipButtonGO\ntap YesButton\nscreen\nquit\n", server.Port);
 
-				string create = Screen(output, 0), story = Screen(output, 1);
+				string create = Screen(output, 0), confirm = Screen(output, 1), story = Screen(output, 2), tutorial = Screen(output, 3);
 				Assert.True(Has(create, "scene PlayerCreate") && Has(create, "input _inputField \"\""), output);
+				Assert.True(Has(confirm, "window PlayerCreateConfirmWindow") && Has(confirm, "text _playerNameText \"晴明\""), output);
+				Assert.True(Has(confirm, "text _jobNameText \"武士\""), output);
 				Assert.True(Has(story, "scene PlayTutorialStory"), output);
 				Assert.True(Has(story, "text SerifText \"遠い昔、式姫と呼ばれる者たちがいた。\""), output);
+				// Skipping the opening story downloads the bundles; TutorialManager.LoadSceneByStep (step 0) then plays the
+				// tutorial story, the player's name as its speaker.
+				Assert.True(Has(tutorial, "text SpeakerNameText \"晴明\"") && Has(tutorial, "text SerifText \"今日からこの学園で学ぶんだ。\""), output);
+				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
+				foreach (string call in new[] { "POST /api/users/register 200", "POST /api/players.json 200", "GET /api/players/check_player_created.json 200", "POST /api/users/login 200" })
+					Assert.Contains(call, server.Output);
 			}
 		}
 
@@ -45,6 +58,7 @@ namespace Jalriren.Tests
 				Assert.True(Has(screen, "scene PlayerCreate") && Has(screen, "window ConfirmWindow"), output);
 				Assert.True(Has(screen, "text TitleText \"名前が短すぎます\""), output);
 				Assert.True(Has(screen, "text MainText \"名前は2文字以上で入力してください。\""), output);
+				Assert.DoesNotContain("/api/users/register", server.Output);
 			}
 		}
 

@@ -9,8 +9,8 @@ namespace Jalriren.Faye {
 	public delegate void SendCallback(JsonData json);
 
 	/// <summary>
-	/// Bayeux client over a websocket. Nothing is opened until the first Subscribe or Publish, which
-	/// handshakes first. The transport only queues what it receives in notifier; HandleMessage,
+	/// Bayeux client over a websocket. It handshakes when made; Subscribe and Publish wait for the
+	/// handshake in flight. The transport only queues what it receives in notifier; HandleMessage,
 	/// called every frame, hands it to ReceiveMessage on the caller's thread and keeps /meta/connect
 	/// going. A failed handshake, subscribe or connect sets the state to UNCONNECTED (the next call
 	/// handshakes again) and calls the connection error callback.
@@ -53,6 +53,7 @@ namespace Jalriren.Faye {
 		/// </summary>
 		public FayeClient(string endpoint, object options = null) {
 			_endpoint = endpoint;
+			Connect();
 		}
 
 		public bool IsConnected() {

@@ -154,7 +154,7 @@ namespace UnityEngine {
 			if (dot > 0) n = n.Substring(0, dot);
 			return Resources.Cached(url + "#" + name, type, () => {
 				Object o = Open.BlankAsset(type, n);
-				if (o is GameObject go) go.fileData = data;
+				if (o is GameObject go) { go.fileData = data; Open.FileComponents(go); }
 				return o;
 			});
 		}
