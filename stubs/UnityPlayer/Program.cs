@@ -8,9 +8,11 @@
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
 //    Engine.SetArrayLength;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
-//      tap NAME              press the active Button/Toggle named NAME (else the object's IPointerClickHandler)
-//      call TYPE.METHOD ARGS  a public method of the active TYPE component, or a static one (what a scene file would
-//                            have wired to a button); arguments are converted to the parameter types
+//      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
+//                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
+//      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
+//                            one (what a scene file would have wired to a button); arguments are converted to the
+//                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
@@ -116,10 +118,19 @@ static class Program {
 
 	static bool Clickable (Component c) { return c is IPointerClickHandler && (!(c is Behaviour b) || b.isActiveAndEnabled); }
 
+	// "NAME #N" -> NAME and N - 1; else NAME and 0.
+	static int Nth (ref string name) {
+		int hash = name.LastIndexOf('#'), n;
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n) || n < 1) return 0;
+		name = name.Substring(0, hash).Trim();
+		return n - 1;
+	}
+
 	static void Tap (string name) {
+		int nth = Nth(ref name);
 		GameObject[] named = Active().Where(g => g.name == name).ToArray();
-		GameObject target = named.FirstOrDefault(g => g.GetComponents<Component>().Any(c => Clickable(c) && (c is Button || c is Toggle)))
-			?? named.FirstOrDefault(g => g.GetComponents<Component>().Any(Clickable));
+		GameObject target = named.Where(g => g.GetComponents<Component>().Any(c => Clickable(c) && (c is Button || c is Toggle))).Skip(nth).FirstOrDefault()
+			?? named.Where(g => g.GetComponents<Component>().Any(Clickable)).Skip(nth).FirstOrDefault();
 		if (target == null) { Console.WriteLine("tap: no active button, toggle or click handler named " + name); return; }
 		Selectable s = Live<Selectable>(target);
 		if (s != null && !s.IsInteractable()) { Console.WriteLine("tap: " + name + " is not interactable"); return; }
@@ -128,8 +139,10 @@ static class Program {
 
 	static void Call (string what, string[] args) {
 		int dot = what.LastIndexOf('.');
-		System.Type type = dot > 0 ? Find(what.Substring(0, dot)) : null;
-		if (type == null) { Console.WriteLine("call: no class " + (dot > 0 ? what.Substring(0, dot) : what)); return; }
+		string typeName = dot > 0 ? what.Substring(0, dot) : what;
+		int nth = Nth(ref typeName);
+		System.Type type = dot > 0 ? Find(typeName) : null;
+		if (type == null) { Console.WriteLine("call: no class " + typeName); return; }
 		string methodName = what.Substring(dot + 1);
 		foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)) {
 			ParameterInfo[] ps = m.GetParameters();
@@ -140,7 +153,8 @@ static class Program {
 			} catch (Exception) { continue; }
 			object target = null;
 			if (!m.IsStatic) {
-				target = UnityEngine.Object.FindObjectOfType(type);
+				target = nth == 0 ? UnityEngine.Object.FindObjectOfType(type)
+					: Active().SelectMany(g => g.GetComponents(type)).Where(c => !(c is Behaviour b) || b.isActiveAndEnabled).Skip(nth).FirstOrDefault();
 				if (target == null) { Console.WriteLine("call: no active " + type.Name); return; }
 			}
 			try { m.Invoke(target, values); } catch (TargetInvocationException e) {

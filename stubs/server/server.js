@@ -332,6 +332,18 @@ route('GET', '/api/stories/story_scenes\\.json', { auth: true, player: true }, c
 	return { story: storyJson(s, true), is_achieve_reward: false, first_achievement_point_bonus: 0, open: [] };
 });
 
+// The Faye servers: /faye (chat) and /battle (matching and raids); route files publish through bayeux[mount].getClient().
+const bayeux = {};
+for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({ mount: mount, timeout: 45 });
+
+// The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
+module.exports = {
+	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
+};
+const routesDir = path.join(__dirname, 'routes');
+if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
+
 // ---------------------------------------------------------------- http
 
 function send(res, code, type, text) {
@@ -409,5 +421,5 @@ const server = http.createServer((req, res) => {
 		handle(req, res, Buffer.concat(chunks));
 	});
 });
-for (const mount of ['/faye', '/battle']) new faye.NodeAdapter({ mount: mount, timeout: 45 }).attach(server);
+for (const mount in bayeux) bayeux[mount].attach(server);
 server.listen(port, '127.0.0.1', () => console.log('game server stand-in listening on ' + host + (maintenance ? ' (maintenance: ' + maintenance + ')' : '')));

@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
+using System.Text.RegularExpressions;
+using Xunit;
 
 namespace Jalriren.Tests
 {
@@ -31,6 +33,32 @@ namespace Jalriren.Tests
 			} finally {
 				if (dataFolder == null) Directory.Delete(data, true);
 			}
+		}
+
+		// What the n-th "screen" command printed (0-based).
+		public static string Screen(string output, int n) {
+			string[] parts = output.Split("> screen\n");
+			Assert.True(parts.Length > n + 1, output);
+			int end = parts[n + 1].IndexOf("\n> ");
+			return end < 0 ? parts[n + 1] : parts[n + 1].Substring(0, end + 1);
+		}
+
+		public static bool Has(string screen, string line) {
+			return Regex.IsMatch(screen, "^" + Regex.Escape(line) + "$", RegexOptions.Multiline);
+		}
+
+		// From the title to the home screen of a device that holds a player (the first start after a transfer clears
+		// the cache, which a ConfirmButton asks for).
+		public const string ToHome = "call TapStartSceneController.OnClick\ntap ConfirmButton\n";
+
+		// A new device to which a seeded player (data.json's, by transfer code and password) has been moved; the caller
+		// deletes the folder.
+		public static string TransferredDevice(int port, string code = "12345678", string password = "pass1234") {
+			string device = Directory.CreateTempSubdirectory("device-").FullName;
+			string output = Run("call TapStartSceneController.OnClickHangOverButton\ntype HangOverCodeInputField " + code + "\n"
+				+ "type HangOverPasswordInputField " + password + "\ntap YesButton\nquit\n", port, device);
+			Assert.DoesNotContain("[Exception]", output);
+			return device;
 		}
 
 		// A port nothing listens on (until a test starts a server there).
