@@ -55,7 +55,30 @@ function slotOf(party, unitId) {
 	return party ? party.units.indexOf(unitId) : -1;
 }
 
-function unitJson(u, unit) {
+// Equipment: masters in data.equipments, a player's pieces in u.equipments ({ id, code, unit_id (0: unworn),
+// max_enchant_count, enchants: [enchant code] }); an enchant (data.enchants) adds its stats to the piece.
+const EQUIP_KEYS = [null, 'weapon', 'shield', 'armor', 'arm', 'lower_part', 'accessory'];
+const equipOf = code => data.equipments.find(e => e.code === code);
+const enchantOf = code => data.enchants.find(e => e.code === code);
+
+function equipJson(u, e) {
+	const unit = e.unit_id ? u.units.find(x => x.id === e.unit_id) : null;
+	const enchants = (e.enchants || []).map(enchantOf);
+	const json = Object.assign({}, equipOf(e.code), {
+		id: e.id, player_id: u.player.id, unit_id: unit ? unit.id : 0, tradable: false, trashable: true,
+		enchant_count: enchants.length, max_enchant_count: e.max_enchant_count || 0,
+		enchant_description: enchants.map(x => x.description).join('\n'),
+		enchant_info: enchants.map((x, i) => ({ id: i + 1, ratio: x.ratio, description: x.description }))
+	});
+	for (const x of enchants) for (const k in x.params) json[k] = (json[k] || 0) + x.params[k];
+	if (unit) {
+		const uj = unitJson(u, unit, true);
+		json.unit_info = { name: uj.name, job_kind: uj.job_kind, face_icon_image_path: 'c_' + uj.face_name + '_0001', player_unit_flg: uj.player_unit_flg };
+	}
+	return json;
+}
+
+function unitJson(u, unit, plain) {
 	const job = jobOf(unit.job_code);
 	const level = unit.job_level || 1;
 	const face = faceName(unit);
@@ -79,6 +102,16 @@ function unitJson(u, unit) {
 		json[k] = 0;	// the bonus part (the client adds it to base_ for total_)
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
+	}
+	if (plain) return json;
+	const types = (data.equipable_types || {})[job.kind] || {};
+	json.equipable_weapon_types = types.weapon || null; json.equipable_shield_types = types.shield || null; json.equipable_armor_types = types.armor || null;
+	for (const e of u.equipments || []) if (e.unit_id === unit.id) {
+		const ej = json[EQUIP_KEYS[equipOf(e.code).type]] = equipJson(u, e);
+		for (const k of Object.keys(ej).filter(k => STATS.includes(k) || /^(offense|defense|resistance)_attr\d+$/.test(k))) {
+			const key = k === 'hp' || k === 'mp' ? 'max_' + k : 'total_' + k;
+			json[key] = (json[key] || 0) + ej[k];
+		}
 	}
 	return json;
 }
@@ -295,6 +328,7 @@ route('GET', '/api/units/party_units\\.json', { auth: true, player: true }, c =>
 	c.user.units.filter(x => c.user.parties.some(p => slotOf(p, x.id) >= 0)).map(x => unitJson(c.user, x)));
 route('GET', '/api/units/party\\.json', { auth: true, player: true }, c => c.user.parties.map(p => partyJson(c.user, p)));
 
+const equipsOfType = (u, type) => (u.equipments || []).filter(e => equipOf(e.code).type === type).map(e => equipJson(u, e));
 route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 	const u = c.user;
 	const bagLimit = 50, cellarLimit = 200;
@@ -302,7 +336,8 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 		bag: { real_limit_quantity: bagLimit, used_space: u.bag.length, free_space: bagLimit - u.bag.length, items_without_zero: u.bag.filter(s => s.num > 0).map(itemJson) },
 		cellar: {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
-			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
+			weapons: equipsOfType(u, 1), shields: equipsOfType(u, 2), armors: equipsOfType(u, 3), arms: equipsOfType(u, 4), lower_parts: equipsOfType(u, 5),
+			accessories: equipsOfType(u, 6), items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
 		important_items: [], trades: [], souls: u.souls.map(itemJson)
 	};
@@ -339,7 +374,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
 	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
-	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
+	unitJson, partyJson, playerJson, itemJson, addItem, storyJson, EQUIP_KEYS, equipOf, enchantOf, equipJson
 };
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
