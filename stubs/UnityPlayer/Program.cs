@@ -5,7 +5,8 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; ActiveAbilityChange:
+//    an icon per AI strategy, 6) are given by
 //    Engine.SetArrayLength;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
@@ -84,6 +85,7 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(ActiveAbilityChangeSceneController), "_strategyIcons", 6);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -78,6 +78,16 @@ function equipJson(u, e) {
 	return json;
 }
 
+// Abilities: active masters in data.abilities, passive ones in data.passive_abilities; what each unit has learned in
+// u.unit_abilities[unit id] ({ id, code, exp, index: its slot, 0 when not set }) and u.unit_passives ({ id, code, exp, is_set }).
+function abilityLevel(table, exp) {
+	const reached = masters[table].filter(r => r.base_exp <= exp);
+	const next = masters[table].find(r => r.base_exp > exp);
+	return { level: Math.max(1, reached.length), exp: exp, next_exp: next ? next.base_exp : 0, max_level_flg: !next };
+}
+const activeJson = a => Object.assign({}, data.abilities.find(m => m.code === a.code), abilityLevel('active_ability_exp_masters', a.exp || 0), { id: a.id, index: a.index || 0, is_set: !!a.index });
+const passiveJson = p => Object.assign({}, data.passive_abilities.find(m => m.code === p.code), abilityLevel('passive_ability_exp_masters', p.exp || 0), { id: p.id, is_set: !!p.is_set, unit_owner: true });
+
 function unitJson(u, unit, plain) {
 	const job = jobOf(unit.job_code);
 	const level = unit.job_level || 1;
@@ -95,7 +105,7 @@ function unitJson(u, unit, plain) {
 		description: job.description || '', flavor_text: job.flavor_text || '', guide_serif: job.guide_serif || '',
 		is_summon_new: false, in_mikoshi: false, story_master_code: 0, release_level_cap_story_master_code: 0,
 		magic_limit_count: 3, skill_limit_count: 3, passive_limit_count: 3,
-		active_abilities: [], passive_abilities: []
+		active_abilities: ((u.unit_abilities || {})[unit.id] || []).map(activeJson), passive_abilities: ((u.unit_passives || {})[unit.id] || []).map(passiveJson)
 	};
 	for (const k of STATS) {
 		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
@@ -220,6 +230,7 @@ function assetBundleMasters() {
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
 	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
+	for (const a of data.abilities) names.add('texture2d/skill_icon/' + a.icon_name);
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
 		for (const sc of s.scenes) { names.add('gameobject/story_bg/' + sc.story_master_code); if (sc.bgm_name) names.add('gameobject/bgm/' + sc.bgm_name); }
@@ -296,6 +307,7 @@ route('POST', '/api/games/init\\.json', { auth: true }, c => {
 route('GET', '/api/games/masters\\.json', { auth: true }, () => {
 	const json = Object.assign({}, masters.game_info, masters);
 	delete json.game_info;
+	json.active_ability_masters = masters.active_ability_masters.concat(data.abilities);
 	json.asset_bundle_masters = assetBundleMasters();
 	return json;
 });
@@ -374,7 +386,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
 	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
-	unitJson, partyJson, playerJson, itemJson, addItem, storyJson, EQUIP_KEYS, equipOf, enchantOf, equipJson
+	unitJson, partyJson, playerJson, itemJson, addItem, storyJson, EQUIP_KEYS, equipOf, enchantOf, equipJson, activeJson
 };
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);

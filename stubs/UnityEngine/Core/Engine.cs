@@ -16,7 +16,7 @@
 //   Engine.AddSceneObject(string name, params Type[] components)   a root object of the loaded scene that the code
 //        finds by name (e.g. "App"): it is open (see Open.cs) like the objects made for scenes; returns it.
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
-//   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
+//   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array or list
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.

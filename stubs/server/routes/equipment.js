@@ -11,6 +11,8 @@ module.exports = s => {
 		for (const e of c.user.equipments) if (e.unit_id === unit.id && (!type || s.equipOf(e.code).type === +type)) e.unit_id = 0;
 	};
 
+	// A unit's detail (its own route file serves it; this one, added after every route file, only when none does).
+	setImmediate(() => s.route('GET', '/api/units/(\\d+)\\.json', { auth: true, player: true }, c => unitReply(c, unitOf(c, c.params[0]))));
 	s.route('GET', '/api/inventories/all_equipments\\.json', { auth: true, player: true }, c => c.user.equipments.map(e => s.equipJson(c.user, e)));
 	// The piece moves to the unit (from its former wearer, if any); the unit's former piece of that type comes off.
 	s.route('POST', '/api/units/(\\d+)/equip\\.json', { auth: true, player: true }, c => {

@@ -1,0 +1,85 @@
+// Stand-in for the game server's ability calls: setting a unit's active and passive abilities and its AI strategy,
+// learning abilities from skill books (one, or several at once).
+'use strict';
+module.exports = s => {
+	const unitOf = (c, id) => {
+		const unit = c.user.units.find(x => x.id === +id);
+		if (!unit) throw new s.ApiError(1, 'ユニットが見つかりません。');
+		return unit;
+	};
+	const actives = (c, unit) => (c.user.unit_abilities || (c.user.unit_abilities = {}))[unit.id] || (c.user.unit_abilities[unit.id] = []);
+	const passives = (c, unit) => (c.user.unit_passives || (c.user.unit_passives = {}))[unit.id] || (c.user.unit_passives[unit.id] = []);
+	const unitReply = (c, unit) => ({ unit: s.unitJson(c.user, unit), passive_abilities: [] });
+	const unitRoute = (name, handler) => s.route('POST', '/api/units/(\\d+)/' + name + '\\.json', { auth: true, player: true }, c => {
+		const unit = unitOf(c, c.params[0]);
+		handler(c, unit);
+		return unitReply(c, unit);
+	});
+
+	unitRoute('set_all_active_ability', (c, unit) => {
+		for (const a of actives(c, unit)) a.index = 0;
+		for (const set of c.body.set_ability || []) {
+			const a = actives(c, unit).find(x => x.id === set.ability_id);
+			if (a) a.index = set.index;
+		}
+	});
+	unitRoute('unset_all_active_ability', (c, unit) => { for (const a of actives(c, unit)) a.index = 0; });
+	unitRoute('set_all_passive_ability', (c, unit) => { for (const p of passives(c, unit)) p.is_set = (c.body.set_ability || []).includes(p.code); });
+	unitRoute('unset_all_passive_abilities', (c, unit) => { for (const p of passives(c, unit)) p.is_set = false; });
+	s.route('POST', '/api/units/(\\d+)/set_ai_type\\.json', { auth: true, player: true }, c => {
+		unitOf(c, c.params[0]).ai_type = c.body.ai_type;
+		return {};
+	});
+
+	// Skill books (item_type 190): material_item_id is the id of the book's stack in the bag or the cellar.
+	const bookOf = (c, id) => {
+		for (const list of [c.user.bag, c.user.cellar]) {
+			const i = list.findIndex((stack, n) => n + 1 === +id && stack.num > 0 && s.itemOf(stack.code).item_type === 190);
+			if (i >= 0) return { list: list, stack: list[i] };
+		}
+		throw new s.ApiError(1, 'スキル習得書が見つかりません。');
+	};
+	// A book teaches its ability, or adds its exp when learned already; a job that cannot wield the ability's
+	// weapon cannot learn it.
+	const learnable = (unit, master) => {
+		const types = ((s.data.equipable_types || {})[s.jobOf(unit.job_code).kind] || {}).weapon || '';
+		return !(master.equipment_type >= 1 && master.equipment_type <= 5) || types.split(',').includes(String(master.equipment_type));
+	};
+	const study = (c, unit, code, times) => {
+		const item = s.itemOf(code);
+		const master = s.data.abilities.find(m => m.code === item.active_ability_code);
+		const list = actives(c, unit);
+		const had = list.find(a => a.code === master.code);
+		const gain = item.exp_value * (had ? times : times - 1);
+		return { master: master, had: !!had, learnable: learnable(unit, master), exp: (had ? had.exp : 0) + gain, apply: () => {
+			if (had) had.exp += gain;
+			else list.push({ id: s.nextId(x => Object.values(x.unit_abilities || {}).flat()), code: master.code, exp: gain, index: 0 });
+		} };
+	};
+	s.route('POST', '/api/units/confirm_acquire_book\\.json', { auth: true, player: true }, c => {
+		const unit = unitOf(c, c.body.base_unit_id);
+		const r = study(c, unit, bookOf(c, c.body.material_item_id).stack.code, 1);
+		return { learn_active_ability_master: r.master, is_new_active_ability: !r.had, exp: r.exp };
+	});
+	s.route('POST', '/api/units/use_acquire_book\\.json', { auth: true, player: true }, c => {
+		const unit = unitOf(c, c.body.base_unit_id);
+		const book = bookOf(c, c.body.material_item_id);
+		const r = study(c, unit, book.stack.code, 1);
+		if (r.learnable) { r.apply(); book.stack.num--; }
+		if (book.stack.num <= 0) book.list.splice(book.list.indexOf(book.stack), 1);
+		return { is_success: r.learnable, learn_active_ability_master: r.master, is_new_active_ability: !r.had, unit: s.unitJson(c.user, unit) };
+	});
+	s.route('POST', '/api/units/bulk_acquire\\.json', { auth: true, player: true }, c => {
+		const unit = unitOf(c, c.body.unit_id);
+		const codes = c.body.use_item_codes || [], counts = c.body.use_item_counts || [];
+		const stacks = codes.map((code, i) => {
+			const stack = c.user.bag.concat(c.user.cellar).find(x => x.code === code && s.itemOf(code).item_type === 190);
+			if (!stack || stack.num < counts[i] || counts[i] < 1) throw new s.ApiError(1, 'スキル習得書が足りません。');
+			if (!study(c, unit, code, 1).learnable) throw new s.ApiError(1, 'このユニットは習得できません。');
+			return stack;
+		});
+		stacks.forEach((stack, i) => { study(c, unit, stack.code, counts[i]).apply(); stack.num -= counts[i]; });
+		for (const list of [c.user.bag, c.user.cellar]) for (let i = list.length - 1; i >= 0; i--) if (list[i].num <= 0) list.splice(i, 1);
+		return { unit: s.unitJson(c.user, unit) };
+	});
+};
