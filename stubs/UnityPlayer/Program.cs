@@ -179,7 +179,10 @@ static class Program {
 	}
 
 	static void Screen () {
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		// The scene the game shows: SceneLoader's current one (a scene taken back from its cache is not loaded again,
+		// so the engine's active scene can be an older one).
+		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
+		Console.WriteLine("scene " + (loader != null && !string.IsNullOrEmpty(loader.currentSceneName) ? loader.currentSceneName : SceneManager.GetActiveScene().name));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)
