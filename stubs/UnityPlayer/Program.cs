@@ -2,7 +2,7 @@
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
 //  - the scene table is every non-abstract scene controller class, by its sceneName;
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
@@ -85,7 +85,7 @@ static class Program {
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
-		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
 		Engine.LoadScene("Initialize");
 	}
