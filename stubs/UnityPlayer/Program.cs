@@ -14,10 +14,11 @@
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
 //                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
-//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              slider NAME VALUE | button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -59,6 +60,7 @@ static class Program {
 			case "tap": Tap(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
 			case "screen": Screen(); break;
 			case "quit": Engine.Quit(); return 0;
@@ -178,6 +180,14 @@ static class Program {
 		field.DeactivateInputField();
 	}
 
+	static void Slide (string name, string value) {
+		Slider slider = Active().Select(g => g.name == name ? Live<Slider>(g) : null).FirstOrDefault(x => x != null);
+		float v;
+		if (slider == null) { Console.WriteLine("slide: no active slider named " + name); return; }
+		if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) { Console.WriteLine("slide: not a number: " + value); return; }
+		slider.value = v;
+	}
+
 	static void Screen () {
 		// The scene the game shows: SceneLoader's current one (a scene taken back from its cache is not loaded again,
 		// so the engine's active scene can be an older one).
@@ -193,6 +203,7 @@ static class Program {
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));
 				else if (c is Toggle tg) Console.WriteLine("toggle " + g.name + " " + (tg.isOn ? "on" : "off"));
 				else if (c is InputField f) Console.WriteLine("input " + g.name + " " + Quote(f.text));
+				else if (c is Slider sl) Console.WriteLine("slider " + g.name + " " + sl.value.ToString(CultureInfo.InvariantCulture));
 				else if (c is Button bt && bt.IsInteractable()) Console.WriteLine("button " + g.name);
 			}
 		}
