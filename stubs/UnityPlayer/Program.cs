@@ -6,7 +6,7 @@
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; ActiveAbilityChange:
-//    an icon per AI strategy, 6) are given by
+//    an icon per AI strategy, 6; PassiveAbilityChange: a frame per passive slot, 3) are given by
 //    Engine.SetArrayLength;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
@@ -88,6 +88,7 @@ static class Program {
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
 		Engine.SetArrayLength(typeof(ActiveAbilityChangeSceneController), "_strategyIcons", 6);
+		Engine.SetArrayLength(typeof(PassiveAbilityChangeSceneController), "_emptyListItems", 3);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

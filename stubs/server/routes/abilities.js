@@ -31,13 +31,11 @@ module.exports = s => {
 		return {};
 	});
 
-	// Skill books (item_type 190): material_item_id is the id of the book's stack in the bag or the cellar.
+	// Skill books (item_type 190): material_item_id is the id of the book's stack in the bag.
 	const bookOf = (c, id) => {
-		for (const list of [c.user.bag, c.user.cellar]) {
-			const i = list.findIndex((stack, n) => n + 1 === +id && stack.num > 0 && s.itemOf(stack.code).item_type === 190);
-			if (i >= 0) return { list: list, stack: list[i] };
-		}
-		throw new s.ApiError(1, 'スキル習得書が見つかりません。');
+		const stack = c.user.bag[+id - 1];
+		if (!stack || stack.num <= 0 || s.itemOf(stack.code).item_type !== 190) throw new s.ApiError(1, 'スキル習得書が見つかりません。');
+		return stack;
 	};
 	// A book teaches its ability, or adds its exp when learned already; a job that cannot wield the ability's
 	// weapon cannot learn it.
@@ -58,28 +56,26 @@ module.exports = s => {
 	};
 	s.route('POST', '/api/units/confirm_acquire_book\\.json', { auth: true, player: true }, c => {
 		const unit = unitOf(c, c.body.base_unit_id);
-		const r = study(c, unit, bookOf(c, c.body.material_item_id).stack.code, 1);
+		const r = study(c, unit, bookOf(c, c.body.material_item_id).code, 1);
 		return { learn_active_ability_master: r.master, is_new_active_ability: !r.had, exp: r.exp };
 	});
 	s.route('POST', '/api/units/use_acquire_book\\.json', { auth: true, player: true }, c => {
 		const unit = unitOf(c, c.body.base_unit_id);
 		const book = bookOf(c, c.body.material_item_id);
-		const r = study(c, unit, book.stack.code, 1);
-		if (r.learnable) { r.apply(); book.stack.num--; }
-		if (book.stack.num <= 0) book.list.splice(book.list.indexOf(book.stack), 1);
+		const r = study(c, unit, book.code, 1);
+		if (r.learnable) { r.apply(); book.num--; }
 		return { is_success: r.learnable, learn_active_ability_master: r.master, is_new_active_ability: !r.had, unit: s.unitJson(c.user, unit) };
 	});
 	s.route('POST', '/api/units/bulk_acquire\\.json', { auth: true, player: true }, c => {
 		const unit = unitOf(c, c.body.unit_id);
 		const codes = c.body.use_item_codes || [], counts = c.body.use_item_counts || [];
 		const stacks = codes.map((code, i) => {
-			const stack = c.user.bag.concat(c.user.cellar).find(x => x.code === code && s.itemOf(code).item_type === 190);
+			const stack = c.user.bag.find(x => x.code === code && s.itemOf(code).item_type === 190);
 			if (!stack || stack.num < counts[i] || counts[i] < 1) throw new s.ApiError(1, 'スキル習得書が足りません。');
 			if (!study(c, unit, code, 1).learnable) throw new s.ApiError(1, 'このユニットは習得できません。');
 			return stack;
 		});
 		stacks.forEach((stack, i) => { study(c, unit, stack.code, counts[i]).apply(); stack.num -= counts[i]; });
-		for (const list of [c.user.bag, c.user.cellar]) for (let i = list.length - 1; i >= 0; i--) if (list[i].num <= 0) list.splice(i, 1);
 		return { unit: s.unitJson(c.user, unit) };
 	});
 };
