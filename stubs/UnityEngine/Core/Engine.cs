@@ -250,6 +250,10 @@ namespace UnityEngine {
 				Transform t = g.transform.Find(path.Substring(slash + 1));
 				if (t != null && t.go.activeInHierarchy) return t.go;
 			}
+			if (!fromRoot && slash < 0 && messageObject != null && !messageObject.destroyed) {
+				Transform blank = Open.BlankChild(messageObject, name);
+				if (blank != null) return blank.go;
+			}
 			return null;
 		}
 
@@ -397,10 +401,17 @@ namespace UnityEngine {
 
 		// Calls a message method if the behaviour has one; exceptions are logged. An IEnumerator result is started
 		// as a coroutine (as Unity does for Start and friends).
+		// The object whose message (Awake, Start, ...) runs now: a GameObject.Find from it that finds nothing looks in
+		// its own (open) object, where its scene or prefab file would hold what it names.
+		static GameObject messageObject;
+
 		internal static void CallMessage (MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args.Length);
 			if (m == null) return;
-			object r = Invoke(mb, m, args);
+			GameObject outer = messageObject;
+			messageObject = mb.go;
+			object r;
+			try { r = Invoke(mb, m, args); } finally { messageObject = outer; }
 			if (r is IEnumerator e && !mb.destroyed) StartCoroutine(mb, e, name);
 		}
 
