@@ -1,6 +1,7 @@
 // Stand-in for Unity's player: the program that starts the game. Unity would load the scene list of the build,
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
-//  - the scene table is every non-abstract scene controller class, by its sceneName;
+//  - the scene table is every non-abstract scene controller class, by its sceneName (where a subclass shares its base's
+//    name, the subclass, which the scene file holds);
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
@@ -77,9 +78,11 @@ static class Program {
 		return game.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name);
 	}
 
+	static int Depth (System.Type t) { return t.BaseType == null ? 0 : 1 + Depth(t.BaseType); }
+
 	// The scene table and the first scene, as the player's build settings and Initialize's scene file give them.
 	static void Start () {
-		foreach (System.Type t in game.GetTypes()) {
+		foreach (System.Type t in game.GetTypes().OrderBy(Depth)) {
 			if (t.IsAbstract || !typeof(SceneControllerBase).IsAssignableFrom(t)) continue;
 			string sceneName = ((SceneControllerBase)RuntimeHelpers.GetUninitializedObject(t)).sceneName;
 			if (!string.IsNullOrEmpty(sceneName)) Engine.RegisterScene(sceneName, t);
