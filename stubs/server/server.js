@@ -360,7 +360,7 @@ route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => 
 route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, () => data.shop_items.map(s => {
 	const json = Object.assign({}, s);
 	delete json.code;
-	json.master = itemOf(s.code);
+	json.master = s.item_type === 7 ? itemOf(s.code) : equipOf(s.code);
 	return json;
 }));
 route('POST', '/api/quests/npc\\.json', { auth: true, player: true }, c => ({

@@ -23,6 +23,37 @@ module.exports = s => {
 		e.unit_id = unit.id;
 		return unitReply(c, unit);
 	});
+	// Selling a piece (POST /api/shops/sell.json with its type 1-6, id and code): not a worn one, nor one without a price.
+	const sellers = s.sellers = s.sellers || {};
+	for (let type = 1; type <= 6; type++) sellers[type] = (u, b) => {
+		const e = u.equipments.find(x => x.id === b.id && x.code === b.code);
+		if (!e) throw new s.ApiError(1, '装備が見つかりません。');
+		if (e.unit_id) throw new s.ApiError(1, '装備中の装備は売却できません。');
+		if (!(s.equipOf(e.code).sell_price > 0)) throw new s.ApiError(1, 'この装備は売却できません。');
+		u.equipments.splice(u.equipments.indexOf(e), 1);
+		u.player.money += s.equipOf(e.code).sell_price;
+	};
+	// The sale route of the shops' file takes these sellers; this one, added after every route file, only when none serves it.
+	setImmediate(() => s.route('POST', '/api/shops/sell\\.json', { auth: true, player: true }, c => {
+		if (!sellers[c.body.type]) throw new s.ApiError(1, '売却できません。');
+		sellers[c.body.type](c.user, c.body);
+		return s.playerJson(c.user);
+	}));
+	// The equipment shop (npc 103): count pieces at the shop's money price.
+	s.route('POST', '/api/shops/buy\\.json', { auth: true, player: true }, c => {
+		const u = c.user, b = c.body;
+		const good = s.data.shop_items.find(x => x.npc_code === b.npc_code && x.item_type === b.type && x.code === b.code);
+		if (!good || good.item_type === 7 || !(b.count > 0)) throw new s.ApiError(1, '購入できない品物です。');
+		if (u.player.money < good.money_price * b.count) throw new s.ApiError(1, '文が足りません。');
+		u.player.money -= good.money_price * b.count;
+		const bought = [];
+		for (let i = 0; i < b.count; i++) {
+			const e = { id: s.nextId(x => x.equipments), code: good.code, unit_id: 0, max_enchant_count: 1, enchants: [] };
+			u.equipments.push(e);
+			bought.push(s.equipJson(u, e));
+		}
+		return { player: s.playerJson(u), equipments: bought };
+	});
 	s.route('POST', '/api/units/(\\d+)/unequip\\.json', { auth: true, player: true }, c => {
 		const unit = unitOf(c, c.params[0]);
 		takeOff(c, unit, c.body.type);
