@@ -39,11 +39,11 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class Program {
+public static class Program {
 	const float SettleSeconds = 60f;
 	static readonly Assembly game = typeof(App).Assembly;
 
-	static int Main (string[] args) {
+	public static int Main (string[] args) {
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		bool echo = args.Length > 0 || Console.IsInputRedirected;
 		Console.SetError(Console.Out);

@@ -230,13 +230,15 @@ function storyJson(s, withScenes) {
 const routes = [];
 const route = (method, pattern, opts, handler) => routes.push({ method: method, re: new RegExp('^' + pattern + '$'), opts: opts, handler: handler });
 
-route('POST', '/api/users/login', {}, c => {
-	const u = data.players[c.body.uuid];
+// A new access token for the user of uuid.
+function login(uuid) {
+	const u = data.players[uuid];
 	if (!u) throw new ApiError(2, 'ユーザーが見つかりません。');
 	const token = randomHex(16);
-	tokens[token] = c.body.uuid;
+	tokens[token] = uuid;
 	return loginReply(u, token);
-});
+}
+route('POST', '/api/users/login', {}, c => login(c.body.uuid));
 route('POST', '/api/users/register', {}, c => {
 	const uuid = c.body.uuid;
 	if (typeof uuid !== 'string' || !uuid) throw new ApiError(1, 'uuidがありません。');
@@ -338,7 +340,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, ApiError, STATS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 const routesDir = path.join(__dirname, 'routes');
