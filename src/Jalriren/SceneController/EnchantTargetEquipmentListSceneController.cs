@@ -45,7 +45,7 @@ namespace Jalriren.SceneController
 			{
 				EnchantTargetEquipmentListSceneController enchantTargetEquipmentListContoller = controller as EnchantTargetEquipmentListSceneController;
 				enchantTargetEquipmentListContoller.BuildLoadAsseBundleNameList();
-			});
+			}, null);
 		}
 
 

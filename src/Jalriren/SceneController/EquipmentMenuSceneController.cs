@@ -55,7 +55,7 @@ namespace Jalriren.SceneController
             SceneLoader.Instance.LoadSceneAsync("DisenchantTargetEquipmentList", (controller) => {
                 var targetController = controller as DisenchantTargetEquipmentListSceneController;
                 targetController.BuildLoadAsseBundleNameList();
-            });
+            }, null);
         }
 
         public void OnSellButton()

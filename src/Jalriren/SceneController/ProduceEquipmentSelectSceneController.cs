@@ -52,7 +52,7 @@ namespace Jalriren.SceneController
             SceneLoader.Instance.LoadSceneAsync("ProduceEquipmentSelect", (controller) => {
                 var sceneController = controller as ProduceEquipmentSelectSceneController;
                 sceneController.BuildLoadAsseBundleNameList();
-            });
+            }, null);
         }
 
         /// <summary>
