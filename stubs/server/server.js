@@ -136,19 +136,42 @@ function loginBonusJson(u, received) {
 	};
 }
 
+function grantReward(u, r) {
+	if (r.reward_type === 11) u.player.money += r.reward_count;
+	else if (r.reward_type === 10) u.player.point += r.reward_count;
+	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+}
+
+// The beginner and special calendars, when the data holds them: one reward a day through their list, then no more.
+function extraBonusJson(u, name, dayKey) {
+	const conf = data.login_bonus[name], today = jstDate();
+	const lb = u.login_bonus[name] || (u.login_bonus[name] = { day_count: 0, last_received: null });
+	const received = lb.last_received !== today && lb.day_count < conf.rewards.length;
+	if (received) {
+		lb.day_count++;
+		lb.last_received = today;
+		grantReward(u, conf.rewards[lb.day_count - 1]);
+	}
+	return {
+		day_count: lb.day_count, days_of_month: conf.rewards.length, bonus_description: conf.bonus_description, job_code: conf.job_code,
+		message: conf.message, is_receive: received, bonus_list: conf.rewards.map((r, i) =>
+			Object.assign({ [dayKey]: i + 1 }, r, r.reward_type === 7 ? { reward_master: itemOf(r.reward_item_code) } : {}))
+	};
+}
+
 // The first call of a (Japan) day grants that day's reward; the streak restarts each month.
 function receiveLoginBonus(u) {
 	const lb = u.login_bonus || (u.login_bonus = { day_count: 0, last_received: null });
 	const today = jstDate();
-	if (lb.last_received === today) return { normal_bonus: loginBonusJson(u, false) };
+	const reply = {};
+	if (data.login_bonus.special) reply.special_bonus = extraBonusJson(u, 'special', 'special_day_count');
+	if (data.login_bonus.beginner) reply.beginner_bonus = extraBonusJson(u, 'beginner', 'beginner_day_count');
+	if (lb.last_received === today) return Object.assign(reply, { normal_bonus: loginBonusJson(u, false) });
 	lb.day_count = lb.last_received && lb.last_received.slice(0, 7) === today.slice(0, 7) ? lb.day_count + 1 : 1;
 	lb.last_received = today;
 	const rewards = data.login_bonus.normal.rewards;
-	const r = rewards[(lb.day_count - 1) % rewards.length];
-	if (r.reward_type === 11) u.player.money += r.reward_count;
-	else if (r.reward_type === 10) u.player.point += r.reward_count;
-	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
-	return { normal_bonus: loginBonusJson(u, true) };
+	grantReward(u, rewards[(lb.day_count - 1) % rewards.length]);
+	return Object.assign(reply, { normal_bonus: loginBonusJson(u, true) });
 }
 
 function createPlayer(u, body) {

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The other menu and the home screen's facilities (issue 21): the transfer code (J33) that moves the account to
-	// another device, the partner take-over code, settings kept across starts and the sound test (J34), the production
-	// facilities (J36), and the debug builds' log-in by player id.
+	// The other menu and the home screen (issue 21): the transfer code (J33) that moves the account to another device,
+	// the partner take-over code, settings kept across starts and the sound test (J34), the production facilities
+	// (J36), the banners, notices and the beginner calendar (J5, J6), and the debug builds' log-in by player id.
 	public class OtherMenuTests : IDisposable
 	{
 		const string ToOtherMenu = "call LoginBonusWindow.OnClickCloseButton\ntap OtherMenuButton\n";
@@ -91,6 +92,35 @@ namespace Jalriren.Tests
 			} finally {
 				Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
 				Directory.Delete(device, true);
+			}
+		}
+
+		// A player who has not had the beginner calendar gets its first day after the day's normal bonus; the event
+		// banner opens its page in the web view, and so does the notice button.
+		[Fact]
+		public void TheHomeScreenShowsTheBeginnerCalendarBannersAndNotices() {
+			JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.RepositoryRoot(), "stubs", "server", "data.json")));
+			data["players"]["00000000-0000-4000-8000-000000000001"]["login_bonus"].AsObject().Remove("beginner");
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, data.ToJsonString());
+			try {
+				using (var beginner = new GameServer("--data", file)) {
+					string device = Player.TransferredDevice(beginner.Port);
+					try {
+						string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\nscreen\ncall LoginBonusWindow.OnClickCloseButton\n"
+							+ "tap _bannerPrefab(Clone)\nscreen\ncall MainMenuSceneController.OnClickNoticeButton\nscreen\nquit\n", beginner.Port, device);
+						string calendar = Player.Screen(output, 0);
+						Assert.True(Player.Has(calendar, "window LoginBonusWindow") && Player.Has(calendar, "text _messageText \"ようこそ学園へ。\""), output);
+						Assert.True(Player.Has(calendar, "text DateText \"2日目\"") && !Player.Has(calendar, "text DateText \"3日目\""), output);
+						Assert.True(Player.Has(Player.Screen(output, 1), "text HeaderText \"イベント\""), output);
+						Assert.True(Player.Has(Player.Screen(output, 2), "text HeaderText \"お知らせ\""), output);
+						Assert.Contains("GET /informations/15 200", beginner.Output);
+					} finally {
+						Directory.Delete(device, true);
+					}
+				}
+			} finally {
+				File.Delete(file);
 			}
 		}
 	}
