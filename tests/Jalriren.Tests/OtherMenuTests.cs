@@ -26,6 +26,8 @@ namespace Jalriren.Tests
 					+ "call OtherMenuSceneController.OnClickHinemosuTakeOverButton\nscreen\nquit\n", server.Port, device);
 				Assert.True(Player.Has(Player.Screen(output, 0), "text MainText \"コード: 12345678\\nパスワード: pass1234\\n\\n機種変更コードはメモをして\\n大切に保管して下さい。\""), output);
 				Assert.True(Player.Has(Player.Screen(output, 1), "window HinemosuTakeOverCodeConfirmWindow"), output);
+				string title = Player.Run("call TapStartSceneController.OnClickGenerateHangOverCodeButton\nscreen\nquit\n", server.Port, device);
+				Assert.True(Player.Has(Player.Screen(title, 0), "text MainText \"コード: 12345678\\nパスワード: pass1234\\n\\n機種変更コードはメモをして\\n大切に保管して下さい。\""), title);
 
 				other = Player.TransferredDevice(server.Port, "12345678", "pass1234");
 				string home = Player.Run(Player.ToHome + "screen\nquit\n", server.Port, other);
@@ -96,7 +98,7 @@ namespace Jalriren.Tests
 		}
 
 		// A player who has not had the beginner calendar gets its first day after the day's normal bonus; the event
-		// banner opens its page in the web view, and so does the notice button.
+		// banner opens its page in the web view, and so does the notice button; a disc's chip shows its unit.
 		[Fact]
 		public void TheHomeScreenShowsTheBeginnerCalendarBannersAndNotices() {
 			JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.RepositoryRoot(), "stubs", "server", "data.json")));
@@ -108,13 +110,16 @@ namespace Jalriren.Tests
 					string device = Player.TransferredDevice(beginner.Port);
 					try {
 						string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\nscreen\ncall LoginBonusWindow.OnClickCloseButton\n"
-							+ "tap _bannerPrefab(Clone)\nscreen\ncall MainMenuSceneController.OnClickNoticeButton\nscreen\nquit\n", beginner.Port, device);
+							+ "tap _bannerPrefab(Clone)\nscreen\ncall MainMenuSceneController.OnClickNoticeButton\nscreen\n"
+							+ "call MainMenuSceneController.OnClickDiscCallBack 0 1\nscreen\nquit\n", beginner.Port, device);
 						string calendar = Player.Screen(output, 0);
 						Assert.True(Player.Has(calendar, "window LoginBonusWindow") && Player.Has(calendar, "text _messageText \"ようこそ学園へ。\""), output);
 						Assert.True(Player.Has(calendar, "text DateText \"2日目\"") && !Player.Has(calendar, "text DateText \"3日目\""), output);
 						Assert.True(Player.Has(Player.Screen(output, 1), "text HeaderText \"イベント\""), output);
 						Assert.True(Player.Has(Player.Screen(output, 2), "text HeaderText \"お知らせ\""), output);
 						Assert.Contains("GET /informations/15 200", beginner.Output);
+						string disc = Player.Screen(output, 3);
+						Assert.True(Player.Has(disc, "text _unitNameText \"剣の式姫\"") && Player.Has(disc, "text _unitLevelText \"Lv.6\""), output);
 					} finally {
 						Directory.Delete(device, true);
 					}
