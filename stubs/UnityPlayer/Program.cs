@@ -84,6 +84,11 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityGOs", 12);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_passiveAbilityGOs", 5);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityLvBonusButtonGOs", 2);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -179,7 +184,8 @@ static class Program {
 	}
 
 	static void Screen () {
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		// The scene the game shows: a cached scene brought back is not a newly loaded (active) one.
+		Console.WriteLine("scene " + (SceneLoader.Instance.currentSceneName ?? SceneManager.GetActiveScene().name));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)

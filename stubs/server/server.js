@@ -24,6 +24,7 @@ const masters = data.masters;
 
 const tokens = {};	// access_token -> uuid
 const STATS = ['hp', 'mp', 'strength', 'intellect', 'agility', 'dexterity', 'mind'];
+const MERIT_ATTRS = STATS.concat([1, 2, 3, 10, 11, 12, 20, 21].flatMap(n => ['offense_attr' + n, 'defense_attr' + n]));
 
 class ApiError extends Error {
 	constructor(status, message) { super(message); this.status = status; }
@@ -65,7 +66,7 @@ function unitJson(u, unit) {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
 		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
 		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
-		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
+		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
 		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
@@ -80,6 +81,8 @@ function unitJson(u, unit) {
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
 	}
+	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
+	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
 	return json;
 }
 
@@ -338,7 +341,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 const routesDir = path.join(__dirname, 'routes');

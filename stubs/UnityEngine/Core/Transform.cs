@@ -39,6 +39,8 @@ namespace UnityEngine {
 		static float Div (float a, float b) { return b != 0f ? a / b : a; }
 
 		public Transform GetChild (int index) {
+			// An open object's scene file holds the children the code indexes: missing ones come as blanks.
+			while (index >= children.Count && index < 64 && Open.BlankChild(go, "Child" + children.Count) != null) { }
 			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
 			return children[index];
 		}
