@@ -89,6 +89,8 @@ static class Program {
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityLvBonusButtonGOs", 2);
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
+		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
+		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

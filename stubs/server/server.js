@@ -105,7 +105,7 @@ function playerJson(u) {
 		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
-		emotion: { emotion: 0, emotion_comment: '' },
+		emotion: p.emotion || { emotion: 0, emotion_comment: '' },
 		configs: u.configs || (u.configs = {
 			se_volume: 5, bgm_volume: 5, main_volume: 5, battle_effect_type: 0, chat_filter_world: true, chat_filter_field: true,
 			chat_filter_legion: true, chat_filter_recruit: true, chat_filter_group0: true, chat_filter_group1: true, chat_filter_group2: true,
@@ -307,7 +307,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
 			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: [], trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);

@@ -18,6 +18,8 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
+//        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -72,6 +74,7 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
