@@ -1,6 +1,6 @@
 // Stand-in routes for the heroine's profile: the player's name and comment, and the heroine's class. The classes are
 // data.heroine_jobs (one per job kind, in kind order); changing to one needs its token (an important item, the job's
-// open_item_code) and keeps a level per class.
+// open_item_code) and keeps a level per class. A class lists its abilities: the merit abilities of its job.
 'use strict';
 module.exports = s => {
 	const heroineOf = u => u.units.find(x => x.player_unit);
@@ -30,7 +30,8 @@ module.exports = s => {
 				name: job.name, description: job.description || '', open_item_code: h.open_item_code, is_open: hasToken(c.user, h),
 				is_current_job: heroineOf(c.user).job_code === job.code, lv: levelOf(c.user, job.code).job_level
 			},
-			passive_master: [], active_master: []
+			passive_master: [],
+			active_master: s.data.merit.abilities.filter(a => a.job_code === job.code).map(a => ({ code: a.kind, kind: a.kind, kind_name: a.kind_name, name: a.name, description: a.description, mp: a.mp, magic_flg: !!a.magic_flg, icon_name: a.icon_name }))
 		};
 	}));
 	s.route('POST', '/api/units/job_change\\.json', { auth: true, player: true }, c => {
