@@ -14,32 +14,24 @@ namespace Jalriren.Tests
 			string output = Growth.Run(ToHeroine + "type comment よろしく\nscreen\ntap ConfirmButton\ncall HeroineMenuScene.LoadPlayerNameScene\n"
 				+ "type playerName アキ\ntap decideButton\nscreen\ntap ConfirmButton\nscreen\ntap MainMenuButton\nscreen\n");
 
-			Assert.True(Player.Has(Player.Screen(output, 0), "text MainText \"コメントを修正しました。\""), output);
-			Assert.True(Player.Has(Player.Screen(output, 1), "text MainText \"名前を アキ\\nに変更しました。\""), output);
-			string menu = Player.Screen(output, 2);
-			Assert.True(Player.Has(menu, "text playerName \"アキ\""), menu);
-			Assert.True(Player.Has(menu, "input comment \"よろしく\""), menu);
-			Assert.True(Player.Has(Player.Screen(output, 3), "text _unitNameText \"アキ\""), output);
+			Growth.Shows(Player.Screen(output, 0), "text MainText \"コメントを修正しました。\"");
+			Growth.Shows(Player.Screen(output, 1), "text MainText \"名前を アキ\\nに変更しました。\"");
+			Growth.Shows(Player.Screen(output, 2), "text playerName \"アキ\"", "input comment \"よろしく\"");
+			Growth.Shows(Player.Screen(output, 3), "text _unitNameText \"アキ\"");
 		}
 
 		[Fact]
 		public void ClassChangeKeepsALevelPerClass() {
-			string output = Growth.Run(ToHeroine + "tap classChangeButton\nscreen\ncall JobInfo#2.OnClickChangeButton\ntap yesButton\ntap confirmButton\nscreen\n"
-				+ "tap UnitMenuButton\ntap UnitFaceIcon(Clone) #1\ncall UnitDetailSceneController.OnClickJobChangeButton\n"
+			string output = Growth.Run(ToHeroine + "tap classChangeButton\nscreen\ncall JobInfo#2.OnClickChangeButton\ntap yesButton\n"
+				+ "tap confirmButton\nscreen\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #1\ncall UnitDetailSceneController.OnClickJobChangeButton\n"
 				+ "call JobInfo#1.OnClickChangeButton\ntap yesButton\ntap confirmButton\nscreen\n");
 
 			string jobs = Player.Screen(output, 0);
-			Assert.True(Player.Has(jobs, "text jobName \"槍術師\""), jobs);
-			Assert.True(Player.Has(jobs, "text itemNum \"<color=#f00000>0</color>/1\""), jobs);
+			Growth.Shows(jobs, "text jobName \"槍術師\"", "text itemNum \"<color=#f00000>0</color>/1\"");
 			// Of the five other classes, the two whose tokens she holds can be taken.
 			Assert.Equal(2, Growth.Count(jobs, "button changeButton"));
-			string menu = Player.Screen(output, 1);
-			Assert.True(Player.Has(menu, "text className \"槍術師\""), menu);
-			Assert.True(Player.Has(menu, "text level \"Lv.1\""), menu);
-			string detail = Player.Screen(output, 2);
-			Assert.True(Player.Has(detail, "scene UnitDetail"), detail);
-			Assert.True(Player.Has(detail, "text JobNameText \"武士\""), detail);
-			Assert.True(Player.Has(detail, "text LevelValue \"Lv.8\""), detail);
+			Growth.Shows(Player.Screen(output, 1), "text className \"槍術師\"", "text level \"Lv.1\"");
+			Growth.Shows(Player.Screen(output, 2), "scene UnitDetail", "text JobNameText \"武士\"", "text LevelValue \"Lv.8\"");
 		}
 	}
 }

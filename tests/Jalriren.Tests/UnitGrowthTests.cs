@@ -27,6 +27,11 @@ namespace Jalriren.Tests
 			}
 		}
 
+		// The screen shows each of the lines.
+		public static void Shows(string screen, params string[] lines) {
+			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " not in\n" + screen);
+		}
+
 		public static int Count(string screen, string line) {
 			return screen.Split('\n').Count(l => l == line);
 		}
@@ -45,13 +50,10 @@ namespace Jalriren.Tests
 				+ "call ComposeResultSceneController.OnClickCloseButton\ntap ReturnButton\nscreen\n");
 
 			string estimate = Player.Screen(output, 0), result = Player.Screen(output, 1), list = Player.Screen(output, 2);
-			Assert.True(Player.Has(estimate, "scene BeforeCompose"), estimate);
-			Assert.True(Player.Has(estimate, "text AfterLevelValue \"Lv.4\""), estimate);
-			Assert.True(Player.Has(estimate, "text MeritExpValue \"150\""), estimate);
+			Growth.Shows(estimate, "scene BeforeCompose", "text AfterLevelValue \"Lv.4\"", "text MeritExpValue \"150\"");
 			// 300 + (40 + 50 a level) + (150 + 100): Lv.4.
-			Assert.True(Player.Has(result, "scene ComposeResult"), result);
-			Assert.True(Player.Has(result, "text ExpValue \"640/700\""), result);
-			Assert.True(Player.Has(list, "text CurrentUnitNumber \"5\""), list);
+			Growth.Shows(result, "scene ComposeResult", "text ExpValue \"640/700\"");
+			Growth.Shows(list, "text CurrentUnitNumber \"5\"");
 			Assert.False(Player.Has(list, "text LevelText \"Lv.2\""), list);
 		}
 
@@ -61,17 +63,16 @@ namespace Jalriren.Tests
 				+ "call ConfirmSuperComposeWindow.OnClickYesButton\nscreen\ncall ComposeResultSceneController.OnClickCloseButton\n"
 				+ "call UnitDetailSceneController.OnClickNameChangeButton\nscreen\n");
 
-			Assert.True(Player.Has(Player.Screen(output, 1), "text _havePowerNumText \"50\""), output);
-			Assert.True(Player.Has(Player.Screen(output, 2), "text ExpValue \"810/1000\""), output);
-			Assert.True(Player.Has(Player.Screen(output, 3), "text _havePowerNumText \"45\""), output);
+			Growth.Shows(Player.Screen(output, 1), "text _havePowerNumText \"50\"");
+			Growth.Shows(Player.Screen(output, 2), "text ExpValue \"810/1000\"");
+			Growth.Shows(Player.Screen(output, 3), "text _havePowerNumText \"45\"");
 		}
 
 		[Fact]
 		public void LockedUnitIsNotTakenAsMaterial() {
 			string screen = Player.Screen(Growth.Run(ToMaterials + "tap UnitFaceIcon(Clone) #6\nscreen\n"), 0);
 
-			Assert.True(Player.Has(screen, "text Text \"ロック中\""), screen);
-			Assert.True(Player.Has(screen, "text _selectUnitNum \"0/10\""), screen);
+			Growth.Shows(screen, "text Text \"ロック中\"", "text _selectUnitNum \"0/10\"");
 			Assert.False(Player.Has(screen, "button _decideButton"), screen);
 		}
 	}
@@ -88,15 +89,10 @@ namespace Jalriren.Tests
 				+ "call UnitDetailSceneController.OnClickEvolveButton\nscreen\n");
 
 			string before = Player.Screen(output, 0);
-			Assert.True(Player.Has(before, "text JobNameText \"剣の式姫・真\""), before);
-			Assert.True(Player.Has(before, "text KindName \"刀\""), before);
-			Assert.True(Player.Has(before, "text NumValue \"3\""), before);
+			Growth.Shows(before, "text JobNameText \"剣の式姫・真\"", "text KindName \"刀\"", "text NumValue \"3\"");
 			Assert.Equal(2, Growth.Count(before, "button ButtonMain"));
-			Assert.True(Player.Has(Player.Screen(output, 1), "scene EvolveResult"), output);
-			string detail = Player.Screen(output, 2);
-			Assert.True(Player.Has(detail, "scene UnitDetail"), detail);
-			Assert.True(Player.Has(detail, "text JobNameText \"剣の式姫・真\""), detail);
-			Assert.True(Player.Has(detail, "text LevelValue \"Lv.1\""), detail);
+			Growth.Shows(Player.Screen(output, 1), "scene EvolveResult");
+			Growth.Shows(Player.Screen(output, 2), "scene UnitDetail", "text JobNameText \"剣の式姫・真\"", "text LevelValue \"Lv.1\"");
 			// 1 of the 4 souls is left: the other 剣の式姫 (now before the evolved one) cannot evolve.
 			Assert.Equal(1, Growth.Count(Player.Screen(output, 3), "button ButtonMain"));
 		}
@@ -106,11 +102,10 @@ namespace Jalriren.Tests
 			string output = Growth.Run(Growth.ToUnitList + "tap UnitFaceIcon(Clone) #5\n" + Evolve + "screen\ntap ConfirmButton\ntap ReturnButton\nscreen\n");
 
 			string before = Player.Screen(output, 0);
-			Assert.True(Player.Has(before, "text KindName \"癒\""), before);
+			Growth.Shows(before, "text KindName \"癒\"");
 			Assert.Equal(1, Growth.Count(before, "button ButtonMain"));
-			Assert.True(Player.Has(Player.Screen(output, 1), "text MainText \"魂が足りません。\""), output);
-			string detail = Player.Screen(output, 2);
-			Assert.True(Player.Has(detail, "text JobNameText \"癒しの式姫\""), detail);
+			Growth.Shows(Player.Screen(output, 1), "text MainText \"魂が足りません。\"");
+			Growth.Shows(Player.Screen(output, 2), "text JobNameText \"癒しの式姫\"");
 		}
 	}
 
@@ -123,15 +118,10 @@ namespace Jalriren.Tests
 			string output = Growth.Run(Growth.ToUnitList + "tap UnitFaceIcon(Clone) #3\ncall UnitDetailSceneController.OnClickMeritButton\nscreen\n"
 				+ GainHp + "screen\ntap ConfirmButton\ntap ReturnButton\nscreen\n");
 
-			string before = Player.Screen(output, 0), after = Player.Screen(output, 1);
-			Assert.True(Player.Has(before, "text LevelValue \"0/50\""), before);
-			Assert.True(Player.Has(after, "text MainText \"心技体ポイントを割り振りました\""), after);
-			Assert.True(Player.Has(after, "text LevelValue \"1/50\""), after);
-			Assert.True(Player.Has(after, "text RequirePointValue \"40\""), after);
-			Assert.True(Player.Has(after, "text MeritExpValue \"100\""), after);
-			string detail = Player.Screen(output, 2);
-			Assert.True(Player.Has(detail, "scene UnitDetail"), detail);
-			Assert.True(Player.Has(detail, "text MeritExpValue \"100\""), detail);
+			Growth.Shows(Player.Screen(output, 0), "text LevelValue \"0/50\"", "text MeritExpValue \"120\"");
+			Growth.Shows(Player.Screen(output, 1), "text MainText \"心技体ポイントを割り振りました\"", "text LevelValue \"1/50\"",
+				"text RequirePointValue \"40\"", "text MeritExpValue \"100\"");
+			Growth.Shows(Player.Screen(output, 2), "scene UnitDetail", "text MeritExpValue \"100\"");
 		}
 
 		[Fact]
@@ -142,13 +132,9 @@ namespace Jalriren.Tests
 				+ "call MeritAbilitiesChangeSceneController.OnClickGainButton\ncall GainMeritAbilityWindow.OnClickGainButton\nscreen\ntap ConfirmButton\n"
 				+ Select + "call MeritAbilitiesChangeSceneController.OnClickLoseButton\ncall LoseMeritAbilityWindow.OnClickLoseButton\nscreen\n");
 
-			string gained = Player.Screen(output, 0), lost = Player.Screen(output, 1);
-			Assert.True(Player.Has(gained, "text AbilityNameText \"燕返し Lv.2\""), gained);
-			Assert.True(Player.Has(gained, "text MeritCurrentValue \"1\""), gained);
-			Assert.True(Player.Has(gained, "text MeritExpValue \"150\""), gained);
-			Assert.True(Player.Has(lost, "text MainText \"心技体ポイントで\\n「燕返し」のレベルを下げました\""), lost);
-			Assert.True(Player.Has(lost, "text AbilityNameText \"燕返し Lv.1\""), lost);
-			Assert.True(Player.Has(lost, "text MeritCurrentValue \"0\""), lost);
+			Growth.Shows(Player.Screen(output, 0), "text AbilityNameText \"燕返し Lv.2\"", "text MeritCurrentValue \"1\"", "text MeritExpValue \"150\"");
+			Growth.Shows(Player.Screen(output, 1), "text MainText \"心技体ポイントで\\n「燕返し」のレベルを下げました\"",
+				"text AbilityNameText \"燕返し Lv.1\"", "text MeritCurrentValue \"0\"");
 		}
 
 		[Fact]
@@ -156,8 +142,7 @@ namespace Jalriren.Tests
 			string screen = Player.Screen(Growth.Run(Growth.ToUnitList + "tap UnitFaceIcon(Clone) #5\ncall UnitDetailSceneController.OnClickMeritButton\n"
 				+ "tap hp\nscreen\n"), 0);
 
-			Assert.True(Player.Has(screen, "text MeritExpValue \"5\""), screen);
-			Assert.True(Player.Has(screen, "text RequirePointValue \"20\""), screen);
+			Growth.Shows(screen, "text MeritExpValue \"5\"", "text RequirePointValue \"20\"");
 			Assert.False(Player.Has(screen, "button GainMeritButton"), screen);
 		}
 	}
