@@ -8,7 +8,7 @@ module.exports = s => {
 	// The level an amount of exp reaches in the job's exp table (exp counts from 0; next_exp is the exp of the next level).
 	function levelOf(job, exp) {
 		let level = 1;
-		for (const r of s.masters.job_level_masters) if (r.exp_group === job.exp_group && exp >= r.next_exp && r.level + 1 > level) level = r.level + 1;
+		for (const r of s.masters.job_level_masters) if (r.exp_group === job.exp_group && exp >= r.next_exp) level = Math.max(level, r.level + 1);
 		return Math.min(level, s.masters.game_info.level_cap);
 	}
 
