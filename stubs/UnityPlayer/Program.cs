@@ -86,6 +86,13 @@ public static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityGOs", 12);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_passiveAbilityGOs", 5);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityLvBonusButtonGOs", 2);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
+		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
+		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
