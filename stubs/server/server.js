@@ -24,6 +24,7 @@ const masters = data.masters;
 
 const tokens = {};	// access_token -> uuid
 const STATS = ['hp', 'mp', 'strength', 'intellect', 'agility', 'dexterity', 'mind'];
+const MERIT_ATTRS = STATS.concat([1, 2, 3, 10, 11, 12, 20, 21].flatMap(n => ['offense_attr' + n, 'defense_attr' + n]));
 
 class ApiError extends Error {
 	constructor(status, message) { super(message); this.status = status; }
@@ -98,7 +99,7 @@ function unitJson(u, unit, plain) {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
 		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
 		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
-		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
+		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
 		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
@@ -113,6 +114,8 @@ function unitJson(u, unit, plain) {
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
 	}
+	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
+	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
 	if (plain) return json;
 	const types = (data.equipable_types || {})[job.kind] || {};
 	json.equipable_weapon_types = types.weapon || null; json.equipable_shield_types = types.shield || null; json.equipable_armor_types = types.armor || null;
@@ -147,7 +150,7 @@ function playerJson(u) {
 		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
-		emotion: { emotion: 0, emotion_comment: '' },
+		emotion: p.emotion || { emotion: 0, emotion_comment: '' },
 		configs: u.configs || (u.configs = {
 			se_volume: 5, bgm_volume: 5, main_volume: 5, battle_effect_type: 0, chat_filter_world: true, chat_filter_field: true,
 			chat_filter_legion: true, chat_filter_recruit: true, chat_filter_group0: true, chat_filter_group1: true, chat_filter_group2: true,
@@ -181,19 +184,42 @@ function loginBonusJson(u, received) {
 	};
 }
 
+function grantReward(u, r) {
+	if (r.reward_type === 11) u.player.money += r.reward_count;
+	else if (r.reward_type === 10) u.player.point += r.reward_count;
+	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+}
+
+// The beginner and special calendars, when the data holds them: one reward a day through their list, then no more.
+function extraBonusJson(u, name, dayKey) {
+	const conf = data.login_bonus[name], today = jstDate();
+	const lb = u.login_bonus[name] || (u.login_bonus[name] = { day_count: 0, last_received: null });
+	const received = lb.last_received !== today && lb.day_count < conf.rewards.length;
+	if (received) {
+		lb.day_count++;
+		lb.last_received = today;
+		grantReward(u, conf.rewards[lb.day_count - 1]);
+	}
+	return {
+		day_count: lb.day_count, days_of_month: conf.rewards.length, bonus_description: conf.bonus_description, job_code: conf.job_code,
+		message: conf.message, is_receive: received, bonus_list: conf.rewards.map((r, i) =>
+			Object.assign({ [dayKey]: i + 1 }, r, r.reward_type === 7 ? { reward_master: itemOf(r.reward_item_code) } : {}))
+	};
+}
+
 // The first call of a (Japan) day grants that day's reward; the streak restarts each month.
 function receiveLoginBonus(u) {
 	const lb = u.login_bonus || (u.login_bonus = { day_count: 0, last_received: null });
 	const today = jstDate();
-	if (lb.last_received === today) return { normal_bonus: loginBonusJson(u, false) };
+	const reply = {};
+	if (data.login_bonus.special) reply.special_bonus = extraBonusJson(u, 'special', 'special_day_count');
+	if (data.login_bonus.beginner) reply.beginner_bonus = extraBonusJson(u, 'beginner', 'beginner_day_count');
+	if (lb.last_received === today) return Object.assign(reply, { normal_bonus: loginBonusJson(u, false) });
 	lb.day_count = lb.last_received && lb.last_received.slice(0, 7) === today.slice(0, 7) ? lb.day_count + 1 : 1;
 	lb.last_received = today;
 	const rewards = data.login_bonus.normal.rewards;
-	const r = rewards[(lb.day_count - 1) % rewards.length];
-	if (r.reward_type === 11) u.player.money += r.reward_count;
-	else if (r.reward_type === 10) u.player.point += r.reward_count;
-	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
-	return { normal_bonus: loginBonusJson(u, true) };
+	grantReward(u, rewards[(lb.day_count - 1) % rewards.length]);
+	return Object.assign(reply, { normal_bonus: loginBonusJson(u, true) });
 }
 
 function createPlayer(u, body) {
@@ -355,7 +381,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			weapons: equipsOfType(u, 1), shields: equipsOfType(u, 2), armors: equipsOfType(u, 3), arms: equipsOfType(u, 4), lower_parts: equipsOfType(u, 5),
 			accessories: equipsOfType(u, 6), items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: [], trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);
@@ -389,7 +415,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 Object.assign(module.exports, { EQUIP_KEYS, equipOf, enchantOf, equipJson, activeJson });
