@@ -31,24 +31,25 @@ module.exports = s => {
 		return {};
 	});
 
-	// Skill books (item_type 190): material_item_id is the id of the book's stack in the bag.
+	// Skill books (item_type 190) are important items: material_item_id is the id of the book's stack there.
+	const books = c => c.user.important_items || (c.user.important_items = []);
 	const bookOf = (c, id) => {
-		const stack = c.user.bag[+id - 1];
+		const stack = books(c)[+id - 1];
 		if (!stack || stack.num <= 0 || s.itemOf(stack.code).item_type !== 190) throw new s.ApiError(1, 'スキル習得書が見つかりません。');
 		return stack;
 	};
-	// A book teaches its ability, or adds its exp when learned already; a job that cannot wield the ability's
-	// weapon cannot learn it.
+	// A book teaches its ability, or adds exp when learned already; a job that cannot wield the ability's weapon
+	// cannot learn it.
 	const learnable = (unit, master) => {
 		const types = ((s.data.equipable_types || {})[s.jobOf(unit.job_code).kind] || {}).weapon || '';
 		return !(master.equipment_type >= 1 && master.equipment_type <= 5) || types.split(',').includes(String(master.equipment_type));
 	};
+	// A book gives the exp of its ability master's level.
 	const study = (c, unit, code, times) => {
-		const item = s.itemOf(code);
-		const master = s.data.abilities.find(m => m.code === item.active_ability_code);
+		const master = s.data.abilities.find(m => m.code === s.itemOf(code).active_ability_code);
+		const gain = (s.masters.active_ability_exp_masters.find(r => r.level === master.level) || { base_exp: 0 }).base_exp * times;
 		const list = actives(c, unit);
 		const had = list.find(a => a.code === master.code);
-		const gain = item.exp_value * (had ? times : times - 1);
 		return { master: master, had: !!had, learnable: learnable(unit, master), exp: (had ? had.exp : 0) + gain, apply: () => {
 			if (had) had.exp += gain;
 			else list.push({ id: s.nextId(x => Object.values(x.unit_abilities || {}).flat()), code: master.code, exp: gain, index: 0 });
@@ -70,7 +71,7 @@ module.exports = s => {
 		const unit = unitOf(c, c.body.unit_id);
 		const codes = c.body.use_item_codes || [], counts = c.body.use_item_counts || [];
 		const stacks = codes.map((code, i) => {
-			const stack = c.user.bag.find(x => x.code === code && s.itemOf(code).item_type === 190);
+			const stack = books(c).find(x => x.code === code && s.itemOf(code).item_type === 190);
 			if (!stack || stack.num < counts[i] || counts[i] < 1) throw new s.ApiError(1, 'スキル習得書が足りません。');
 			if (!study(c, unit, code, 1).learnable) throw new s.ApiError(1, 'このユニットは習得できません。');
 			return stack;

@@ -39,6 +39,10 @@ module.exports = s => {
 		sellers[c.body.type](c.user, c.body);
 		return s.playerJson(c.user);
 	}));
+	// The School screen's new marks, on the way to the equipment shop (when no other route file serves them): none.
+	setImmediate(() => s.route('GET', '/api/players/school_new_arrival\\.json', { auth: true, player: true }, () => ({
+		is_quest: false, is_event_quest: false, is_enemy_catalog: false, is_release_level_cap_quest: false
+	})));
 	// The equipment shop (npc 103): count pieces at the shop's money price.
 	s.route('POST', '/api/shops/buy\\.json', { auth: true, player: true }, c => {
 		const u = c.user, b = c.body;
