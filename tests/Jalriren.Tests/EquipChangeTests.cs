@@ -3,11 +3,11 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// Changing a unit's equipment (issue 12, J9): from the home screen's equip button the EquipChange scene lists the
-	// weapons the selected unit's job can wear; a row opens EquipChangeWindow, whose equip button sends equip.json.
+	// Changing a unit's equipment (issue 12, J9): the EquipChange scene lists the weapons the unit's job can wear; a row
+	// opens EquipChangeWindow, whose equip button sends equip.json. UnitDetail then shows the piece and the stats with it.
 	public class EquipChangeTests
 	{
-		const string ToEquipChange = Player.ToHome + "tap _charChips1\ncall MainMenuSceneController.OnClickEquipButton\n";
+		const string ToUnit = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\n";
 
 		static void WithDevice(System.Action<GameServer, string> test) {
 			using (var server = new GameServer()) {
@@ -16,34 +16,34 @@ namespace Jalriren.Tests
 			}
 		}
 
+		static void Shows(string screen, params string[] lines) {
+			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " in\n" + screen);
+		}
+
+		// From UnitDetail, the free 太刀 goes to 剣の式姫: UnitDetail names it and adds its 14 strength, then and at the next start.
 		[Fact]
-		public void UnitWearsAFreeWeaponAndKeepsItAtTheNextStart() {
+		public void UnitWearsAFreeWeaponAndUnitDetailShowsIt() {
 			WithDevice((server, device) => {
-				string output = Player.Run(ToEquipChange + "tap _button #2\nscreen\ncall EquipChangeWindow.OnClickEquipButton\ntap _button #2\nscreen\nquit\n", server.Port, device);
-				string before = Player.Screen(output, 0), after = Player.Screen(output, 1);
-				Assert.True(Player.Has(before, "text _equipUnitNameText \"装備者なし\""), before);
-				Assert.True(Player.Has(before, "text EquipmentNameText \"太刀\""), before);
-				Assert.True(Player.Has(after, "text _cannotEquipTextGO \"既に装備しています。\""), after);
-				Assert.True(Player.Has(after, "text _equipUnitNameText \"剣の式姫\""), after);
+				string output = Player.Run(ToUnit + "call UnitDetailSceneController.OnClickChangeEquipmentButton\ntap _button #2\nscreen\n"
+					+ "call EquipChangeWindow.OnClickEquipButton\ntap ReturnButton\nscreen\nquit\n", server.Port, device);
+				Shows(Player.Screen(output, 0), "text EquipmentNameText \"太刀\"", "text _equipUnitNameText \"装備者なし\"");
+				Shows(Player.Screen(output, 1), "scene UnitDetail", "text Name \"太刀\"", "text Value \"40\"", "text Equip \"14\"");
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
 
-				string again = Player.Screen(Player.Run("call TapStartSceneController.OnClick\ntap _charChips1\ncall MainMenuSceneController.OnClickEquipButton\ntap _button #2\nscreen\nquit\n", server.Port, device), 0);
-				Assert.True(Player.Has(again, "text _equipUnitNameText \"剣の式姫\""), again);
+				string again = Player.Run("call TapStartSceneController.OnClick\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\nscreen\nquit\n", server.Port, device);
+				Shows(Player.Screen(again, 0), "text Name \"太刀\"", "text Equip \"14\"");
 			});
 		}
 
-		// The heroine's sword goes to another unit: she then wears no weapon, and the sword names its new wearer.
+		// From the home screen, the heroine's sword goes to 剣の式姫: she then wears no weapon, and the sword names its new wearer.
 		[Fact]
 		public void WeaponTakenFromAnotherUnitLeavesItsFormerWearer() {
 			WithDevice((server, device) => {
-				string output = Player.Run(ToEquipChange + "tap _button #1\nscreen\ncall EquipChangeWindow.OnClickEquipButton\n"
-					+ "call EquipChangeSceneController.OnClickLeft\ntap _button #1\nscreen\nquit\n", server.Port, device);
-				string before = Player.Screen(output, 0), heroine = Player.Screen(output, 1);
-				Assert.True(Player.Has(before, "text _equipUnitNameText \"ハル\""), before);
-				Assert.True(Player.Has(heroine, "text EquipUnitNameText1 \"ハル\""), heroine);
-				Assert.True(Player.Has(heroine, "text EquipmentNameText \"装備していません\""), heroine);
-				Assert.True(Player.Has(heroine, "text _equipUnitNameText \"剣の式姫\""), heroine);
+				string output = Player.Run(Player.ToHome + "tap _charChips1\ncall MainMenuSceneController.OnClickEquipButton\ntap _button #1\nscreen\n"
+					+ "call EquipChangeWindow.OnClickEquipButton\ncall EquipChangeSceneController.OnClickLeft\ntap _button #1\nscreen\nquit\n", server.Port, device);
+				Shows(Player.Screen(output, 0), "text EquipUnitNameText1 \"剣の式姫\"", "text _equipUnitNameText \"ハル\"");
+				Shows(Player.Screen(output, 1), "text EquipUnitNameText1 \"ハル\"", "text EquipmentNameText \"装備していません\"", "text _equipUnitNameText \"剣の式姫\"");
 				Assert.DoesNotContain("[Exception]", output);
 			});
 		}
