@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 namespace Jalriren.Tests
@@ -11,29 +10,18 @@ namespace Jalriren.Tests
 	{
 		const string ToUnit = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #";
 
-		static void WithDevice(System.Action<GameServer, string> test) {
-			using (var server = new GameServer()) {
-				string device = Player.TransferredDevice(server.Port);
-				try { test(server, device); } finally { Directory.Delete(device, true); }
-			}
-		}
-
-		static void Shows(string screen, params string[] lines) {
-			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " in\n" + screen);
-		}
-
 		[Fact]
 		public void ActiveAndPassiveAbilitiesAndStrategyAreSetAndKept() {
-			WithDevice((server, device) => {
+			EquipChangeTests.WithDevice((server, device) => {
 				const string ToActive = "call UnitDetailSceneController.OnClickChangeAbilitiesButton\n";
 				string output = Player.Run(ToUnit + "2\n" + ToActive + "screen\ncall ActiveAbilityChangeSceneController.OnClickUnSetAllActiveAbilityButton\n"
 					+ "tap YesButton\ntap _button #4\ncall ActiveAbilityChangeSceneController.OnClickToPassiveAbilityButton\ntap _button\nscreen\n"
 					+ "tap ReturnButton\nscreen\n" + ToActive + "screen\ncall ActiveAbilityChangeSceneController.OnClickToPassiveAbilityButton\nscreen\nquit\n", server.Port, device);
-				Shows(Player.Screen(output, 0), "text _skillNameText \"居合斬り\"", "text _setSkillNumValue \"1/3\"");
-				Shows(Player.Screen(output, 1), "text PassiveAbilityNameText \"体力強化\"", "text _setPassiveAbilitiesNumValue \"1/3\"");
-				Shows(Player.Screen(output, 2), "scene UnitDetail", "text Text \"攻撃と回復のバランスを重視\"");
-				Shows(Player.Screen(output, 3), "text _setSkillNumValue \"0/3\"");
-				Shows(Player.Screen(output, 4), "text _setPassiveAbilitiesNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 0), "text _skillNameText \"居合斬り\"", "text _setSkillNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text PassiveAbilityNameText \"体力強化\"", "text _setPassiveAbilitiesNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "scene UnitDetail", "text Text \"攻撃と回復のバランスを重視\"");
+				EquipChangeTests.Shows(Player.Screen(output, 3), "text _setSkillNumValue \"0/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 4), "text _setPassiveAbilitiesNumValue \"1/3\"");
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
 			});
@@ -42,14 +30,14 @@ namespace Jalriren.Tests
 		// Two 技の書 (火炎, held at Lv.1) raise it to Lv.2: the heroine's skill level sum goes from 3 to 4, and the books are spent.
 		[Fact]
 		public void BulkLearningSpendsSkillBooks() {
-			WithDevice((server, device) => {
+			EquipChangeTests.WithDevice((server, device) => {
 				string output = Player.Run(ToUnit + "1\ncall UnitDetailSceneController.OnClickBulkAcquireButton\nscreen\n"
 					+ "tap _skillBookListItemPrefab(Clone) #1\ncall BulkAcquireCountWindow.OnClickCountUp\ncall BulkAcquireCountWindow.OnClickCountUp\n"
 					+ "call BulkAcquireCountWindow.OnClickConfirmButton\ncall BulkAcquireSceneController.OnClickConfirmButton\ncall BulkAcquireConfirmWindow.OnClickExecuteButton\n"
 					+ "screen\ntap ConfirmButton\nscreen\ncall UnitDetailSceneController.OnClickBulkAcquireButton\nscreen\nquit\n", server.Port, device);
-				Shows(Player.Screen(output, 0), "text BeforeSkillLevel \"SLv:3\"", "text _countText \"消費数 0 / 所持数 2\"", "text _isAcquireText \"未習得\"");
-				Shows(Player.Screen(output, 1), "text MainText \"一括習得が完了しました。\"");
-				Shows(Player.Screen(output, 2), "scene UnitDetail", "text SkillLevelValue \"SLv:4\"");
+				EquipChangeTests.Shows(Player.Screen(output, 0), "text BeforeSkillLevel \"SLv:3\"", "text _countText \"消費数 0 / 所持数 2\"", "text _isAcquireText \"未習得\"");
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text MainText \"一括習得が完了しました。\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "scene UnitDetail", "text SkillLevelValue \"SLv:4\"");
 				Assert.DoesNotContain("_countText \"消費数 0 / 所持数 2\"", Player.Screen(output, 3));
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);

@@ -9,14 +9,15 @@ namespace Jalriren.Tests
 	{
 		const string ToUnit = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\n";
 
-		static void WithDevice(System.Action<GameServer, string> test) {
+		// A fresh server and a device holding its seeded player (also for the other equipment and ability tests).
+		internal static void WithDevice(System.Action<GameServer, string> test) {
 			using (var server = new GameServer()) {
 				string device = Player.TransferredDevice(server.Port);
 				try { test(server, device); } finally { Directory.Delete(device, true); }
 			}
 		}
 
-		static void Shows(string screen, params string[] lines) {
+		internal static void Shows(string screen, params string[] lines) {
 			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " in\n" + screen);
 		}
 
