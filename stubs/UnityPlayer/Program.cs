@@ -16,6 +16,8 @@
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      drag NAME [#N] X Y    long-press the active object NAME (its press handler, e.g. a LongTap), move the held pointer
+//                            to the screen point X Y (0 0 bottom left, 640 1136 top right) and let go
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
@@ -62,6 +64,7 @@ public static class Program {
 			case "tap": Tap(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "drag": Drag(rest); Settle(); break;
 			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
 			case "screen": Screen(); break;
@@ -139,6 +142,23 @@ public static class Program {
 		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n) || n < 1) return 0;
 		name = name.Substring(0, hash).Trim();
 		return n - 1;
+	}
+
+	static void Drag (string args) {
+		string[] words = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		float x, y;
+		if (words.Length < 3 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			|| !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) { Console.WriteLine("drag: NAME [#N] X Y"); return; }
+		string name = string.Join(" ", words.Take(words.Length - 2));
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("drag: no active press handler named " + name); return; }
+		Engine.SetPointer(Vector2.zero, true);
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		Wait("1");
+		Engine.SetPointer(new Vector2(x, y), true);
+		Wait("0.2");
+		Engine.SetPointer(new Vector2(x, y), false);
 	}
 
 	static void Tap (string name) {

@@ -68,15 +68,19 @@ namespace UnityEngine {
 		public TouchPhase phase { get; set; }
 	}
 
-	// There is no pointer or keyboard: the host drives UI through its components' events instead.
+	// There is no keyboard, and the host drives UI through its components' events; the pointer is held, moved and let go
+	// only by the host's drag (Engine.SetPointer), and GetMouseButtonUp tells the frame after it is let go.
 	public static class Input {
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		internal static Vector3 pointer;
+		internal static bool held;
+		internal static int releaseFrame = -1;
+		public static Vector3 mousePosition { get { return pointer; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool GetKeyDown (KeyCode key) { return false; }
-		public static bool GetMouseButton (int button) { return false; }
+		public static bool GetMouseButton (int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown (int button) { return false; }
-		public static bool GetMouseButtonUp (int button) { return false; }
+		public static bool GetMouseButtonUp (int button) { return button == 0 && Time.frameCount == releaseFrame; }
 	}
 
 	public static class SystemInfo {

@@ -16,6 +16,7 @@
 //   Engine.AddSceneObject(string name, params Type[] components)   a root object of the loaded scene that the code
 //        finds by name (e.g. "App"): it is open (see Open.cs) like the objects made for scenes; returns it.
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
+//   Engine.SetPointer(Vector2 position, bool held)   the pointer (Input.mousePosition) at a screen point, held or let go.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array or list
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
 //   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
@@ -74,6 +75,12 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+
+		public static void SetPointer (Vector2 position, bool held) {
+			if (Input.held && !held) Input.releaseFrame = Time.frameCount + 1;
+			Input.pointer = position;
+			Input.held = held;
+		}
 		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
