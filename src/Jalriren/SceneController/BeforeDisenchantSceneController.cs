@@ -155,6 +155,7 @@ namespace Jalriren.SceneController{
 		}
 		
 		public void OnClickDisenchantButton () {
+			Disenchant ();
 		}
 	
 		private void Disenchant () {
