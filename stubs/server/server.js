@@ -63,8 +63,8 @@ function unitJson(u, unit) {
 	const slot = slotOf(current, unit.id);
 	const json = {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
-		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
-		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
+		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
+		face_name: face, face_name_avatar: unit.avatar_code ? '0_' + unit.avatar_code : face, rarity: job.rarity || 1,
 		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
@@ -185,7 +185,7 @@ function assetBundleMasters() {
 	const faces = [];
 	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
-	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/', 'texture2d/face_paper/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
@@ -304,7 +304,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
 			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: [], trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);

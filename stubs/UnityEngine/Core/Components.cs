@@ -29,7 +29,9 @@ namespace UnityEngine {
 	public sealed class MeshRenderer : Renderer { }
 
 	public sealed class MeshFilter : Component {
-		public Mesh mesh { get; set; }
+		Mesh m;
+		// As Unity's: reading mesh with none assigned creates one.
+		public Mesh mesh { get { return m ?? (m = new Mesh()); } set { m = value; } }
 	}
 
 	public class Collider : Component {

@@ -18,6 +18,11 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
+//        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order.
+//   Engine.SetFieldValue(string fieldName, Type type, string field, object value)   what a scene or prefab file
+//        holds on the object a serialized field of that name refers to: a Type component with that value (e.g. a
+//        page count), put on the blank made for the field (and so on its clones).
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -72,6 +77,10 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+
+		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
+
+		public static void SetFieldValue (string fieldName, Type type, string field, object value) { Open.fieldValues[(fieldName, type, field)] = value; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;

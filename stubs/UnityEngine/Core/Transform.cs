@@ -39,6 +39,7 @@ namespace UnityEngine {
 		static float Div (float a, float b) { return b != 0f ? a / b : a; }
 
 		public Transform GetChild (int index) {
+			if (index >= children.Count) Open.AddNamedChildren(go, index);
 			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
 			return children[index];
 		}

@@ -232,11 +232,17 @@ namespace UnityEngine.UI {
 		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		// The room the content has to move inside the view; normalized positions run 0..1 over it
-		// (0 = left/bottom, 1 = right/top, as Unity's).
+		// (0 = left/bottom, 1 = right/top, as Unity's). An open content (a scene file's) scrolled one way only is
+		// at least as long as its active children side by side, as the layout group and size fitter on it make it.
 		Vector2 Room () {
 			if (m_Content == null) return Vector2.zero;
 			Rect c = m_Content.rect, v = ((RectTransform)transform).rect;
-			return new Vector2(Math.Max(0f, c.width - v.width), Math.Max(0f, c.height - v.height));
+			float w = c.width, h = c.height, sum = 0f;
+			if (m_Content.gameObject.isOpen && m_Horizontal != m_Vertical) {
+				foreach (Transform t in m_Content) if (t.gameObject.activeSelf) sum += m_Horizontal ? ((RectTransform)t).rect.width : ((RectTransform)t).rect.height;
+				if (m_Horizontal) w = Math.Max(w, sum); else h = Math.Max(h, sum);
+			}
+			return new Vector2(Math.Max(0f, w - v.width), Math.Max(0f, h - v.height));
 		}
 		public float horizontalNormalizedPosition {
 			get { Vector2 r = Room(); return r.x > 0f ? Mathf.Clamp01(-m_Content.anchoredPosition.x / r.x) : 0f; }
