@@ -8,8 +8,8 @@
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; UnitDetail: a
 //    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
 //    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
-//    tabs), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown) and its
-//    carousel's one scroll direction, by Engine.SetFieldValue;
+//    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
+//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -92,10 +92,13 @@ static class Program {
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
 		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
+		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
 		Engine.SetFieldValue("_uiIndicator1Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 1);
 		Engine.SetFieldValue("_uiIndicator2Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 2);
 		Engine.SetFieldValue("_uiIndicator3Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 3);
 		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
+		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
+		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -274,10 +274,11 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
-route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return {
-		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
+		is_travel: false, mail_count: (data.mails || []).filter(m => m.to === c.user.player.id && !m.opened && !m.deleted).length,
+		friend_offerd_count: (data.friend_offers || []).filter(o => o.to === c.user.player.id).length, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
 	};
 });

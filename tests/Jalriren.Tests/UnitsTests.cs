@@ -22,6 +22,18 @@ namespace Jalriren.Tests
 			return output;
 		}
 
+		// The same on a new device to which another seeded player has been moved.
+		public string RunAs(string code, string password, string commands) {
+			string device = Player.TransferredDevice(Server.Port, code, password);
+			try {
+				string output = Player.Run(Player.ToHome + commands + "quit\n", Server.Port, device);
+				Assert.DoesNotContain("[Exception]", output);
+				return output;
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
 		public void Dispose() {
 			Server.Dispose();
 			Directory.Delete(Device, true);
@@ -71,12 +83,10 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void TooFewPointsRefuseTheRename() {
-			string output = Player.Run(Player.ToHome + "tap UnitMenuButton\ntap UnitFaceIcon(Clone) #3\n"
+			string output = seeded.Run("tap UnitMenuButton\ntap UnitFaceIcon(Clone) #3\n"
 				+ "call UnitDetailSceneController.OnClickNameChangeButton\ncall ConfirmRenameWindow.OnClickYesButton\n"
 				+ "tap YesButton\ntap YesButton\ntap YesButton\ntap YesButton\nscreen\ntap ConfirmButton\n"
-				+ "call UnitDetailSceneController.OnClickNameChangeButton\nscreen\ncall ConfirmRenameWindow.OnClickYesButton\nscreen\nquit\n",
-				seeded.Server.Port, seeded.Device);
-			Assert.DoesNotContain("[Exception]", output);
+				+ "call UnitDetailSceneController.OnClickNameChangeButton\nscreen\ncall ConfirmRenameWindow.OnClickYesButton\nscreen\n");
 			Assert.Contains("に変更されました。\"", Player.Screen(output, 0));
 			string window = Player.Screen(output, 1);
 			Assert.True(Player.Has(window, "text _havePowerNumText \"0\"") && !Player.Has(window, "button _yesButton"), window);
@@ -85,7 +95,7 @@ namespace Jalriren.Tests
 	}
 
 	// J8: FORMATION → the party pages: a slot's unit, the support unit, the current party (kept when leaving by
-	// the overlay) and a unit's avatar (an obtained one worn, a missing one refused, then put off).
+	// the overlay) and a unit's avatar (an obtained one worn, a missing one marked 未入手, then put off).
 	public class PartyTests : SeededDeviceTests
 	{
 		public PartyTests(SeededDevice seeded) : base(seeded) { }

@@ -19,10 +19,11 @@
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
 //   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
-//        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order.
-//   Engine.SetFieldValue(string fieldName, Type type, string field, object value)   what a scene or prefab file
-//        holds on the object a serialized field of that name refers to: a Type component with that value (e.g. a
-//        page count), put on the blank made for the field (and so on its clones).
+//        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order; for the
+//        scene's own object (objectName = sceneName), made with it (objects the code finds with GameObject.Find).
+//   Engine.SetFieldValue(string fieldName, Type type, string field = null, object value = null)   what a scene or
+//        prefab file holds on the object a serialized field of that name (or "OwnerType.field") refers to: a Type
+//        component (with that value, e.g. a page count), put on the blank made for the field (and so on its clones).
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -80,7 +81,7 @@ namespace UnityEngine {
 
 		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
 
-		public static void SetFieldValue (string fieldName, Type type, string field, object value) { Open.fieldValues[(fieldName, type, field)] = value; }
+		public static void SetFieldValue (string fieldName, Type type, string field = null, object value = null) { Open.fieldValues[(fieldName, type, field)] = value; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
@@ -214,6 +215,7 @@ namespace UnityEngine {
 				RectTransform rt = (RectTransform)main.transform;
 				rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
 				if (Object.FindObjectOfType<EventSystems.EventSystem>() == null) AddComponent(Open.NewOpenObject("EventSystem", null), typeof(EventSystems.EventSystem), true);
+				Open.AddNamedChildren(main, int.MaxValue);
 				AddComponent(main, controller, true);
 			} finally { EndBuild(); }
 			BroadcastAll("OnLevelWasLoaded", SceneIndex(sceneName));
