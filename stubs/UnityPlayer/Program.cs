@@ -13,6 +13,7 @@
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
+//      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
@@ -60,6 +61,7 @@ static class Program {
 			string rest = line.Substring(words[0].Length).Trim();
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
+			case "hold": Hold(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
@@ -150,6 +152,13 @@ static class Program {
 		Selectable s = Live<Selectable>(target);
 		if (s != null && !s.IsInteractable()) { Console.WriteLine("tap: " + name + " is not interactable"); return; }
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+	}
+
+	static void Hold (string name) {
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
 	}
 
 	static void Call (string what, string[] args) {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// J30: home → FriendMenu: the friend list (アキ, フユ), a search by display id and an offer, which the other player
+	// J30: home → FriendMenu: the friend list (アキ, フユ; a long tap shows a friend's unit), a search by display id and an offer, which the other player
 	// (ナツ, on her own device) finds among her offers and accepts; then each is on the other's list, and a friend
 	// can be removed.
 	public class FriendsTests : SeededDeviceTests
@@ -12,12 +12,16 @@ namespace Jalriren.Tests
 		[Fact]
 		public void OfferIsAcceptedByTheOther() {
 			const string friends = "call MainMenuSceneController.OnClickFriendMenuButton\ncall FriendMenuSceneController.OnClickFriendListButton\n";
-			string output = seeded.Run(friends + "screen\ntap ReturnButton\ncall FriendMenuSceneController.OnClickFriendSerchButton\n"
-				+ "type DisplayIdField 100002\ncall FriendSearchSceneController.OnClickSerchButton\nscreen\ntap offerButton\nscreen\n");
-			string list = Player.Screen(output, 0), found = Player.Screen(output, 1);
+			string output = seeded.Run(friends + "screen\nhold cellBase(Clone) #1\nscreen\ntap ReturnButton\ntap ReturnButton\n"
+				+ "call FriendMenuSceneController.OnClickFriendSerchButton\ntype DisplayIdField 100002\ncall FriendSearchSceneController.OnClickSerchButton\n"
+				+ "screen\ntap offerButton\nscreen\n");
+			string list = Player.Screen(output, 0), found = Player.Screen(output, 2);
 			Assert.True(Player.Has(list, "text userName \"アキ\"") && Player.Has(list, "text userName \"フユ\""), list);
+			// A long tap on アキ's row shows her support unit (another player's unit).
+			Assert.True(Player.Has(Player.Screen(output, 1), "text CharNameText \"剣の式姫\""), output);
+			Assert.Contains("GET /api/units/22/others_detail.json 200", seeded.Server.Output);
 			Assert.True(Player.Has(found, "text userName \"ナツ\"") && Player.Has(found, "text friendID \"100002\""), found);
-			Assert.True(Player.Has(Player.Screen(output, 2), "text MainText \"フレンド申請を行いました\""), output);
+			Assert.True(Player.Has(Player.Screen(output, 3), "text MainText \"フレンド申請を行いました\""), output);
 
 			output = seeded.RunAs("87654321", "pass5678", "call MainMenuSceneController.OnClickFriendMenuButton\n"
 				+ "call FriendMenuSceneController.OnClickOfferdListButton\nscreen\ntap cellBase(Clone) #2\ntap yesButton\nscreen\n"
