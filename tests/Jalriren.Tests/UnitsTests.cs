@@ -47,7 +47,8 @@ namespace Jalriren.Tests
 		protected SeededDeviceTests(SeededDevice seeded) { this.seeded = seeded; }
 	}
 
-	// J7: UNIT → the unit list → a row → the unit's detail (tabs), a rename for 神力 and the deletion lock.
+	// J7: UNIT → the unit list → a row → the unit's detail (tabs), a rename for 神力 and the deletion lock; the list's
+	// sort window and show-type button.
 	public class UnitsTests : SeededDeviceTests
 	{
 		public UnitsTests(SeededDevice seeded) : base(seeded) { }
@@ -69,9 +70,14 @@ namespace Jalriren.Tests
 
 			// Opened again, the new name shows and the lock the server kept is what the toggle undoes.
 			output = seeded.Run("tap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\nscreen\ntap ReturnButton\ntap UnitFaceIcon(Clone) #3\n"
-				+ "call UnitLockToggle.OnChangeUnitLockToggle\n");
+				+ "call UnitLockToggle.OnChangeUnitLockToggle\ntap ReturnButton\ncall UnitSortButton.OpenUnitSortWindow\n"
+				+ "call UnitSortWindow.OnClickSortType 2\ntap ShowTypeButton\nscreen\n");
 			Assert.True(Player.Has(Player.Screen(output, 0), "text CharNameText \"" + newName + "\""), output);
 			Assert.Contains("POST /api/units/3/deletion_unlock.json 200", seeded.Server.Output);
+			// The list sorted by HP (the rows show it) and showing the units' names.
+			string sorted = Player.Screen(output, 1);
+			Assert.True(Player.Has(sorted, "text Text \"HP:高\"") && Player.Has(sorted, "text Text \"式姫の名前\""), sorted);
+			Assert.Contains("text StatusText \"HP.190\"\ntext CharName \"" + newName + "\"", sorted);
 		}
 	}
 
