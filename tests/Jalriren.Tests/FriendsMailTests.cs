@@ -4,7 +4,7 @@ namespace Jalriren.Tests
 {
 	// J30: home → FriendMenu: the friend list (アキ, フユ; a long tap shows a friend's unit), a search by display id and an offer, which the other player
 	// (ナツ, on her own device) finds among her offers and accepts; then each is on the other's list, and a friend
-	// can be removed.
+	// can be removed; the list sorts by rank.
 	public class FriendsTests : SeededDeviceTests
 	{
 		public FriendsTests(SeededDevice seeded) : base(seeded) { }
@@ -32,11 +32,15 @@ namespace Jalriren.Tests
 			Assert.True(Player.Has(Player.Screen(output, 2), "text userName \"ハル\""), output);
 
 			// ナツ is now on ハル's list (sorted by id: ナツ, アキ, フユ); removing the third leaves two.
-			output = seeded.Run(friends + "screen\ntap cellBase(Clone) #3\ntap deleteButton\ntap YesButton\nscreen\ntap ConfirmButton\nscreen\n");
+			output = seeded.Run(friends + "screen\ntap cellBase(Clone) #3\ntap deleteButton\ntap YesButton\nscreen\ntap ConfirmButton\nscreen\n"
+				+ "tap sortButton\ncall FriendListSortWindow.OnClickSortType 2\nscreen\n");
 			Assert.True(Player.Has(Player.Screen(output, 0), "text userName \"ナツ\"") && Player.Has(Player.Screen(output, 0), "text friendNum \"3\""), output);
 			Assert.True(Player.Has(Player.Screen(output, 1), "text MainText \"フレンドを解除しました\""), output);
 			string after = Player.Screen(output, 2);
 			Assert.True(Player.Has(after, "text friendNum \"2\"") && !Player.Has(after, "text userName \"フユ\""), after);
+			// Sorted by rank, lowest first: アキ (4) before ナツ (7).
+			string byRank = Player.Screen(output, 3);
+			Assert.True(Player.Has(byRank, "text label \"ランク低\"") && byRank.IndexOf("\"アキ\"") < byRank.IndexOf("\"ナツ\""), byRank);
 		}
 	}
 
