@@ -64,8 +64,8 @@ function unitJson(u, unit) {
 	const slot = slotOf(current, unit.id);
 	const json = {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
-		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
-		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
+		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
+		face_name: face, face_name_avatar: unit.avatar_code ? '0_' + unit.avatar_code : face, rarity: job.rarity || 1,
 		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
@@ -211,7 +211,7 @@ function assetBundleMasters() {
 	const faces = [];
 	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
-	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/', 'texture2d/face_paper/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
@@ -302,10 +302,11 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
-route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return {
-		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
+		is_travel: false, mail_count: (data.mails || []).filter(m => m.to === c.user.player.id && !m.opened && !m.deleted).length,
+		friend_offerd_count: (data.friend_offers || []).filter(o => o.to === c.user.player.id).length, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
 	};
 });
