@@ -5,8 +5,11 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
-//    Engine.SetArrayLength;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the summon
+//    animations: one per rarity, 6) are given by Engine.SetArrayLength, the children taken by index (the summon
+//    tabs: gold, skill book, item) by Engine.SetChildren, the sounds of a sound container (a select sound and the
+//    summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
+//    Engine.SetAnimatorStates;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -84,6 +87,13 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur");
+		Engine.SetChildren("Types", "Gold", "Skill", "Item");
+		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
+		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -179,7 +189,10 @@ static class Program {
 	}
 
 	static void Screen () {
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		// The scene in front: the loader's (a scene it brings back from its cache is not loaded again).
+		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
+		string front = loader != null ? loader.currentSceneName : null;
+		Console.WriteLine("scene " + (string.IsNullOrEmpty(front) || front == "Initialize" ? SceneManager.GetActiveScene().name : front));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)

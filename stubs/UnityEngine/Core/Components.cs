@@ -102,11 +102,14 @@ namespace UnityEngine {
 
 	// No controller asset: a played state runs for StateLength seconds of normalized time 0..1 (and on), and the
 	// state machine behaviours get OnStateEnter/OnStateUpdate/OnStateExit. On an open object (absent prefab)
-	// GetBehaviour<T> gives the behaviour the controller would have held.
+	// GetBehaviour<T> gives the behaviour the controller would have held; the states the host gives for the prefab
+	// (Engine.SetAnimatorStates) follow one another as its transitions would.
 	public sealed class Animator : Behaviour, ITick {
 		internal const float StateLength = 1f;
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+		internal static readonly Dictionary<string, (string start, string[] states)> controllers = new Dictionary<string, (string, string[])>();
+		(string start, string[] states)? controller;
 		string state = "";
 		float stateTime;
 		bool entered;
@@ -142,7 +145,22 @@ namespace UnityEngine {
 
 		static void Call (Action a) { try { a(); } catch (Exception e) { Engine.LogException(e); } }
 
+		void Transit () {
+			if (controller == null) {
+				(string, string[]) c;
+				if (!controllers.TryGetValue(gameObject.name.Replace("(Clone)", "").TrimEnd("0123456789".ToCharArray()), out c)) c = ("", new string[0]);
+				controller = c;
+				if (state == "" && c.Item2.Length > 0) Play(c.Item2[0]);
+			}
+			string[] states = controller.Value.states;
+			int i = Array.IndexOf(states, state);
+			object started;
+			if (i < 0 || i == states.Length - 1) return;
+			if (i == 0 ? parameters.TryGetValue(controller.Value.start, out started) && started is true : stateTime >= StateLength) Play(states[i + 1]);
+		}
+
 		void Advance (float dt) {
+			Transit();
 			if (!entered) {
 				entered = true;
 				foreach (StateMachineBehaviour b in behaviours.ToArray()) Call(() => b.OnStateEnter(this, Info(), 0));

@@ -18,6 +18,13 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.SetArrayAssets(Type, string field, params string[] names)   the assets a serialized array field of Type
+//        names (e.g. the sound prefabs of a sound container): blank assets of those names (their clips named so too).
+//   Engine.SetChildren(string name, params string[] children)   the children a scene file gives an object named
+//        name that the code takes by index (GetChild): an open one gets them as blanks, in this order.
+//   Engine.SetAnimatorStates(string prefab, string startBool, params string[] states)   what the animator controller
+//        of a prefab (named after its field; an array's elements too) holds: an Animator on it or its clones plays
+//        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -72,6 +79,12 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+
+		public static void SetArrayAssets (Type type, string field, params string[] names) { Open.arrayAssets[(type, field)] = names; }
+
+		public static void SetChildren (string name, params string[] children) { Open.childNames[name] = children; }
+
+		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;

@@ -39,6 +39,8 @@ namespace UnityEngine {
 		static float Div (float a, float b) { return b != 0f ? a / b : a; }
 
 		public Transform GetChild (int index) {
+			string[] names;
+			if (index >= children.Count && go.isOpen && Open.childNames.TryGetValue(go.name, out names)) foreach (string n in names) Find(n);
 			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
 			return children[index];
 		}
