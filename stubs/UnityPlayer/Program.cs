@@ -95,7 +95,7 @@ static class Program {
 		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
 		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
-		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(Shared.WebViewManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
 		Engine.LoadScene("Initialize");
 	}

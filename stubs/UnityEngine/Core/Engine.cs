@@ -302,11 +302,15 @@ namespace UnityEngine {
 
 		internal static void QueueAwake (MonoBehaviour mb) { if (!mb.go.isAsset) pendingAwake.Add(mb); }
 
-		static void Activate (MonoBehaviour mb) {
+		internal static void Awaken (MonoBehaviour mb) {
 			if (!mb.awoken) {
 				mb.awoken = true;
 				CallMessage(mb, "Awake");
 			}
+		}
+
+		static void Activate (MonoBehaviour mb) {
+			Awaken(mb);
 			if (mb.enabledFlag && !mb.onEnabledCalled && !mb.destroyed && mb.go.activeInHierarchy) {
 				mb.onEnabledCalled = true;
 				CallMessage(mb, "OnEnable");
