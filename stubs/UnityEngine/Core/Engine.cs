@@ -91,6 +91,7 @@ namespace UnityEngine {
 			BeginBuild();
 			try {
 				go = Open.NewOpenObject(name, null);
+				go.madeActive = true;
 				foreach (Type t in components) AddComponent(go, t, true);
 			} finally { EndBuild(); }
 			return go;
@@ -215,6 +216,7 @@ namespace UnityEngine {
 				RectTransform crt = (RectTransform)canvas.transform;
 				crt.sizeDelta = new Vector2(Screen.width, Screen.height);
 				GameObject main = Open.NewOpenObject(sceneName, canvas);
+				main.madeActive = true;
 				RectTransform rt = (RectTransform)main.transform;
 				rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
 				if (Object.FindObjectOfType<EventSystems.EventSystem>() == null) AddComponent(Open.NewOpenObject("EventSystem", null), typeof(EventSystems.EventSystem), true);

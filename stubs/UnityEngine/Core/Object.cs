@@ -76,7 +76,7 @@ namespace UnityEngine {
 		internal bool dontDestroyOnLoad;
 		internal bool isAsset;      // a prefab or asset-bundle object: not in any scene, never gets messages
 		internal bool isOpen;       // made by the stand-in for an absent scene or prefab (see Open.cs)
-		internal bool madeActive;   // instantiated active in the hierarchy: a prefab's components woke then
+		internal bool madeActive;   // loaded with its scene or instantiated active: the components its file holds woke then
 		internal int openDepth;
 		internal byte[] fileData;   // an asset-bundle prefab: its bundle's body (see Open.cs)
 
