@@ -281,10 +281,14 @@ route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: tru
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
 	};
 });
-route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => ({
-	is_receive: false, friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0,
-	point: c.user.player.friend_gacha_point, gacha_count: Math.floor(c.user.player.friend_gacha_point / 200)
-}));
+// Friend points that borrowing the player's support unit earned (friend_gacha_received) are granted once, at the home screen.
+route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => {
+	const r = Object.assign({ friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0 }, c.user.friend_gacha_received);
+	const p = c.user.player;
+	delete c.user.friend_gacha_received;
+	p.friend_gacha_point += r.add_point_from_friend + r.add_point_from_others;
+	return Object.assign(r, { is_receive: r.add_point_from_friend + r.add_point_from_others > 0, point: p.friend_gacha_point, gacha_count: Math.floor(p.friend_gacha_point / 200) });
+});
 route('POST', '/api/players/receive_login_bonus\\.json', { auth: true, player: true }, c => receiveLoginBonus(c.user));
 
 const allUnits = c => c.user.units.map(x => unitJson(c.user, x));
