@@ -2,7 +2,8 @@
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
 //  - the scene table is every non-abstract scene controller class, by its sceneName;
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), WebViewManager (its Start makes the
+//    web view before a page is shown) and EventSystem under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the summon
@@ -19,7 +20,7 @@
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
-//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
+//                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
 //                              button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the

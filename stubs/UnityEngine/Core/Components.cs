@@ -147,10 +147,10 @@ namespace UnityEngine {
 
 		void Transit () {
 			if (controller == null) {
-				(string, string[]) c;
+				(string start, string[] states) c;
 				if (!controllers.TryGetValue(gameObject.name.Replace("(Clone)", "").TrimEnd("0123456789".ToCharArray()), out c)) c = ("", new string[0]);
 				controller = c;
-				if (state == "" && c.Item2.Length > 0) Play(c.Item2[0]);
+				if (state == "" && c.states.Length > 0) Play(c.states[0]);
 			}
 			string[] states = controller.Value.states;
 			int i = Array.IndexOf(states, state);

@@ -24,6 +24,8 @@ module.exports = s => {
 		return num;
 	}
 
+	const result = (u, kind, fields) => Object.assign({ id: u.summon_count = (u.summon_count || 0) + 1, kind: kind, result_type: 1 }, fields);
+
 	// New units of these job codes join the player; the reply carries them (new to the player or not) and their stories.
 	function unitResult(u, kind, codes) {
 		const before = held(u);
@@ -40,10 +42,7 @@ module.exports = s => {
 			if (story) stories.push({ unit_id: unit.id, story: s.storyJson(story, true) });
 			return Object.assign(s.unitJson(u, unit), codesOf, { is_summon_new: !before.has(unit.job_code) });
 		});
-		return {
-			id: u.summon_count = (u.summon_count || 0) + 1, kind: kind, result_type: 1, receive_item_count: units.length,
-			is_summon_new: json.some(x => x.is_summon_new) ? 1 : 0, units: json, stories: stories, item: null
-		};
+		return result(u, kind, { receive_item_count: units.length, is_summon_new: json.some(x => x.is_summon_new) ? 1 : 0, units: json, stories: stories, item: null });
 	}
 
 	function itemResult(u, kind, codes) {
@@ -57,7 +56,7 @@ module.exports = s => {
 				active_ability_code: i.active_ability_code || 0, is_new: isNew
 			};
 		});
-		return { id: u.summon_count = (u.summon_count || 0) + 1, kind: kind, result_type: 1, receive_item_count: item.length, is_summon_new: 0, units: null, stories: null, item: item };
+		return result(u, kind, { receive_item_count: item.length, is_summon_new: 0, units: null, stories: null, item: item });
 	}
 
 	function pay(u, kind, chain) {
