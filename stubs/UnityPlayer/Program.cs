@@ -10,7 +10,7 @@
 //    animations: one per rarity, 6) are given by Engine.SetArrayLength, the children taken by index (the summon
 //    tabs: gold, skill book, item) by Engine.SetChildren, the sounds of a sound container (a select sound and the
 //    summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
-//    Engine.SetAnimatorStates;
+//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent);
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -95,6 +95,10 @@ static class Program {
 		Engine.SetChildren("Types", "Gold", "Skill", "Item");
 		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
 		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
+			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
+		}
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(Shared.WebViewManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -84,7 +84,7 @@ namespace Jalriren.Tests
 		public void SkillBookAndItemSummonsFillTheResultList() {
 			string output = FromHome("call FriendGachaPointWindow.OnClickOkButton\ntap SummonMenuButton\ntap Skill\n"
 				+ "call SummonIntroductionSceneController.OnClickSkillBookSummonButton\ncall ConfirmSkillBookSummonWindow.OnClickSummonButton\n"
-				+ "call ItemSummonSceneController.OnClickSkipButton\nscreen\ncall ItemSummonResultSceneController.OnClickCloseButton\n"
+				+ "call ItemSummonSceneController.OnClick\nwait 3\nscreen\ncall ItemSummonResultSceneController.OnClickCloseButton\n"
 				+ "call SummonIntroductionSceneController.OnClickChainSkillBookSummonButton\ncall ConfirmSkillBookSummonWindow.OnClickSummonButton\n"
 				+ "call ChainItemSummonSceneController.OnClickSkipButton\nscreen\ncall ItemSummonResultSceneController.OnClickCloseButton\n"
 				+ "call SummonIntroductionSceneController.OnClickSkillBookSummonButton\nscreen\ncall ConfirmSkillBookSummonWindow.OnClickCloseButton\n"

@@ -103,13 +103,17 @@ namespace UnityEngine {
 	// No controller asset: a played state runs for StateLength seconds of normalized time 0..1 (and on), and the
 	// state machine behaviours get OnStateEnter/OnStateUpdate/OnStateExit. On an open object (absent prefab)
 	// GetBehaviour<T> gives the behaviour the controller would have held; the states the host gives for the prefab
-	// (Engine.SetAnimatorStates) follow one another as its transitions would.
+	// (Engine.SetAnimatorStates) follow one another as its transitions would, and a clip's event
+	// (Engine.SetAnimatorEvent) calls its function when the state has played once.
 	public sealed class Animator : Behaviour, ITick {
 		internal const float StateLength = 1f;
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		internal static readonly Dictionary<string, (string start, string[] states)> controllers = new Dictionary<string, (string, string[])>();
+		internal static readonly Dictionary<(string, string), (string function, string argument)> events = new Dictionary<(string, string), (string, string)>();
 		(string start, string[] states)? controller;
+		string prefab;
+		bool eventSent;
 		string state = "";
 		float stateTime;
 		bool entered;
@@ -134,7 +138,7 @@ namespace UnityEngine {
 		public void Play (string stateName, int layer, float normalizedTime) {
 			if (entered && state != stateName) foreach (StateMachineBehaviour b in behaviours.ToArray()) Call(() => b.OnStateExit(this, Info(), 0));
 			if (state != stateName || !float.IsNegativeInfinity(normalizedTime)) stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
-			if (state != stateName) entered = false;
+			if (state != stateName) entered = eventSent = false;
 			state = stateName;
 		}
 		public void Stop () { enabled = false; }
@@ -148,9 +152,15 @@ namespace UnityEngine {
 		void Transit () {
 			if (controller == null) {
 				(string start, string[] states) c;
-				if (!controllers.TryGetValue(gameObject.name.Replace("(Clone)", "").TrimEnd("0123456789".ToCharArray()), out c)) c = ("", new string[0]);
+				prefab = gameObject.name.Replace("(Clone)", "").TrimEnd("0123456789".ToCharArray());
+				if (!controllers.TryGetValue(prefab, out c)) c = ("", new string[0]);
 				controller = c;
 				if (state == "" && c.states.Length > 0) Play(c.states[0]);
+			}
+			(string function, string argument) e;
+			if (!eventSent && stateTime >= StateLength && events.TryGetValue((prefab, state), out e)) {
+				eventSent = true;
+				foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>()) Engine.CallMethod(mb, e.function, e.argument, true);
 			}
 			string[] states = controller.Value.states;
 			int i = Array.IndexOf(states, state);

@@ -25,6 +25,8 @@
 //   Engine.SetAnimatorStates(string prefab, string startBool, params string[] states)   what the animator controller
 //        of a prefab (named after its field; an array's elements too) holds: an Animator on it or its clones plays
 //        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
+//   Engine.SetAnimatorEvent(string prefab, string state, string function, string argument)   an animation event of
+//        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -85,6 +87,8 @@ namespace UnityEngine {
 		public static void SetChildren (string name, params string[] children) { Open.childNames[name] = children; }
 
 		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
+
+		public static void SetAnimatorEvent (string prefab, string state, string function, string argument) { Animator.events[(prefab, state)] = (function, argument); }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
