@@ -53,13 +53,14 @@ namespace Jalriren.Tests
 				+ "call SummonIntroductionSceneController.OnClickGoldSummonButton\nscreen\ncall ConfirmSummonWindow.OnClickSummonButton\n"
 				+ "tap SummonAnimation\nwait 4\nscreen\ntap SummonMenuButton\n"
 				+ "call SummonIntroductionSceneController.OnClickChainGoldSummonButton\nscreen\ncall ConfirmSummonWindow.OnClickSummonButton\n"
-				+ "call ChainSummonSceneController.onClickSkipButton\ncall ChainSummonSceneController.onClickSkipButton\nscreen\n"
+				+ "tap ChainAnimation\nwait 6\ntap ResultUnit\nwait 6\ntap ResultUnit\nwait 6\ntap ResultUnit\nwait 6\nscreen\n"
 				+ "call SummonResultSceneController.OnClickCloseButton\nscreen\ncall GachaPresentWindow.OnClickCloseButton\ntap UnitMenuButton\nscreen\n", out _);
 
 			Shows(output, 0, "text _havePowerNum \"60\"", "text _usePowerNum \"5\"");
 			Shows(output, 1, "scene Summon");
 			Counts(output, 1, "text JobNameText \".+の式姫\"", 1);
 			Shows(output, 2, "text _havePowerNum \"55\"", "text _summonChainNum \"召喚10回：\"");
+			// The chain's animation pops the units one by one; a unit new to the player waits for a tap.
 			Shows(output, 3, "scene SummonResult");
 			Counts(output, 3, "text CharName \".+の式姫\"", 10);
 			// The eleventh gold summon passed the present campaign's first count: its reward shows back at the introduction.
