@@ -1,5 +1,5 @@
 // The unit (shikihime) catalog for the server stand-in: every shikihime of the job masters, held (guide status 3:
-// the player has or had one, with its story codes from data.unit_stories) or unknown (1).
+// the player has or had one, with its story codes from data.unit_stories) or unknown (1); the detail (info) of any job.
 'use strict';
 module.exports = s => {
 	const { data, masters, ApiError } = s;
@@ -13,11 +13,10 @@ module.exports = s => {
 		return { unit_info: unit, active_ability_masters: [], passive_ability_masters: [] };
 	}
 
-	const shikihime = () => masters.job_masters.filter(j => j.shikihime).sort((a, b) => a.kind - b.kind || a.code - b.code);
-
-	s.route('GET', '/api/shikihime_catalogs\\.json', { auth: true, player: true }, c => shikihime().map(j => catalogJson(c.user, j)));
+	s.route('GET', '/api/shikihime_catalogs\\.json', { auth: true, player: true }, c => masters.job_masters.filter(j => j.shikihime)
+		.sort((a, b) => a.kind - b.kind || a.code - b.code).map(j => catalogJson(c.user, j)));
 	s.route('GET', '/api/shikihime_catalogs/info\\.json', { auth: true, player: true }, c => {
-		const job = shikihime().find(j => String(j.code) === c.query.job_code);
+		const job = masters.job_masters.find(j => String(j.code) === c.query.job_code);
 		if (!job) throw new ApiError(1, '式姫が見つかりません。');
 		return catalogJson(c.user, job);
 	});
