@@ -9,7 +9,10 @@
 //    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
 //    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
 //    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
-//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue;
+//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
+//    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
+//    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
+//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent);
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -21,8 +24,9 @@
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
-//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
-//                              slider NAME VALUE | button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off |
+//                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
+//                              buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -98,7 +102,6 @@ public static class Program {
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
 		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
 		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
-		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
 		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
 		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
@@ -108,6 +111,17 @@ public static class Program {
 		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
 		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
 		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur");
+		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
+		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
+		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
+			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
+		}
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -218,10 +232,10 @@ public static class Program {
 	}
 
 	static void Screen () {
-		// The scene the game shows: SceneLoader's current one (a scene taken back from its cache is not loaded again,
-		// so the engine's active scene can be an older one).
+		// The scene in front: the loader's (a scene it brings back from its cache is not loaded again).
 		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
-		Console.WriteLine("scene " + (loader != null && !string.IsNullOrEmpty(loader.currentSceneName) ? loader.currentSceneName : SceneManager.GetActiveScene().name));
+		string front = loader != null ? loader.currentSceneName : null;
+		Console.WriteLine("scene " + (string.IsNullOrEmpty(front) || front == "Initialize" ? SceneManager.GetActiveScene().name : front));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)
