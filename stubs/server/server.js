@@ -79,14 +79,14 @@ function equipJson(u, e) {
 	return json;
 }
 
-// Abilities: active masters in data.abilities, passive ones in data.passive_abilities; what each unit has learned in
+// Abilities: active masters in masters.active_ability_masters, passive ones in data.passive_abilities; what each unit has learned in
 // u.unit_abilities[unit id] ({ id, code, exp, index: its slot, 0 when not set }) and u.unit_passives ({ id, code, exp, is_set }).
 function abilityLevel(table, exp) {
 	const reached = masters[table].filter(r => r.base_exp <= exp);
 	const next = masters[table].find(r => r.base_exp > exp);
 	return { level: Math.max(1, reached.length), exp: exp, next_exp: next ? next.base_exp : 0, max_level_flg: !next };
 }
-const activeJson = a => Object.assign({}, data.abilities.find(m => m.code === a.code), abilityLevel('active_ability_exp_masters', a.exp || 0), { id: a.id, index: a.index || 0, is_set: !!a.index });
+const activeJson = a => Object.assign({}, masters.active_ability_masters.find(m => m.code === a.code), abilityLevel('active_ability_exp_masters', a.exp || 0), { id: a.id, index: a.index || 0, is_set: !!a.index });
 const passiveJson = p => Object.assign({}, data.passive_abilities.find(m => m.code === p.code), abilityLevel('passive_ability_exp_masters', p.exp || 0), { id: p.id, is_set: !!p.is_set, unit_owner: true });
 
 function unitJson(u, unit, plain) {
@@ -97,8 +97,8 @@ function unitJson(u, unit, plain) {
 	const slot = slotOf(current, unit.id);
 	const json = {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
-		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
-		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
+		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
+		face_name: face, face_name_avatar: unit.avatar_code ? '0_' + unit.avatar_code : face, rarity: job.rarity || 1,
 		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
@@ -256,9 +256,9 @@ function assetBundleMasters() {
 	const faces = [];
 	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
-	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'texture2d/face_paper/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/', 'texture2d/face_paper/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
-	for (const a of data.abilities) names.add('texture2d/skill_icon/' + a.icon_name);
+	for (const a of masters.active_ability_masters) names.add('texture2d/skill_icon/' + a.icon_name);
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
 		for (const sc of s.scenes) { names.add('gameobject/story_bg/' + sc.story_master_code); if (sc.bgm_name) names.add('gameobject/bgm/' + sc.bgm_name); }
@@ -337,7 +337,6 @@ route('POST', '/api/games/init\\.json', { auth: true }, c => {
 route('GET', '/api/games/masters\\.json', { auth: true }, () => {
 	const json = Object.assign({}, masters.game_info, masters);
 	delete json.game_info;
-	json.active_ability_masters = masters.active_ability_masters.concat(data.abilities);
 	json.asset_bundle_masters = assetBundleMasters();
 	return json;
 });
@@ -349,17 +348,22 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
-route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return {
-		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
+		is_travel: false, mail_count: (data.mails || []).filter(m => m.to === c.user.player.id && !m.opened && !m.deleted).length,
+		friend_offerd_count: (data.friend_offers || []).filter(o => o.to === c.user.player.id).length, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
 	};
 });
-route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => ({
-	is_receive: false, friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0,
-	point: c.user.player.friend_gacha_point, gacha_count: Math.floor(c.user.player.friend_gacha_point / 200)
-}));
+// Friend points that borrowing the player's support unit earned (friend_gacha_received) are granted once, at the home screen.
+route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => {
+	const r = Object.assign({ friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0 }, c.user.friend_gacha_received);
+	const p = c.user.player;
+	delete c.user.friend_gacha_received;
+	p.friend_gacha_point += r.add_point_from_friend + r.add_point_from_others;
+	return Object.assign(r, { is_receive: r.add_point_from_friend + r.add_point_from_others > 0, point: p.friend_gacha_point, gacha_count: Math.floor(p.friend_gacha_point / 200) });
+});
 route('POST', '/api/players/receive_login_bonus\\.json', { auth: true, player: true }, c => receiveLoginBonus(c.user));
 
 const allUnits = c => c.user.units.map(x => unitJson(c.user, x));

@@ -53,7 +53,7 @@ namespace Jalriren.Tests
 			Growth.Shows(estimate, "scene BeforeCompose", "text AfterLevelValue \"Lv.4\"", "text MeritExpValue \"150\"");
 			// 300 + (40 + 50 a level) + (150 + 100): Lv.4.
 			Growth.Shows(result, "scene ComposeResult", "text ExpValue \"640/700\"");
-			Growth.Shows(list, "text CurrentUnitNumber \"5\"");
+			Growth.Shows(list, "text CurrentUnitNumber \"6\"");
 			Assert.False(Player.Has(list, "text LevelText \"Lv.2\""), list);
 		}
 

@@ -46,7 +46,7 @@ module.exports = s => {
 	};
 	// A book gives the exp of its ability master's level.
 	const study = (c, unit, code, times) => {
-		const master = s.data.abilities.find(m => m.code === s.itemOf(code).active_ability_code);
+		const master = s.masters.active_ability_masters.find(m => m.code === s.itemOf(code).active_ability_code);
 		const gain = (s.masters.active_ability_exp_masters.find(r => r.level === master.level) || { base_exp: 0 }).base_exp * times;
 		const list = actives(c, unit);
 		const had = list.find(a => a.code === master.code);
