@@ -3,25 +3,30 @@ using Xunit;
 namespace Jalriren.Tests
 {
 	// A unit's abilities (issue 12, J10), from UnitDetail: ActiveAbilityChange takes off every set skill
-	// (unset_all_active_ability) and picks another AI strategy, saved when the passive screen opens (set_ai_type); there
-	// a learned passive is set, saved on leaving (set_all_passive_ability). Bulk learning spends skill books (important
-	// items) on the heroine (bulk_acquire).
+	// (unset_all_active_ability), sets one again by dragging it into a slot and picks another AI strategy, saved when the
+	// passive screen opens; there a learned passive is set, saved on leaving (set_all_passive_ability). Bulk learning
+	// spends skill books (important items) on the heroine (bulk_acquire).
 	public class AbilityTests
 	{
 		const string ToUnit = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #";
 
+		// The skill dragged back into the first skill slot is saved with the strategy (set_all_active_ability, set_ai_type).
 		[Fact]
 		public void ActiveAndPassiveAbilitiesAndStrategyAreSetAndKept() {
 			EquipChangeTests.WithDevice((server, device) => {
 				const string ToActive = "call UnitDetailSceneController.OnClickChangeAbilitiesButton\n";
 				string output = Player.Run(ToUnit + "2\n" + ToActive + "screen\ncall ActiveAbilityChangeSceneController.OnClickUnSetAllActiveAbilityButton\n"
-					+ "tap YesButton\ntap _button #4\ncall ActiveAbilityChangeSceneController.OnClickToPassiveAbilityButton\ntap _button\nscreen\n"
+					+ "tap YesButton\nscreen\ndrag _activesListItemPrefab(Clone) 320 568\nscreen\ntap _button #4\n"
+					+ "call ActiveAbilityChangeSceneController.OnClickToPassiveAbilityButton\ntap _button\nscreen\n"
 					+ "tap ReturnButton\nscreen\n" + ToActive + "screen\ncall ActiveAbilityChangeSceneController.OnClickToPassiveAbilityButton\nscreen\nquit\n", server.Port, device);
 				EquipChangeTests.Shows(Player.Screen(output, 0), "text _skillNameText \"居合斬り\"", "text _setSkillNumValue \"1/3\"");
-				EquipChangeTests.Shows(Player.Screen(output, 1), "text PassiveAbilityNameText \"体力強化\"", "text _setPassiveAbilitiesNumValue \"1/3\"");
-				EquipChangeTests.Shows(Player.Screen(output, 2), "scene UnitDetail", "text Text \"攻撃と回復のバランスを重視\"");
-				EquipChangeTests.Shows(Player.Screen(output, 3), "text _setSkillNumValue \"0/3\"");
-				EquipChangeTests.Shows(Player.Screen(output, 4), "text _setPassiveAbilitiesNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text _setSkillNumValue \"0/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "text _setSkillNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 3), "text PassiveAbilityNameText \"体力強化\"", "text _setPassiveAbilitiesNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 4), "scene UnitDetail", "text Text \"攻撃と回復のバランスを重視\"");
+				EquipChangeTests.Shows(Player.Screen(output, 5), "text _setSkillNumValue \"1/3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 6), "text _setPassiveAbilitiesNumValue \"1/3\"");
+				Assert.Contains("POST /api/units/2/set_all_active_ability.json 200", server.Output);
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
 			});
