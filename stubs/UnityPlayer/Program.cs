@@ -120,6 +120,10 @@ public static class Program {
 		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
 		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
 		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
+		Engine.SetFieldValue("EquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.EquipmentsList.EquipmentsListItem));
+		Engine.SetFieldValue("ItemsListScrollView.cellBase", typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
+		Engine.SetFieldValue("UseTargetUnitsListScrollView.cellBase", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
+		Engine.SetFieldValue("ProducableEquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.ProducableEquipmentsList.ProducableEquipmentsListItem));
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
@@ -127,6 +131,10 @@ public static class Program {
 		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
 		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
 		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_enchantEffectPrefab", "_openSlotEffetPrefab", "_produceEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Effect");
+			Engine.SetAnimatorEvent(effect, "Effect", "OnMotionFinish", "effect");
+		}
 		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
 			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
 			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");

@@ -48,5 +48,38 @@ namespace Jalriren.Tests
 				Assert.DoesNotContain("[Error]", output);
 			});
 		}
+
+		const string ToBooks = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\n";
+
+		// A 火炎の書 used from the item list on 剣の式姫: she learns it (the success window), one book is spent, and
+		// the target list then shows her 火炎 at Lv.2.
+		[Fact]
+		public void SkillBookTeachesItsAbility() {
+			EquipChangeTests.WithDevice((server, device) => {
+				string output = Player.Run(ToBooks + "tap _button #3\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\ntap _button #2\nscreen\n"
+					+ "tap acquireButton\nscreen\nquit\n", server.Port, device);
+				EquipChangeTests.Shows(Player.Screen(output, 0), "text ItemNumValue \"x2\"", "text _parameterValue \"SLv:1 / 術 未習得\"");
+				EquipChangeTests.Shows(Player.Screen(output, 1), "scene UseSkillItemToUnitConfirm", "text unitName \"剣の式姫\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "window AcquireSuccessWindow", "text descriptionText \"火炎の書を使用しました\"");
+				Assert.DoesNotContain("[Exception]", output);
+				Assert.DoesNotContain("[Error]", output);
+
+				string again = Player.Screen(Player.Run("call TapStartSceneController.OnClick\ntap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\n"
+					+ "tap _button #3\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\nquit\n", server.Port, device), 0);
+				EquipChangeTests.Shows(again, "text ItemNumValue \"x1\"", "text _parameterValue \"SLv:3 / 術 Lv.2\"");
+			});
+		}
+
+		// A 槍の書 teaches a spear skill, which 剣の式姫's job cannot wield: the failure window, then back to the item list.
+		[Fact]
+		public void SkillBookTheUnitCannotLearnFails() {
+			EquipChangeTests.WithDevice((server, device) => {
+				string output = Player.Run(ToBooks + "tap _button #4\ncall SkillItemDetailWindow.OnClickUseButton\ntap _button #2\ntap acquireButton\nscreen\n"
+					+ "call AcquireFailureWindow.OnClickCloseButton\nscreen\nquit\n", server.Port, device);
+				EquipChangeTests.Shows(Player.Screen(output, 0), "window AcquireFailureWindow");
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text ItemNameText \"槍の書\"");
+				Assert.DoesNotContain("[Exception]", output);
+			});
+		}
 	}
 }
