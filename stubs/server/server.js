@@ -99,7 +99,7 @@ function playerJson(u) {
 		unit_id: heroine.id || 0, chip_path: 'gameobject/char_chip/c_' + faceName(heroine) + '_0001',
 		job_level_total: u.units.reduce((s, x) => s + (x.job_level || 1), 0),
 		at_home: true, at_town: false, mail_unread: false, has_unread_mail: false, status: 0, in_legion: false, legion_status: 0,
-		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
+		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: u.event_point || 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
 		emotion: { emotion: 0, emotion_comment: '' },
@@ -314,11 +314,6 @@ route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, (
 	json.master = itemOf(s.code);
 	return json;
 }));
-route('POST', '/api/quests/npc\\.json', { auth: true, player: true }, c => ({
-	current_quest_count: c.user.player.current_quest_count, quests: data.quests.filter(q => q.npc_code === c.body.npc_code)
-}));
-route('GET', '/api/quests/update_item_quests_achieved\\.json', { auth: true, player: true }, () => ({}));
-route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => data.ranking_event);
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
 route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
 route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {

@@ -136,7 +136,9 @@ namespace UnityEngine {
 		public Component GetComponentInChildren (Type type, bool includeInactive) {
 			List<Component> l = new List<Component>();
 			Collect(this, type, true, includeInactive, l);
-			return l.Count > 0 ? l[0] : Open.BlankComponent(this, type);
+			if (l.Count > 0) return l[0];
+			// A light sits on an object of its own (a child of a prefab that holds one): a blank light goes on a blank child.
+			return Open.BlankComponent(type == typeof(Light) && isOpen ? Open.BlankChild(this, "Light").gameObject : this, type);
 		}
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) {

@@ -1,0 +1,54 @@
+// Stand-in for the game server's event routes: the ranking event (data.json "ranking_event": its rewards by points
+// and by rank, rival rows; each player's kept event points, user.event_point, are ranked with them), the event quest's
+// exchange counter (data.json "event_quest": its info, event item and exchanges; the count traded per player in
+// user.event_exchanges) and the one-unit catalog detail the ranking rewards open.
+'use strict';
+module.exports = s => {
+	const ev = () => s.data.ranking_event;
+
+	function rewardJson(r) {
+		return Object.assign({}, r, { items: r.items.map(i => Object.assign({ reward_job_code: 0 }, i, i.reward_item_type === 7 ? { reward_master: s.itemOf(i.code) } : {})) });
+	}
+	s.route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => ({ rewards: ev().rewards.map(rewardJson), info: ev().info }));
+	s.route('GET', '/api/ranking_events/ranking\\.json', { auth: true, player: true }, () => {
+		const rows = (ev().rivals || []).concat(Object.values(s.data.players).filter(u => u.player && u.event_point > 0)
+			.map(u => ({ player_name: u.player.name, point: u.event_point })));
+		return { ranking: rows.sort((a, b) => b.point - a.point), updated_time: ev().updated_time };
+	});
+
+	s.route('GET', '/api/shikihime_catalogs/info\\.json', { auth: true, player: true }, c => {
+		const job = s.jobOf(+c.query.job_code);
+		return { guide_status: c.user.units.some(x => x.job_code === job.code) ? 3 : 2, unit_info: s.unitJson(c.user, { id: 0, job_code: job.code, job_level: 1 }) };
+	});
+
+	// The event quest's counter: each exchange gives its reward for require_count event items, up to exchenge_limit times.
+	const eq = () => s.data.event_quest;
+	const held = (u, code) => (u.bag.find(x => x.code === code) || { num: 0 }).num;
+	const traded = (u, code) => (u.event_exchanges || (u.event_exchanges = {}))[code] || 0;
+	function exchangeJson(u, x) {
+		const need = s.itemOf(x.require_item_code), reward = s.itemOf(x.reward_item_code) || { name: x.reward_type === 9 ? '神力' : '文' };
+		return {
+			exchange_require_item_name: need.name, exchange_require_item_icon_path: need.icon_path, exchange_require_item_rarity: need.rarity,
+			exchange_reward_item_name: reward.name, exchange_reward_item_icon_path: reward.icon_path || '', exchange_reward_item_rarity: reward.rarity || 0,
+			has_require_item_num: held(u, x.require_item_code), has_reward_item_num: held(u, x.reward_item_code), reward_item_limit_quantity: reward.limit_quantity || 0,
+			exchange_limit_num: x.exchenge_limit ? x.exchenge_limit - traded(u, x.code) : 0, exchanges: x
+		};
+	}
+	s.route('GET', '/api/item_exchanges/event_item_exchange_list\\.json', { auth: true, player: true }, c => ({
+		exchange_list: eq().exchanges.map(x => exchangeJson(c.user, x)),
+		event_info: Object.assign({}, eq().info, { event_item_num: held(c.user, eq().event_item_code) }),
+		event_item: s.itemOf(eq().event_item_code)
+	}));
+	s.route('GET', '/api/item_exchanges/exchange_item\\.json', { auth: true, player: true }, c => {
+		const u = c.user, x = eq().exchanges.find(e => e.code === +c.query.code), count = +c.query.count;
+		if (!x || !(count > 0)) throw new s.ApiError(1, '交換できません。');
+		if (held(u, x.require_item_code) < x.require_count * count) throw new s.ApiError(1, s.itemOf(x.require_item_code).name + 'が足りません。');
+		if (x.exchenge_limit && traded(u, x.code) + count > x.exchenge_limit) throw new s.ApiError(1, '交換回数の上限を超えています。');
+		s.addItem(u.bag, x.require_item_code, -x.require_count * count);
+		u.event_exchanges[x.code] = traded(u, x.code) + count;
+		if (x.reward_type === 9) u.player.point += x.reward_item_count * count;
+		else if (x.reward_type === 10) u.player.money += x.reward_item_count * count;
+		else s.addItem(u.bag, x.reward_item_code, x.reward_item_count * count);
+		return { exchanges: { reward_item_count: x.reward_item_count }, player_update_flag: x.reward_type >= 9 };
+	});
+};
