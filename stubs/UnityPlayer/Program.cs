@@ -87,6 +87,7 @@ static class Program {
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
 		Engine.SetArrayLength(typeof(Scenes.School.CribNotes.CribNotesWindow), "TagContents", 3);
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetArrayLength(typeof(QuestResultExpSceneController), "_partyUnitGOs", 4);
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "Quest", typeof(Scenes.School.Quest.QuestListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));

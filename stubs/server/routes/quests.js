@@ -62,7 +62,8 @@ module.exports = s => {
 		for (const k of s.STATS) diff[k] = after['base_' + k] - before['base_' + k];
 		return {
 			unit: Object.assign(after, { exp_old: before.exp, exp_next_old: before.next_exp, merit_exp_old: before.merit_exp }),
-			status_diff: diff, levelup_times: times, add_exp: exp, add_merit_point: 0
+			status_diff: diff, levelup_times: times, add_exp: exp, add_merit_point: 0,
+			learned_active_abilities: [], learned_passive_abilities: [], learned_heroine_passive_abilities: []
 		};
 	}
 
