@@ -286,7 +286,11 @@ namespace UnityEngine {
 				c.go = go;
 				go.components.Add(c);
 				if (go.isOpen && blank) Open.Fill(c);
-				if (c is MonoBehaviour mb && !go.isAsset) pendingAwake.Add(mb);
+				// A blank stands for a component the scene file held, awoken when the scene loaded even if the code has
+				// since deactivated its object.
+				if (c is MonoBehaviour mb && !go.isAsset) {
+					if (blank && !go.activeInHierarchy) { mb.awoken = true; CallMessage(mb, "Awake"); } else pendingAwake.Add(mb);
+				}
 				return c;
 			} finally { EndBuild(); }
 		}

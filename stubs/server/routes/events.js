@@ -6,8 +6,11 @@
 module.exports = s => {
 	const ev = () => s.data.ranking_event;
 
+	// An item's master is the item's; a unit card's (type 8) names the unit's card, its icon k_<job code>.
+	const masterOf = i => i.reward_item_type === 7 ? s.itemOf(i.code)
+		: i.reward_item_type === 8 ? { code: i.reward_job_code, name: i.name, graphic_id: 'k_' + i.reward_job_code, rarity: s.jobOf(i.reward_job_code).rarity } : null;
 	function rewardJson(r) {
-		return Object.assign({}, r, { items: r.items.map(i => Object.assign({ reward_job_code: 0 }, i, i.reward_item_type === 7 ? { reward_master: s.itemOf(i.code) } : {})) });
+		return Object.assign({}, r, { items: r.items.map(i => Object.assign({ reward_job_code: 0 }, i, masterOf(i) ? { reward_master: masterOf(i) } : {})) });
 	}
 	s.route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => ({ rewards: ev().rewards.map(rewardJson), info: ev().info }));
 	s.route('GET', '/api/ranking_events/ranking\\.json', { auth: true, player: true }, () => {
