@@ -1,0 +1,179 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Jalriren.Tests
+{
+	// The School hub and what its NPCs open (issue 17): world chat over Faye, crib notes, quests and level-cap
+	// quests, the event exchange, the ranking event and the enemy catalog. Each test takes the seeded player to a
+	// new device and goes from the title through the home screen (its login bonus window closed) to the School.
+	public class SchoolJobsTests : IClassFixture<SchoolJobsTests.Server>
+	{
+		// The server the tests of the class share.
+		public sealed class Server : IDisposable
+		{
+			public readonly GameServer game = new GameServer();
+			public void Dispose() { game.Dispose(); }
+		}
+
+		const string ToSchool = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap SchoolMenuButton\n";
+		readonly GameServer server;
+
+		public SchoolJobsTests(Server shared) {
+			server = shared.game;
+		}
+
+		string Run(string commands) {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				string output = Player.Run(ToSchool + commands + "quit\n", server.Port, device);
+				Assert.DoesNotContain("[Exception]", output);
+				Assert.DoesNotContain("[Error]", output);
+				return output;
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		static void AssertHas(string screen, params string[] lines) {
+			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " not in:\n" + screen);
+		}
+
+		// A plain Faye client (the Bayeux long-polling protocol over HTTP): handshake, then one publish.
+		void PublishOnFaye(string channel, string data) {
+			using (var http = new HttpClient()) {
+				Func<string, string> post = body => http.PostAsync(server.Url + "/faye", new StringContent(body, Encoding.UTF8, "application/json"))
+					.Result.Content.ReadAsStringAsync().Result;
+				string reply = post("[{\"channel\":\"/meta/handshake\",\"version\":\"1.0\",\"supportedConnectionTypes\":[\"long-polling\"]}]");
+				string clientId = Regex.Match(reply, "\"clientId\":\"([^\"]+)\"").Groups[1].Value;
+				Assert.Contains("\"successful\":true", post("[{\"channel\":\"" + channel + "\",\"clientId\":\"" + clientId + "\",\"data\":" + data + "}]"));
+			}
+		}
+
+		int Count(string line) {
+			return Regex.Matches(server.Output, Regex.Escape(line)).Count;
+		}
+
+		// Waits until the server printed line once more than before times.
+		void WaitForServer(string line, int before) {
+			var clock = Stopwatch.StartNew();
+			while (Count(line) <= before) {
+				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(90), "no " + line + " in:\n" + server.Output);
+				Thread.Sleep(100);
+			}
+		}
+
+		[Fact]
+		public void WorldChatShowsTheSentLineAndALineFromAnotherClientAndKeepsTheSentOne() {
+			int sent = Count("POST /api/messages.json 200");
+			Task<string> player = Task.Run(() => Run("call SchoolSceneController.OnClickWorldChatButton\ntype _input 今日もがんばろう\nwait 6\nscreen\n"
+				+ "call ChatWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickWorldChatButton\nscreen\n"
+				+ "call ChatWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickCribNotes\ntap CategoryPrefab(Clone) #2\nscreen\n"
+				+ "call CribNotesWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickGoMainButton\nscreen\n"));
+			WaitForServer("POST /api/messages.json 200", sent);
+			PublishOnFaye("/chat/world", "{\"id\":900,\"content\":\"よろしく\",\"time\":\"12:00\",\"player_name\":\"ナツ\",\"player_id\":2,\"support_unit_face_name\":\"\",\"is_friend\":false}");
+			string output = player.Result;
+
+			string chat = Player.Screen(output, 0);
+			AssertHas(chat, "scene School", "text _playerName \"ハル\"", "text _contentText \"今日もがんばろう\"", "text _playerName \"ナツ\"", "text _contentText \"よろしく\"");
+			// Opened again, the history holds the line the server kept (the other client's went over Faye only).
+			string history = Player.Screen(output, 1);
+			AssertHas(history, "text _contentText \"今日もがんばろう\"");
+			Assert.False(Player.Has(history, "text _contentText \"よろしく\""), history);
+			AssertHas(Player.Screen(output, 2), "window CribNotesWindow", "text CategoryPrefab(Clone) \"学園\"", "text InformationText \"戦闘\"", "text DescriptionText \"戦いの心得\"");
+			AssertHas(Player.Screen(output, 3), "scene MainMenu");
+		}
+
+		[Fact]
+		public void AnEmptyChatLineIsRefused() {
+			string output = Run("call SchoolSceneController.OnClickWorldChatButton\ntype _input  \nscreen\n");
+
+			AssertHas(Player.Screen(output, 0), "window ConfirmWindow", "text MainText \"メッセージを入力してください。\"");
+			Assert.DoesNotContain("text _contentText", Player.Screen(output, 0));
+		}
+
+		[Fact]
+		public void QuestAcceptedAndCompletedGivesItsRewardsAndLevelsUpTheParty() {
+			string output = Run("call SchoolSceneController.OnClickQuestNormal\nscreen\ntap _button #1\nscreen\ntap _orderButton\ntap ConfirmButton\n"
+				+ "tap _receiveButton #1\ntap ConfirmButton\nscreen\ncall QuestResultExpSceneController.OnClickCloseButton\nscreen\n");
+
+			string board = Player.Screen(output, 0);
+			AssertHas(board, "scene Quest", "text _questName \"学園の見回り\"", "text _questName \"鬼火退治\"", "text _requireNum \"2\"", "text _questName \"はじめての召喚\"");
+			AssertHas(Player.Screen(output, 1), "scene QuestInfo", "text _detail \"学園をひと回りしてきてほしい。\"", "text _rewardMoney \"1000 \"", "text _orderButton \"受注する\"");
+			string result = Player.Screen(output, 2);
+			AssertHas(result, "scene QuestResultExp", "text _questNameText \"学園の見回り\"", "text _expText \"300\"",
+				"text Text \"剣の式姫がLv.7にレベルアップしました\"", "text _levelText \"Lv.7\"");
+			// Back on the board the quest is done: no order mark, no receive button on its row.
+			string after = Player.Screen(output, 3);
+			Assert.Single(Regex.Matches(after, "^button _receiveButton$", RegexOptions.Multiline));
+		}
+
+		[Fact]
+		public void LevelCapQuestHandsOverItsItemsForTheReward() {
+			string output = Run("call SchoolSceneController.OnClickQuestReleaseLevelCap\nscreen\ntap _button #2\nscreen\ntap _decideButton\ntap YesButton\ntap ConfirmButton\nscreen\n");
+
+			string list = Player.Screen(output, 0);
+			AssertHas(list, "scene ReleaseLevelCapQuest", "text QuestName \"癒しの式姫の上限解放\"", "text ItemName \"霊水x10\"", "text QuestName \"剣の式姫の上限解放\"", "button _receiveButton");
+			AssertHas(Player.Screen(output, 1), "scene ReleaseLevelCapQuestInfo", "text _condition \"薬草×3\"", "text _rewardItemName \"技の書 x \"", "button _decideButton");
+			string after = Player.Screen(output, 2);
+			AssertHas(after, "scene ReleaseLevelCapQuest", "text QuestName \"剣の式姫の上限解放\"");
+			Assert.DoesNotContain("button _receiveButton", after);
+		}
+
+		[Fact]
+		public void EventExchangeTradesEventItemsForTheReward() {
+			string output = Run("call SchoolSceneController.OnClickQuestEvent\nscreen\ntap _button #1\nscreen\ntap _plusButton\ntap _plusButton\ntap _tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\nscreen\n");
+
+			AssertHas(Player.Screen(output, 0), "scene EventQuest", "text _eventItemName \"桜の花びら\"", "text _eventItemNum \"25\"",
+				"text _exchangeName \"霊水と交換\"", "text _limitText \"3\"", "text _exchangeName \"神力と交換\"", "text _rewardName \"5神力\"");
+			AssertHas(Player.Screen(output, 1), "scene EventQuestInfo", "text PossesionCount \"25\"", "text _availableTradeNumText \"3\"");
+			AssertHas(Player.Screen(output, 2), "text MainText \"「桜の花びら」10個と\\n「霊水」2個を交換しました。\"");
+			AssertHas(Player.Screen(output, 3), "scene EventQuest", "text _eventItemNum \"15\"", "text _limitText \"1\"");
+		}
+
+		[Fact]
+		public void RankingEventRanksThePlayersPointsAndOpensAUnitCard() {
+			string output = Run("call SchoolSceneController.OnClickEventRanking\nscreen\ntap IconBg #1\nscreen\n");
+
+			string ranking = Player.Screen(output, 0);
+			AssertHas(ranking, "scene RankingEventInfo", "text _myPointText \"1200P\"", "text _requireText \"1位\"", "text _itemName \"剣の式姫\"",
+				"text _requireText \"2位〜10位\"", "text _requireText \"1000P\"", "text _itemName \"霊水 × 5\"");
+			Assert.Matches(new Regex("text PlayerName \"ナツ\"\ntext Point \"3400P\"\ntext PlayerName \"ハル\"\ntext Point \"1200P\"\ntext PlayerName \"アキ\""), ranking);
+			AssertHas(Player.Screen(output, 1), "scene ShikihimeCatalogDetail", "text HpValue \"140\"");
+		}
+
+		[Fact]
+		public void EnemyCatalogFiltersByRegionAndGivesAnEarnedRewardOnce() {
+			string output = Run("call SchoolSceneController.OnClicEnemyCatalog\nscreen\ncall EnemyCatalogListSceneController.OnClickFilterButton\ntap _regionButtonPrefab(Clone) #3\nscreen\n"
+				+ "call EnemyCatalogListSceneController.OnClickFilterButton\ntap _regionButtonPrefab(Clone) #1\ntap _button #1\nscreen\n"
+				+ "call EnemyCatalogDetailSceneController.OnClickGainRewardButton\ntap ConfirmButton\nscreen\n");
+
+			AssertHas(Player.Screen(output, 0), "scene EnemyCatalogListSceneController", "text _totalCountText \"12\"", "text _requireCountText \"/10\"",
+				"text _totalCountText \"7\"", "text _requireCountText \"/?\"", "button _allRewardsButton");
+			string filtered = Player.Screen(output, 1);
+			AssertHas(filtered, "text _filterText \"竹林\"", "text _totalCountText \"7\"");
+			Assert.DoesNotContain("text _totalCountText \"12\"", filtered);
+			AssertHas(Player.Screen(output, 2), "scene EnemyCatalogDetail", "text _enemyNameText \"鬼火\"", "text _rewardNameText \"薬草 x 3\"", "text _regionNamesText \"出現地：裏山\"", "button _applyButton");
+			string after = Player.Screen(output, 3);
+			AssertHas(after, "scene EnemyCatalogListSceneController", "text _termText \"1\"", "text _totalCountText \"--\"");
+			Assert.DoesNotContain("button _allRewardsButton", after);
+		}
+
+		// The detail of a catalog whose defeats are short of require_count offers no button; its reward is refused.
+		[Fact]
+		public void ACatalogRewardNotYetEarnedIsRefused() {
+			string output = Run("call SchoolSceneController.OnClicEnemyCatalog\ntap _button #2\nscreen\ncall EnemyCatalogDetailSceneController.OnClickGainRewardButton\nscreen\n");
+
+			string detail = Player.Screen(output, 0);
+			AssertHas(detail, "text _enemyNameText \"化け狸\"", "text _totalCountText \"7\"", "text _requireCountText \"/20\"");
+			Assert.DoesNotContain("button _applyButton", detail);
+			AssertHas(Player.Screen(output, 1), "window ConfirmWindow", "text MainText \"この手配書の報酬はまだ受け取れません。\"");
+		}
+	}
+}
