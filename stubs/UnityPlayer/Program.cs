@@ -91,6 +91,7 @@ static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "Quest", typeof(Scenes.School.Quest.QuestListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventQuestListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

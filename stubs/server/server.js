@@ -274,12 +274,12 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
-route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
-	return {
+	return Object.assign({
 		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
-	};
+	}, module.exports.newArrivalMarks(c.user));
 });
 route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => ({
 	is_receive: false, friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0,

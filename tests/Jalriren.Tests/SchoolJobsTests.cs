@@ -127,14 +127,21 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
-		public void EventExchangeTradesEventItemsForTheReward() {
-			string output = Run("call SchoolSceneController.OnClickQuestEvent\nscreen\ntap _button #1\nscreen\ntap _plusButton\ntap _plusButton\ntap _tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\nscreen\n");
+		public void EventQuestRewardRaisesTheEventItemsAndTheExchangeTradesThemAway() {
+			string output = Run("call SchoolSceneController.OnClickQuestEvent\nscreen\ntap _receiveButton\ntap ConfirmButton\nscreen\n"
+				+ "call QuestResultExpSceneController.OnClickCloseButton\nscreen\ntap _button #1\nscreen\n"
+				+ "tap _plusButton\ntap _plusButton\ntap _tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\nscreen\n");
 
 			AssertHas(Player.Screen(output, 0), "scene EventQuest", "text _eventItemName \"桜の花びら\"", "text _eventItemNum \"25\"",
-				"text _exchangeName \"霊水と交換\"", "text _limitText \"3\"", "text _exchangeName \"神力と交換\"", "text _rewardName \"5神力\"");
-			AssertHas(Player.Screen(output, 1), "scene EventQuestInfo", "text PossesionCount \"25\"", "text _availableTradeNumText \"3\"");
-			AssertHas(Player.Screen(output, 2), "text MainText \"「桜の花びら」10個と\\n「霊水」2個を交換しました。\"");
-			AssertHas(Player.Screen(output, 3), "scene EventQuest", "text _eventItemNum \"15\"", "text _limitText \"1\"");
+				"text _exchangeName \"霊水と交換\"", "text _limitText \"3\"", "text _exchangeName \"神力と交換\"", "text _rewardName \"5神力\"",
+				"text _questName \"桜の鬼火を鎮めよ\"", "text _questName \"桜の化け狸を追え\"", "button _receiveButton");
+			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"桜の鬼火を鎮めよ\"", "text _expText \"100\"");
+			string back = Player.Screen(output, 2);
+			AssertHas(back, "scene EventQuest", "text _eventItemNum \"35\"");
+			Assert.DoesNotContain("button _receiveButton", back);
+			AssertHas(Player.Screen(output, 3), "scene EventQuestInfo", "text PossesionCount \"35\"", "text _availableTradeNumText \"3\"");
+			AssertHas(Player.Screen(output, 4), "text MainText \"「桜の花びら」10個と\\n「霊水」2個を交換しました。\"");
+			AssertHas(Player.Screen(output, 5), "scene EventQuest", "text _eventItemNum \"25\"", "text _limitText \"1\"");
 		}
 
 		[Fact]

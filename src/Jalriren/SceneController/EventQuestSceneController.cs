@@ -23,6 +23,7 @@ namespace Jalriren.SceneController
 
         [SerializeField] GameObject _eventBannerGO;
         [SerializeField] EventExchangeScrollView _scrollView;
+        [SerializeField] QuestScrollView _questScrollView;     // the event's quests (EventQuestListItem rows)
 
 
         // 地域選択ボタン
@@ -81,6 +82,7 @@ namespace Jalriren.SceneController
                 setEventInfo();
 
                 UpdateExchangeScrollView();
+                UpdateQuestScrollView();
             });
         }
 
@@ -157,6 +159,7 @@ namespace Jalriren.SceneController
             onBeforeEnter += () =>
             {
                 UpdateExchangeScrollView();
+                UpdateQuestScrollView();
             };
             onEnterComplete += () =>
             {
@@ -187,7 +190,21 @@ namespace Jalriren.SceneController
             {
                 _scrollView.Dispose();
             }
+            if (_questScrollView != null)
+            {
+                _questScrollView.Dispose();
+            }
             base.Dispose();
+        }
+
+        // The quests of the event's NPC; a row receives its reward, a received one reloads this scene's lists.
+        void UpdateQuestScrollView()
+        {
+            App.proxy.questProxy.LoadQuests(_eventQuestVO.npc_code, (questVOs, npcCode) =>
+            {
+                _questScrollView.Init(questVOs.Select(vo => new QuestsListItemVO { questVO = vo, equipmentIconTextures = _equipIconTextures,
+                    callbackReceive = LoadQuest, leftSecFromAPICalled = new UniRx.ReactiveProperty<float>(0) }).ToList());
+            });
         }
 
         void UpdateExchangeScrollView()

@@ -5,11 +5,15 @@ module.exports = s => {
 	const messages = [];	// the world chat, oldest first
 	const MAX_HISTORY = 50;
 
-	// A mark shows where something waits to be received: an achieved quest (normal, level-cap or event) or a catalog reward.
-	s.route('GET', '/api/players/school_new_arrival\\.json', { auth: true, player: true }, c => ({
-		is_quest: s.questAchieved(c.user, 101), is_release_level_cap_quest: s.questAchieved(c.user, 901),
-		is_event_quest: s.questAchieved(c.user, s.data.event_quest.info.npc_code), is_enemy_catalog: s.catalogGainable(c.user)
-	}));
+	// A mark shows where something waits to be received (an achieved quest: normal, level-cap or event; a catalog
+	// reward); the events are open while data.json holds them (the School and the home screen show these).
+	s.newArrivalMarks = u => ({
+		is_quest: s.questAchieved(u, 101), is_release_level_cap_quest: s.questAchieved(u, 901),
+		is_event_quest: s.questAchieved(u, s.data.event_quest.info.npc_code), is_enemy_catalog: s.catalogGainable(u),
+		is_event_quest_open: true, event_quest_term: s.data.event_quest.info.event_to_value + 'まで',
+		is_ranking_event_open: true, ranking_event_term: s.data.ranking_event.info.event_to_value + 'まで'
+	});
+	s.route('GET', '/api/players/school_new_arrival\\.json', { auth: true, player: true }, c => s.newArrivalMarks(c.user));
 
 	s.route('GET', '/api/messages\\.json', { auth: true, player: true }, () => ({ all: messages.slice(-MAX_HISTORY) }));
 	s.route('POST', '/api/messages\\.json', { auth: true, player: true }, c => {
