@@ -6,8 +6,8 @@
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the crib
-//    notes' category tabs, 3; a sound container's one sound) are given by Engine.SetArrayLength, the row class of a scene's list by
-//    Engine.SetComponentType;
+//    notes' category tabs, 3; a sound container's one sound; a result screen's party slots, 4) are given by
+//    Engine.SetArrayLength, the row class of each scene's list by Engine.SetComponentType;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name

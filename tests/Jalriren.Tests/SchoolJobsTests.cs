@@ -4,7 +4,6 @@ using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -45,40 +44,54 @@ namespace Jalriren.Tests
 			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + " not in:\n" + screen);
 		}
 
-		// A plain Faye client (the Bayeux long-polling protocol over HTTP): handshake, then one publish.
-		void PublishOnFaye(string channel, string data) {
-			using (var http = new HttpClient()) {
-				Func<string, string> post = body => http.PostAsync(server.Url + "/faye", new StringContent(body, Encoding.UTF8, "application/json"))
-					.Result.Content.ReadAsStringAsync().Result;
-				string reply = post("[{\"channel\":\"/meta/handshake\",\"version\":\"1.0\",\"supportedConnectionTypes\":[\"long-polling\"]}]");
-				string clientId = Regex.Match(reply, "\"clientId\":\"([^\"]+)\"").Groups[1].Value;
-				Assert.Contains("\"successful\":true", post("[{\"channel\":\"" + channel + "\",\"clientId\":\"" + clientId + "\",\"data\":" + data + "}]"));
-			}
-		}
+		// A plain Faye client (the Bayeux long-polling protocol over HTTP) on the chat server.
+		sealed class PlainFaye : IDisposable
+		{
+			readonly HttpClient http = new HttpClient();
+			readonly string url, clientId;
 
-		int Count(string line) {
-			return Regex.Matches(server.Output, Regex.Escape(line)).Count;
-		}
-
-		// Waits until the server printed line once more than before times.
-		void WaitForServer(string line, int before) {
-			var clock = Stopwatch.StartNew();
-			while (Count(line) <= before) {
-				Assert.True(clock.Elapsed < TimeSpan.FromSeconds(90), "no " + line + " in:\n" + server.Output);
-				Thread.Sleep(100);
+			public PlainFaye(string url) {
+				this.url = url;
+				clientId = Regex.Match(Post("{\"channel\":\"/meta/handshake\",\"version\":\"1.0\",\"supportedConnectionTypes\":[\"long-polling\"]}"),
+					"\"clientId\":\"([^\"]+)\"").Groups[1].Value;
 			}
+
+			public string Post(string message) {
+				var body = new StringContent("[" + message + "]", Encoding.UTF8, "application/json");
+				return http.PostAsync(url, body).Result.Content.ReadAsStringAsync().Result;
+			}
+
+			public void Subscribe(string channel) {
+				Assert.Contains("\"successful\":true", Post("{\"channel\":\"/meta/subscribe\",\"clientId\":\"" + clientId + "\",\"subscription\":\"" + channel + "\"}"));
+			}
+
+			// Connects (long-polls) until a delivery holds text.
+			public void WaitFor(string text) {
+				var clock = Stopwatch.StartNew();
+				while (!Post("{\"channel\":\"/meta/connect\",\"clientId\":\"" + clientId + "\",\"connectionType\":\"long-polling\"}").Contains(text))
+					Assert.True(clock.Elapsed < TimeSpan.FromSeconds(90), "no " + text + " on Faye");
+			}
+
+			public void Publish(string channel, string data) {
+				Assert.Contains("\"successful\":true", Post("{\"channel\":\"" + channel + "\",\"clientId\":\"" + clientId + "\",\"data\":" + data + "}"));
+			}
+
+			public void Dispose() { http.Dispose(); }
 		}
 
 		[Fact]
 		public void WorldChatShowsTheSentLineAndALineFromAnotherClientAndKeepsTheSentOne() {
-			int sent = Count("POST /api/messages.json 200");
+			var other = new PlainFaye(server.Url + "/faye");
+			other.Subscribe("/chat/world");
 			Task<string> player = Task.Run(() => Run("call SchoolSceneController.OnClickWorldChatButton\ntype _input 今日もがんばろう\nwait 6\nscreen\n"
 				+ "call ChatWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickWorldChatButton\nscreen\n"
 				+ "call ChatWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickCribNotes\ntap CategoryPrefab(Clone) #2\nscreen\n"
 				+ "call CribNotesWindow.OnClickCloseButton\ncall SchoolSceneController.OnClickGoMainButton\nscreen\n"));
-			WaitForServer("POST /api/messages.json 200", sent);
-			PublishOnFaye("/chat/world", "{\"id\":900,\"content\":\"よろしく\",\"time\":\"12:00\",\"player_name\":\"ナツ\",\"player_id\":2,\"support_unit_face_name\":\"\",\"is_friend\":false}");
+			// The player's line reaches the other client, which answers.
+			other.WaitFor("今日もがんばろう");
+			other.Publish("/chat/world", "{\"id\":900,\"content\":\"よろしく\",\"time\":\"12:00\",\"player_name\":\"ナツ\",\"player_id\":2,\"support_unit_face_name\":\"\",\"is_friend\":false}");
 			string output = player.Result;
+			other.Dispose();
 
 			string chat = Player.Screen(output, 0);
 			AssertHas(chat, "scene School", "text _playerName \"ハル\"", "text _contentText \"今日もがんばろう\"", "text _playerName \"ナツ\"", "text _contentText \"よろしく\"");
@@ -99,9 +112,10 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
-		public void QuestAcceptedAndCompletedGivesItsRewardsAndLevelsUpTheParty() {
+		public void QuestAcceptedAndCompletedGivesItsRewardsAndLevelsUpThePartyAndAnotherIsCancelled() {
 			string output = Run("call SchoolSceneController.OnClickQuestNormal\nscreen\ntap _button #1\nscreen\ntap _orderButton\ntap ConfirmButton\n"
-				+ "tap _receiveButton #1\ntap ConfirmButton\nscreen\ncall QuestResultExpSceneController.OnClickCloseButton\nscreen\n");
+				+ "tap _receiveButton #1\ntap ConfirmButton\nscreen\ncall QuestResultExpSceneController.OnClickCloseButton\nscreen\n"
+				+ "tap _button #2\nscreen\ntap _orderButton\ntap ConfirmButton\ntap _button #2\nscreen\n");
 
 			string board = Player.Screen(output, 0);
 			AssertHas(board, "scene Quest", "text _questName \"学園の見回り\"", "text _questName \"鬼火退治\"", "text _requireNum \"2\"", "text _questName \"はじめての召喚\"");
@@ -112,6 +126,9 @@ namespace Jalriren.Tests
 			// Back on the board the quest is done: no order mark, no receive button on its row.
 			string after = Player.Screen(output, 3);
 			Assert.Single(Regex.Matches(after, "^button _receiveButton$", RegexOptions.Multiline));
+			// The accepted battle quest is cancelled: its progress starts again.
+			AssertHas(Player.Screen(output, 4), "text _questName \"鬼火退治\"", "text _orderButton \"キャンセル\"", "text _requireNum \"2\"");
+			AssertHas(Player.Screen(output, 5), "text _questName \"鬼火退治\"", "text _orderButton \"受注する\"", "text _requireNum \"3\"");
 		}
 
 		[Fact]
@@ -156,18 +173,23 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
-		public void EnemyCatalogFiltersByRegionAndGivesAnEarnedRewardOnce() {
-			string output = Run("call SchoolSceneController.OnClicEnemyCatalog\nscreen\ncall EnemyCatalogListSceneController.OnClickFilterButton\ntap _regionButtonPrefab(Clone) #3\nscreen\n"
+		public void EnemyCatalogPagesFiltersByRegionAndGivesAnEarnedRewardOnce() {
+			string output = Run("call SchoolSceneController.OnClicEnemyCatalog\nscreen\ncall EnemyCatalogListSceneController.OnClickArrowButton true\nscreen\n"
+				+ "call EnemyCatalogListSceneController.OnClickArrowButton false\ncall EnemyCatalogListSceneController.OnClickFilterButton\ntap _regionButtonPrefab(Clone) #3\nscreen\n"
 				+ "call EnemyCatalogListSceneController.OnClickFilterButton\ntap _regionButtonPrefab(Clone) #1\ntap _button #1\nscreen\n"
 				+ "call EnemyCatalogDetailSceneController.OnClickGainRewardButton\ntap ConfirmButton\nscreen\n");
 
 			AssertHas(Player.Screen(output, 0), "scene EnemyCatalogListSceneController", "text _totalCountText \"12\"", "text _requireCountText \"/10\"",
-				"text _totalCountText \"7\"", "text _requireCountText \"/?\"", "button _allRewardsButton");
-			string filtered = Player.Screen(output, 1);
+				"text _totalCountText \"7\"", "text _requireCountText \"/?\"", "button _allRewardsButton", "text _totalPageNum \"1 /2\"", "button _rightArrowButton");
+			// 17 posters, 16 a page: the second page holds the last one.
+			string second = Player.Screen(output, 1);
+			AssertHas(second, "text _totalPageNum \"2 /2\"", "text _requireCountText \"/?\"");
+			Assert.Single(Regex.Matches(second, "^text _termText", RegexOptions.Multiline));
+			string filtered = Player.Screen(output, 2);
 			AssertHas(filtered, "text _filterText \"竹林\"", "text _totalCountText \"7\"");
 			Assert.DoesNotContain("text _totalCountText \"12\"", filtered);
-			AssertHas(Player.Screen(output, 2), "scene EnemyCatalogDetail", "text _enemyNameText \"鬼火\"", "text _rewardNameText \"薬草 x 3\"", "text _regionNamesText \"出現地：裏山\"", "button _applyButton");
-			string after = Player.Screen(output, 3);
+			AssertHas(Player.Screen(output, 3), "scene EnemyCatalogDetail", "text _enemyNameText \"鬼火\"", "text _rewardNameText \"薬草 x 3\"", "text _regionNamesText \"出現地：裏山\"", "button _applyButton");
+			string after = Player.Screen(output, 4);
 			AssertHas(after, "scene EnemyCatalogListSceneController", "text _termText \"1\"", "text _totalCountText \"--\"");
 			Assert.DoesNotContain("button _allRewardsButton", after);
 		}
