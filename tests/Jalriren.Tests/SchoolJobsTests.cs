@@ -123,12 +123,21 @@ namespace Jalriren.Tests
 			string result = Player.Screen(output, 2);
 			AssertHas(result, "scene QuestResultExp", "text _questNameText \"学園の見回り\"", "text _expText \"300\"",
 				"text Text \"剣の式姫がLv.7にレベルアップしました\"", "text _levelText \"Lv.7\"");
-			// Back on the board the quest is done: no order mark, no receive button on its row.
-			string after = Player.Screen(output, 3);
-			Assert.Single(Regex.Matches(after, "^button _receiveButton$", RegexOptions.Multiline));
+			// Back on the board the quest is done: its row has no receive button any more.
+			Func<string, int> receivable = screen => Regex.Matches(screen, "^button _receiveButton$", RegexOptions.Multiline).Count;
+			Assert.Equal(receivable(board), receivable(Player.Screen(output, 3)));
 			// The accepted battle quest is cancelled: its progress starts again.
 			AssertHas(Player.Screen(output, 4), "text _questName \"鬼火退治\"", "text _orderButton \"キャンセル\"", "text _requireNum \"2\"");
 			AssertHas(Player.Screen(output, 5), "text _questName \"鬼火退治\"", "text _orderButton \"受注する\"", "text _requireNum \"3\"");
+		}
+
+		// A reward that would take an item over its limit (薬草: 99) asks first; the answer yes receives it.
+		[Fact]
+		public void AQuestRewardOverTheItemLimitAsksBeforeItIsReceived() {
+			string output = Run("call SchoolSceneController.OnClickQuestNormal\ntap _receiveButton\nscreen\ntap YesButton\ntap ConfirmButton\nscreen\n");
+
+			AssertHas(Player.Screen(output, 0), "window YesNoWindow", "text MainText \"上限を超えてしまうアイテムまたは霊珠があります。\\n超えた分は消えてしまいますがよろしいですか？\"");
+			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"はじめての召喚\"", "text _expText \"150\"");
 		}
 
 		[Fact]

@@ -8,6 +8,12 @@ module.exports = s => {
 	const stateOf = (u, x) => (u.enemy_catalogs || (u.enemy_catalogs = {}))[x.id] || { total: 0, gained: false };
 	const rewardable = (u, x) => !stateOf(u, x).gained && stateOf(u, x).total >= x.require_count;
 	s.catalogGainable = u => s.data.enemy_catalogs.some(x => rewardable(u, x));
+	// Items given as a reward: what goes over the item's limit is lost (the clients warn of it).
+	s.giveItem = (list, code, num) => {
+		s.addItem(list, code, num);
+		const stack = list.find(x => x.code === code), item = s.itemOf(code);
+		if (item && item.limit_quantity) stack.num = Math.min(stack.num, item.limit_quantity);
+	};
 
 	function catalogJson(u, x) {
 		const st = stateOf(u, x), known = st.total > 0, item = x.reward_type === 7 ? s.itemOf(x.reward_id) : null;
@@ -25,7 +31,7 @@ module.exports = s => {
 		u.enemy_catalogs[x.id] = Object.assign({}, stateOf(u, x), { gained: true });
 		if (x.reward_type === 9) u.player.point += x.reward_num;
 		else if (x.reward_type === 10) u.player.money += x.reward_num;
-		else s.addItem(u.bag, x.reward_id, x.reward_num);
+		else s.giveItem(u.bag, x.reward_id, x.reward_num);
 	}
 
 	s.route('GET', '/api/enemy_catalogs\\.json', { auth: true, player: true }, c => ({
@@ -40,6 +46,7 @@ module.exports = s => {
 	});
 	s.route('POST', '/api/enemy_catalogs/gain_all_rewards\\.json', { auth: true, player: true }, c => {
 		const list = (c.body.catalog_ids || []).map(id => s.data.enemy_catalogs.find(e => e.id === id));
+		if (list.some(x => !x || !rewardable(c.user, x))) gain(c.user, null);
 		for (const x of list) gain(c.user, x);
 		return { player: s.playerJson(c.user), catalogs: list.map(x => catalogJson(c.user, x)) };
 	});

@@ -78,8 +78,8 @@ module.exports = s => {
 			st.status = 3;
 			p.money += q.reward_money || 0;
 			p.point += q.reward_power || 0;
-			if (q.reward_item_count) s.addItem(u.bag, q.reward_item_code, q.reward_item_count);
-			if (q.reward_soul_num) s.addItem(u.souls, q.reward_soul_code, q.reward_soul_num);
+			if (q.reward_item_count) s.giveItem(u.bag, q.reward_item_code, q.reward_item_count);
+			if (q.reward_soul_num) s.giveItem(u.souls, q.reward_soul_code, q.reward_soul_num);
 			exp += q.reward_exp || 0;
 		}
 		p.current_quest_count = currentCount(u);
