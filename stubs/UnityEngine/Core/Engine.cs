@@ -18,6 +18,8 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
+//        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
 //   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
 //        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
@@ -74,6 +76,7 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
@@ -254,6 +257,10 @@ namespace UnityEngine {
 				Transform t = g.transform.Find(path.Substring(slash + 1));
 				if (t != null && t.go.activeInHierarchy) return t.go;
 			}
+			if (!fromRoot && slash < 0 && messageObject != null && !messageObject.destroyed) {
+				Transform blank = Open.BlankChild(messageObject, name);
+				if (blank != null) return blank.go;
+			}
 			return null;
 		}
 
@@ -405,10 +412,17 @@ namespace UnityEngine {
 
 		// Calls a message method if the behaviour has one; exceptions are logged. An IEnumerator result is started
 		// as a coroutine (as Unity does for Start and friends).
+		// The object whose message (Awake, Start, ...) runs now: a GameObject.Find from it that finds nothing looks in
+		// its own (open) object, where its scene or prefab file would hold what it names.
+		static GameObject messageObject;
+
 		internal static void CallMessage (MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args.Length);
 			if (m == null) return;
-			object r = Invoke(mb, m, args);
+			GameObject outer = messageObject;
+			messageObject = mb.go;
+			object r;
+			try { r = Invoke(mb, m, args); } finally { messageObject = outer; }
 			if (r is IEnumerator e && !mb.destroyed) StartCoroutine(mb, e, name);
 		}
 
