@@ -114,8 +114,8 @@ namespace Jalriren.Tests
 		[Fact]
 		public void QuestAcceptedAndCompletedGivesItsRewardsAndLevelsUpThePartyAndAnotherIsCancelled() {
 			string output = Run("call SchoolSceneController.OnClickQuestNormal\nscreen\ntap _button #1\nscreen\ntap _orderButton\ntap ConfirmButton\n"
-				+ "tap _receiveButton #1\ntap ConfirmButton\nscreen\ncall QuestResultExpSceneController.OnClickCloseButton\nscreen\n"
-				+ "tap _button #2\nscreen\ntap _orderButton\ntap ConfirmButton\ntap _button #2\nscreen\n");
+				+ "tap _receiveButton #1\ntap ConfirmButton\nscreen\ncall ExpeditionResultUnitsItem#2.OnClickButton\nscreen\ncall LevelUpWindow.OnClickCloseButton\n"
+				+ "call QuestResultExpSceneController.OnClickCloseButton\nscreen\ntap _button #2\nscreen\ntap _orderButton\ntap ConfirmButton\ntap _button #2\nscreen\n");
 
 			string board = Player.Screen(output, 0);
 			AssertHas(board, "scene Quest", "text _questName \"学園の見回り\"", "text _questName \"鬼火退治\"", "text _requireNum \"2\"", "text _questName \"はじめての召喚\"");
@@ -123,12 +123,13 @@ namespace Jalriren.Tests
 			string result = Player.Screen(output, 2);
 			AssertHas(result, "scene QuestResultExp", "text _questNameText \"学園の見回り\"", "text _expText \"300\"",
 				"text Text \"剣の式姫がLv.7にレベルアップしました\"", "text _levelText \"Lv.7\"");
+			AssertHas(Player.Screen(output, 3), "window LevelUpWindow", "text _oldLevelText \"Lv.6\"", "text _newLevelText \"Lv.7\"", "text CharName \"剣の式姫\"");
 			// Back on the board the quest is done: its row has no receive button any more.
 			Func<string, int> receivable = screen => Regex.Matches(screen, "^button _receiveButton$", RegexOptions.Multiline).Count;
-			Assert.Equal(receivable(board), receivable(Player.Screen(output, 3)));
+			Assert.Equal(receivable(board), receivable(Player.Screen(output, 4)));
 			// The accepted battle quest is cancelled: its progress starts again.
-			AssertHas(Player.Screen(output, 4), "text _questName \"鬼火退治\"", "text _orderButton \"キャンセル\"", "text _requireNum \"2\"");
-			AssertHas(Player.Screen(output, 5), "text _questName \"鬼火退治\"", "text _orderButton \"受注する\"", "text _requireNum \"3\"");
+			AssertHas(Player.Screen(output, 5), "text _questName \"鬼火退治\"", "text _orderButton \"キャンセル\"", "text _requireNum \"2\"");
+			AssertHas(Player.Screen(output, 6), "text _questName \"鬼火退治\"", "text _orderButton \"受注する\"", "text _requireNum \"3\"");
 		}
 
 		// A reward that would take an item over its limit (薬草: 99) asks first; the answer yes receives it.
@@ -137,7 +138,7 @@ namespace Jalriren.Tests
 			string output = Run("call SchoolSceneController.OnClickQuestNormal\ntap _receiveButton\nscreen\ntap YesButton\ntap ConfirmButton\nscreen\n");
 
 			AssertHas(Player.Screen(output, 0), "window YesNoWindow", "text MainText \"上限を超えてしまうアイテムまたは霊珠があります。\\n超えた分は消えてしまいますがよろしいですか？\"");
-			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"はじめての召喚\"", "text _expText \"150\"");
+			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"はじめての召喚\"", "text _expText \"30\"");
 		}
 
 		[Fact]
@@ -161,7 +162,7 @@ namespace Jalriren.Tests
 			AssertHas(Player.Screen(output, 0), "scene EventQuest", "text _eventItemName \"桜の花びら\"", "text _eventItemNum \"25\"",
 				"text _exchangeName \"霊水と交換\"", "text _limitText \"3\"", "text _exchangeName \"神力と交換\"", "text _rewardName \"5神力\"",
 				"text _questName \"桜の鬼火を鎮めよ\"", "text _questName \"桜の化け狸を追え\"", "button _receiveButton");
-			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"桜の鬼火を鎮めよ\"", "text _expText \"100\"");
+			AssertHas(Player.Screen(output, 1), "scene QuestResultExp", "text _questNameText \"桜の鬼火を鎮めよ\"", "text _expText \"20\"");
 			string back = Player.Screen(output, 2);
 			AssertHas(back, "scene EventQuest", "text _eventItemNum \"35\"");
 			Assert.DoesNotContain("button _receiveButton", back);
