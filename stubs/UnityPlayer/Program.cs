@@ -5,14 +5,15 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; UnitDetail: a
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the crib
+//    notes' category tabs, 3; a result screen's party slots, 4 (12 where a carrier shows three parties); UnitDetail: a
 //    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
 //    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
 //    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
 //    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
 //    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
 //    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
-//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent);
+//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of each scene's list by Engine.SetComponentType;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -122,6 +123,13 @@ public static class Program {
 			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
 			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
 		}
+		Engine.SetArrayLength(typeof(Scenes.School.CribNotes.CribNotesWindow), "TagContents", 3);
+		Engine.SetArrayLength(typeof(QuestResultExpSceneController), "_partyUnitGOs", 4);
+		Engine.SetArrayLength(typeof(QuestResultExpCarrierSceneController), "_partyUnitGOs", 12);
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "Quest", typeof(Scenes.School.Quest.QuestListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventQuestListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -102,7 +102,7 @@ function playerJson(u) {
 		unit_id: heroine.id || 0, chip_path: 'gameobject/char_chip/c_' + faceName(heroine) + '_0001',
 		job_level_total: u.units.reduce((s, x) => s + (x.job_level || 1), 0),
 		at_home: true, at_town: false, mail_unread: false, has_unread_mail: false, status: 0, in_legion: false, legion_status: 0,
-		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
+		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: u.event_point || 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
 		emotion: p.emotion || { emotion: 0, emotion_comment: '' },
@@ -304,11 +304,11 @@ route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ p
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
 route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
-	return {
+	return Object.assign({
 		is_travel: false, mail_count: (data.mails || []).filter(m => m.to === c.user.player.id && !m.opened && !m.deleted).length,
 		friend_offerd_count: (data.friend_offers || []).filter(o => o.to === c.user.player.id).length, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
-	};
+	}, module.exports.newArrivalMarks(c.user));
 });
 // Friend points that borrowing the player's support unit earned (friend_gacha_received) are granted once, at the home screen.
 route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => {
@@ -347,11 +347,6 @@ route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, (
 	json.master = itemOf(s.code);
 	return json;
 }));
-route('POST', '/api/quests/npc\\.json', { auth: true, player: true }, c => ({
-	current_quest_count: c.user.player.current_quest_count, quests: data.quests.filter(q => q.npc_code === c.body.npc_code)
-}));
-route('GET', '/api/quests/update_item_quests_achieved\\.json', { auth: true, player: true }, () => ({}));
-route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => data.ranking_event);
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
 route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
 route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {
