@@ -98,7 +98,8 @@ namespace Jalriren.Tests
 		}
 
 		// A player who has not had the beginner calendar gets its first day after the day's normal bonus; the event
-		// banner opens its page in the web view, and so does the notice button; a disc's chip shows its unit.
+		// banner opens its page in the web view, and so does the notice button; a disc's chip shows its unit; a calendar's
+		// shikihime opens the catalog.
 		[Fact]
 		public void TheHomeScreenShowsTheBeginnerCalendarBannersAndNotices() {
 			JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.RepositoryRoot(), "stubs", "server", "data.json")));
@@ -111,7 +112,8 @@ namespace Jalriren.Tests
 					try {
 						string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\nscreen\ncall LoginBonusWindow.OnClickCloseButton\n"
 							+ "tap _bannerPrefab(Clone)\nscreen\ncall MainMenuSceneController.OnClickNoticeButton\nscreen\n"
-							+ "call MainMenuSceneController.OnClickDiscCallBack 0 1\nscreen\nquit\n", beginner.Port, device);
+							+ "call MainMenuSceneController.OnClickDiscCallBack 0 1\nscreen\ncall MainMenuSceneController.OnClickLoginBonusShikihimeIcon 12\nscreen\n"
+							+ "call ShikihimeCatalogDetailSceneController.onClickCloseButton\nscreen\nquit\n", beginner.Port, device);
 						string calendar = Player.Screen(output, 0);
 						Assert.True(Player.Has(calendar, "window LoginBonusWindow") && Player.Has(calendar, "text _messageText \"ようこそ学園へ。\""), output);
 						Assert.True(Player.Has(calendar, "text DateText \"2日目\"") && !Player.Has(calendar, "text DateText \"3日目\""), output);
@@ -120,6 +122,9 @@ namespace Jalriren.Tests
 						Assert.Contains("GET /informations/15 200", beginner.Output);
 						string disc = Player.Screen(output, 3);
 						Assert.True(Player.Has(disc, "text _unitNameText \"剣の式姫\"") && Player.Has(disc, "text _unitLevelText \"Lv.6\""), output);
+						// A calendar's shikihime opens her catalog page, and closing it comes back home.
+						Assert.True(Player.Has(Player.Screen(output, 4), "scene ShikihimeCatalogDetail") && Player.Has(Player.Screen(output, 4), "text SerifText \"よろしくお願いします。\""), output);
+						Assert.True(Player.Has(Player.Screen(output, 5), "scene MainMenu"), output);
 					} finally {
 						Directory.Delete(device, true);
 					}
