@@ -121,7 +121,7 @@ function unitJson(u, unit, plain) {
 	json.equipable_weapon_types = types.weapon || null; json.equipable_shield_types = types.shield || null; json.equipable_armor_types = types.armor || null;
 	for (const key of EQUIP_KEYS.slice(1)) json[key] = null;
 	for (const k of ['offense', 'defense', 'resistance']) for (const n of [1, 2, 3, 10, 11, 12, 20, 21]) json['total_' + k + '_attr' + n] = 0;
-	for (const e of u.equipments || []) if (e.unit_id === unit.id) {
+	for (const e of u.equipments || []) if (e.unit_id && e.unit_id === unit.id) {
 		const ej = json[EQUIP_KEYS[equipOf(e.code).type]] = equipJson(u, e);
 		for (const k of Object.keys(ej).filter(k => STATS.includes(k) || /^(offense|defense|resistance)_attr\d+$/.test(k))) {
 			const key = k === 'hp' || k === 'mp' ? 'max_' + k : 'total_' + k;
