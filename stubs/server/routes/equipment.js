@@ -1,4 +1,5 @@
-// Stand-in for the game server's equipment calls: the player's equipment list and putting pieces on and off a unit.
+// Stand-in for the game server's equipment calls: the player's equipment list, putting pieces on and off a unit, and buying and
+// selling them (the School's equipment shop).
 'use strict';
 module.exports = s => {
 	const unitOf = (c, id) => {
@@ -37,10 +38,6 @@ module.exports = s => {
 		sellers[c.body.type](c.user, c.body);
 		return s.playerJson(c.user);
 	}));
-	// The School screen's new marks, on the way to the equipment shop (when no other route file serves them): none.
-	setImmediate(() => s.route('GET', '/api/players/school_new_arrival\\.json', { auth: true, player: true }, () => ({
-		is_quest: false, is_event_quest: false, is_enemy_catalog: false, is_release_level_cap_quest: false
-	})));
 	// The equipment shop (npc 103): count pieces at the shop's money price.
 	s.route('POST', '/api/shops/buy\\.json', { auth: true, player: true }, c => {
 		const u = c.user, b = c.body;
