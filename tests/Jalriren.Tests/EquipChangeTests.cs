@@ -48,5 +48,20 @@ namespace Jalriren.Tests
 				Assert.DoesNotContain("[Exception]", output);
 			});
 		}
+
+		// Before an expedition the School warns of party units without a weapon; from its party button 剣の式姫 gets the free
+		// 太刀 (PartyList's equip button), and the next warning names only 弓の式姫.
+		[Fact]
+		public void WarningNamesPartyUnitsWithoutAWeapon() {
+			WithDevice((server, device) => {
+				const string ToWarning = "tap SchoolMenuButton\ncall SchoolSceneController.OnClickGoExpeditionButton\nscreen\n";
+				string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\n" + ToWarning + "call NonEquipWarningWindow.OnClickPartyListButton\n"
+					+ "tap EquipButton #2\ntap _button #2\ncall EquipChangeWindow.OnClickEquipButton\n" + ToWarning + "quit\n", server.Port, device);
+				Shows(Player.Screen(output, 0), "window NonEquipWarningWindow", "text _targetUnitText \"・弓の式姫(弓の式姫)\\n・剣の式姫(剣の式姫)\"");
+				Shows(Player.Screen(output, 1), "window NonEquipWarningWindow", "text _targetUnitText \"・弓の式姫(弓の式姫)\"");
+				Assert.DoesNotContain("[Exception]", output);
+				Assert.DoesNotContain("[Error]", output);
+			});
+		}
 	}
 }
