@@ -20,18 +20,22 @@ namespace Jalriren.Tests
 			});
 		}
 
-		// The list shows every piece with its type and prices; the free 長槍 is sold (worn pieces are not offered) and is
-		// gone from the sale list and from the equipment list.
+		// The list shows every piece with its type and prices, sorts by slash (太刀 first) and opens a piece's detail; the
+		// free 長槍 is sold (worn pieces are not offered) and is gone from the sale list and from the equipment list.
 		[Fact]
 		public void EquipmentIsListedAndAFreePieceSold() {
-			Run(ToMenu + "call EquipmentMenuSceneController.OnClickListButton\nscreen\ntap ReturnButton\ncall EquipmentMenuSceneController.OnSellButton\nscreen\n"
-				+ "tap _button #2\ncall SellEquipmentDetailWindow.OnClickSellButton\ntap YesButton\nscreen\ncall SellEquipmentCompleteWindow.OnClickCloseButton\n"
-				+ "tap ReturnButton\ncall EquipmentMenuSceneController.OnClickListButton\nscreen\nquit\n", (output, server, device) => {
-				string sale = Player.Screen(output, 1), after = Player.Screen(output, 3);
+			Run(ToMenu + "call EquipmentMenuSceneController.OnClickListButton\nscreen\ncall EquipmentSortButton.OpenEquipmentSortWindow\n"
+				+ "call EquipmentSortWindow.OnClickSortType 2\nscreen\ntap _button #4\nscreen\ncall EquipmentDetailWindow.OnClickCloseButton\ntap ReturnButton\n"
+				+ "call EquipmentMenuSceneController.OnSellButton\nscreen\ntap _button #2\ncall SellEquipmentDetailWindow.OnClickSellButton\ntap YesButton\nscreen\n"
+				+ "call SellEquipmentCompleteWindow.OnClickCloseButton\ntap ReturnButton\ncall EquipmentMenuSceneController.OnClickListButton\nscreen\nquit\n", (output, server, device) => {
+				string sale = Player.Screen(output, 3), after = Player.Screen(output, 5);
 				EquipChangeTests.Shows(Player.Screen(output, 0), "text EquipmentNameText \"打刀\"", "text EquipmentNameText \"長槍\"", "text TypeText \"槍\"", "text SellPriceValue \"120\"");
+				Assert.StartsWith("text EquipmentNameText \"太刀\"", Player.Screen(output, 1).Split('\n').First(l => l.StartsWith("text EquipmentNameText")));
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text Text \"斬撃:高\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "window EquipmentDetailWindow", "text DescriptionText \"柄の長い槍\"", "button _sellButton");
 				Assert.DoesNotContain("EquipmentNameText \"打刀\"", sale);
 				EquipChangeTests.Shows(sale, "text EquipmentNameText \"長槍\"");
-				EquipChangeTests.Shows(Player.Screen(output, 2), "window SellEquipmentCompleteWindow");
+				EquipChangeTests.Shows(Player.Screen(output, 4), "window SellEquipmentCompleteWindow");
 				Assert.DoesNotContain("EquipmentNameText \"長槍\"", after);
 				EquipChangeTests.Shows(after, "text EquipmentNameText \"太刀\"");
 			});
