@@ -84,6 +84,10 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetPrefabComponents(typeof(Scenes.ExpeditionMenu.Solo.FieldMap), "_unitActorPrefab", typeof(Scenes.ExpeditionMenu.Solo.PointMove));
+		Engine.SetCodeFilled(typeof(Scenes.ExpeditionMenu.Solo.VerticalLinedParty));
+		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetAnimationEndEvent(typeof(EventRegister), "OnMotionFinish");
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -87,7 +87,7 @@ function partyJson(u, party) {
 	return {
 		id: u.player.id * 10 + party.index, index: party.index, current: party.index === u.current_party,
 		support_unit_id: party.support_unit_id || 0,
-		unit_info: [0, 1, 2, 3].map(i => ({ unit_index: i, unit_id: party.units[i] == null ? null : party.units[i] }))
+		unit_info: [0, 1, 2, 3, 4].map(i => ({ unit_index: i, unit_id: party.units[i] == null ? null : party.units[i] }))
 	};
 }
 
@@ -273,7 +273,7 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 }));
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
-route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
+route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, c => ({ can_solo_restart: !!c.user.solo_run, can_raid_restart: false }));
 route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return {

@@ -46,7 +46,7 @@ namespace Jalriren.Sound {
                 }
 
                 // 古い同名のSEを止める
-                var oldSe = sameSeList.First();
+                var oldSe = sameSeList.FirstOrDefault();
                 if (oldSe != null) {
                     var oldSeSource = oldSe.source;
                     oldSe.Stop();

@@ -101,10 +101,12 @@ namespace UnityEngine {
 	}
 
 	// No controller asset: a played state runs for StateLength seconds of normalized time 0..1 (and on), and the
-	// state machine behaviours get OnStateEnter/OnStateUpdate/OnStateExit. On an open object (absent prefab)
+	// state machine behaviours get OnStateEnter/OnStateUpdate/OnStateExit; at its end the clip's animation event
+	// calls the method Engine.SetAnimationEndEvent names on a component of that type (given the state's name). On an open object (absent prefab)
 	// GetBehaviour<T> gives the behaviour the controller would have held.
 	public sealed class Animator : Behaviour, ITick {
 		internal const float StateLength = 1f;
+		internal static readonly Dictionary<Type, string> endEvents = new Dictionary<Type, string>();
 		readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 		readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		string state = "";
@@ -147,7 +149,12 @@ namespace UnityEngine {
 				entered = true;
 				foreach (StateMachineBehaviour b in behaviours.ToArray()) Call(() => b.OnStateEnter(this, Info(), 0));
 			} else {
+				float before = stateTime;
 				stateTime += dt * speed;
+				if (before < StateLength && stateTime >= StateLength) foreach (Component c in gameObject.GetComponents<Component>()) {
+					string method;
+					if (endEvents.TryGetValue(c.GetType(), out method)) Call(() => c.GetType().GetMethod(method).Invoke(c, new object[] { state }));
+				}
 			}
 			foreach (StateMachineBehaviour b in behaviours.ToArray()) Call(() => b.OnStateUpdate(this, Info(), 0));
 		}

@@ -72,6 +72,9 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetCodeFilled (Type component) { Open.codeFilled.Add(component); }
+		public static void SetAnimationEndEvent (Type component, string method) { Animator.endEvents[component] = method; }
+		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;

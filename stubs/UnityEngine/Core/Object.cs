@@ -142,7 +142,7 @@ namespace UnityEngine {
 		public T[] GetComponentsInChildren<T> (bool includeInactive) {
 			List<T> l = new List<T>();
 			Collect(this, typeof(T), true, includeInactive, l);
-			if (l.Count == 0 && tf.childCount == 0 && Open.BlankComponent(this, typeof(T)) is T blank) l.Add(blank);
+			if (l.Count == 0 && tf.childCount == 0 && !Open.CodeFilled(this) && Open.BlankComponent(this, typeof(T)) is T blank) l.Add(blank);
 			return l.ToArray();
 		}
 		public void GetComponentsInChildren<T> (bool includeInactive, List<T> result) { result.Clear(); Collect(this, typeof(T), true, includeInactive, result); }

@@ -1,0 +1,46 @@
+// Stand-in for the server's rental calls: the other players' support units a solo expedition can take along
+// (each other player's support unit), the field party set for the next area (kept in user.field_party), and a
+// rental's unit shown to this player (others_detail; the units helper serves the same path for other screens).
+'use strict';
+module.exports = s => {
+	const ownerOf = unitId => Object.values(s.data.players).find(u => u.player && u.units.some(x => x.id === unitId));
+	// A unit as the solo battle reads it: its weapon's attribute and the offense and defense its stats give.
+	const fieldUnitJson = (u, unit) => {
+		const json = s.unitJson(u, unit);
+		const attr = ['attr1', 'attr1', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12'][json.job_kind] || 'attr1';
+		json.weapon_attr = attr;
+		json['total_offense_' + attr] = json.total_strength * 10 + json.total_intellect * 5;
+		for (const a of ['attr1', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12']) json['total_defense_' + a] = json.total_mind * 3;
+		return json;
+	};
+	const rentals = u => Object.values(s.data.players).filter(o => o !== u && o.player && o.parties && o.parties.some(p => p.support_unit_id));
+	const supportOf = o => o.units.find(x => x.id === o.parties.find(p => p.index === o.current_party).support_unit_id);
+
+	s.route('GET', '/api/player_rentals/list\\.json', { auth: true, player: true }, c => rentals(c.user).map(o => Object.assign(s.playerJson(o), {
+		player_id: o.player.id, is_friend: (c.user.friend_ids || []).includes(o.player.id),
+		emotion: { emotion: 0, emotion_comment: o.emotion_comment || '' }, support_unit: fieldUnitJson(o, supportOf(o))
+	})));
+	s.route('GET', '/api/units/(\\d+)/others_detail\\.json', { auth: true, player: true }, c => {
+		const owner = ownerOf(+c.params[0]);
+		if (!owner) throw new s.ApiError(1, 'ユニットが見つかりません。');
+		return fieldUnitJson(owner, owner.units.find(x => x.id === +c.params[0]));
+	});
+	s.route('POST', '/api/player_rentals/set_field_party\\.json', { auth: true, player: true }, c => {
+		const u = c.user, owner = ownerOf(c.body.rental_unit_id);
+		const party = u.parties.find(p => p.index === c.body.use_party_index);
+		if (!party || !owner || owner === u || owner.player.id !== c.body.rental_player_id) throw new s.ApiError(1, 'パーティを設定できません。');
+		u.field_party = { party_index: party.index, rental_player_id: owner.player.id, rental_unit_id: c.body.rental_unit_id, area_code: c.body.area_code };
+		return s.fieldPartyJson(u);
+	});
+	// The units the field party takes: the player's party and the rented unit.
+	s.fieldPartyJson = u => {
+		const fp = u.field_party, owner = ownerOf(fp.rental_unit_id);
+		const party = u.parties.find(p => p.index === fp.party_index);
+		return {
+			my_unit: party.units.filter(id => id != null).map(id => fieldUnitJson(u, u.units.find(x => x.id === id))),
+			rental_unit: fieldUnitJson(owner, owner.units.find(x => x.id === fp.rental_unit_id))
+		};
+	};
+	s.ownerOf = ownerOf;
+	s.fieldUnitJson = fieldUnitJson;
+};
