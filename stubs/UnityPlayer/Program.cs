@@ -88,6 +88,9 @@ static class Program {
 		Engine.SetCodeFilled(typeof(Scenes.ExpeditionMenu.Solo.VerticalLinedParty));
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		Engine.SetAnimationEndEvent(typeof(EventRegister), "OnMotionFinish");
+		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 5);
+		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));
+		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.BossHPGauge));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -198,9 +198,9 @@ function assetBundleMasters() {
 	});
 }
 
-// A character chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
+// A character, enemy or effect chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
 const CHIP_LABELS = ['stay', 'walk', 'item', 'astay', 'attack', 'magic', 'down', 'up', 'run', 'fishing', 'search']
-	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f'],
+	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f', 'default'],
 		[1, 2, 3, 4, 5, 6].flatMap(i => ['win_f_' + i, 'astay_b_' + i, 'astay_f_' + i, 'attack_b_' + i, 'magic_b_' + i]));
 function chipMotion(name) {
 	return {
@@ -376,7 +376,7 @@ function handle(req, res, rawBody) {
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
 		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
-		if (vo && name.startsWith('gameobject/char_chip/')) vo.motion = chipMotion(vo.asset_name);
+		if (vo && /^gameobject\/(char|enemy|boss|effect)_chip\//.test(name)) vo.motion = chipMotion(vo.asset_name);
 		if (vo && name.startsWith('gameobject/bgm/')) vo.components = ['BGMData'];
 		if (vo && name.startsWith('gameobject/se/')) vo.components = ['SEData'];
 		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);

@@ -12,7 +12,8 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		Material shared, instance;
 		public bool enabled { get; set; } = true;
-		public Material sharedMaterial { get { return shared; } set { shared = value; instance = null; } }
+		// An open renderer (absent prefab) has the material its prefab would have assigned: a blank one.
+		public Material sharedMaterial { get { return shared ?? (gameObject.isOpen ? shared = new Material((Shader)null) : null); } set { shared = value; instance = null; } }
 		public Material material {
 			get { return instance ?? (instance = shared != null ? new Material(shared) : new Material((Shader)null)); }
 			set { shared = instance = value; }

@@ -72,6 +72,8 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetAbsentComponent (Type component) { Open.absent.Add(component); }
+		public static void SetStartsInactive (Type component) { Open.startsInactive.Add(component); }
 		public static void SetCodeFilled (Type component) { Open.codeFilled.Add(component); }
 		public static void SetAnimationEndEvent (Type component, string method) { Animator.endEvents[component] = method; }
 		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }

@@ -9,6 +9,8 @@ module.exports = s => {
 		const json = s.unitJson(u, unit);
 		const attr = ['attr1', 'attr1', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12'][json.job_kind] || 'attr1';
 		json.weapon_attr = attr;
+		json.battle_index = unit.id;
+		json.battle_effects = s.data.solo.battle_effects;
 		json['total_offense_' + attr] = json.total_strength * 10 + json.total_intellect * 5;
 		for (const a of ['attr1', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12']) json['total_defense_' + a] = json.total_mind * 3;
 		return json;
@@ -32,13 +34,13 @@ module.exports = s => {
 		u.field_party = { party_index: party.index, rental_player_id: owner.player.id, rental_unit_id: c.body.rental_unit_id, area_code: c.body.area_code };
 		return s.fieldPartyJson(u);
 	});
-	// The units the field party takes: the player's party and the rented unit.
+	// The units the field party takes: the player's party and the rented unit (in the party's fifth slot).
 	s.fieldPartyJson = u => {
 		const fp = u.field_party, owner = ownerOf(fp.rental_unit_id);
 		const party = u.parties.find(p => p.index === fp.party_index);
 		return {
 			my_unit: party.units.filter(id => id != null).map(id => fieldUnitJson(u, u.units.find(x => x.id === id))),
-			rental_unit: fieldUnitJson(owner, owner.units.find(x => x.id === fp.rental_unit_id))
+			rental_unit: Object.assign(fieldUnitJson(owner, owner.units.find(x => x.id === fp.rental_unit_id)), { current_party_index: 5 })
 		};
 	};
 	s.ownerOf = ownerOf;

@@ -8,8 +8,12 @@ module.exports = s => {
 	const solo = s.data.solo;
 	for (const g of solo.enemy_groups) if (!s.masters.enemy_group_masters.some(x => x.code === g.code)) s.masters.enemy_group_masters.push(g);
 	for (const e of solo.battle_effects) if (!s.masters.battle_effects.some(x => x.name === e.name)) s.masters.battle_effects.push(e);
-	for (const g of solo.enemy_groups) for (const e of g.enemy_units) s.data.asset_bundles.push(e.chip_path, e.thumb_large_path);
-	s.data.asset_bundles.push(...solo.battle_effects.map(e => e.path), ...new Set(solo.areas.map(a => 'gameobject/field_map/bg/' + a.field_map_bg_code)));
+	// The bundles the field and the battle load: backgrounds, enemy chips and icons, effects.
+	const effects = solo.battle_effects.map(e => e.name).concat(solo.common_effects);
+	const bundles = ['gameobject/battle_field/bg1', ...effects.map(e => 'gameobject/effect_chip/' + e), ...effects.map(e => 'gameobject/se/se_' + e)];
+	for (const g of solo.enemy_groups) for (const e of g.enemy_units) bundles.push(e.chip_path, e.thumb_large_path);
+	for (const a of solo.areas) bundles.push('gameobject/field_map/bg/' + a.field_map_bg_code);
+	for (const b of bundles) if (!s.data.asset_bundles.includes(b)) s.data.asset_bundles.push(b);
 
 	const areaOf = code => {
 		const area = solo.areas.find(a => a.code === code);
@@ -32,7 +36,7 @@ module.exports = s => {
 		: { code: p.code, money: 100, exp: 0, item: [{ code: area.reward_item_code, drop_num: 1, rarity: s.itemOf(area.reward_item_code).rarity }] });
 	const fieldJson = (u, area) => ({
 		field: {
-			code: area.code * 10, area_code: area.code, floor_num: 1, map_name: area.name, battle_bg_config: '', info: '', dir_path: '', battle_json_path: '',
+			code: area.code * 10, area_code: area.code, floor_num: 1, map_name: area.name, battle_bg_config: '1', info: '', dir_path: '', battle_json_path: '',
 			bgm_path: 'worldmap', env_path: '', boss_field: area.kind === 2, item_use_count_limit: 3
 		},
 		rewards: { exp: area.exp, mon: pointRewards(area).reduce((t, r) => t + r.money, 0), item_num: 1 },
