@@ -29,8 +29,10 @@ namespace UnityEngine {
 
 	public sealed class MeshRenderer : Renderer { }
 
+	// As in Unity, reading mesh with none assigned gives a new (empty) one.
 	public sealed class MeshFilter : Component {
-		public Mesh mesh { get; set; }
+		Mesh m;
+		public Mesh mesh { get { return m ?? (m = new Mesh()); } set { m = value; } }
 	}
 
 	public class Collider : Component {

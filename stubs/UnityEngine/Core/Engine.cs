@@ -444,16 +444,20 @@ namespace UnityEngine {
 			}
 		}
 
+		// Start runs before the first Update a behaviour gets while active and enabled: one inactive now waits.
 		static void RunStarts () {
+			List<MonoBehaviour> waiting = new List<MonoBehaviour>();
 			while (pendingStart.Count > 0) {
 				MonoBehaviour[] list = pendingStart.ToArray();
 				pendingStart.Clear();
 				foreach (MonoBehaviour mb in list) {
-					if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
+					if (mb.destroyed || mb.started) continue;
+					if (!mb.isActiveAndEnabled) { waiting.Add(mb); continue; }
 					mb.started = true;
 					CallMessage(mb, "Start");
 				}
 			}
+			pendingStart.AddRange(waiting);
 		}
 
 		// ---- coroutines ----

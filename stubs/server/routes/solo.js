@@ -13,6 +13,8 @@ module.exports = s => {
 	const bundles = ['gameobject/battle_field/bg1', ...effects.map(e => 'gameobject/effect_chip/' + e), ...effects.map(e => 'gameobject/se/se_' + e)];
 	for (const g of solo.enemy_groups) for (const e of g.enemy_units) bundles.push(e.chip_path, e.thumb_large_path);
 	for (const a of solo.areas) bundles.push('gameobject/field_map/bg/' + a.field_map_bg_code);
+	for (const code of [1, 2, 3, 4]) bundles.push('gameobject/field_map/object/' + code);
+	bundles.push('gameobject/field_map/part/1');
 	for (const b of bundles) if (!s.data.asset_bundles.includes(b)) s.data.asset_bundles.push(b);
 
 	const areaOf = code => {
@@ -26,7 +28,7 @@ module.exports = s => {
 	const points = area => KINDS.map((kind, i) => {
 		const code = area.code * 10 + i + 1;
 		return {
-			code: code, field_code: area.code * 10, field_map_part_code: 0, field_map_object_code: 0, layer_index: 0, row_index: 10, column_index: 1 + i * 3, kind: kind,
+			code: code, field_code: area.code * 10, field_map_part_code: 1, field_map_object_code: kind, layer_index: 0, row_index: 10, column_index: 1 + i * 3, kind: kind,
 			relations: [code - 1, code + 1].filter(x => x > area.code * 10 && x <= area.code * 10 + KINDS.length),
 			content: kind === 3 ? { id: code, weight: 100, enemy_group_code: area.enemy_group_code, mining_code: 0, solo_battle_field_point_code: code } : null
 		};
@@ -92,7 +94,7 @@ module.exports = s => {
 			return {
 				unit: Object.assign(s.fieldUnitJson(u, unit), { exp_old: before.exp, exp_next_old: before.next_exp, merit_exp_old: 0 }),
 				status_diff: {}, levelup_times: unit.job_level - level, add_exp: exp, add_merit_point: 0,
-				learned_active_abilities: null, learned_passive_abilities: null
+				learned_active_abilities: null, learned_passive_abilities: null, learned_heroine_passive_abilities: null
 			};
 		});
 		delete u.solo_run;

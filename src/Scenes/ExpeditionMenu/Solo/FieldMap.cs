@@ -495,6 +495,7 @@ namespace Scenes.ExpeditionMenu.Solo
                     Destroy(bottomFieldMapObjectGO);
                 });
                 _disableFlows.Add(putAwayFlow);
+                putAwayFlow.play();
 
             });
             return chain;
