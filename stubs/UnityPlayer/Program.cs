@@ -89,6 +89,7 @@ static class Program {
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		Engine.SetAnimationEndEvent(typeof(EventRegister), "OnMotionFinish");
 		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 5);
+		Engine.SetArrayLength(typeof(ExpeditionResultExpSceneController), "_partyUnitGOs", 4);
 		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));
 		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.BossHPGauge));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
