@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Jalriren.Tests
+{
+	// The solo expedition (issue 18): from the home screen's SOLO button the region list, a region's areas, the
+	// rentals of two other players and the party; entering the area takes AP and opens the field, where the party walks
+	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
+	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
+	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
+	// up on the field surrenders and goes home.
+	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
+	{
+		public sealed class Server : IDisposable
+		{
+			public readonly GameServer Game = new GameServer();
+			public void Dispose() { Game.Dispose(); }
+		}
+
+		const string ToRegions = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap SoloButton\n";
+		readonly GameServer server;
+
+		public SoloExpeditionTests(Server fixture) { server = fixture.Game; }
+
+		string Run(string commands) {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				return Player.Run(ToRegions + commands + "quit\n", server.Port, device);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		static void Shows(string screen, params string[] lines) {
+			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + "\n" + screen);
+		}
+
+		[Fact]
+		public void AreaIsClearedThroughABattleWonAndTheResults() {
+			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #1\n"
+				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
+				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
+				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
+				+ "tap woodButton #1\ntap cellBase(Clone) #2\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "scene SoloBattleRegionList", "text regionName \"東の森\"", "text regionName \"西の山\"");
+			Shows(Player.Screen(output, 1), "text HeaderText \"東の森\"", "text fieldName \"森の入口\"", "text enemy \"鬼火 小鬼\"",
+				"text pointValue \"消費行動力 5ポイント\"", "text fieldName \"森の奥\"");
+			Shows(Player.Screen(output, 2), "scene PlayerRentalList", "text userName \"アキ\"", "text comment \"一緒に行きましょう！\"", "text userName \"ナツ\"");
+			// The won battle's money and exp, then the harvest's money and item, counted on the field.
+			Shows(Player.Screen(output, 3), "text _expText \"40\"", "text _moneyText \"30\"");
+			Shows(Player.Screen(output, 4), "text _moneyText \"130\"", "text _itemNumText \"1\"");
+			Shows(Player.Screen(output, 5), "scene ExpeditionResultExp", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
+				"text _rankExpText \"50\"", "text _addedPointText \"x5\"");
+			Shows(Player.Screen(output, 6), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
+			Shows(Player.Screen(output, 7), "scene FriendApplication", "text _playerNameText \"アキ\"", "text MainText \"フレンド申請を行いました\"");
+			// Back at the area list, the heroine's exp (2100 + 100) is what the server kept.
+			Shows(Player.Screen(output, 8), "text CharNameText \"ハ\\nル\"", "text ExpValue \"2200/2500\"");
+			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
+			foreach (string call in new[] { "POST /api/solo_battles/enter_area.json 200", "POST /api/solo_battles/exit_mobile.json 200", "POST /api/friends/send_offer.json 200" })
+				Assert.Contains(call, server.Output);
+		}
+
+		[Fact]
+		public void TooLittleApOffersRecoveryRefusedWithoutEnoughPower() {
+			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #1\nscreen\ntap YesButton\ntap YesButton\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "text pointValue \"消費行動力 40ポイント\"", "text MainText \"行動力が不足しています。神力を消費して回復しますか？\"");
+			Shows(Player.Screen(output, 1), "scene SoloBattleAreaList", "window ConfirmWindow", "text MainText \"神力が不足しています。\"");
+			Assert.Contains("GET /api/payment_shops/buy_payment_ap.json 200", server.Output);
+		}
+
+		[Fact]
+		public void GivingUpOnTheFieldSurrendersAndGoesHome() {
+			string output = Run("tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #2\ncall SelectPartySceneController.OnClickEnterAreaButton\n"
+				+ "tap MenuButton\ncall SoloBattleFieldMenuWindow.OnClickGiveUpButton\nscreen\ntap YesButton\nwait 5\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "text title \"東の森 森の奥\"", "text MainText \"ここで取得したものは全て失われます\\n本当に諦めますか？\"");
+			Shows(Player.Screen(output, 1), "scene MainMenu", "text _unitNameText \"ハル\"");
+			Assert.Contains("POST /api/solo_battles/surrender.json 200", server.Output);
+			Assert.DoesNotContain("[Exception]", output);
+		}
+	}
+}
