@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Jalriren.Tests
@@ -9,7 +10,7 @@ namespace Jalriren.Tests
 	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
 	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
 	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
-	// up on the field surrenders and goes home.
+	// up on the field surrenders and goes home; an expedition left after a battle is offered again at the next start.
 	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
 	{
 		public sealed class Server : IDisposable
@@ -38,7 +39,7 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void AreaIsClearedThroughABattleWonAndTheResults() {
-			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #1\n"
+			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #1\nscreen\n"
 				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
 				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
@@ -49,14 +50,15 @@ namespace Jalriren.Tests
 				"text pointValue \"消費行動力 5ポイント\"", "text fieldName \"森の奥\"");
 			Shows(Player.Screen(output, 2), "scene PlayerRentalList", "text userName \"アキ\"", "text comment \"一緒に行きましょう！\"", "text userName \"ナツ\"");
 			// The won battle's money and exp, then the harvest's money and item, counted on the field.
-			Shows(Player.Screen(output, 3), "text _expText \"40\"", "text _moneyText \"30\"");
-			Shows(Player.Screen(output, 4), "text _moneyText \"130\"", "text _itemNumText \"1\"");
-			Shows(Player.Screen(output, 5), "scene ExpeditionResultExp", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
+			Shows(Player.Screen(output, 4), "text _expText \"40\"", "text _moneyText \"30\"");
+			Shows(Player.Screen(output, 5), "text _moneyText \"130\"", "text _itemNumText \"1\"");
+			Shows(Player.Screen(output, 6), "scene ExpeditionResultExp", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
 				"text _rankExpText \"50\"", "text _addedPointText \"x5\"");
-			Shows(Player.Screen(output, 6), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
-			Shows(Player.Screen(output, 7), "scene FriendApplication", "text _playerNameText \"アキ\"", "text MainText \"フレンド申請を行いました\"");
-			// Back at the area list, the heroine's exp (2100 + 100) is what the server kept.
-			Shows(Player.Screen(output, 8), "text CharNameText \"ハ\\nル\"", "text ExpValue \"2200/2500\"");
+			Shows(Player.Screen(output, 7), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
+			Shows(Player.Screen(output, 8), "scene FriendApplication", "text _playerNameText \"アキ\"", "text MainText \"フレンド申請を行いました\"");
+			// Back at the party, the heroine (the first unit shown) has the 100 exp the server kept.
+			Func<string, int> heroineExp = screen => int.Parse(Regex.Match(screen, "^text ExpValue \"(\\d+)/2500\"$", RegexOptions.Multiline).Groups[1].Value);
+			Assert.Equal(heroineExp(Player.Screen(output, 3)) + 100, heroineExp(Player.Screen(output, 9)));
 			Assert.DoesNotContain("[Exception]", output);
 			Assert.DoesNotContain("[Error]", output);
 			foreach (string call in new[] { "POST /api/solo_battles/enter_area.json 200", "POST /api/solo_battles/exit_mobile.json 200", "POST /api/friends/send_offer.json 200" })
@@ -70,6 +72,27 @@ namespace Jalriren.Tests
 			Shows(Player.Screen(output, 0), "text pointValue \"消費行動力 40ポイント\"", "text MainText \"行動力が不足しています。神力を消費して回復しますか？\"");
 			Shows(Player.Screen(output, 1), "scene SoloBattleAreaList", "window ConfirmWindow", "text MainText \"神力が不足しています。\"");
 			Assert.Contains("GET /api/payment_shops/buy_payment_ap.json 200", server.Output);
+		}
+
+		[Fact]
+		public void ExpeditionLeftAfterABattleIsRestartedFromTheHomeScreen() {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #1\n"
+					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nwait 5\nquit\n", server.Port, device);
+				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\nscreen\n"
+					+ "tap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
+
+				Assert.DoesNotContain("[Exception]", left);
+				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
+				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
+				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
+				Shows(Player.Screen(output, 2), "scene ExpeditionResultExp", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
+				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
+				Assert.DoesNotContain("[Exception]", output);
+			} finally {
+				Directory.Delete(device, true);
+			}
 		}
 
 		[Fact]
