@@ -10,7 +10,8 @@ namespace Jalriren.Tests
 	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
 	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
 	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
-	// up on the field surrenders and goes home; an expedition left after a battle is offered again at the next start.
+	// up on the field surrenders and goes home; an expedition left after a battle is offered again at the next start;
+	// an area cleared before is skipped with a skip ticket.
 	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
 	{
 		public sealed class Server : IDisposable
@@ -19,6 +20,8 @@ namespace Jalriren.Tests
 			public void Dispose() { Game.Dispose(); }
 		}
 
+		// The tests share one server, in any order: the seeded player's 30 AP pays for every area entered (5 + 8 + 5 + 6)
+		// and still lets the skip test look at its area again (6); only the first test's area is cleared for the first time.
 		const string ToRegions = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap SoloButton\n";
 		readonly GameServer server;
 
@@ -53,7 +56,7 @@ namespace Jalriren.Tests
 			Shows(Player.Screen(output, 4), "text _expText \"40\"", "text _moneyText \"30\"");
 			Shows(Player.Screen(output, 5), "text _moneyText \"130\"", "text _itemNumText \"1\"");
 			Shows(Player.Screen(output, 6), "scene ExpeditionResultExp", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
-				"text _rankExpText \"50\"", "text _addedPointText \"x5\"");
+				"text _rankExpText \"10\"", "text _addedPointText \"x5\"");
 			Shows(Player.Screen(output, 7), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
 			Shows(Player.Screen(output, 8), "scene FriendApplication", "text _playerNameText \"アキ\"", "text MainText \"フレンド申請を行いました\"");
 			// Back at the party, the heroine (the first unit shown) has the 100 exp the server kept.
@@ -96,11 +99,27 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
+		public void ClearedAreaIsSkippedWithASkipTicketOnlyWhileOneIsLeft() {
+			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #2\ntap cellBase(Clone) #1\nscreen\n"
+				+ "call SelectPartySceneController.OnClickSkipAreaButton\ntap YesButton\nwait 8\nscreen\n"
+				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\ncall ExpeditionResultDropSceneController.OnClickNextPage\nwait 5\n"
+				+ "call FriendApplicationSceneController.OnClickNextButton\nwait 3\ntap woodButton #2\ntap cellBase(Clone) #1\n"
+				+ "call SelectPartySceneController.OnClickSkipAreaButton\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "scene SelectParty", "text fieldName \"山の麓\"", "text _skipTicketNumText \"1 / 1\"");
+			// The whole area counts: its exp (70) and the battle's (鬼火 and 小鬼: 40).
+			Shows(Player.Screen(output, 1), "scene ExpeditionResultExp", "text _mapNameText \"山の麓\"", "text _expText \"110\"");
+			Shows(Player.Screen(output, 2), "text _skipTicketNumText \"0 / 1\"", "text MainText \"遠征スキップ可能な条件を満たしていません。\"");
+			Assert.Contains("POST /api/solo_battles/skip_area.json 200", server.Output);
+			Assert.DoesNotContain("[Exception]", output);
+		}
+
+		[Fact]
 		public void GivingUpOnTheFieldSurrendersAndGoesHome() {
-			string output = Run("tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #2\ncall SelectPartySceneController.OnClickEnterAreaButton\n"
+			string output = Run("tap buttonPrefab(Clone) #2\ntap woodButton #1\ntap cellBase(Clone) #2\ncall SelectPartySceneController.OnClickEnterAreaButton\n"
 				+ "tap MenuButton\ncall SoloBattleFieldMenuWindow.OnClickGiveUpButton\nscreen\ntap YesButton\nwait 5\nscreen\n");
 
-			Shows(Player.Screen(output, 0), "text title \"東の森 森の奥\"", "text MainText \"ここで取得したものは全て失われます\\n本当に諦めますか？\"");
+			Shows(Player.Screen(output, 0), "text title \"東の森 森の入口\"", "text MainText \"ここで取得したものは全て失われます\\n本当に諦めますか？\"");
 			Shows(Player.Screen(output, 1), "scene MainMenu", "text _unitNameText \"ハル\"");
 			Assert.Contains("POST /api/solo_battles/surrender.json 200", server.Output);
 			Assert.DoesNotContain("[Exception]", output);

@@ -78,7 +78,7 @@ module.exports = s => {
 		for (const r of rewards) for (const it of r.item) { s.addItem(u.bag, it.code, it.drop_num); drops.push(Object.assign({}, s.itemOf(it.code), { num: it.drop_num })); }
 		const bonus = first ? 5 : 0;
 		u.player.point += bonus;
-		const rankExp = Math.floor(exp / 2);
+		const rankExp = Math.floor(exp / 10);
 		let upRank = 0;
 		u.player.rank_exp += rankExp;
 		u.player.current_rank_exp += rankExp;
