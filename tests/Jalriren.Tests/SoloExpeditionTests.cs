@@ -42,7 +42,7 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void AreaIsClearedThroughABattleWonAndTheResults() {
-			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #1\nscreen\n"
+			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #3\nscreen\n"
 				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
 				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
@@ -51,14 +51,16 @@ namespace Jalriren.Tests
 			Shows(Player.Screen(output, 0), "scene SoloBattleRegionList", "text regionName \"東の森\"", "text regionName \"西の山\"");
 			Shows(Player.Screen(output, 1), "text HeaderText \"東の森\"", "text fieldName \"森の入口\"", "text enemy \"鬼火 小鬼\"",
 				"text pointValue \"消費行動力 5ポイント\"", "text fieldName \"森の奥\"");
-			Shows(Player.Screen(output, 2), "scene PlayerRentalList", "text userName \"アキ\"", "text comment \"一緒に行きましょう！\"", "text userName \"ナツ\"");
+			// The other players' support units; friends (アキ) give more friend summon points than others (ナツ).
+			Shows(Player.Screen(output, 2), "scene PlayerRentalList", "text userName \"アキ\"", "text friendPoint \"フレンド召喚P 10\"", "text userName \"ナツ\"",
+				"text friendPoint \"フレンド召喚P 5\"");
 			// The won battle's money and exp, then the harvest's money and item, counted on the field.
 			Shows(Player.Screen(output, 4), "text _expText \"40\"", "text _moneyText \"30\"");
 			Shows(Player.Screen(output, 5), "text _moneyText \"130\"", "text _itemNumText \"1\"");
-			Shows(Player.Screen(output, 6), "scene ExpeditionResultExp", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
+			Shows(Player.Screen(output, 6), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
 				"text _rankExpText \"10\"", "text _addedPointText \"x5\"");
 			Shows(Player.Screen(output, 7), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
-			Shows(Player.Screen(output, 8), "scene FriendApplication", "text _playerNameText \"アキ\"", "text MainText \"フレンド申請を行いました\"");
+			Shows(Player.Screen(output, 8), "scene FriendApplication", "text _playerNameText \"ナツ\"", "text MainText \"フレンド申請を行いました\"");
 			// Back at the party, the heroine (the first unit shown) has the 100 exp the server kept.
 			Func<string, int> heroineExp = screen => int.Parse(Regex.Match(screen, "^text ExpValue \"(\\d+)/2500\"$", RegexOptions.Multiline).Groups[1].Value);
 			Assert.Equal(heroineExp(Player.Screen(output, 3)) + 100, heroineExp(Player.Screen(output, 9)));
@@ -73,7 +75,7 @@ namespace Jalriren.Tests
 			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #1\nscreen\ntap YesButton\ntap YesButton\nscreen\n");
 
 			Shows(Player.Screen(output, 0), "text pointValue \"消費行動力 40ポイント\"", "text MainText \"行動力が不足しています。神力を消費して回復しますか？\"");
-			Shows(Player.Screen(output, 1), "scene SoloBattleAreaList", "window ConfirmWindow", "text MainText \"神力が不足しています。\"");
+			Shows(Player.Screen(output, 1), "scene SoloBattleAreaList", "window ConfirmWindow", "text MainText \"神力が足りません。\"");
 			Assert.Contains("GET /api/payment_shops/buy_payment_ap.json 200", server.Output);
 		}
 
@@ -90,7 +92,7 @@ namespace Jalriren.Tests
 				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
 				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
 				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
-				Shows(Player.Screen(output, 2), "scene ExpeditionResultExp", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
+				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
 				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
 				Assert.DoesNotContain("[Exception]", output);
 			} finally {
@@ -100,7 +102,7 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void ClearedAreaIsSkippedWithASkipTicketOnlyWhileOneIsLeft() {
-			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #2\ntap cellBase(Clone) #1\nscreen\n"
+			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #2\ntap cellBase(Clone) #3\nscreen\n"
 				+ "call SelectPartySceneController.OnClickSkipAreaButton\ntap YesButton\nwait 8\nscreen\n"
 				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\ncall ExpeditionResultDropSceneController.OnClickNextPage\nwait 5\n"
 				+ "call FriendApplicationSceneController.OnClickNextButton\nwait 3\ntap woodButton #2\ntap cellBase(Clone) #1\n"
@@ -108,7 +110,7 @@ namespace Jalriren.Tests
 
 			Shows(Player.Screen(output, 0), "scene SelectParty", "text fieldName \"山の麓\"", "text _skipTicketNumText \"1 / 1\"");
 			// The whole area counts: its exp (70) and the battle's (鬼火 and 小鬼: 40).
-			Shows(Player.Screen(output, 1), "scene ExpeditionResultExp", "text _mapNameText \"山の麓\"", "text _expText \"110\"");
+			Shows(Player.Screen(output, 1), "scene ExpeditionResultExpCarrier", "text _mapNameText \"山の麓\"", "text _expText \"110\"");
 			Shows(Player.Screen(output, 2), "text _skipTicketNumText \"0 / 1\"", "text MainText \"遠征スキップ可能な条件を満たしていません。\"");
 			Assert.Contains("POST /api/solo_battles/skip_area.json 200", server.Output);
 			Assert.DoesNotContain("[Exception]", output);

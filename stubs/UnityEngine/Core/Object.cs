@@ -76,6 +76,7 @@ namespace UnityEngine {
 		internal bool dontDestroyOnLoad;
 		internal bool isAsset;      // a prefab or asset-bundle object: not in any scene, never gets messages
 		internal bool isOpen;       // made by the stand-in for an absent scene or prefab (see Open.cs)
+		internal bool madeActive;   // loaded with its scene or instantiated active: the components its file holds woke then
 		internal int openDepth;
 		internal byte[] fileData;   // an asset-bundle prefab: its bundle's body (see Open.cs)
 
@@ -142,7 +143,7 @@ namespace UnityEngine {
 		public T[] GetComponentsInChildren<T> (bool includeInactive) {
 			List<T> l = new List<T>();
 			Collect(this, typeof(T), true, includeInactive, l);
-			if (l.Count == 0 && tf.childCount == 0 && !Open.CodeFilled(this) && Open.BlankComponent(this, typeof(T)) is T blank) l.Add(blank);
+			if (l.Count == 0 && tf.childCount == 0) foreach (Component blank in Open.BlankComponents(this, typeof(T))) if (blank is T t) l.Add(t);
 			return l.ToArray();
 		}
 		public void GetComponentsInChildren<T> (bool includeInactive, List<T> result) { result.Clear(); Collect(this, typeof(T), true, includeInactive, result); }

@@ -1,8 +1,9 @@
 // Stand-in for the server's rental calls: the other players' support units a solo expedition can take along
-// (each other player's support unit), the field party set for the next area (kept in user.field_party), and a
-// rental's unit shown to this player (others_detail; the units helper serves the same path for other screens).
+// (each other player's support unit; friends are data.friends) and the field party set for the next area (kept in
+// user.field_party).
 'use strict';
 module.exports = s => {
+	const areFriends = (a, b) => s.data.friends.some(f => f.players.includes(a.player.id) && f.players.includes(b.player.id));
 	const ownerOf = unitId => Object.values(s.data.players).find(u => u.player && u.units.some(x => x.id === unitId));
 	// A unit as the solo battle reads it: its weapon's attribute and the offense and defense its stats give.
 	const fieldUnitJson = (u, unit) => {
@@ -19,14 +20,8 @@ module.exports = s => {
 	const supportOf = o => o.units.find(x => x.id === o.parties.find(p => p.index === o.current_party).support_unit_id);
 
 	s.route('GET', '/api/player_rentals/list\\.json', { auth: true, player: true }, c => rentals(c.user).map(o => Object.assign(s.playerJson(o), {
-		player_id: o.player.id, is_friend: (c.user.friend_ids || []).includes(o.player.id),
-		emotion: { emotion: 0, emotion_comment: o.emotion_comment || '' }, support_unit: fieldUnitJson(o, supportOf(o))
+		player_id: o.player.id, is_friend: areFriends(c.user, o), support_unit: fieldUnitJson(o, supportOf(o))
 	})));
-	s.route('GET', '/api/units/(\\d+)/others_detail\\.json', { auth: true, player: true }, c => {
-		const owner = ownerOf(+c.params[0]);
-		if (!owner) throw new s.ApiError(1, 'ユニットが見つかりません。');
-		return fieldUnitJson(owner, owner.units.find(x => x.id === +c.params[0]));
-	});
 	s.route('POST', '/api/player_rentals/set_field_party\\.json', { auth: true, player: true }, c => {
 		const u = c.user, owner = ownerOf(c.body.rental_unit_id);
 		const party = u.parties.find(p => p.index === c.body.use_party_index);
@@ -44,5 +39,6 @@ module.exports = s => {
 		};
 	};
 	s.ownerOf = ownerOf;
+	s.areFriends = areFriends;
 	s.fieldUnitJson = fieldUnitJson;
 };

@@ -2,7 +2,6 @@
 // opens an area (AP, the field map of points, the rewards of each point, the items the party may use), and on
 // leaving counts what the client reports (cleared points, used items) into exp, money, drops and the area's
 // progress (user.areas). An expedition left unfinished (user.solo_run) can be restarted or abandoned.
-// Also the AP recovery bought with 神力 and the friend offer sent to a rental's owner after the results.
 'use strict';
 module.exports = s => {
 	const solo = s.data.solo;
@@ -101,7 +100,7 @@ module.exports = s => {
 		return {
 			map_name: area.name, region_name: region.name, region_id: region.id, view_type: region.view_type, money: money, rank_exp: rankExp,
 			up_rank_num: upRank, up_max_ap: 0, exp: exp, bonus_exp: 0, is_achieve_reward: first, first_achievement_point_bonus: bonus,
-			rental_owner_is_friend: (u.friend_ids || []).includes(owner.player.id), rental_owner_rank: owner.player.rank, rental_owner_name: owner.player.name,
+			rental_owner_is_friend: s.areFriends(u, owner), rental_owner_rank: owner.player.rank, rental_owner_name: owner.player.name,
 			time_attack_result: null, is_great_success: false, units: units, items: drops, open: []
 		};
 	}
@@ -144,21 +143,5 @@ module.exports = s => {
 		const json = Object.assign(runJson(u, area), s.fieldPartyJson(u));
 		json.field.area = s.areaJson(u, area);
 		return json;
-	});
-
-	s.route('GET', '/api/payment_shops/buy_payment_ap\\.json', { auth: true, player: true }, c => {
-		const p = c.user.player;
-		if (p.point < solo.recover_ap_point) throw new s.ApiError(1, '神力が不足しています。');
-		p.point -= solo.recover_ap_point;
-		p.ap = p.max_ap;
-		return {};
-	});
-	s.route('POST', '/api/friends/send_offer\\.json', { auth: true, player: true }, c => {
-		const to = Object.values(s.data.players).find(o => o.player && o.player.id === c.body.send_offer_player_id);
-		if (!to || to === c.user) throw new s.ApiError(1, 'プレイヤーが見つかりません。');
-		const offers = to.friend_offers || (to.friend_offers = []);
-		if (offers.includes(c.user.player.id) || (c.user.friend_ids || []).includes(to.player.id)) throw new s.ApiError(1, 'すでに申請済みです。');
-		offers.push(c.user.player.id);
-		return {};
 	});
 };
