@@ -35,6 +35,7 @@ namespace Jalriren.SceneController {
                         (scene) => {
                             var expScene = scene as QuestResultExpCarrierSceneController;
                             expScene.BuildLoadAsseBundleNameList (partyVOList);
+                            expScene.BuildLoadAsseBundleNameList (resultVO);
                         },
                         (scene) => {
                             var expScene = scene as QuestResultExpCarrierSceneController;
