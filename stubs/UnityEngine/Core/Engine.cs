@@ -90,6 +90,9 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetAbsentComponent (Type component) { Open.absent.Add(component); }
+		public static void SetStartsInactive (Type component) { Open.startsInactive.Add(component); }
+		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }
 
 		public static void SetPointer (Vector2 position, bool held) {
 			if (Input.held && !held) Input.releaseFrame = Time.frameCount + 1;
@@ -498,16 +501,20 @@ namespace UnityEngine {
 			}
 		}
 
+		// Start runs before the first Update a behaviour gets while active and enabled: one inactive now waits.
 		static void RunStarts () {
+			List<MonoBehaviour> waiting = new List<MonoBehaviour>();
 			while (pendingStart.Count > 0) {
 				MonoBehaviour[] list = pendingStart.ToArray();
 				pendingStart.Clear();
 				foreach (MonoBehaviour mb in list) {
-					if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
+					if (mb.destroyed || mb.started) continue;
+					if (!mb.isActiveAndEnabled) { waiting.Add(mb); continue; }
 					mb.started = true;
 					CallMessage(mb, "Start");
 				}
 			}
+			pendingStart.AddRange(waiting);
 		}
 
 		// ---- coroutines ----
