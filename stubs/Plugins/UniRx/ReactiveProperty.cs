@@ -83,6 +83,11 @@ namespace UniRx {
 			if (hasValue) observer.OnNext(value);
 			return changes.Subscribe(observer);
 		}
+
+		// The value's text (a count put into a message reads as the number).
+		public override string ToString() {
+			return value == null ? "(null)" : value.ToString();
+		}
 	}
 
 	public class ReadOnlyReactiveProperty<T> : IObservable<T> {

@@ -1,0 +1,59 @@
+// Using items (the item menu): on a unit (class experience), on the player (action points, past the maximum), item packs (their contents).
+'use strict';
+module.exports = s => {
+	const { route, ApiError, STATS, jobOf, itemOf, nextExp, unitJson, addItem } = s;
+
+	// Takes num of the item from the bag; refuses when the bag holds fewer.
+	function takeFromBag(u, code, num) {
+		const stack = u.bag.find(x => x.code === code);
+		if (!itemOf(code) || !(num > 0) || !stack || stack.num < num) throw new ApiError(1, 'アイテムが足りません。');
+		stack.num -= num;
+		if (stack.num === 0) u.bag.splice(u.bag.indexOf(stack), 1);
+		return itemOf(code);
+	}
+
+	// Class experience: the levels it reaches (up to the last level the exp table lists), with the stat rise they give.
+	function gainExp(u, unit, add) {
+		const job = jobOf(unit.job_code);
+		const before = unitJson(u, unit);
+		let exp = (unit.exp || 0) + add, level = unit.job_level || 1, need;
+		while (level < s.masters.game_info.level_cap && (need = nextExp(job.exp_group, level)) > 0 && exp >= need) { exp -= need; level++; }
+		const times = level - (unit.job_level || 1);
+		unit.exp = exp;
+		unit.job_level = level;
+		const after = unitJson(u, unit);
+		const diff = {};
+		for (const k of STATS) diff[k] = after['base_' + k] - before['base_' + k];
+		return times > 0 ? {
+			status_diff: diff, levelup_times: times, add_exp: add, add_merit_point: 0,
+			learned_active_abilities: [], learned_passive_abilities: [], learned_heroine_passive_abilities: []
+		} : null;
+	}
+
+	route('POST', '/api/items/use\\.json', { auth: true, player: true }, c => {
+		const u = c.user, b = c.body;
+		const unitId = b.item_params ? b.item_params.unit_id : -1;
+		const item = itemOf(b.code);
+		if (unitId != null && unitId !== -1) {
+			const unit = u.units.find(x => x.id === unitId);
+			if (!unit) throw new ApiError(1, 'ユニットが見つかりません。');
+			if (!item || item.item_type !== 100) throw new ApiError(1, 'このアイテムはユニットに使えません。');
+			const num = b.item_num || 1;
+			takeFromBag(u, b.code, num);
+			const exp = item.exp_value * num;
+			const info = gainExp(u, unit, exp);
+			const reply = { units: [unitJson(u, unit)], exp: exp };
+			if (info) reply.level_up_info = info;
+			return reply;
+		}
+		if (item && item.item_type === 180) {
+			takeFromBag(u, b.code, 1);
+			for (const p of item.pack_items) addItem(u.bag, p.code, p.count);
+			return { items: item.pack_items.map(p => ({ item_master: itemOf(p.code), count: p.count })) };
+		}
+		if (!item || item.item_type !== 6) throw new ApiError(1, 'このアイテムは使えません。');
+		takeFromBag(u, b.code, 1);
+		u.player.ap += item.ap_value;
+		return {};
+	});
+};
