@@ -2,7 +2,7 @@
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
 //  - the scene table is every non-abstract scene controller class, by its sceneName;
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; a scene's sound effect, 1) are given by
@@ -15,10 +15,11 @@
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
 //                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
-//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              slider NAME VALUE | button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -60,6 +61,7 @@ static class Program {
 			case "tap": Tap(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
 			case "screen": Screen(); break;
 			case "quit": Engine.Quit(); return 0;
@@ -92,7 +94,7 @@ static class Program {
 		Engine.SetFieldComponent(typeof(ExchangeItemListSceneController), "cellBase", typeof(Scenes.School.Exchange.ExchangeItemListItem));
 		Engine.SetFieldComponent(typeof(ExchangeSoulListSceneController), "cellBase", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
-		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
 		Engine.LoadScene("Initialize");
 	}
@@ -185,8 +187,19 @@ static class Program {
 		field.DeactivateInputField();
 	}
 
+	static void Slide (string name, string value) {
+		Slider slider = Active().Select(g => g.name == name ? Live<Slider>(g) : null).FirstOrDefault(x => x != null);
+		float v;
+		if (slider == null) { Console.WriteLine("slide: no active slider named " + name); return; }
+		if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) { Console.WriteLine("slide: not a number: " + value); return; }
+		slider.value = v;
+	}
+
 	static void Screen () {
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		// The scene the game shows: SceneLoader's current one (a scene taken back from its cache is not loaded again,
+		// so the engine's active scene can be an older one).
+		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
+		Console.WriteLine("scene " + (loader != null && !string.IsNullOrEmpty(loader.currentSceneName) ? loader.currentSceneName : SceneManager.GetActiveScene().name));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)
@@ -197,6 +210,7 @@ static class Program {
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));
 				else if (c is Toggle tg) Console.WriteLine("toggle " + g.name + " " + (tg.isOn ? "on" : "off"));
 				else if (c is InputField f) Console.WriteLine("input " + g.name + " " + Quote(f.text));
+				else if (c is Slider sl) Console.WriteLine("slider " + g.name + " " + sl.value.ToString(CultureInfo.InvariantCulture));
 				else if (c is Button bt && bt.IsInteractable()) Console.WriteLine("button " + g.name);
 			}
 		}
