@@ -1,4 +1,4 @@
-// Using items (the item menu): on a unit (class experience), on the player (action points, past the maximum), item packs (their contents).
+// Using items (the item menu): on a unit (class experience; merit points on the heroine), on the player (action points, past the maximum), item packs (their contents).
 'use strict';
 module.exports = s => {
 	const { route, ApiError, STATS, jobOf, itemOf, nextExp, unitJson, addItem } = s;
@@ -37,9 +37,16 @@ module.exports = s => {
 		if (unitId != null && unitId !== -1) {
 			const unit = u.units.find(x => x.id === unitId);
 			if (!unit) throw new ApiError(1, 'ユニットが見つかりません。');
-			if (!item || item.item_type !== 100) throw new ApiError(1, 'このアイテムはユニットに使えません。');
+			if (!item || (item.item_type !== 100 && item.item_type !== 101)) throw new ApiError(1, 'このアイテムはユニットに使えません。');
+			if (item.item_type === 101 && !unit.player_unit) throw new ApiError(1, '主人公にのみ使えます。');
 			const num = b.item_num || 1;
 			takeFromBag(u, b.code, num);
+			if (item.item_type === 101) {
+				// Merit points, up to the unit's maximum.
+				const merit = unit.merit_exp || 0, gain = Math.max(0, Math.min(item.exp_value * num, unitJson(u, unit).merit_exp_max - merit));
+				unit.merit_exp = merit + gain;
+				return { units: [unitJson(u, unit)], exp: gain };
+			}
 			const exp = item.exp_value * num;
 			const info = gainExp(u, unit, exp);
 			const reply = { units: [unitJson(u, unit)], exp: exp };
