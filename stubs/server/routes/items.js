@@ -1,4 +1,5 @@
-// Using items (the item menu): on a unit (class experience; merit points on the heroine), on the player (action points, past the maximum), item packs (their contents).
+// Using items (the item menu): on a unit (class experience; merit points on the heroine), on the player (action
+// points, past the maximum), item packs (their contents).
 'use strict';
 module.exports = s => {
 	const { route, ApiError, STATS, jobOf, itemOf, nextExp, unitJson, addItem } = s;
@@ -6,10 +7,9 @@ module.exports = s => {
 	// Takes num of the item from the bag; refuses when the bag holds fewer.
 	function takeFromBag(u, code, num) {
 		const stack = u.bag.find(x => x.code === code);
-		if (!itemOf(code) || !(num > 0) || !stack || stack.num < num) throw new ApiError(1, 'アイテムが足りません。');
+		if (!(num > 0) || !stack || stack.num < num) throw new ApiError(1, 'アイテムが足りません。');
 		stack.num -= num;
 		if (stack.num === 0) u.bag.splice(u.bag.indexOf(stack), 1);
-		return itemOf(code);
 	}
 
 	// Class experience: the levels it reaches (up to the last level the exp table lists), with the stat rise they give.
