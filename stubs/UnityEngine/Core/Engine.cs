@@ -21,8 +21,6 @@
 //   Engine.SetFieldComponent(Type, string field, Type component)   what they hold for a serialized GameObject field
 //        named `field` of a Type component or of one below it (e.g. a list's cellBase): its blank carries that
 //        component (the list's row class).
-//   Engine.SetFieldValue(Type, string field, object value)   what they hold for a serialized field of Type (declared
-//        there) that the editor set (e.g. a sound effect's polyphony): open objects get that value there.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -79,8 +77,6 @@ namespace UnityEngine {
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
 
 		public static void SetFieldComponent (Type type, string field, Type component) { Open.fieldComponents[(type, field)] = component; }
-
-		public static void SetFieldValue (Type type, string field, object value) { Open.fieldValues[(type, field)] = value; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
