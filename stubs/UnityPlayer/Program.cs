@@ -5,9 +5,9 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; a scene's
-//    sound effect, 1) are given by Engine.SetArrayLength, the row class each list's cellBase carries by
-//    Engine.SetFieldComponent;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; a sound
+//    container's one sound) are given by Engine.SetArrayLength, the row class of a scene's list by
+//    Engine.SetComponentType;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -88,10 +88,11 @@ public static class Program {
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
-		Engine.SetFieldComponent(typeof(Scenes.ItemMenu.ItemsList.ItemsListScrollView), "cellBase", typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
-		Engine.SetFieldComponent(typeof(Scenes.ItemMenu.UseTargetUnitsList.UseTargetUnitsListScrollView), "cellBase", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
-		Engine.SetFieldComponent(typeof(ExchangeItemListSceneController), "cellBase", typeof(Scenes.School.Exchange.ExchangeItemListItem));
-		Engine.SetFieldComponent(typeof(ExchangeSoulListSceneController), "cellBase", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
+		foreach (string scene in new[] { "ItemList", "UseItemList", "SellItemList" })
+			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ItemsListItemVO>), scene, typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.UseTargetUnitsListItemVO>), "UseItemTargetSelect", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeItemList", typeof(Scenes.School.Exchange.ExchangeItemListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeSoulList", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -18,9 +18,8 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
-//   Engine.SetFieldComponent(Type, string field, Type component)   what they hold for a serialized GameObject field
-//        named `field` of a Type component or of one below it (e.g. a list's cellBase): its blank carries that
-//        component (the list's row class).
+//   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
+//        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -76,7 +75,7 @@ namespace UnityEngine {
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
 
-		public static void SetFieldComponent (Type type, string field, Type component) { Open.fieldComponents[(type, field)] = component; }
+		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
