@@ -87,6 +87,13 @@ public static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityGOs", 12);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_passiveAbilityGOs", 5);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityLvBonusButtonGOs", 2);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
+		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
+		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		foreach (string scene in new[] { "ItemList", "UseItemList", "SellItemList" })
 			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ItemsListItemVO>), scene, typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));

@@ -24,6 +24,7 @@ const masters = data.masters;
 
 const tokens = {};	// access_token -> uuid
 const STATS = ['hp', 'mp', 'strength', 'intellect', 'agility', 'dexterity', 'mind'];
+const MERIT_ATTRS = STATS.concat([1, 2, 3, 10, 11, 12, 20, 21].flatMap(n => ['offense_attr' + n, 'defense_attr' + n]));
 
 class ApiError extends Error {
 	constructor(status, message) { super(message); this.status = status; }
@@ -65,7 +66,7 @@ function unitJson(u, unit) {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
 		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
 		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
-		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
+		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
 		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
@@ -80,6 +81,8 @@ function unitJson(u, unit) {
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
 	}
+	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
+	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
 	return json;
 }
 
@@ -102,7 +105,7 @@ function playerJson(u) {
 		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
-		emotion: { emotion: 0, emotion_comment: '' },
+		emotion: p.emotion || { emotion: 0, emotion_comment: '' },
 		configs: u.configs || (u.configs = {
 			se_volume: 5, bgm_volume: 5, main_volume: 5, battle_effect_type: 0, chat_filter_world: true, chat_filter_field: true,
 			chat_filter_legion: true, chat_filter_recruit: true, chat_filter_group0: true, chat_filter_group1: true, chat_filter_group2: true,
@@ -329,7 +332,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
 			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: [], trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);
@@ -363,7 +366,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 const routesDir = path.join(__dirname, 'routes');

@@ -20,6 +20,8 @@
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
 //   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
 //        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
+//   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
+//        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -74,6 +76,7 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
