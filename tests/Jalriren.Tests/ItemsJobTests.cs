@@ -73,6 +73,19 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
+		public void AMeritItemIsOfferedToTheHeroineAloneAndRaisesHerMeritPoints() {
+			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #3\nscreen\n"
+				+ "tap _button #1\ncall UseItemToUnitConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\n");
+
+			string targets = Player.Screen(output, 0);
+			Assert.True(Player.Has(targets, "text _parameterValue \"200/9999\"") && !Player.Has(targets, "text _labelText \"式姫\""), output);
+			string result = Player.Screen(output, 1);
+			Assert.True(Player.Has(result, "text _descriptionText \"心技体ポイントが50増加しました。\""), output);
+			Assert.True(Player.Has(result, "text _totalParameterValue \"250\""), output);
+			Assert.DoesNotContain("[Exception]", output);
+		}
+
+		[Fact]
 		public void AnItemForThePlayerAndAnItemPackAreUsed() {
 			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #4\n"
 				+ "call UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ntap ConfirmButton\n"
