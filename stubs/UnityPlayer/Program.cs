@@ -5,12 +5,19 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; a sound
-//    container's one sound) are given by Engine.SetArrayLength, the row class of a scene's list by
-//    Engine.SetComponentType;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; UnitDetail: a
+//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
+//    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
+//    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
+//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
+//    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
+//    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
+//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of a
+//    scene's list by Engine.SetComponentType;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
+//      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
@@ -18,8 +25,9 @@
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
-//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
-//                              slider NAME VALUE | button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off |
+//                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
+//                              buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -59,6 +67,7 @@ public static class Program {
 			string rest = line.Substring(words[0].Length).Trim();
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
+			case "hold": Hold(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
@@ -94,7 +103,26 @@ public static class Program {
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
 		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
 		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
-		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
+		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
+		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
+		Engine.SetFieldValue("_uiIndicator1Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 1);
+		Engine.SetFieldValue("_uiIndicator2Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 2);
+		Engine.SetFieldValue("_uiIndicator3Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 3);
+		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
+		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
+		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur");
+		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
+		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
+		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
+			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
+		}
 		foreach (string scene in new[] { "ItemList", "UseItemList", "SellItemList" })
 			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ItemsListItemVO>), scene, typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.UseTargetUnitsListItemVO>), "UseItemTargetSelect", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
@@ -153,6 +181,13 @@ public static class Program {
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 	}
 
+	static void Hold (string name) {
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+	}
+
 	static void Call (string what, string[] args) {
 		int dot = what.LastIndexOf('.');
 		string typeName = dot > 0 ? what.Substring(0, dot) : what;
@@ -203,10 +238,10 @@ public static class Program {
 	}
 
 	static void Screen () {
-		// The scene the game shows: SceneLoader's current one (a scene taken back from its cache is not loaded again,
-		// so the engine's active scene can be an older one).
+		// The scene in front: the loader's (a scene it brings back from its cache is not loaded again).
 		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
-		Console.WriteLine("scene " + (loader != null && !string.IsNullOrEmpty(loader.currentSceneName) ? loader.currentSceneName : SceneManager.GetActiveScene().name));
+		string front = loader != null ? loader.currentSceneName : null;
+		Console.WriteLine("scene " + (string.IsNullOrEmpty(front) || front == "Initialize" ? SceneManager.GetActiveScene().name : front));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)

@@ -22,6 +22,19 @@
 //        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
 //        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
+//   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
+//        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order; for the
+//        scene's own object (objectName = sceneName), made with it (objects the code finds with GameObject.Find).
+//   Engine.SetFieldValue(string fieldName, Type type, string field = null, object value = null)   what a scene or
+//        prefab file holds on the object a serialized field of that name (or "OwnerType.field") refers to: a Type
+//        component (with that value, e.g. a page count), put on the blank made for the field (and so on its clones).
+//   Engine.SetArrayAssets(Type, string field, params string[] names)   the assets a serialized array field of Type
+//        names (e.g. the sound prefabs of a sound container): blank assets of those names (their clips named so too).
+//   Engine.SetAnimatorStates(string prefab, string startBool, params string[] states)   what the animator controller
+//        of a prefab (named after its field; an array's elements too) holds: an Animator on it or its clones plays
+//        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
+//   Engine.SetAnimatorEvent(string prefab, string state, string function, string argument)   an animation event of
+//        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -80,11 +93,23 @@ namespace UnityEngine {
 
 		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
+		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
+
+		public static void SetFieldValue (string fieldName, Type type, string field = null, object value = null) { Open.fieldValues[(fieldName, type, field)] = value; }
+
+		public static void SetArrayAssets (Type type, string field, params string[] names) { Open.arrayAssets[(type, field)] = names; }
+
+
+		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
+
+		public static void SetAnimatorEvent (string prefab, string state, string function, string argument) { Animator.events[(prefab, state)] = (function, argument); }
+
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
 			BeginBuild();
 			try {
 				go = Open.NewOpenObject(name, null);
+				go.madeActive = true;
 				foreach (Type t in components) AddComponent(go, t, true);
 			} finally { EndBuild(); }
 			return go;
@@ -209,9 +234,11 @@ namespace UnityEngine {
 				RectTransform crt = (RectTransform)canvas.transform;
 				crt.sizeDelta = new Vector2(Screen.width, Screen.height);
 				GameObject main = Open.NewOpenObject(sceneName, canvas);
+				main.madeActive = true;
 				RectTransform rt = (RectTransform)main.transform;
 				rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
 				if (Object.FindObjectOfType<EventSystems.EventSystem>() == null) AddComponent(Open.NewOpenObject("EventSystem", null), typeof(EventSystems.EventSystem), true);
+				Open.AddNamedChildren(main, int.MaxValue);
 				AddComponent(main, controller, true);
 			} finally { EndBuild(); }
 			BroadcastAll("OnLevelWasLoaded", SceneIndex(sceneName));
@@ -300,11 +327,15 @@ namespace UnityEngine {
 
 		internal static void QueueAwake (MonoBehaviour mb) { if (!mb.go.isAsset) pendingAwake.Add(mb); }
 
-		static void Activate (MonoBehaviour mb) {
+		internal static void Awaken (MonoBehaviour mb) {
 			if (!mb.awoken) {
 				mb.awoken = true;
 				CallMessage(mb, "Awake");
 			}
+		}
+
+		static void Activate (MonoBehaviour mb) {
+			Awaken(mb);
 			if (mb.enabledFlag && !mb.onEnabledCalled && !mb.destroyed && mb.go.activeInHierarchy) {
 				mb.onEnabledCalled = true;
 				CallMessage(mb, "OnEnable");
