@@ -106,7 +106,7 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void SellingTakesTheItemsAndPaysTheirPrice() {
-			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\ntap _button #6\nscreen\n"
+			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\ntap _button #7\nscreen\n"
 				+ "call ItemDetailWindow.OnClickSellButton\ncall SellItemConfirmSceneController.OnClickPlusButton\nscreen\n"
 				+ "call SellItemConfirmSceneController.OnClickSellButton\ntap YesButton\nscreen\ncall SellItemCompleteWindow.OnClickCloseButton\nscreen\n");
 

@@ -18,8 +18,6 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
-//   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
-//        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
 //        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
 //   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
@@ -35,6 +33,8 @@
 //        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
 //   Engine.SetAnimatorEvent(string prefab, string state, string function, string argument)   an animation event of
 //        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
+//   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
+//        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -91,18 +91,17 @@ namespace UnityEngine {
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
 		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
-		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
-
 		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
 
 		public static void SetFieldValue (string fieldName, Type type, string field = null, object value = null) { Open.fieldValues[(fieldName, type, field)] = value; }
 
 		public static void SetArrayAssets (Type type, string field, params string[] names) { Open.arrayAssets[(type, field)] = names; }
 
-
 		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
 
 		public static void SetAnimatorEvent (string prefab, string state, string function, string argument) { Animator.events[(prefab, state)] = (function, argument); }
+
+		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
@@ -320,7 +319,11 @@ namespace UnityEngine {
 				c.go = go;
 				go.components.Add(c);
 				if (go.isOpen && blank) Open.Fill(c);
-				if (c is MonoBehaviour mb && !go.isAsset) pendingAwake.Add(mb);
+				// A blank stands for a component the scene file held, awoken when the scene loaded even if the code has
+				// since deactivated its object.
+				if (c is MonoBehaviour mb && !go.isAsset) {
+					if (blank && !go.activeInHierarchy) { mb.awoken = true; CallMessage(mb, "Awake"); } else pendingAwake.Add(mb);
+				}
 				return c;
 			} finally { EndBuild(); }
 		}

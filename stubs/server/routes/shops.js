@@ -1,4 +1,4 @@
-// The item shop (buying with money at npc 201, with 神力 at npc 202) and selling; the School screen's new marks.
+// The item shop (buying with money at npc 201, with 神力 at npc 202) and selling.
 'use strict';
 module.exports = s => {
 	const { data, route, ApiError, itemOf, playerJson, addItem } = s;
@@ -44,9 +44,4 @@ module.exports = s => {
 		for (const g of goods) addItem(u.bag, g.code, g.count);
 		return playerJson(u);
 	});
-
-	// The School screen's load (its own issue serves it in full): no new marks.
-	route('GET', '/api/players/school_new_arrival\\.json', { auth: true, player: true }, () => ({
-		is_quest: false, is_event_quest: false, is_enemy_catalog: false, is_release_level_cap_quest: false
-	}));
 };
