@@ -37,17 +37,10 @@ namespace Jalriren.Tests
 				Directory.Delete(device, true);
 			}
 		}
-
-		// What the player printed from the first line holding `from` on (the School scene's own loads are another job's).
-		public static string From(string output, string from) {
-			int at = output.IndexOf(from);
-			Assert.True(at >= 0, output);
-			return output.Substring(at);
-		}
 	}
 
-	// J18: the item menu (overlay ITEM) lists the bag; items are used on a unit (class exp) or on the player (action
-	// points, item packs), and sold for money.
+	// J18: the item menu (overlay ITEM) lists the bag; items are used on a unit (class exp; merit points on the heroine)
+	// or on the player (action points, item packs), and sold for money.
 	public class ItemMenuTests : IClassFixture<SharedGameServer>
 	{
 		readonly SharedGameServer shared;
@@ -83,6 +76,7 @@ namespace Jalriren.Tests
 			Assert.True(Player.Has(result, "text _descriptionText \"心技体ポイントが50増加しました。\""), output);
 			Assert.True(Player.Has(result, "text _totalParameterValue \"250\""), output);
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 
 		[Fact]
@@ -131,9 +125,9 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void BuyingForMoneyAddsTheGoods() {
-			string output = SharedGameServer.From(shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickItemShopByMoney\n"
+			string output = shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickItemShopByMoney\n"
 				+ "call ItemShopListItem#1.OnClickCountUp\ncall ItemShopListItem#2.OnClickCountUp\ncall ItemShopListItem#2.OnClickCountUp\n"
-				+ "call ItemShopSceneController.OnClickBuyButton\nscreen\ntap YesButton\nscreen\n"), "> call SchoolSceneController");
+				+ "call ItemShopSceneController.OnClickBuyButton\nscreen\ntap YesButton\nscreen\n");
 
 			string confirm = Player.Screen(output, 0);
 			Assert.True(Player.Has(confirm, "text MainText \"700文を消費して、\\n以下のアイテムを購入します。\\n\""), output);
@@ -144,13 +138,14 @@ namespace Jalriren.Tests
 			Assert.Contains("text itemNameText \"修練の書\"\nbutton countUpButton\ntext itemCountText \"0\"\ntext PriceText \"300\"\ntext PosessionText \"5\"", bought);
 			Assert.Equal(12000 + 1000 - 700, shared.SeededPlayer().GetProperty("money").GetInt32());
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 
 		[Fact]
 		public void BuyingForMoreThanTheHeld神力IsRefused() {
-			string output = SharedGameServer.From(shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickItemShopByPower\n"
+			string output = shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickItemShopByPower\n"
 				+ "call ItemShopListItem#2.OnClickCountUp\ncall ItemShopListItem#2.OnClickCountUp\ncall ItemShopSceneController.OnClickBuyButton\n"
-				+ "tap YesButton\nscreen\n"), "> call SchoolSceneController");
+				+ "tap YesButton\nscreen\n");
 
 			string refused = Player.Screen(output, 0);
 			Assert.True(Player.Has(refused, "text MainText \"神力が足りません。\""), output);
@@ -158,6 +153,7 @@ namespace Jalriren.Tests
 			Assert.Contains("text PriceText \"30\"\ntext PosessionText \"1\"", refused);
 			Assert.Equal(50, shared.SeededPlayer().GetProperty("point").GetInt32());
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 	}
 
@@ -170,9 +166,8 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void TradesTakeTheRequiredItemsForTheReward() {
-			string output = SharedGameServer.From(shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickExchangeItemChip\nscreen\n"
-				+ "tap _button #1\ntap plusButton\ntap plusButton\nscreen\ntap tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\ntap _button #1\nscreen\n"),
-				"> call SchoolSceneController");
+			string output = shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickExchangeItemChip\nscreen\n"
+				+ "tap _button #1\ntap plusButton\ntap plusButton\nscreen\ntap tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\ntap _button #1\nscreen\n");
 
 			string list = Player.Screen(output, 0);
 			Assert.Contains("text _exchangeTitleNameText \"古びた鍵の交換\"\ntext _rewardNameText \"修練の書\"", list);
@@ -182,12 +177,13 @@ namespace Jalriren.Tests
 			string again = Player.Screen(output, 3);
 			Assert.True(Player.Has(again, "text haveItemNum \"1\"") && Player.Has(again, "text haveRewardItemNum \"5 / 99\""), output);
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 
 		[Fact]
 		public void SoulsAreTradedAtTheSoulCounter() {
-			string output = SharedGameServer.From(shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickSoulChangeItemChip\nscreen\n"
-				+ "tap _button #2\ntap plusButton\ntap tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\ntap _button #2\nscreen\n"), "> call SchoolSceneController");
+			string output = shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickSoulChangeItemChip\nscreen\n"
+				+ "tap _button #2\ntap plusButton\ntap tradeButton\ntap YesButton\nscreen\ntap ConfirmButton\ntap _button #2\nscreen\n");
 
 			string list = Player.Screen(output, 0);
 			Assert.Contains("text _rewardNameText \"大修練の書\"\ntext _rewardItemNumText \"1\"\ntext _limitNumText \"2\"", list);
@@ -196,18 +192,20 @@ namespace Jalriren.Tests
 			string again = Player.Screen(output, 2);
 			Assert.True(Player.Has(again, "text ItemNum \"1\"") && Player.Has(again, "text haveRewardItemNum \"2 / 99\""), output);
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 
 		[Fact]
 		public void ATradeOncePerPlayerIsUsedUp() {
-			string output = SharedGameServer.From(shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickExchangeQuestChip\ntap _button #1\nscreen\n"
-				+ "tap plusButton\ntap tradeButton\ntap YesButton\ntap ConfirmButton\ntap _button #1\ntap plusButton\nscreen\n"), "> call SchoolSceneController");
+			string output = shared.Run("tap SchoolMenuButton\ncall SchoolSceneController.OnClickExchangeQuestChip\ntap _button #1\nscreen\n"
+				+ "tap plusButton\ntap tradeButton\ntap YesButton\ntap ConfirmButton\ntap _button #1\ntap plusButton\nscreen\n");
 
 			Assert.True(Player.Has(Player.Screen(output, 0), "text availableRewardItemNum \"1\""), output);
 			string usedUp = Player.Screen(output, 1);
 			Assert.True(Player.Has(usedUp, "text haveItemNum \"1\"") && Player.Has(usedUp, "text availableRewardItemNum \"0\""), output);
 			Assert.True(Player.Has(usedUp, "text tradeItemNum \"0\"") && !Player.Has(usedUp, "button tradeButton"), output);
 			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
 		}
 	}
 }
