@@ -122,8 +122,6 @@ public static class Program {
 		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
 		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
 		Engine.SetFieldValue("EquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.EquipmentsList.EquipmentsListItem));
-		Engine.SetFieldValue("ItemsListScrollView.cellBase", typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
-		Engine.SetFieldValue("UseTargetUnitsListScrollView.cellBase", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
 		Engine.SetFieldValue("ProducableEquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.ProducableEquipmentsList.ProducableEquipmentsListItem));
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
@@ -158,6 +156,11 @@ public static class Program {
 			Engine.SetAnimatorStates(effect, "", "Play");
 			Engine.SetAnimatorEvent(effect, "Play", "OnMotionFinish", "end");
 		}
+		foreach (string scene in new[] { "ItemList", "UseItemList", "SellItemList" })
+			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ItemsListItemVO>), scene, typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.UseTargetUnitsListItemVO>), "UseItemTargetSelect", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeItemList", typeof(Scenes.School.Exchange.ExchangeItemListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeSoulList", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -22,7 +22,8 @@ module.exports = s => {
 		e.unit_id = unit.id;
 		return unitReply(c, unit);
 	});
-	// Selling a piece (POST /api/shops/sell.json with its type 1-6, id and code): not a worn one, nor one without a price.
+	// Selling a piece (the shops' file's POST /api/shops/sell.json with its type 1-6, id and code): not a worn one, nor
+	// one without a price.
 	const sellers = s.sellers = s.sellers || {};
 	for (let type = 1; type <= 6; type++) sellers[type] = (u, b) => {
 		const e = u.equipments.find(x => x.id === b.id && x.code === b.code);
@@ -32,12 +33,6 @@ module.exports = s => {
 		u.equipments.splice(u.equipments.indexOf(e), 1);
 		u.player.money += s.equipOf(e.code).sell_price;
 	};
-	// The sale route of the shops' file takes these sellers; this one, added after every route file, only when none serves it.
-	setImmediate(() => s.route('POST', '/api/shops/sell\\.json', { auth: true, player: true }, c => {
-		if (!sellers[c.body.type]) throw new s.ApiError(1, '売却できません。');
-		sellers[c.body.type](c.user, c.body);
-		return s.playerJson(c.user);
-	}));
 	// The equipment shop (npc 103): count pieces at the shop's money price.
 	s.route('POST', '/api/shops/buy\\.json', { auth: true, player: true }, c => {
 		const u = c.user, b = c.body;
