@@ -56,7 +56,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void SkillBookTeachesItsAbility() {
 			EquipChangeTests.WithDevice((server, device) => {
-				string output = Player.Run(ToBooks + "tap _button #4\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\ntap _button #2\nscreen\n"
+				string output = Player.Run(ToBooks + "tap _button #7\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\ntap _button #2\nscreen\n"
 					+ "tap acquireButton\nscreen\nquit\n", server.Port, device);
 				EquipChangeTests.Shows(Player.Screen(output, 0), "text ItemNumValue \"x2\"", "text _parameterValue \"SLv:1 / 術 未習得\"");
 				EquipChangeTests.Shows(Player.Screen(output, 1), "scene UseSkillItemToUnitConfirm", "text unitName \"剣の式姫\"");
@@ -65,7 +65,7 @@ namespace Jalriren.Tests
 				Assert.DoesNotContain("[Error]", output);
 
 				string again = Player.Screen(Player.Run("call TapStartSceneController.OnClick\ntap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\n"
-					+ "tap _button #4\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\nquit\n", server.Port, device), 0);
+					+ "tap _button #7\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\nquit\n", server.Port, device), 0);
 				EquipChangeTests.Shows(again, "text ItemNumValue \"x1\"", "text _parameterValue \"SLv:3 / 術 Lv.2\"");
 			});
 		}
@@ -74,7 +74,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void SkillBookTheUnitCannotLearnFails() {
 			EquipChangeTests.WithDevice((server, device) => {
-				string output = Player.Run(ToBooks + "tap _button #5\ncall SkillItemDetailWindow.OnClickUseButton\ntap _button #2\ntap acquireButton\nscreen\n"
+				string output = Player.Run(ToBooks + "tap _button #8\ncall SkillItemDetailWindow.OnClickUseButton\ntap _button #2\ntap acquireButton\nscreen\n"
 					+ "call AcquireFailureWindow.OnClickCloseButton\nscreen\nquit\n", server.Port, device);
 				EquipChangeTests.Shows(Player.Screen(output, 0), "window AcquireFailureWindow");
 				EquipChangeTests.Shows(Player.Screen(output, 1), "text ItemNameText \"槍の書\"");

@@ -81,9 +81,9 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void AnItemForThePlayerAndAnItemPackAreUsed() {
-			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #4\n"
+			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #6\n"
 				+ "call UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ntap ConfirmButton\n"
-				+ "tap _button #7\ncall UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ncall ItemPackResultWindow.OnClickCloseButton\nscreen\n");
+				+ "tap _button #9\ncall UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ncall ItemPackResultWindow.OnClickCloseButton\nscreen\n");
 
 			Assert.True(Player.Has(Player.Screen(output, 0), "text MainText \"行動力の霊薬を使用しました\""), output);
 			string pack = Player.Screen(output, 1);
@@ -100,7 +100,7 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void SellingTakesTheItemsAndPaysTheirPrice() {
-			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\ntap _button #7\nscreen\n"
+			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\ntap _button #9\nscreen\n"
 				+ "call ItemDetailWindow.OnClickSellButton\ncall SellItemConfirmSceneController.OnClickPlusButton\nscreen\n"
 				+ "call SellItemConfirmSceneController.OnClickSellButton\ntap YesButton\nscreen\ncall SellItemCompleteWindow.OnClickCloseButton\nscreen\n");
 
