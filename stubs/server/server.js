@@ -417,7 +417,7 @@ module.exports = {
 	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
-Object.assign(module.exports, { EQUIP_KEYS, equipOf, enchantOf, equipJson, activeJson });
+Object.assign(module.exports, { equipOf, enchantOf, equipJson });
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 
