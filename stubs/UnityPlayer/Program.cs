@@ -5,8 +5,9 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
-//    Engine.SetArrayLength;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; JoinRoomList:
+//    a slot per raid party unit, 3) are given by Engine.SetArrayLength; the cell kind a list's cell base holds where its kind is general (the raid boss list's
+//    boss rows) by Engine.SetComponentKind;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -84,6 +85,9 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(JoinRoomListSceneController), "_myUnitInfoGOs", 3);
+		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetComponentKind(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), typeof(Scenes.School.Raidmatching.JoinBossesListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

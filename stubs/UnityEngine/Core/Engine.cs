@@ -18,6 +18,8 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.SetComponentKind(Type asked, Type held)   what scene files hold where the code asks for a component of a
+//        general kind (a list's cell base for its cell): an open object asked for `asked` gets a blank `held`.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -72,6 +74,8 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+
+		public static void SetComponentKind (Type asked, Type held) { Open.componentKinds[asked] = held; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;

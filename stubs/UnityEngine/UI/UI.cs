@@ -82,7 +82,11 @@ namespace UnityEngine.UI {
 		[SerializeField] ColorBlock m_Colors = new ColorBlock { normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f, 1f), pressedColor = new Color(0.78f, 0.78f, 0.78f, 1f) };
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+		// An open Selectable (see Open.cs) targets its own Image, as its scene or prefab file would wire it.
+		public Image image {
+			get { if (m_TargetGraphic == null && gameObject.isOpen) m_TargetGraphic = GetComponent<Image>(); return m_TargetGraphic as Image; }
+			set { m_TargetGraphic = value; }
+		}
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
 
 		// Interactable unless this or a parent CanvasGroup says otherwise.
