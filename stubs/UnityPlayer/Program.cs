@@ -6,8 +6,11 @@
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; JoinRoomList:
-//    a slot per raid party unit, 3) are given by Engine.SetArrayLength; the cell kind a list's cell base holds where its kind is general (the raid boss list's
-//    boss rows) by Engine.SetComponentKind;
+//    a slot per raid party unit, 3; a battle: a face per party slot, 4; a sound effect container: its sound, 1) are
+//    given by Engine.SetArrayLength; the cell kind a list's cell base holds where its kind is general (the raid boss
+//    list's boss rows), or that the code adds itself (a raid unit's party mark), by Engine.SetComponentKind; the
+//    objects they hold hidden until the code shows them (a battle's boss gauge) by Engine.SetInactive; the end event
+//    of the animation clips (a raid boss's motions end with EventRegister.OnMotionFinish) by Engine.AnimationEndEvent;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -16,6 +19,8 @@
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
+//      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
+//                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
 //                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
 //                              button NAME        (texts that are empty and buttons that are not interactable are left out)
@@ -61,6 +66,7 @@ static class Program {
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
+			case "sleep": Sleep(rest); break;
 			case "screen": Screen(); break;
 			case "quit": Engine.Quit(); return 0;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
@@ -87,7 +93,11 @@ static class Program {
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
 		Engine.SetArrayLength(typeof(JoinRoomListSceneController), "_myUnitInfoGOs", 3);
 		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 4);
 		Engine.SetComponentKind(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), typeof(Scenes.School.Raidmatching.JoinBossesListItem));
+		Engine.SetComponentKind(typeof(Jalriren.Battle.Unit.OwnPartyEffect), null);
+		Engine.SetInactive(typeof(Jalriren.Battle.UI.BattleUIManager), "bossHPGauge");
+		Engine.AnimationEndEvent = "OnMotionFinish";
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -103,6 +113,17 @@ static class Program {
 		if (seconds == "") { Settle(); return; }
 		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("wait: not a number of seconds: " + seconds); return; }
 		for (float end = Time.realtimeSinceStartup + s; Time.realtimeSinceStartup < end; ) Engine.RunUntilIdle(end - Time.realtimeSinceStartup);
+	}
+
+	static void Sleep (string seconds) {
+		float s;
+		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("sleep: not a number of seconds: " + seconds); return; }
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int frames = 1; clock.Elapsed.TotalSeconds < s; frames++) {
+			Engine.Frame();
+			int ahead = (int)(frames * Engine.FrameStep * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
 	}
 
 	// Active objects, depth first in hierarchy order.

@@ -200,7 +200,7 @@ function assetBundleMasters() {
 
 // A character chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
 const CHIP_LABELS = ['stay', 'walk', 'item', 'astay', 'attack', 'magic', 'down', 'up', 'run', 'fishing', 'search']
-	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f'],
+	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f', 'default'],
 		[1, 2, 3, 4, 5, 6].flatMap(i => ['win_f_' + i, 'astay_b_' + i, 'astay_f_' + i, 'attack_b_' + i, 'magic_b_' + i]));
 function chipMotion(name) {
 	return {
@@ -371,12 +371,12 @@ function handle(req, res, rawBody) {
 	}
 	if (req.method === 'GET' && p.startsWith('/asset_bundles/')) {
 		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name);
-		// a character chip's also carries its motion text, a sound's the class of its sound data.
+		// a character, boss, enemy or effect chip's also carries its motion text, a sound's the class of its sound data.
 		const [platform, ...rest] = p.slice('/asset_bundles/'.length).split('/');
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
 		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
-		if (vo && name.startsWith('gameobject/char_chip/')) vo.motion = chipMotion(vo.asset_name);
+		if (vo && /^gameobject\/(char|boss|enemy|effect)_chip\//.test(name)) vo.motion = chipMotion(vo.asset_name);
 		if (vo && name.startsWith('gameobject/bgm/')) vo.components = ['BGMData'];
 		if (vo && name.startsWith('gameobject/se/')) vo.components = ['SEData'];
 		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);

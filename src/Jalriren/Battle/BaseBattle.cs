@@ -75,15 +75,13 @@ namespace Jalriren.Battle
 		bool HasUnits { get { return _battleUnitManager != null && _mode != BattleMode.NONE && _mode != BattleMode.LOAD_SCENE && _mode != BattleMode.WAIT_BATTLE_START; } }
 
 		#region scene
-		/// <summary>The subclass has asked for its battle scene: the effects of every unit are listed for loading.</summary>
+		/// <summary>The subclass has asked for its battle scene; the effects are listed once their assets are loaded.</summary>
 		public virtual void LoadScene()
 		{
 			_mode = BattleMode.LOAD_SCENE;
 			_exited = false;
 			_isBattleFinished = false;
 			effects = new BattleEffects();
-			effects.Load(App.core.currentBattleVO);
-			effects.LoadOtherEffect();
 		}
 
 		/// <summary>The battle scene is loaded; its UI manager (and the unit manager it holds) are taken from it.</summary>
@@ -100,9 +98,14 @@ namespace Jalriren.Battle
 			SoundManager.Instance.PlayBGM(bgm);
 		}
 
-		/// <summary>Builds every unit of the battle; the battle goes on once all of them are ready.</summary>
+		/// <summary>
+		/// Builds every unit of the battle (the battle's assets are loaded by now, the effects of its units among them);
+		/// the battle goes on once all of them are ready.
+		/// </summary>
 		public void CreateUnits()
 		{
+			effects.Load(App.core.currentBattleVO);
+			effects.LoadOtherEffect();
 			if (_buffIconAsset != null) _battleUnitManager.buffIconAsset = _buffIconAsset;
 			_battleUnitManager.CreateUnit();
 			_mode = BattleMode.WAIT_CREATE_UNIT;

@@ -12,7 +12,11 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		Material shared, instance;
 		public bool enabled { get; set; } = true;
-		public Material sharedMaterial { get { return shared; } set { shared = value; instance = null; } }
+		// An open renderer (see Open.cs) has the blank material its scene or prefab file would give it.
+		public Material sharedMaterial {
+			get { if (shared == null && gameObject.isOpen) shared = new Material((Shader)null); return shared; }
+			set { shared = value; instance = null; }
+		}
 		public Material material {
 			get { return instance ?? (instance = shared != null ? new Material(shared) : new Material((Shader)null)); }
 			set { shared = instance = value; }
@@ -29,7 +33,9 @@ namespace UnityEngine {
 	public sealed class MeshRenderer : Renderer { }
 
 	public sealed class MeshFilter : Component {
-		public Mesh mesh { get; set; }
+		Mesh own;
+		// As in Unity, a filter without a mesh makes one when asked for it.
+		public Mesh mesh { get { return own ?? (own = new Mesh()); } set { own = value; } }
 	}
 
 	public class Collider : Component {
@@ -109,7 +115,7 @@ namespace UnityEngine {
 		readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		string state = "";
 		float stateTime;
-		bool entered;
+		bool entered, ended;
 
 		public float speed { get; set; } = 1f;
 
@@ -133,6 +139,7 @@ namespace UnityEngine {
 			if (state != stateName || !float.IsNegativeInfinity(normalizedTime)) stateTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * StateLength;
 			if (state != stateName) entered = false;
 			state = stateName;
+			ended = false;
 		}
 		public void Stop () { enabled = false; }
 		public void SetTime (double time) { stateTime = (float)time; }
@@ -150,6 +157,11 @@ namespace UnityEngine {
 				stateTime += dt * speed;
 			}
 			foreach (StateMachineBehaviour b in behaviours.ToArray()) Call(() => b.OnStateUpdate(this, Info(), 0));
+			// The game's clips end with an event (Engine.AnimationEndEvent): it goes to the object's behaviours once a play.
+			if (!ended && stateTime >= StateLength && Engine.AnimationEndEvent != null) {
+				ended = true;
+				foreach (Component c in gameObject.components.ToArray()) if (c is MonoBehaviour mb) Engine.CallMessage(mb, Engine.AnimationEndEvent, state);
+			}
 		}
 		void ITick.Tick () { Advance(Time.deltaTime); }
 	}

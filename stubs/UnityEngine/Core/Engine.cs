@@ -18,8 +18,13 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
+//   Engine.AnimationEndEvent                 the method (taking the state's name) the end event of every animation
+//        clip calls on the behaviours of the Animator's object, once a play (null: clips have no end event).
+//   Engine.SetInactive(Type, string field)    the object of that serialized field is inactive in the scene files (until
+//        the code shows it).
 //   Engine.SetComponentKind(Type asked, Type held)   what scene files hold where the code asks for a component of a
-//        general kind (a list's cell base for its cell): an open object asked for `asked` gets a blank `held`.
+//        general kind (a list's cell base for its cell): an open object asked for `asked` gets a blank `held` (none
+//        when held is null: the code adds that kind itself where it is).
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -40,6 +45,8 @@ using System.Threading;
 namespace UnityEngine {
 	public static class Engine {
 		public static float FrameStep = 1f / 30f;
+		// The method an animation clip's end event calls, with the state's name (the game's convention); null: none.
+		public static string AnimationEndEvent;
 		public static int SettleFrames = 30;
 		public static event Action<LogType, string, string> LogMessage;
 		public static readonly List<string> Errors = new List<string>();
@@ -74,6 +81,8 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+
+		public static void SetInactive (Type type, string field) { Open.inactiveFields.Add((type, field)); }
 
 		public static void SetComponentKind (Type asked, Type held) { Open.componentKinds[asked] = held; }
 
@@ -425,6 +434,8 @@ namespace UnityEngine {
 			foreach (GameObject g in AllObjects(true)) {
 				if (!g.activeInHierarchy) continue;
 				foreach (Component c in g.components.ToArray()) {
+					// Start comes before the first Update, however the behaviour got active and enabled.
+					if (c is MonoBehaviour sb && !sb.started && sb.onEnabledCalled && sb.enabledFlag && !sb.destroyed && message == "Update") { sb.started = true; CallMessage(sb, "Start"); }
 					if (c is MonoBehaviour mb && mb.started && mb.enabledFlag && !mb.destroyed && g.activeInHierarchy) CallMessage(mb, message);
 					else if (c is ITick t && message == "Update" && !c.destroyed && (!(c is Behaviour b) || b.enabledFlag)) {
 						try { t.Tick(); } catch (Exception e) { LogException(e); }
