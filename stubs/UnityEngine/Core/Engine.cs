@@ -24,7 +24,8 @@
 //        the code shows it).
 //   Engine.SetComponentKind(Type asked, Type held)   what scene files hold where the code asks for a component of a
 //        general kind (a list's cell base for its cell): an open object asked for `asked` gets a blank `held` (none
-//        when held is null: the code adds that kind itself where it is).
+//        when held is null: the code adds that kind itself where it is). Unset, a general kind made into one kind only
+//        gives that kind.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;

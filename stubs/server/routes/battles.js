@@ -262,6 +262,33 @@ module.exports = s => {
 			achievement: { take: ranked('given'), give: ranked('taken') }
 		};
 	});
+	// After a raid: the other members of the battle, to ask for friendship (once each).
+	s.route('GET', '/api/friends/raid_friend_list\\.json', { auth: true, player: true }, c => {
+		const u = c.user, b = Array.from(battles.values()).find(x => x.room.id === +c.query.matching_id && x.parties.some(p => p.user === u));
+		const sent = u.raid_offers_sent || [];
+		return {
+			member_list: (b ? b.parties.filter(p => p.user !== u) : []).map(p => {
+				const support = p.user.units.find(x => x.id === p.user.parties.find(y => y.index === p.user.current_party).support_unit_id) || p.user.units[0];
+				return {
+					player_id: p.user.player.id, player: s.playerJson(p.user), support_unit: s.unitJson(p.user, support),
+					friend_status: (u.friend_ids || []).includes(p.user.player.id) ? 4 : sent.includes(p.user.player.id) ? 2 : 1
+				};
+			}),
+			friend_count: (u.friend_ids || []).length, friend_max_count: u.player.friend_max_num
+		};
+	});
+	s.route('POST', '/api/friends/send_multi_offer\\.json', { auth: true, player: true }, c => {
+		const ids = (c.body.send_offer_player_ids || []).filter(id => Object.values(s.data.players).some(x => x.player && x.player.id === id));
+		c.user.raid_offers_sent = Array.from(new Set((c.user.raid_offers_sent || []).concat(ids)));
+		return {};
+	});
+	// The point-shop entry of an item (the friend-slot expansion offered after a raid): the item and its price.
+	s.route('GET', '/api/payment_shops/item\\.json', { auth: true, player: true }, c => {
+		const item = s.itemOf(+c.query.code) || {};
+		return { id: +c.query.code, code: +c.query.code, item_code: +c.query.code, print_name: item.name || 'フレンド枠拡張', print_description: item.description || '',
+			icon_path: item.icon_path || '', item_count: 1, buy_point_price: 10, buy_money_price: 0, buy_limit_count: 0, over_buy_limit: false,
+			available_buy_count: 1, has_num: 0, item_limit_quantity: 99 };
+	});
 	s.route('GET', '/api/players/field_buffs\\.json', { auth: true, player: true }, () => ({ buffs: [], named_battle_ids: [] }));
 	s.route('GET', '/api/units/raid_achievements\\.json', { auth: true, player: true }, c => {
 		const ids = String(c.query.unit_ids || '').split(',').map(Number);
