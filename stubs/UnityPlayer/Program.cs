@@ -17,7 +17,8 @@
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
-//      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs); without one,
+//                            into the field NAME of the topmost open window (made by its prefab, the code reads it later)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
@@ -197,6 +198,11 @@ static class Program {
 
 	static void Type (string name, string text) {
 		InputField field = Active().Select(g => g.name == name ? Live<InputField>(g) : null).FirstOrDefault(f => f != null);
+		// A window whose code looks its field up only when it reads it: the field its prefab holds.
+		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
+		WindowBase window = field == null && windows != null
+			? windows.transform.Cast<Transform>().Select(t => t.gameObject.activeInHierarchy ? Live<WindowBase>(t.gameObject) : null).LastOrDefault(w => w != null) : null;
+		if (window != null) field = window.gameObject.FindDeep(name, false, false, true)?.GetComponent<InputField>();
 		if (field == null) { Console.WriteLine("type: no active input field named " + name); return; }
 		field.ActivateInputField();
 		field.text = text;

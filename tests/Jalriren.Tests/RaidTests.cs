@@ -1,0 +1,126 @@
+using System.IO;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Jalriren.Tests
+{
+	// The raid job (issue 19, J29). ナツ (19191919) holds the bosses' required items, ハル (12345678) none. From the home
+	// screen's RAID button: the boss list, a boss's room list, recruiting (the room), the battle the stand-in fights in
+	// real time over Faye (sleep: real seconds), the raid result, the drops, the members to befriend and the boss list.
+	public class RaidTests
+	{
+		const string Natsu = "19191919", NatsuPass = "pass1919";
+		const string ToRoomList = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\nscreen\ntap _button #1\nscreen\n";
+
+		static void Clean(string output) {
+			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
+		}
+
+		[Fact]
+		public void HostAloneBeatsTheBossAndKeepsTheRewards() {
+			using (var server = new GameServer()) {
+				string device = Player.TransferredDevice(server.Port, Natsu, NatsuPass);
+				try {
+					string output = Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 3\nscreen\nsleep 20\nscreen\n"
+						+ "call RaidResultSceneController.OnClickNextButton\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
+						+ "call RaidFriendsApplicationSceneController.OnClickNextButton\nscreen\nquit\n", server.Port, device);
+					Clean(output);
+					string bosses = Player.Screen(output, 0), rooms = Player.Screen(output, 1), room = Player.Screen(output, 2);
+					Assert.True(Player.Has(bosses, "text _bossNameText \"大トバリ・鬼火\""), bosses);
+					Assert.True(Player.Has(bosses, "text _bossNameText \"大トバリ・土蜘蛛\""), bosses);
+					Assert.True(Player.Has(bosses, "text _haveNumValue \"2\""), bosses);
+					Assert.True(Player.Has(rooms, "scene JoinRoomList") && Player.Has(rooms, "text _recruitNumText \"0\""), rooms);
+					Assert.True(Player.Has(room, "scene RecruitRoom") && Player.Has(room, "text PlayerNameText \"ナツ\""), room);
+					string battle = Player.Screen(output, 3);
+					Assert.True(Player.Has(battle, "scene RaidBattle") && Player.Has(battle, "text unitName \"大トバリ・鬼火\""), battle);
+					Assert.True(Player.Has(battle, "text charaName \"剣の式姫\""), battle);
+					string result = Player.Screen(output, 4), drops = Player.Screen(output, 5), after = Player.Screen(output, 6);
+					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
+					Assert.True(Player.Has(result, "text ExpValue \"2660/3200\""), result);
+					Assert.True(Player.Has(drops, "text _itemNameText \"鬼火の欠片\"") && Player.Has(drops, "text _moneyText \"300\""), drops);
+					// Back at the boss list, one of the two required items is used up.
+					Assert.True(Player.Has(after, "scene JoinBossList") && Player.Has(after, "text _haveNumValue \"1\""), after);
+				} finally {
+					Directory.Delete(device, true);
+				}
+			}
+		}
+
+		[Fact]
+		public async Task GuestJoinsTheHostsRoomAndFightsTheSameBattle() {
+			using (var server = new GameServer()) {
+				string host = Player.TransferredDevice(server.Port, Natsu, NatsuPass), guest = Player.TransferredDevice(server.Port);
+				try {
+					Task<string> hosting = Task.Run(() => Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nsleep 40\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 25\nscreen\nquit\n", server.Port, host));
+					string joined = Player.Run("sleep 12\n" + ToRoomList + "call JoinRoomsListItem.OnClickButton\nsleep 2\nscreen\nsleep 55\nscreen\n"
+						+ "call RaidResultSceneController.OnClickNextButton\ncall ExpeditionResultDropSceneController.OnClickNextPage\nscreen\n"
+						+ "call FriendCandidatesListItem.OnClickButton\ncall RaidFriendsApplicationSceneController.OnClickApplicationButton\nscreen\nquit\n",
+						server.Port, guest);
+					string hosted = await hosting;
+					Clean(hosted);
+					Clean(joined);
+					string rooms = Player.Screen(joined, 1), room = Player.Screen(joined, 2);
+					Assert.True(Player.Has(rooms, "text _recruitNumText \"1\"") && Player.Has(rooms, "text PlayerNameText \"ナツ\""), rooms);
+					Assert.True(Player.Has(room, "scene JoinRoom") && Player.Has(room, "text PlayerNameText \"ハル\""), room);
+					string recruit = Player.Screen(hosted, 2);
+					Assert.True(Player.Has(recruit, "scene RecruitRoom") && Player.Has(recruit, "text PlayerNameText \"ハル\""), recruit);
+					Assert.True(Player.Has(Player.Screen(hosted, 3), "scene RaidResult"), hosted);
+					string result = Player.Screen(joined, 3), friends = Player.Screen(joined, 4), offered = Player.Screen(joined, 5);
+					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
+					Assert.True(Player.Has(friends, "scene RaidFriendsApplication") && Player.Has(friends, "text _playerNameText \"ナツ\""), friends);
+					Assert.True(Player.Has(offered, "text _warningMessageText \"フレンド申請済です。\""), offered);
+				} finally {
+					Directory.Delete(host, true);
+					Directory.Delete(guest, true);
+				}
+			}
+		}
+	}
+
+	// What the raid lobby refuses: recruiting without the boss's required item (the client greys the button, the server
+	// refuses too) and a room password that names no room.
+	public class RaidRefusalTests : IClassFixture<RaidRefusalTests.Server>
+	{
+		public sealed class Server : System.IDisposable
+		{
+			public readonly GameServer Game = new GameServer();
+			public void Dispose() { Game.Dispose(); }
+		}
+
+		readonly GameServer server;
+
+		public RaidRefusalTests(Server fixture) { server = fixture.Game; }
+
+		[Fact]
+		public void RecruitingWithoutTheRequiredItemIsRefused() {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\ntap _button #1\nscreen\n"
+					+ "call JoinRoomListSceneController.OnClickRecruitButton\nscreen\nquit\n", server.Port, device);
+				string rooms = Player.Screen(output, 0), refused = Player.Screen(output, 1);
+				Assert.True(Player.Has(rooms, "text _lackItemText \"募集に必要なアイテムが足りません。\""), rooms);
+				Assert.False(Player.Has(rooms, "button _recruitButton"), rooms);
+				Assert.True(Player.Has(refused, "scene JoinRoomList") && Player.Has(refused, "text MainText \"募集に必要なアイテムが足りません。\""), refused);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		[Fact]
+		public void AWrongRoomPasswordFindsNoRoom() {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\n"
+					+ "call JoinBossListSceneController.OnClickPasswordMatchingButton\ntype PasswordInputField 9999\ntap YesButton\nscreen\nquit\n",
+					server.Port, device);
+				string screen = Player.Screen(output, 0);
+				Assert.True(Player.Has(screen, "text TitleText \"参加できません\"") && Player.Has(screen, "text MainText \"部屋が存在しません\""), screen);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+	}
+}
