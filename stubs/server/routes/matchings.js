@@ -158,6 +158,12 @@ module.exports = s => {
 		} else if (room) leave(c.user, room);
 		return {};
 	});
+	// The host's friends to call into the room (CallFriendWindow): each friend with its support unit.
+	s.route('GET', '/api/friends/list\\.json', { auth: true, player: true }, c =>
+		Object.values(s.data.players).filter(x => x.player && (c.user.friend_ids || []).includes(x.player.id)).map(x => {
+			const party = x.parties.find(p => p.index === x.current_party);
+			return Object.assign(s.playerJson(x), { support_unit: s.unitJson(x, x.units.find(y => y.id === party.support_unit_id) || x.units[0]) });
+		}));
 	s.route('POST', '/api/matchings/kick\\.json', { auth: true, player: true }, c => {
 		const room = roomOf(c.user);
 		if (!room || room.owner !== c.user) throw new s.ApiError(1, '部屋の主催者ではありません。');
