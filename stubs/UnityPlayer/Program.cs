@@ -2,29 +2,39 @@
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
 //  - the scene table is every non-abstract scene controller class, by its sceneName;
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager, AssetBundleManager (its Update drives the bundle downloads) and EventSystem under it; what the
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; JoinRoomList:
-//    a slot per raid party unit, 3; a battle: a face per party slot, 4; a sound effect container: its sound, 1) are
-//    given by Engine.SetArrayLength; the cell kind a list's cell base holds where its kind is general (the raid boss
-//    list's boss rows), or that the code adds itself (a raid unit's party mark), by Engine.SetComponentKind; the
-//    objects they hold hidden until the code shows them (a battle's boss gauge) by Engine.SetInactive; the end event
-//    of the animation clips (a raid boss's motions end with EventRegister.OnMotionFinish) by Engine.AnimationEndEvent;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the crib
+//    notes' category tabs, 3; a result screen's party slots, 4 (12 where a carrier shows three parties); UnitDetail: a
+//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
+//    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
+//    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
+//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
+//    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
+//    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
+//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of each scene's list by Engine.SetComponentType;
+//  - for the raid: JoinRoomList's slots for the party, 3, and a battle's faces, 4, by Engine.SetArrayLength; the rows
+//    of the raid lists and windows by Engine.SetComponentType, which also says a raid unit's party mark is none (the
+//    code adds it); the battle's boss gauge hidden until shown, by Engine.SetInactive; a raid boss's motions (the
+//    states of its "Base" animator) end with EventRegister.OnMotionFinish, by Engine.SetAnimatorEvent;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
+//      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs); without one,
 //                            into the field NAME of the topmost open window (made by its prefab, the code reads it later)
+//      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
-//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
-//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off |
+//                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
+//                              buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -45,11 +55,11 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-static class Program {
+public static class Program {
 	const float SettleSeconds = 60f;
 	static readonly Assembly game = typeof(App).Assembly;
 
-	static int Main (string[] args) {
+	public static int Main (string[] args) {
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		bool echo = args.Length > 0 || Console.IsInputRedirected;
 		Console.SetError(Console.Out);
@@ -64,8 +74,10 @@ static class Program {
 			string rest = line.Substring(words[0].Length).Trim();
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
+			case "hold": Hold(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
 			case "sleep": Sleep(rest); break;
 			case "screen": Screen(); break;
@@ -92,15 +104,53 @@ static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityGOs", 12);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_passiveAbilityGOs", 5);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityLvBonusButtonGOs", 2);
+		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
+		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
+		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
+		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
+		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
+		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
+		Engine.SetFieldValue("_uiIndicator1Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 1);
+		Engine.SetFieldValue("_uiIndicator2Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 2);
+		Engine.SetFieldValue("_uiIndicator3Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 3);
+		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
+		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
+		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
+		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur");
+		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
+		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
+		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
+			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
+		}
+		Engine.SetArrayLength(typeof(Scenes.School.CribNotes.CribNotesWindow), "TagContents", 3);
+		Engine.SetArrayLength(typeof(QuestResultExpSceneController), "_partyUnitGOs", 4);
+		Engine.SetArrayLength(typeof(QuestResultExpCarrierSceneController), "_partyUnitGOs", 12);
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "Quest", typeof(Scenes.School.Quest.QuestListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventQuestListItem));
 		Engine.SetArrayLength(typeof(JoinRoomListSceneController), "_myUnitInfoGOs", 3);
-		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
 		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 4);
-		Engine.SetComponentKind(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), typeof(Scenes.School.Raidmatching.JoinBossesListItem));
-		Engine.SetComponentKind(typeof(Jalriren.Battle.Unit.OwnPartyEffect), null);
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), "JoinBossList", typeof(Scenes.School.Raidmatching.JoinBossesListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.JoinRoomsListItemVO>), "JoinRoomList", typeof(Scenes.School.Raidmatching.JoinRoomsListItem));
+		foreach (string room in new[] { "RecruitRoom", "JoinRoom" })
+			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.RoomMembersListItemVO>), room, typeof(Scenes.School.Raidmatching.RoomMembersListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.SelectableFriendsListItemVO>), null, typeof(Scenes.ExpeditionMenu.SelectableFriendsList.SelectableFriendsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.FriendCandidatesListItemVO>), "RaidFriendsApplication", typeof(Scenes.ExpeditionMenu.Result.FriendCandidatesListItem));
+		Engine.SetComponentType(typeof(Jalriren.Battle.Unit.OwnPartyEffect), null, null);
 		Engine.SetInactive(typeof(Jalriren.Battle.UI.BattleUIManager), "bossHPGauge");
-		Engine.AnimationEndEvent = "OnMotionFinish";
+		foreach (string motion in new[] { "attack_f", "magic_f" }) Engine.SetAnimatorEvent("Base", motion, "OnMotionFinish", motion);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
-		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem) })
+		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
 		Engine.LoadScene("Initialize");
 	}
@@ -163,6 +213,13 @@ static class Program {
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 	}
 
+	static void Hold (string name) {
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+	}
+
 	static void Call (string what, string[] args) {
 		int dot = what.LastIndexOf('.');
 		string typeName = dot > 0 ? what.Substring(0, dot) : what;
@@ -209,8 +266,19 @@ static class Program {
 		field.DeactivateInputField();
 	}
 
+	static void Slide (string name, string value) {
+		Slider slider = Active().Select(g => g.name == name ? Live<Slider>(g) : null).FirstOrDefault(x => x != null);
+		float v;
+		if (slider == null) { Console.WriteLine("slide: no active slider named " + name); return; }
+		if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) { Console.WriteLine("slide: not a number: " + value); return; }
+		slider.value = v;
+	}
+
 	static void Screen () {
-		Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+		// The scene in front: the loader's (a scene it brings back from its cache is not loaded again).
+		SceneLoader loader = UnityEngine.Object.FindObjectOfType<SceneLoader>();
+		string front = loader != null ? loader.currentSceneName : null;
+		Console.WriteLine("scene " + (string.IsNullOrEmpty(front) || front == "Initialize" ? SceneManager.GetActiveScene().name : front));
 		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
 		if (windows != null)
 			foreach (Transform w in windows.transform)
@@ -221,6 +289,7 @@ static class Program {
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));
 				else if (c is Toggle tg) Console.WriteLine("toggle " + g.name + " " + (tg.isOn ? "on" : "off"));
 				else if (c is InputField f) Console.WriteLine("input " + g.name + " " + Quote(f.text));
+				else if (c is Slider sl) Console.WriteLine("slider " + g.name + " " + sl.value.ToString(CultureInfo.InvariantCulture));
 				else if (c is Button bt && bt.IsInteractable()) Console.WriteLine("button " + g.name);
 			}
 		}

@@ -24,6 +24,7 @@ const masters = data.masters;
 
 const tokens = {};	// access_token -> uuid
 const STATS = ['hp', 'mp', 'strength', 'intellect', 'agility', 'dexterity', 'mind'];
+const MERIT_ATTRS = STATS.concat([1, 2, 3, 10, 11, 12, 20, 21].flatMap(n => ['offense_attr' + n, 'defense_attr' + n]));
 
 class ApiError extends Error {
 	constructor(status, message) { super(message); this.status = status; }
@@ -63,9 +64,9 @@ function unitJson(u, unit) {
 	const slot = slotOf(current, unit.id);
 	const json = {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
-		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: job.name,
-		face_name: face, face_name_avatar: face, rarity: job.rarity || 1,
-		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: 0, merit_exp_max: 0,
+		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
+		face_name: face, face_name_avatar: unit.avatar_code ? '0_' + unit.avatar_code : face, rarity: job.rarity || 1,
+		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
 		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
 		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
@@ -80,6 +81,8 @@ function unitJson(u, unit) {
 		json['base_' + k] = v;
 		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
 	}
+	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
+	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
 	return json;
 }
 
@@ -99,10 +102,10 @@ function playerJson(u) {
 		unit_id: heroine.id || 0, chip_path: 'gameobject/char_chip/c_' + faceName(heroine) + '_0001',
 		job_level_total: u.units.reduce((s, x) => s + (x.job_level || 1), 0),
 		at_home: true, at_town: false, mail_unread: false, has_unread_mail: false, status: 0, in_legion: false, legion_status: 0,
-		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: 0,
+		legion_leader: false, trading: false, battling: false, battle_id: 0, current_event_point: u.event_point || 0,
 		last_login: (u.login_bonus && u.login_bonus.last_received || jstDate()) + ' 00:00:00',
 		soloBattleTutorialComplete: p.tutorial_step >= 99,
-		emotion: { emotion: 0, emotion_comment: '' },
+		emotion: p.emotion || { emotion: 0, emotion_comment: '' },
 		configs: u.configs || (u.configs = {
 			se_volume: 5, bgm_volume: 5, main_volume: 5, battle_effect_type: 0, chat_filter_world: true, chat_filter_field: true,
 			chat_filter_legion: true, chat_filter_recruit: true, chat_filter_group0: true, chat_filter_group1: true, chat_filter_group2: true,
@@ -136,19 +139,42 @@ function loginBonusJson(u, received) {
 	};
 }
 
+function grantReward(u, r) {
+	if (r.reward_type === 11) u.player.money += r.reward_count;
+	else if (r.reward_type === 10) u.player.point += r.reward_count;
+	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+}
+
+// The beginner and special calendars, when the data holds them: one reward a day through their list, then no more.
+function extraBonusJson(u, name, dayKey) {
+	const conf = data.login_bonus[name], today = jstDate();
+	const lb = u.login_bonus[name] || (u.login_bonus[name] = { day_count: 0, last_received: null });
+	const received = lb.last_received !== today && lb.day_count < conf.rewards.length;
+	if (received) {
+		lb.day_count++;
+		lb.last_received = today;
+		grantReward(u, conf.rewards[lb.day_count - 1]);
+	}
+	return {
+		day_count: lb.day_count, days_of_month: conf.rewards.length, bonus_description: conf.bonus_description, job_code: conf.job_code,
+		message: conf.message, is_receive: received, bonus_list: conf.rewards.map((r, i) =>
+			Object.assign({ [dayKey]: i + 1 }, r, r.reward_type === 7 ? { reward_master: itemOf(r.reward_item_code) } : {}))
+	};
+}
+
 // The first call of a (Japan) day grants that day's reward; the streak restarts each month.
 function receiveLoginBonus(u) {
 	const lb = u.login_bonus || (u.login_bonus = { day_count: 0, last_received: null });
 	const today = jstDate();
-	if (lb.last_received === today) return { normal_bonus: loginBonusJson(u, false) };
+	const reply = {};
+	if (data.login_bonus.special) reply.special_bonus = extraBonusJson(u, 'special', 'special_day_count');
+	if (data.login_bonus.beginner) reply.beginner_bonus = extraBonusJson(u, 'beginner', 'beginner_day_count');
+	if (lb.last_received === today) return Object.assign(reply, { normal_bonus: loginBonusJson(u, false) });
 	lb.day_count = lb.last_received && lb.last_received.slice(0, 7) === today.slice(0, 7) ? lb.day_count + 1 : 1;
 	lb.last_received = today;
 	const rewards = data.login_bonus.normal.rewards;
-	const r = rewards[(lb.day_count - 1) % rewards.length];
-	if (r.reward_type === 11) u.player.money += r.reward_count;
-	else if (r.reward_type === 10) u.player.point += r.reward_count;
-	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
-	return { normal_bonus: loginBonusJson(u, true) };
+	grantReward(u, rewards[(lb.day_count - 1) % rewards.length]);
+	return Object.assign(reply, { normal_bonus: loginBonusJson(u, true) });
 }
 
 function createPlayer(u, body) {
@@ -185,7 +211,7 @@ function assetBundleMasters() {
 	const faces = [];
 	for (const s of masters.unit_hair_styles) for (const c of masters.unit_hair_colors) faces.push((s + c) + '_0');
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
-	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/']) names.add(dir + 'c_' + f + '_0001');
+	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/', 'texture2d/face_paper/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
@@ -230,13 +256,15 @@ function storyJson(s, withScenes) {
 const routes = [];
 const route = (method, pattern, opts, handler) => routes.push({ method: method, re: new RegExp('^' + pattern + '$'), opts: opts, handler: handler });
 
-route('POST', '/api/users/login', {}, c => {
-	const u = data.players[c.body.uuid];
+// A new access token for the user of uuid.
+function login(uuid) {
+	const u = data.players[uuid];
 	if (!u) throw new ApiError(2, 'ユーザーが見つかりません。');
 	const token = randomHex(16);
-	tokens[token] = c.body.uuid;
+	tokens[token] = uuid;
 	return loginReply(u, token);
-});
+}
+route('POST', '/api/users/login', {}, c => login(c.body.uuid));
 route('POST', '/api/users/register', {}, c => {
 	const uuid = c.body.uuid;
 	if (typeof uuid !== 'string' || !uuid) throw new ApiError(1, 'uuidがありません。');
@@ -274,17 +302,22 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
 route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
-route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, () => {
+route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
-	return {
-		is_travel: false, mail_count: 0, friend_offerd_count: 0, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
+	return Object.assign({
+		is_travel: false, mail_count: (data.mails || []).filter(m => m.to === c.user.player.id && !m.opened && !m.deleted).length,
+		friend_offerd_count: (data.friend_offers || []).filter(o => o.to === c.user.player.id).length, is_quest: false, is_enemy_catalog: false, is_event_quest: false,
 		is_event_quest_open: false, event_quest_term: '', is_ranking_event_open: false, ranking_event_term: '', new_notice_time: latest || null
-	};
+	}, module.exports.newArrivalMarks(c.user));
 });
-route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => ({
-	is_receive: false, friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0,
-	point: c.user.player.friend_gacha_point, gacha_count: Math.floor(c.user.player.friend_gacha_point / 200)
-}));
+// Friend points that borrowing the player's support unit earned (friend_gacha_received) are granted once, at the home screen.
+route('POST', '/api/players/receive_friend_gacha_point\\.json', { auth: true, player: true }, c => {
+	const r = Object.assign({ friend_count: 0, others_count: 0, add_point_from_friend: 0, add_point_from_others: 0 }, c.user.friend_gacha_received);
+	const p = c.user.player;
+	delete c.user.friend_gacha_received;
+	p.friend_gacha_point += r.add_point_from_friend + r.add_point_from_others;
+	return Object.assign(r, { is_receive: r.add_point_from_friend + r.add_point_from_others > 0, point: p.friend_gacha_point, gacha_count: Math.floor(p.friend_gacha_point / 200) });
+});
 route('POST', '/api/players/receive_login_bonus\\.json', { auth: true, player: true }, c => receiveLoginBonus(c.user));
 
 const allUnits = c => c.user.units.map(x => unitJson(c.user, x));
@@ -304,7 +337,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
 			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: [], trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);
@@ -314,11 +347,6 @@ route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, (
 	json.master = itemOf(s.code);
 	return json;
 }));
-route('POST', '/api/quests/npc\\.json', { auth: true, player: true }, c => ({
-	current_quest_count: c.user.player.current_quest_count, quests: data.quests.filter(q => q.npc_code === c.body.npc_code)
-}));
-route('GET', '/api/quests/update_item_quests_achieved\\.json', { auth: true, player: true }, () => ({}));
-route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => data.ranking_event);
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
 route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
 route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {
@@ -338,7 +366,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, bayeux, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 const routesDir = path.join(__dirname, 'routes');

@@ -4,13 +4,16 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The raid job (issue 19, J29). ナツ (19191919) holds the bosses' required items, ハル (12345678) none. From the home
-	// screen's RAID button: the boss list, a boss's room list, recruiting (the room), the battle the stand-in fights in
-	// real time over Faye (sleep: real seconds), the raid result, the drops, the members to befriend and the boss list.
+	// The raid job (issue 19, J29). レン (19191919) holds the bosses' required items; ナツ (87654321) and ハル (12345678)
+	// none. From the home screen's RAID button: the boss list, a boss's room list, recruiting (the room), the battle the
+	// stand-in fights in real time over Faye (sleep: real seconds), the raid result, the drops, the members to befriend
+	// and the boss list again.
 	public class RaidTests
 	{
-		const string Natsu = "19191919", NatsuPass = "pass1919";
-		const string ToRoomList = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\nscreen\ntap _button #1\nscreen\n";
+		const string Ren = "19191919", RenPass = "pass1919";
+		// The day's login bonus and the beginner calendar's, one window each.
+		public const string CloseBonuses = "call LoginBonusWindow.OnClickCloseButton\ncall LoginBonusWindow.OnClickCloseButton\n";
+		const string ToRoomList = Player.ToHome + CloseBonuses + "tap RaidButton\nscreen\ntap _button #1\nscreen\n";
 
 		static void Clean(string output) {
 			Assert.DoesNotContain("[Exception]", output);
@@ -20,10 +23,10 @@ namespace Jalriren.Tests
 		[Fact]
 		public void HostAloneBeatsTheBossAndKeepsTheRewards() {
 			using (var server = new GameServer()) {
-				string device = Player.TransferredDevice(server.Port, Natsu, NatsuPass);
+				string device = Player.TransferredDevice(server.Port, Ren, RenPass);
 				try {
 					string output = Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nscreen\n"
-						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 3\nscreen\nsleep 20\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\nscreen\nsleep 20\nscreen\n"
 						+ "call RaidResultSceneController.OnClickNextButton\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 						+ "call RaidFriendsApplicationSceneController.OnClickNextButton\nscreen\nquit\n", server.Port, device);
 					Clean(output);
@@ -32,7 +35,7 @@ namespace Jalriren.Tests
 					Assert.True(Player.Has(bosses, "text _bossNameText \"大トバリ・土蜘蛛\""), bosses);
 					Assert.True(Player.Has(bosses, "text _haveNumValue \"2\""), bosses);
 					Assert.True(Player.Has(rooms, "scene JoinRoomList") && Player.Has(rooms, "text _recruitNumText \"0\""), rooms);
-					Assert.True(Player.Has(room, "scene RecruitRoom") && Player.Has(room, "text PlayerNameText \"ナツ\""), room);
+					Assert.True(Player.Has(room, "scene RecruitRoom") && Player.Has(room, "text PlayerNameText \"レン\""), room);
 					string battle = Player.Screen(output, 3);
 					Assert.True(Player.Has(battle, "scene RaidBattle") && Player.Has(battle, "text unitName \"大トバリ・鬼火\""), battle);
 					Assert.True(Player.Has(battle, "text charaName \"剣の式姫\""), battle);
@@ -51,11 +54,11 @@ namespace Jalriren.Tests
 		[Fact]
 		public async Task GuestJoinsTheHostsRoomAndFightsTheSameBattle() {
 			using (var server = new GameServer()) {
-				string host = Player.TransferredDevice(server.Port, Natsu, NatsuPass), guest = Player.TransferredDevice(server.Port);
+				string host = Player.TransferredDevice(server.Port, Ren, RenPass), guest = Player.TransferredDevice(server.Port, "87654321", "pass5678");
 				try {
 					Task<string> hosting = Task.Run(() => Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nsleep 40\nscreen\n"
-						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 25\nscreen\nquit\n", server.Port, host));
-					string joined = Player.Run("sleep 12\n" + ToRoomList + "call JoinRoomsListItem.OnClickButton\nsleep 2\nscreen\nsleep 55\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 35\nscreen\nquit\n", server.Port, host));
+					string joined = Player.Run("sleep 12\n" + ToRoomList + "call JoinRoomsListItem.OnClickButton\nsleep 2\nscreen\nsleep 60\nscreen\n"
 						+ "call RaidResultSceneController.OnClickNextButton\ncall ExpeditionResultDropSceneController.OnClickNextPage\nscreen\n"
 						+ "call FriendCandidatesListItem.OnClickButton\ncall RaidFriendsApplicationSceneController.OnClickApplicationButton\nscreen\nquit\n",
 						server.Port, guest);
@@ -63,14 +66,14 @@ namespace Jalriren.Tests
 					Clean(hosted);
 					Clean(joined);
 					string rooms = Player.Screen(joined, 1), room = Player.Screen(joined, 2);
-					Assert.True(Player.Has(rooms, "text _recruitNumText \"1\"") && Player.Has(rooms, "text PlayerNameText \"ナツ\""), rooms);
-					Assert.True(Player.Has(room, "scene JoinRoom") && Player.Has(room, "text PlayerNameText \"ハル\""), room);
+					Assert.True(Player.Has(rooms, "text _recruitNumText \"1\"") && Player.Has(rooms, "text PlayerNameText \"レン\""), rooms);
+					Assert.True(Player.Has(room, "scene JoinRoom") && Player.Has(room, "text PlayerNameText \"ナツ\""), room);
 					string recruit = Player.Screen(hosted, 2);
-					Assert.True(Player.Has(recruit, "scene RecruitRoom") && Player.Has(recruit, "text PlayerNameText \"ハル\""), recruit);
+					Assert.True(Player.Has(recruit, "scene RecruitRoom") && Player.Has(recruit, "text PlayerNameText \"ナツ\""), recruit);
 					Assert.True(Player.Has(Player.Screen(hosted, 3), "scene RaidResult"), hosted);
 					string result = Player.Screen(joined, 3), friends = Player.Screen(joined, 4), offered = Player.Screen(joined, 5);
 					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
-					Assert.True(Player.Has(friends, "scene RaidFriendsApplication") && Player.Has(friends, "text _playerNameText \"ナツ\""), friends);
+					Assert.True(Player.Has(friends, "scene RaidFriendsApplication") && Player.Has(friends, "text _playerNameText \"レン\""), friends);
 					Assert.True(Player.Has(offered, "text _warningMessageText \"フレンド申請済です。\""), offered);
 				} finally {
 					Directory.Delete(host, true);
@@ -98,7 +101,7 @@ namespace Jalriren.Tests
 		public void RecruitingWithoutTheRequiredItemIsRefused() {
 			string device = Player.TransferredDevice(server.Port);
 			try {
-				string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\ntap _button #1\nscreen\n"
+				string output = Player.Run(Player.ToHome + RaidTests.CloseBonuses + "tap RaidButton\ntap _button #1\nscreen\n"
 					+ "call JoinRoomListSceneController.OnClickRecruitButton\nscreen\nquit\n", server.Port, device);
 				string rooms = Player.Screen(output, 0), refused = Player.Screen(output, 1);
 				Assert.True(Player.Has(rooms, "text _lackItemText \"募集に必要なアイテムが足りません。\""), rooms);
@@ -113,7 +116,7 @@ namespace Jalriren.Tests
 		public void AWrongRoomPasswordFindsNoRoom() {
 			string device = Player.TransferredDevice(server.Port);
 			try {
-				string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap RaidButton\n"
+				string output = Player.Run(Player.ToHome + RaidTests.CloseBonuses + "tap RaidButton\n"
 					+ "call JoinBossListSceneController.OnClickPasswordMatchingButton\ntype PasswordInputField 9999\ntap YesButton\nscreen\nquit\n",
 					server.Port, device);
 				string screen = Player.Screen(output, 0);

@@ -18,14 +18,26 @@
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
 //   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
-//   Engine.AnimationEndEvent                 the method (taking the state's name) the end event of every animation
-//        clip calls on the behaviours of the Animator's object, once a play (null: clips have no end event).
-//   Engine.SetInactive(Type, string field)    the object of that serialized field is inactive in the scene files (until
-//        the code shows it).
-//   Engine.SetComponentKind(Type asked, Type held)   what scene files hold where the code asks for a component of a
-//        general kind (a list's cell base for its cell): an open object asked for `asked` gets a blank `held` (none
-//        when held is null: the code adds that kind itself where it is). Unset, a general kind made into one kind only
-//        gives that kind.
+//   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
+//        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
+//   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
+//        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order; for the
+//        scene's own object (objectName = sceneName), made with it (objects the code finds with GameObject.Find).
+//   Engine.SetFieldValue(string fieldName, Type type, string field = null, object value = null)   what a scene or
+//        prefab file holds on the object a serialized field of that name (or "OwnerType.field") refers to: a Type
+//        component (with that value, e.g. a page count), put on the blank made for the field (and so on its clones).
+//   Engine.SetArrayAssets(Type, string field, params string[] names)   the assets a serialized array field of Type
+//        names (e.g. the sound prefabs of a sound container): blank assets of those names (their clips named so too).
+//   Engine.SetAnimatorStates(string prefab, string startBool, params string[] states)   what the animator controller
+//        of a prefab (named after its field; an array's elements too) holds: an Animator on it or its clones plays
+//        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
+//   Engine.SetAnimatorEvent(string prefab, string state, string function, string argument)   an animation event of
+//        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
+//   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
+//        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
+//        With sceneName null, everywhere; with given null, none (the code adds that component itself where it is).
+//   Engine.SetInactive(Type, string field)    the object of that serialized field is inactive in its scene or prefab
+//        file (until the code shows it).
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -46,8 +58,6 @@ using System.Threading;
 namespace UnityEngine {
 	public static class Engine {
 		public static float FrameStep = 1f / 30f;
-		// The method an animation clip's end event calls, with the state's name (the game's convention); null: none.
-		public static string AnimationEndEvent;
 		public static int SettleFrames = 30;
 		public static event Action<LogType, string, string> LogMessage;
 		public static readonly List<string> Errors = new List<string>();
@@ -82,16 +92,28 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
+
+		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
+
+		public static void SetFieldValue (string fieldName, Type type, string field = null, object value = null) { Open.fieldValues[(fieldName, type, field)] = value; }
+
+		public static void SetArrayAssets (Type type, string field, params string[] names) { Open.arrayAssets[(type, field)] = names; }
+
+		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
+
+		public static void SetAnimatorEvent (string prefab, string state, string function, string argument) { Animator.events[(prefab, state)] = (function, argument); }
 
 		public static void SetInactive (Type type, string field) { Open.inactiveFields.Add((type, field)); }
 
-		public static void SetComponentKind (Type asked, Type held) { Open.componentKinds[asked] = held; }
+		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
 		public static GameObject AddSceneObject (string name, params Type[] components) {
 			GameObject go;
 			BeginBuild();
 			try {
 				go = Open.NewOpenObject(name, null);
+				go.madeActive = true;
 				foreach (Type t in components) AddComponent(go, t, true);
 			} finally { EndBuild(); }
 			return go;
@@ -216,9 +238,11 @@ namespace UnityEngine {
 				RectTransform crt = (RectTransform)canvas.transform;
 				crt.sizeDelta = new Vector2(Screen.width, Screen.height);
 				GameObject main = Open.NewOpenObject(sceneName, canvas);
+				main.madeActive = true;
 				RectTransform rt = (RectTransform)main.transform;
 				rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.sizeDelta = Vector2.zero;
 				if (Object.FindObjectOfType<EventSystems.EventSystem>() == null) AddComponent(Open.NewOpenObject("EventSystem", null), typeof(EventSystems.EventSystem), true);
+				Open.AddNamedChildren(main, int.MaxValue);
 				AddComponent(main, controller, true);
 			} finally { EndBuild(); }
 			BroadcastAll("OnLevelWasLoaded", SceneIndex(sceneName));
@@ -264,6 +288,10 @@ namespace UnityEngine {
 				Transform t = g.transform.Find(path.Substring(slash + 1));
 				if (t != null && t.go.activeInHierarchy) return t.go;
 			}
+			if (!fromRoot && slash < 0 && messageObject != null && !messageObject.destroyed) {
+				Transform blank = Open.BlankChild(messageObject, name);
+				if (blank != null) return blank.go;
+			}
 			return null;
 		}
 
@@ -296,18 +324,26 @@ namespace UnityEngine {
 				c.go = go;
 				go.components.Add(c);
 				if (go.isOpen && blank) Open.Fill(c);
-				if (c is MonoBehaviour mb && !go.isAsset) pendingAwake.Add(mb);
+				// A blank stands for a component the scene file held, awoken when the scene loaded even if the code has
+				// since deactivated its object.
+				if (c is MonoBehaviour mb && !go.isAsset) {
+					if (blank && !go.activeInHierarchy) { mb.awoken = true; CallMessage(mb, "Awake"); } else pendingAwake.Add(mb);
+				}
 				return c;
 			} finally { EndBuild(); }
 		}
 
 		internal static void QueueAwake (MonoBehaviour mb) { if (!mb.go.isAsset) pendingAwake.Add(mb); }
 
-		static void Activate (MonoBehaviour mb) {
+		internal static void Awaken (MonoBehaviour mb) {
 			if (!mb.awoken) {
 				mb.awoken = true;
 				CallMessage(mb, "Awake");
 			}
+		}
+
+		static void Activate (MonoBehaviour mb) {
+			Awaken(mb);
 			if (mb.enabledFlag && !mb.onEnabledCalled && !mb.destroyed && mb.go.activeInHierarchy) {
 				mb.onEnabledCalled = true;
 				CallMessage(mb, "OnEnable");
@@ -411,10 +447,17 @@ namespace UnityEngine {
 
 		// Calls a message method if the behaviour has one; exceptions are logged. An IEnumerator result is started
 		// as a coroutine (as Unity does for Start and friends).
+		// The object whose message (Awake, Start, ...) runs now: a GameObject.Find from it that finds nothing looks in
+		// its own (open) object, where its scene or prefab file would hold what it names.
+		static GameObject messageObject;
+
 		internal static void CallMessage (MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args.Length);
 			if (m == null) return;
-			object r = Invoke(mb, m, args);
+			GameObject outer = messageObject;
+			messageObject = mb.go;
+			object r;
+			try { r = Invoke(mb, m, args); } finally { messageObject = outer; }
 			if (r is IEnumerator e && !mb.destroyed) StartCoroutine(mb, e, name);
 		}
 

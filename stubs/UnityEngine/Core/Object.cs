@@ -76,6 +76,7 @@ namespace UnityEngine {
 		internal bool dontDestroyOnLoad;
 		internal bool isAsset;      // a prefab or asset-bundle object: not in any scene, never gets messages
 		internal bool isOpen;       // made by the stand-in for an absent scene or prefab (see Open.cs)
+		internal bool madeActive;   // loaded with its scene or instantiated active: the components its file holds woke then
 		internal int openDepth;
 		internal byte[] fileData;   // an asset-bundle prefab: its bundle's body (see Open.cs)
 
@@ -136,13 +137,15 @@ namespace UnityEngine {
 		public Component GetComponentInChildren (Type type, bool includeInactive) {
 			List<Component> l = new List<Component>();
 			Collect(this, type, true, includeInactive, l);
-			return l.Count > 0 ? l[0] : Open.BlankComponent(this, type);
+			if (l.Count > 0) return l[0];
+			// A light sits on an object of its own (a child of a prefab that holds one): a blank light goes on a blank child.
+			return Open.BlankComponent(type == typeof(Light) && isOpen ? Open.BlankChild(this, "Light").gameObject : this, type);
 		}
 		public T[] GetComponentsInChildren<T> () { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T> (bool includeInactive) {
 			List<T> l = new List<T>();
 			Collect(this, typeof(T), true, includeInactive, l);
-			if (l.Count == 0 && tf.childCount == 0 && Open.BlankComponent(this, typeof(T)) is T blank) l.Add(blank);
+			if (l.Count == 0 && tf.childCount == 0) foreach (Component blank in Open.BlankComponents(this, typeof(T))) if (blank is T t) l.Add(t);
 			return l.ToArray();
 		}
 		public void GetComponentsInChildren<T> (bool includeInactive, List<T> result) { result.Clear(); Collect(this, typeof(T), true, includeInactive, result); }

@@ -262,32 +262,38 @@ module.exports = s => {
 			achievement: { take: ranked('given'), give: ranked('taken') }
 		};
 	});
-	// After a raid: the other members of the battle, to ask for friendship (once each).
+	// After a raid: the other members of the battle, to ask for friendship (data.friends, data.friend_offers as the
+	// friend routes keep them).
+	const friends = (a, b) => s.data.friends.some(f => f.players.includes(a.player.id) && f.players.includes(b.player.id));
+	const offered = (a, b) => s.data.friend_offers.some(o => o.from === a.player.id && o.to === b.player.id);
 	s.route('GET', '/api/friends/raid_friend_list\\.json', { auth: true, player: true }, c => {
 		const u = c.user, b = Array.from(battles.values()).find(x => x.room.id === +c.query.matching_id && x.parties.some(p => p.user === u));
-		const sent = u.raid_offers_sent || [];
 		return {
 			member_list: (b ? b.parties.filter(p => p.user !== u) : []).map(p => {
-				const support = p.user.units.find(x => x.id === p.user.parties.find(y => y.index === p.user.current_party).support_unit_id) || p.user.units[0];
+				const party = p.user.parties.find(x => x.index === p.user.current_party);
+				const support = p.user.units.find(x => x.id === party.support_unit_id) || p.user.units[0];
 				return {
 					player_id: p.user.player.id, player: s.playerJson(p.user), support_unit: s.unitJson(p.user, support),
-					friend_status: (u.friend_ids || []).includes(p.user.player.id) ? 4 : sent.includes(p.user.player.id) ? 2 : 1
+					friend_status: friends(u, p.user) ? 4 : offered(u, p.user) ? 2 : 1
 				};
 			}),
-			friend_count: (u.friend_ids || []).length, friend_max_count: u.player.friend_max_num
+			friend_count: s.data.friends.filter(f => f.players.includes(u.player.id)).length, friend_max_count: u.player.friend_max_num
 		};
 	});
 	s.route('POST', '/api/friends/send_multi_offer\\.json', { auth: true, player: true }, c => {
-		const ids = (c.body.send_offer_player_ids || []).filter(id => Object.values(s.data.players).some(x => x.player && x.player.id === id));
-		c.user.raid_offers_sent = Array.from(new Set((c.user.raid_offers_sent || []).concat(ids)));
+		for (const id of c.body.send_offer_player_ids || []) {
+			const other = Object.values(s.data.players).find(x => x.player && x.player.id === id);
+			if (!other || other === c.user || friends(c.user, other) || offered(c.user, other)) continue;
+			s.data.friend_offers.push({ id: s.data.friend_offers.reduce((m, o) => Math.max(m, o.id), 0) + 1, from: c.user.player.id, to: id });
+		}
 		return {};
 	});
-	// The point-shop entry of an item (the friend-slot expansion offered after a raid): the item and its price.
+	// The point-shop entry the raid's friend screen offers (the friend cap expansion, when the code names none).
 	s.route('GET', '/api/payment_shops/item\\.json', { auth: true, player: true }, c => {
-		const item = s.itemOf(+c.query.code) || {};
-		return { id: +c.query.code, code: +c.query.code, item_code: +c.query.code, print_name: item.name || 'フレンド枠拡張', print_description: item.description || '',
-			icon_path: item.icon_path || '', item_count: 1, buy_point_price: 10, buy_money_price: 0, buy_limit_count: 0, over_buy_limit: false,
-			available_buy_count: 1, has_num: 0, item_limit_quantity: 99 };
+		const items = s.data.payment.items;
+		const item = Object.assign({}, items.find(x => x.code === +c.query.code) || items.find(x => x.raises === 'friend_max_num'));
+		delete item.raises;
+		return item;
 	});
 	s.route('GET', '/api/players/field_buffs\\.json', { auth: true, player: true }, () => ({ buffs: [], named_battle_ids: [] }));
 	s.route('GET', '/api/units/raid_achievements\\.json', { auth: true, player: true }, c => {
