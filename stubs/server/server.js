@@ -301,7 +301,7 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 }));
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
-route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
+route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, c => ({ can_solo_restart: false, can_raid_restart: !!c.user.battle_id }));
 route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return Object.assign({
@@ -348,7 +348,6 @@ route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, (
 	return json;
 }));
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
-route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
 route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {
 	console.log('client log [' + c.body.scene_name + '] ' + c.body.message);
 	return {};

@@ -51,6 +51,27 @@ namespace Jalriren.Tests
 			}
 		}
 
+		// The second boss asks for two items the host lacks, so its upper item is used (UseRaidItemConfirmWindow); the host
+		// withdraws (SurrenderButton): the battle is lost, a raid tip shows on the boss list, no reward, the item is gone.
+		[Fact]
+		public void HostWithdrawsAndLosesTheUpperItem() {
+			using (var server = new GameServer()) {
+				string device = Player.TransferredDevice(server.Port, Ren, RenPass);
+				try {
+					string output = Player.Run(Player.ToHome + CloseBonuses + "tap RaidButton\ntap _button #2\ncall JoinRoomListSceneController.OnClickRecruitButton\n"
+						+ "screen\ntap _yesButton\ncall RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\ncall SurrenderButton.OnClick\n"
+						+ "tap YesButton\nsleep 12\nscreen\nquit\n", server.Port, device);
+					Clean(output);
+					string confirm = Player.Screen(output, 0), lost = Player.Screen(output, 1);
+					Assert.True(Player.Has(confirm, "window UseRaidItemConfirmWindow") && Player.Has(confirm, "text _requireUpperItemText \"土蜘蛛の上証\""), confirm);
+					Assert.True(Player.Has(lost, "scene JoinBossList") && Player.Has(lost, "text TitleText \"協力戦のヒント\""), lost);
+					Assert.True(Player.Has(lost, "text _requireItemNameText \"土蜘蛛の上証\"") && Player.Has(lost, "text _haveNumValue \"0\""), lost);
+				} finally {
+					Directory.Delete(device, true);
+				}
+			}
+		}
+
 		[Fact]
 		public async Task GuestJoinsTheHostsRoomAndFightsTheSameBattle() {
 			using (var server = new GameServer()) {

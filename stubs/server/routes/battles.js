@@ -74,7 +74,7 @@ module.exports = s => {
 		const own = u && b.parties.find(p => p.user === u);
 		return {
 			battle: { id: b.id, owner_id: b.owner.player.id, matching_id: b.room.id, enemy_group_code: b.boss.enemy_group_code, mode: b.mode, status: 0, kind: 0 },
-			mode: b.mode >= 10 ? 0 : b.mode,
+			mode: b.mode,
 			enemy_group: { enemy_units: [enemyUnit(b)] },
 			player_info: own ? {
 				items: itemsOf(u).map((st, i) => s.itemJson(st, i)),
@@ -147,11 +147,13 @@ module.exports = s => {
 		setTimeout(() => publishResult(b), RESULT_DELAY_MS);
 	}
 
+	const resultInfo = b => ({
+		result: b.result, money: b.money,
+		drop_items: b.drops.map((d, i) => ({ item_index: i, code: d.code, name: s.itemOf(d.code).name, description: s.itemOf(d.code).description }))
+	});
+
 	function publishResult(b) {
-		publish('/battle/' + b.id + '/info', {
-			info_type: 'battle_result',
-			info: { result: b.result, money: b.money, drop_items: b.drops.map((d, i) => ({ item_index: i, code: d.code, name: s.itemOf(d.code).name, description: s.itemOf(d.code).description })) }
-		});
+		publish('/battle/' + b.id + '/info', { info_type: 'battle_result', info: resultInfo(b) });
 		for (const p of b.parties) publish(s.playerJson(p.user).player_battle_ch, { info_type: 'battle_finished' });
 	}
 
@@ -221,7 +223,7 @@ module.exports = s => {
 		const b = battleOf(c.user);
 		if (!b) throw new s.ApiError(1, '参加できる戦闘がありません。');
 		const p = b.parties.find(x => x.user === c.user);
-		if (b.mode >= 10) return Object.assign(battleStart(b, c.user), { mode: 10 });
+		if (b.mode >= 10) return Object.assign(battleStart(b, c.user), { mode: 10, battle_result: { info: resultInfo(b) } });
 		if (p.party_index <= 0) {
 			p.party_index = Math.max(...b.parties.map(x => x.party_index)) + 1;
 			p.units.forEach(x => { x.next_at = Date.now() + x.turn; });
@@ -230,6 +232,18 @@ module.exports = s => {
 		return battleStart(b, c.user);
 	});
 
+	// A player back in the game with a battle left open: it resumes it, or sees its end (finish.json gives the result).
+	s.route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, c => {
+		const b = battleOf(c.user);
+		if (!b) return {};
+		const json = battleStart(b, c.user);
+		if (b.mode >= 10) Object.assign(json, { mode: 10, battle_result: { info: resultInfo(b) } });
+		return json;
+	});
+	s.route('POST', '/api/battles/abort_restart\\.json', { auth: true, player: true }, c => {
+		delete c.user.battle_id;
+		return {};
+	});
 	s.route('POST', '/api/battles/surrender\\.json', { auth: true, player: true }, c => {
 		const b = battleOf(c.user);
 		if (b && b.owner === c.user) finish(b, 2);
