@@ -107,6 +107,29 @@ module.exports = s => {
 		});
 	}
 
+	// A battle item the player chose for this unit's turn: it heals its target (target_index 0: the whole party) by the
+	// item's hp and mp, one is used from the bag, and the player's item counts follow on its private channel.
+	function useItem(b, x, cmd) {
+		const p = partyOf(b, x), item = s.itemOf(cmd.item_code), stack = p.user.bag.find(st => st.code === cmd.item_code);
+		if (!item || !stack || stack.num < 1) return false;
+		stack.num -= 1;
+		const targets = p.units.filter(y => alive(y) && (cmd.target_index === 0 || y.battle_index === cmd.target_index));
+		for (const y of targets) {
+			y.real_hp = Math.min(y.max_hp, y.real_hp + (item.hp || 0));
+			y.real_mp = Math.min(y.max_mp, y.real_mp + (item.mp || 0));
+		}
+		const effect = { effect_name: 'hp_auto_recovery', hp_value: [item.hp || 0], mp_value: [item.mp || 0], hp_type: 1, mp_type: 1, name: item.name, ability_kind: 0, critical: false, miss: false };
+		publish('/battle/' + b.id + '/info', {
+			info_type: 'action',
+			info: {
+				action: { action: 'item', name: item.name, code: item.code, kind: 0, ability_kind: 0, magic_flg: false, target_kind: item.target_kind || 1, use_sp: false, stance: false },
+				targets: targets.map(y => unitInfo(b, y, effect)), actor: unitInfo(b, x)
+			}
+		});
+		publish(s.playerJson(p.user).player_battle_ch, { info_type: 'sync_item', info: { player_id: p.user.player.id, items: itemsOf(p.user).map(st => ({ code: st.code, left_msec: 0, num: st.num })) } });
+		return true;
+	}
+
 	function tick(b) {
 		const now = Date.now();
 		const boss = b.enemy;
@@ -115,6 +138,7 @@ module.exports = s => {
 			x.next_at = now + x.turn;
 			const cmd = x.command;
 			x.command = null;
+			if (cmd && cmd.command_type === 'battle_item' && useItem(b, x, cmd)) continue;
 			const magic = cmd && cmd.command_type === 'ability_enemy';
 			const power = magic ? x.intellect * 3 : x.strength * 2;
 			act(b, x, boss, magic ? '術' : '攻撃', Math.max(1, power + x.level * 2 - b.boss.defense), magic ? '00_magic' : '00_ws');
@@ -163,8 +187,9 @@ module.exports = s => {
 		b.timer = setInterval(() => tick(b), TICK_MS);
 	}
 
-	// Commands from the clients: sync_all answers on the player's private channel (and starts the fight); action
-	// commands are kept for the unit's next turn.
+	// Commands from the clients: sync_all, mode, player_ids and set_auto_target are answered on the player's private
+	// channel (the first sync_all of the host starts the fight); action commands (attack, ability, item) are kept for
+	// the unit's next turn.
 	fayeServer.addExtension({
 		incoming: (message, callback) => {
 			const m = /^\/battle\/(\d+)\/command$/.exec(message.channel || '');
@@ -178,6 +203,7 @@ module.exports = s => {
 					if (p.party_index > 0 && b.mode < 10) start(b);
 				} else if (data.command_type === 'mode') publish(ch, { info_type: 'mode', info: { mode: b.mode } });
 				else if (data.command_type === 'player_ids') publish(ch, { info_type: 'player_ids', info: b.parties.map(x => x.user.player.id) });
+				else if (data.command_type === 'set_auto_target') publish(ch, { info_type: 'next_auto_target', info: { player_id: p.user.player.id, target_index: data.target_index } });
 				else if (['battle_command', 'ability_enemy', 'ability_player', 'battle_item'].includes(data.command_type)) {
 					const x = p.units.find(y => y.battle_index === data.battle_index);
 					if (x) x.command = data;
