@@ -14,10 +14,9 @@
 //    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
 //    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
 //    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of each scene's list by Engine.SetComponentType;
-//  - for the raid: JoinRoomList's slots for the party, 3, and a battle's faces, 4, by Engine.SetArrayLength; the rows
-//    of the raid lists and windows by Engine.SetComponentType, which also says a raid unit's party mark is none (the
-//    code adds it); the battle's boss gauge hidden until shown, by Engine.SetInactive; a raid boss's motions (the
-//    states of its "Base" animator) end with EventRegister.OnMotionFinish, by Engine.SetAnimatorEvent;
+//  - for the raid: JoinRoomList's slots for the party, 3, by Engine.SetArrayLength; the rows of the raid lists and
+//    windows by Engine.SetComponentType; a raid boss's motions (the states of its "Base" animator) end with
+//    EventRegister.OnMotionFinish, by Engine.SetAnimatorEvent;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -138,16 +137,29 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventQuestListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PlayerRentalVO>), "PlayerRentalList", typeof(Scenes.ExpeditionMenu.Solo.PlayerRentalListItem));
+		Engine.SetPrefabComponents(typeof(Scenes.ExpeditionMenu.Solo.FieldMap), "_unitActorPrefab", typeof(Scenes.ExpeditionMenu.Solo.PointMove));
+		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 5);
+		Engine.SetArrayLength(typeof(ExpeditionResultExpSceneController), "_partyUnitGOs", 4);
+		Engine.SetArrayLength(typeof(ExpeditionResultExpCarrierSceneController), "_partyUnitGOs", 12);
+		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));
+		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.BossHPGauge));
+		foreach (string effect in new[] { "_battleEncountEffectPrefab", "_soloBattleAchieveEffectPrefab", "_lostEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "", "Play");
+			Engine.SetAnimatorEvent(effect, "Play", "OnMotionFinish", "end");
+		}
+		foreach (string scene in new[] { "ItemList", "UseItemList", "SellItemList" })
+			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ItemsListItemVO>), scene, typeof(Scenes.ItemMenu.ItemsList.ItemsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.UseTargetUnitsListItemVO>), "UseItemTargetSelect", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeItemList", typeof(Scenes.School.Exchange.ExchangeItemListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeSoulList", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
 		Engine.SetArrayLength(typeof(JoinRoomListSceneController), "_myUnitInfoGOs", 3);
-		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 4);
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), "JoinBossList", typeof(Scenes.School.Raidmatching.JoinBossesListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.JoinRoomsListItemVO>), "JoinRoomList", typeof(Scenes.School.Raidmatching.JoinRoomsListItem));
 		foreach (string room in new[] { "RecruitRoom", "JoinRoom" })
 			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.RoomMembersListItemVO>), room, typeof(Scenes.School.Raidmatching.RoomMembersListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.SelectableFriendsListItemVO>), null, typeof(Scenes.ExpeditionMenu.SelectableFriendsList.SelectableFriendsListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.FriendCandidatesListItemVO>), "RaidFriendsApplication", typeof(Scenes.ExpeditionMenu.Result.FriendCandidatesListItem));
-		Engine.SetComponentType(typeof(Jalriren.Battle.Unit.OwnPartyEffect), null, null);
-		Engine.SetInactive(typeof(Jalriren.Battle.UI.BattleUIManager), "bossHPGauge");
 		foreach (string motion in new[] { "attack_f", "magic_f" }) Engine.SetAnimatorEvent("Base", motion, "OnMotionFinish", motion);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })

@@ -75,7 +75,7 @@ namespace Jalriren.Battle
 		bool HasUnits { get { return _battleUnitManager != null && _mode != BattleMode.NONE && _mode != BattleMode.LOAD_SCENE && _mode != BattleMode.WAIT_BATTLE_START; } }
 
 		#region scene
-		/// <summary>The subclass has asked for its battle scene; the effects are listed once their assets are loaded.</summary>
+		/// <summary>The subclass has asked for its battle scene: the effects, whose bundles load next, are made.</summary>
 		public virtual void LoadScene()
 		{
 			_mode = BattleMode.LOAD_SCENE;
@@ -98,10 +98,7 @@ namespace Jalriren.Battle
 			SoundManager.Instance.PlayBGM(bgm);
 		}
 
-		/// <summary>
-		/// Builds every unit of the battle (the battle's assets are loaded by now, the effects of its units among them);
-		/// the battle goes on once all of them are ready.
-		/// </summary>
+		/// <summary>Builds every unit of the battle, once the bundles are loaded (with the effects of every unit); the battle goes on once all of them are ready.</summary>
 		public void CreateUnits()
 		{
 			effects.Load(App.core.currentBattleVO);

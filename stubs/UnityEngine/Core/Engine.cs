@@ -35,9 +35,6 @@
 //        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
 //   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
 //        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
-//        With sceneName null, everywhere; with given null, none (the code adds that component itself where it is).
-//   Engine.SetInactive(Type, string field)    the object of that serialized field is inactive in its scene or prefab
-//        file (until the code shows it).
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
 //        registered scenes and busy checks stay.
 //   Engine.Roots                             the live root GameObjects (scene and DontDestroyOnLoad ones), in order;
@@ -92,6 +89,9 @@ namespace UnityEngine {
 		public static void AddBusyCheck (Func<bool> busy) { busyChecks.Add(busy); }
 
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
+		public static void SetAbsentComponent (Type component) { Open.absent.Add(component); }
+		public static void SetStartsInactive (Type component) { Open.startsInactive.Add(component); }
+		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }
 		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
@@ -103,8 +103,6 @@ namespace UnityEngine {
 		public static void SetAnimatorStates (string prefab, string startBool, params string[] states) { Animator.controllers[prefab] = (startBool, states); }
 
 		public static void SetAnimatorEvent (string prefab, string state, string function, string argument) { Animator.events[(prefab, state)] = (function, argument); }
-
-		public static void SetInactive (Type type, string field) { Open.inactiveFields.Add((type, field)); }
 
 		public static void SetComponentType (Type requested, string sceneName, Type given) { Open.givenTypes[(requested, sceneName)] = given; }
 
@@ -498,16 +496,20 @@ namespace UnityEngine {
 			}
 		}
 
+		// Start runs before the first Update a behaviour gets while active and enabled: one inactive now waits.
 		static void RunStarts () {
+			List<MonoBehaviour> waiting = new List<MonoBehaviour>();
 			while (pendingStart.Count > 0) {
 				MonoBehaviour[] list = pendingStart.ToArray();
 				pendingStart.Clear();
 				foreach (MonoBehaviour mb in list) {
-					if (mb.destroyed || mb.started || !mb.isActiveAndEnabled) continue;
+					if (mb.destroyed || mb.started) continue;
+					if (!mb.isActiveAndEnabled) { waiting.Add(mb); continue; }
 					mb.started = true;
 					CallMessage(mb, "Start");
 				}
 			}
+			pendingStart.AddRange(waiting);
 		}
 
 		// ---- coroutines ----

@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Jalriren.Tests
+{
+	// The solo expedition (issue 18): from the home screen's SOLO button the region list, a region's areas, the
+	// rentals of two other players and the party; entering the area takes AP and opens the field, where the party walks
+	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
+	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
+	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
+	// up on the field surrenders and goes home; an expedition left after a battle is offered again at the next start;
+	// an area cleared before is skipped with a skip ticket.
+	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
+	{
+		public sealed class Server : IDisposable
+		{
+			public readonly GameServer Game = new GameServer();
+			public void Dispose() { Game.Dispose(); }
+		}
+
+		// The tests share one server, in any order: the seeded player's 30 AP pays for every area entered (5 + 8 + 5 + 6)
+		// and still lets the skip test look at its area again (6); only the first test's area is cleared for the first time.
+		const string ToRegions = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap SoloButton\n";
+		readonly GameServer server;
+
+		public SoloExpeditionTests(Server fixture) { server = fixture.Game; }
+
+		string Run(string commands) {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				return Player.Run(ToRegions + commands + "quit\n", server.Port, device);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		static void Shows(string screen, params string[] lines) {
+			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + "\n" + screen);
+		}
+
+		[Fact]
+		public void AreaIsClearedThroughABattleWonAndTheResults() {
+			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #3\nscreen\n"
+				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
+				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
+				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
+				+ "tap woodButton #1\ntap cellBase(Clone) #2\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "scene SoloBattleRegionList", "text regionName \"東の森\"", "text regionName \"西の山\"");
+			Shows(Player.Screen(output, 1), "text HeaderText \"東の森\"", "text fieldName \"森の入口\"", "text enemy \"鬼火 小鬼\"",
+				"text pointValue \"消費行動力 5ポイント\"", "text fieldName \"森の奥\"");
+			// The other players' support units; friends (アキ) give more friend summon points than others (ナツ).
+			Shows(Player.Screen(output, 2), "scene PlayerRentalList", "text userName \"アキ\"", "text friendPoint \"フレンド召喚P 10\"", "text userName \"ナツ\"",
+				"text friendPoint \"フレンド召喚P 5\"");
+			// The won battle's money and exp, then the harvest's money and item, counted on the field.
+			Shows(Player.Screen(output, 4), "text _expText \"40\"", "text _moneyText \"30\"");
+			Shows(Player.Screen(output, 5), "text _moneyText \"130\"", "text _itemNumText \"1\"");
+			Shows(Player.Screen(output, 6), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
+				"text _rankExpText \"10\"", "text _addedPointText \"x5\"");
+			Shows(Player.Screen(output, 7), "scene ExpeditionResultDrop", "text _itemNameText \"薬草\"", "text _itemNumText \"x1\"", "text _moneyText \"130\"");
+			Shows(Player.Screen(output, 8), "scene FriendApplication", "text _playerNameText \"ナツ\"", "text MainText \"フレンド申請を行いました\"");
+			// Back at the party, the heroine (the first unit shown) has the 100 exp the server kept.
+			Func<string, int> heroineExp = screen => int.Parse(Regex.Match(screen, "^text ExpValue \"(\\d+)/2500\"$", RegexOptions.Multiline).Groups[1].Value);
+			Assert.Equal(heroineExp(Player.Screen(output, 3)) + 100, heroineExp(Player.Screen(output, 9)));
+			Assert.DoesNotContain("[Exception]", output);
+			Assert.DoesNotContain("[Error]", output);
+			foreach (string call in new[] { "POST /api/solo_battles/enter_area.json 200", "POST /api/solo_battles/exit_mobile.json 200", "POST /api/friends/send_offer.json 200" })
+				Assert.Contains(call, server.Output);
+		}
+
+		[Fact]
+		public void TooLittleApOffersRecoveryRefusedWithoutEnoughPower() {
+			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #1\nscreen\ntap YesButton\ntap YesButton\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "text pointValue \"消費行動力 40ポイント\"", "text MainText \"行動力が不足しています。神力を消費して回復しますか？\"");
+			Shows(Player.Screen(output, 1), "scene SoloBattleAreaList", "window ConfirmWindow", "text MainText \"神力が足りません。\"");
+			Assert.Contains("GET /api/payment_shops/buy_payment_ap.json 200", server.Output);
+		}
+
+		[Fact]
+		public void ExpeditionLeftAfterABattleIsRestartedFromTheHomeScreen() {
+			string device = Player.TransferredDevice(server.Port);
+			try {
+				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #1\n"
+					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nwait 5\nquit\n", server.Port, device);
+				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\nscreen\n"
+					+ "tap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
+
+				Assert.DoesNotContain("[Exception]", left);
+				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
+				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
+				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
+				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
+				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
+				Assert.DoesNotContain("[Exception]", output);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		[Fact]
+		public void ClearedAreaIsSkippedWithASkipTicketOnlyWhileOneIsLeft() {
+			string output = Run("tap buttonPrefab(Clone) #1\ntap woodButton #2\ntap cellBase(Clone) #3\nscreen\n"
+				+ "call SelectPartySceneController.OnClickSkipAreaButton\ntap YesButton\nwait 8\nscreen\n"
+				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\ncall ExpeditionResultDropSceneController.OnClickNextPage\nwait 5\n"
+				+ "call FriendApplicationSceneController.OnClickNextButton\nwait 3\ntap woodButton #2\ntap cellBase(Clone) #1\n"
+				+ "call SelectPartySceneController.OnClickSkipAreaButton\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "scene SelectParty", "text fieldName \"山の麓\"", "text _skipTicketNumText \"1 / 1\"");
+			// The whole area counts: its exp (70) and the battle's (鬼火 and 小鬼: 40).
+			Shows(Player.Screen(output, 1), "scene ExpeditionResultExpCarrier", "text _mapNameText \"山の麓\"", "text _expText \"110\"");
+			Shows(Player.Screen(output, 2), "text _skipTicketNumText \"0 / 1\"", "text MainText \"遠征スキップ可能な条件を満たしていません。\"");
+			Assert.Contains("POST /api/solo_battles/skip_area.json 200", server.Output);
+			Assert.DoesNotContain("[Exception]", output);
+		}
+
+		[Fact]
+		public void GivingUpOnTheFieldSurrendersAndGoesHome() {
+			string output = Run("tap buttonPrefab(Clone) #2\ntap woodButton #1\ntap cellBase(Clone) #2\ncall SelectPartySceneController.OnClickEnterAreaButton\n"
+				+ "tap MenuButton\ncall SoloBattleFieldMenuWindow.OnClickGiveUpButton\nscreen\ntap YesButton\nwait 5\nscreen\n");
+
+			Shows(Player.Screen(output, 0), "text title \"東の森 森の入口\"", "text MainText \"ここで取得したものは全て失われます\\n本当に諦めますか？\"");
+			Shows(Player.Screen(output, 1), "scene MainMenu", "text _unitNameText \"ハル\"");
+			Assert.Contains("POST /api/solo_battles/surrender.json 200", server.Output);
+			Assert.DoesNotContain("[Exception]", output);
+		}
+	}
+}
