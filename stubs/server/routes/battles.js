@@ -11,7 +11,7 @@ const { rooms, STATUS } = require('./matchings.js');
 const battles = new Map();	// id -> battle
 let lastBattleId = 100;
 const TICK_MS = 100;
-const RESULT_DELAY_MS = 3000;
+const RESULT_DELAY_MS = 5000;
 
 module.exports = s => {
 	const fayeServer = s.bayeux['/battle'];
