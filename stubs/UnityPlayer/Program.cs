@@ -16,6 +16,9 @@
 //    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
 //    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
 //    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of each scene's list by Engine.SetComponentType;
+//  - for the raid: JoinRoomList's slots for the party, 3, by Engine.SetArrayLength; the rows of the raid lists and
+//    windows by Engine.SetComponentType; a raid boss's motions (the states of its "Base" animator) end with
+//    EventRegister.OnMotionFinish, by Engine.SetAnimatorEvent;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -23,11 +26,14 @@
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
-//      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs); without one,
+//                            into the field NAME of the topmost open window (made by its prefab, the code reads it later)
 //      drag NAME [#N] X Y    long-press the active object NAME (its press handler, e.g. a LongTap), move the held pointer
 //                            to the screen point X Y (0 0 bottom left, 640 1136 top right) and let go
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
+//      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
+//                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
 //                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off |
 //                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
@@ -77,6 +83,7 @@ public static class Program {
 			case "drag": Drag(rest); Settle(); break;
 			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
+			case "sleep": Sleep(rest); break;
 			case "screen": Screen(); break;
 			case "quit": Engine.Quit(); return 0;
 			default: Console.WriteLine("unknown command: " + words[0]); break;
@@ -161,6 +168,14 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.UseTargetUnitsListItemVO>), "UseItemTargetSelect", typeof(Scenes.UnitMenu.UseTargetUnitsList.UseTargetUnitsListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeItemList", typeof(Scenes.School.Exchange.ExchangeItemListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.ExchangeItemVO>), "ExchangeSoulList", typeof(Scenes.School.Exchange.ExchangeSoulListItem));
+		Engine.SetArrayLength(typeof(JoinRoomListSceneController), "_myUnitInfoGOs", 3);
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PopBossesListItemVO>), "JoinBossList", typeof(Scenes.School.Raidmatching.JoinBossesListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.JoinRoomsListItemVO>), "JoinRoomList", typeof(Scenes.School.Raidmatching.JoinRoomsListItem));
+		foreach (string room in new[] { "RecruitRoom", "JoinRoom" })
+			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.RoomMembersListItemVO>), room, typeof(Scenes.School.Raidmatching.RoomMembersListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.SelectableFriendsListItemVO>), null, typeof(Scenes.ExpeditionMenu.SelectableFriendsList.SelectableFriendsListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.FriendCandidatesListItemVO>), "RaidFriendsApplication", typeof(Scenes.ExpeditionMenu.Result.FriendCandidatesListItem));
+		foreach (string motion in new[] { "attack_f", "magic_f" }) Engine.SetAnimatorEvent("Base", motion, "OnMotionFinish", motion);
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -176,6 +191,17 @@ public static class Program {
 		if (seconds == "") { Settle(); return; }
 		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("wait: not a number of seconds: " + seconds); return; }
 		for (float end = Time.realtimeSinceStartup + s; Time.realtimeSinceStartup < end; ) Engine.RunUntilIdle(end - Time.realtimeSinceStartup);
+	}
+
+	static void Sleep (string seconds) {
+		float s;
+		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("sleep: not a number of seconds: " + seconds); return; }
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int frames = 1; clock.Elapsed.TotalSeconds < s; frames++) {
+			Engine.Frame();
+			int ahead = (int)(frames * Engine.FrameStep * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+		}
 	}
 
 	// Active objects, depth first in hierarchy order.
@@ -273,6 +299,11 @@ public static class Program {
 
 	static void Type (string name, string text) {
 		InputField field = Active().Select(g => g.name == name ? Live<InputField>(g) : null).FirstOrDefault(f => f != null);
+		// A window whose code looks its field up only when it reads it: the field its prefab holds.
+		WindowManager windows = UnityEngine.Object.FindObjectOfType<WindowManager>();
+		WindowBase window = field == null && windows != null
+			? windows.transform.Cast<Transform>().Select(t => t.gameObject.activeInHierarchy ? Live<WindowBase>(t.gameObject) : null).LastOrDefault(w => w != null) : null;
+		if (window != null) field = window.gameObject.FindDeep(name, false, false, true)?.GetComponent<InputField>();
 		if (field == null) { Console.WriteLine("type: no active input field named " + name); return; }
 		field.ActivateInputField();
 		field.text = text;

@@ -347,7 +347,7 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 }));
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
-route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, c => ({ can_solo_restart: !!c.user.solo_run, can_raid_restart: false }));
+route('GET', '/api/players/can_restart\.json', { auth: true, player: true }, c => ({ can_solo_restart: !!c.user.solo_run, can_raid_restart: !!c.user.battle_id }));
 route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return Object.assign({
@@ -396,7 +396,6 @@ route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, (
 	return json;
 }));
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
-route('GET', '/api/battles/restart\\.json', { auth: true, player: true }, () => ({}));
 route('POST', '/api/debug_logs/create_log\\.json', { auth: true }, c => {
 	console.log('client log [' + c.body.scene_name + '] ' + c.body.message);
 	return {};
@@ -448,7 +447,7 @@ function handle(req, res, rawBody) {
 	}
 	if (req.method === 'GET' && p.startsWith('/asset_bundles/')) {
 		// A blank bundle: the name and type of the one asset it holds (or, for the manifest, every bundle name);
-		// a character chip's also carries its motion text, a sound's the class of its sound data.
+		// a character, boss, enemy or effect chip's also carries its motion text, a sound's the class of its sound data.
 		const [platform, ...rest] = p.slice('/asset_bundles/'.length).split('/');
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });

@@ -483,6 +483,8 @@ namespace UnityEngine {
 			foreach (GameObject g in AllObjects(true)) {
 				if (!g.activeInHierarchy) continue;
 				foreach (Component c in g.components.ToArray()) {
+					// Start comes before the first Update, however the behaviour got active and enabled.
+					if (c is MonoBehaviour sb && !sb.started && sb.onEnabledCalled && sb.enabledFlag && !sb.destroyed && message == "Update") { sb.started = true; CallMessage(sb, "Start"); }
 					if (c is MonoBehaviour mb && mb.started && mb.enabledFlag && !mb.destroyed && g.activeInHierarchy) CallMessage(mb, message);
 					else if (c is ITick t && message == "Update" && !c.destroyed && (!(c is Behaviour b) || b.enabledFlag)) {
 						try { t.Tick(); } catch (Exception e) { LogException(e); }
