@@ -17,7 +17,7 @@
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
-//                              scene NAME | window TYPE | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
+//                              scene NAME | window TYPE | panel NAME | text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" |
 //                              slider NAME VALUE | button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
@@ -205,6 +205,8 @@ public static class Program {
 			foreach (Transform w in windows.transform)
 				if (w.gameObject.activeInHierarchy) foreach (WindowBase c in w.GetComponents<WindowBase>()) Console.WriteLine("window " + c.GetType().Name);
 		foreach (GameObject g in Active()) {
+			// The tutorial's guide panels (Resources prefabs, blank here) by name.
+			if (g.transform.parent != null && g.transform.parent.name == "_tutorialStepPanelGO") Console.WriteLine("panel " + g.name);
 			foreach (Component c in g.GetComponents<Component>()) {
 				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));

@@ -253,8 +253,10 @@ function storyJson(s, withScenes) {
 // Each handler gets { user, body, query, params } and returns the reply body. `auth` says whether the
 // token header must name a user, `player` whether that user must have created a player.
 
-const routes = [];
+const routes = [], watchers = [];
 const route = (method, pattern, opts, handler) => routes.push({ method: method, re: new RegExp('^' + pattern + '$'), opts: opts, handler: handler });
+// A route file's watch on the calls that succeed: f(c, 'METHOD /path') after the handler.
+const watch = f => watchers.push(f);
 
 // A new access token for the user of uuid.
 function login(uuid) {
@@ -366,7 +368,7 @@ for (const mount of ['/faye', '/battle']) bayeux[mount] = new faye.NodeAdapter({
 
 // The other parts of the game: each file of routes/ exports a function that adds its routes, given these helpers.
 module.exports = {
-	data, masters, host, route, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
+	data, masters, host, route, watch, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 const routesDir = path.join(__dirname, 'routes');
@@ -433,8 +435,10 @@ function handle(req, res, rawBody) {
 	const user = uuid && data.players[uuid];
 	try {
 		if (r.opts.player && !user.player) throw new ApiError(2, 'プレイヤーが見つかりません。');
-		const query = Object.fromEntries(url.searchParams);
-		sendJson(res, 200, envelope(0, r.handler({ user: user, body: body, query: query, params: p.match(r.re).slice(1) })));
+		const c = { user: user, body: body, query: Object.fromEntries(url.searchParams), params: p.match(r.re).slice(1) };
+		const reply = r.handler(c);
+		for (const f of watchers) f(c, req.method + ' ' + p);
+		sendJson(res, 200, envelope(0, reply));
 	} catch (e) {
 		if (!(e instanceof ApiError)) { console.error(e); e = new ApiError(1, 'サーバーエラー'); }
 		sendJson(res, 200, envelope(e.status, {}, e.message));
