@@ -355,7 +355,8 @@ namespace Jalriren.UI
 		{
 			if (content == null) return Vector2.zero;
 			var activeContentNum = GetActiveContentNum();
-			if (activeContentNum < itemIndex)
+			// A single item has no span to spread over (1/0 would give NaN, which never matches).
+			if (activeContentNum <= 1 || activeContentNum < itemIndex)
 			{
 				return Vector2.zero;
 			}
