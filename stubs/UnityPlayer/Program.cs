@@ -5,11 +5,15 @@
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6) are given by
-//    Engine.SetArrayLength;
+//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; UnitDetail: a
+//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
+//    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
+//    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
+//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
+//      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
@@ -58,6 +62,7 @@ public static class Program {
 			string rest = line.Substring(words[0].Length).Trim();
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
+			case "hold": Hold(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
@@ -93,6 +98,16 @@ public static class Program {
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_strategyTextures", 6);
 		Engine.SetChildCount("Content", typeof(Scenes.HeroineMenu.JobInfo), 6);
 		Engine.SetChildCount("tabGroup", typeof(Jalriren.UI.SpriteChangeTab), 6);
+		Engine.SetArrayLength(typeof(Jalriren.Sound.SEContainer), "seDatum", 1);
+		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
+		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
+		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
+		Engine.SetFieldValue("_uiIndicator1Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 1);
+		Engine.SetFieldValue("_uiIndicator2Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 2);
+		Engine.SetFieldValue("_uiIndicator3Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 3);
+		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
+		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
+		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);
@@ -144,6 +159,13 @@ public static class Program {
 		Selectable s = Live<Selectable>(target);
 		if (s != null && !s.IsInteractable()) { Console.WriteLine("tap: " + name + " is not interactable"); return; }
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+	}
+
+	static void Hold (string name) {
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
 	}
 
 	static void Call (string what, string[] args) {

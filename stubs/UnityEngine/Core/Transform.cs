@@ -39,7 +39,9 @@ namespace UnityEngine {
 		static float Div (float a, float b) { return b != 0f ? a / b : a; }
 
 		public Transform GetChild (int index) {
-			// An open object's scene file holds the children the code indexes: missing ones come as blanks.
+			// An open object's scene file holds the children the code indexes: the named ones given for it (Engine.SetChildNames),
+			// else blanks.
+			if (index >= children.Count) Open.AddNamedChildren(go, index);
 			while (index >= children.Count && index < 64 && Open.BlankChild(go, "Child" + children.Count) != null) { }
 			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
 			return children[index];
