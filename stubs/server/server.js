@@ -193,7 +193,7 @@ function createPlayer(u, body) {
 	u.current_party = 0;
 	u.bag = tpl.bag.map(s => Object.assign({}, s));
 	u.cellar = [];
-	u.souls = [];
+	u.souls = (tpl.souls || []).map(x => Object.assign({}, x));
 	if (body.transfer_code) u.transfer_code = body.transfer_code;
 	if (body.transfer_pass) u.transfer_password = body.transfer_pass;
 	return {};
