@@ -130,6 +130,17 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "ReleaseLevelCapQuest", typeof(Scenes.School.Quest.ReleaseLevelCapListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.EventExchangeListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventExchangeListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.QuestsListItemVO>), "EventQuest", typeof(Scenes.School.Quest.EventQuestListItem));
+		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PlayerRentalVO>), "PlayerRentalList", typeof(Scenes.ExpeditionMenu.Solo.PlayerRentalListItem));
+		Engine.SetPrefabComponents(typeof(Scenes.ExpeditionMenu.Solo.FieldMap), "_unitActorPrefab", typeof(Scenes.ExpeditionMenu.Solo.PointMove));
+		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 5);
+		Engine.SetArrayLength(typeof(ExpeditionResultExpSceneController), "_partyUnitGOs", 4);
+		Engine.SetArrayLength(typeof(ExpeditionResultExpCarrierSceneController), "_partyUnitGOs", 12);
+		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));
+		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.BossHPGauge));
+		foreach (string effect in new[] { "_battleEncountEffectPrefab", "_soloBattleAchieveEffectPrefab", "_lostEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "", "Play");
+			Engine.SetAnimatorEvent(effect, "Play", "OnMotionFinish", "end");
+		}
 		GameObject app = Engine.AddSceneObject("App", typeof(App));
 		foreach (System.Type t in new[] { typeof(WindowManager), typeof(ToolTipManager), typeof(EffectManager), typeof(Jalriren.Core.AssetBundle.AssetBundleManager), typeof(EventSystem), typeof(Shared.WebViewManager) })
 			Engine.AddSceneObject(t.Name, t).transform.SetParent(app.transform, false);

@@ -90,7 +90,7 @@ function partyJson(u, party) {
 	return {
 		id: u.player.id * 10 + party.index, index: party.index, current: party.index === u.current_party,
 		support_unit_id: party.support_unit_id || 0,
-		unit_info: [0, 1, 2, 3].map(i => ({ unit_index: i, unit_id: party.units[i] == null ? null : party.units[i] }))
+		unit_info: [0, 1, 2, 3, 4].map(i => ({ unit_index: i, unit_id: party.units[i] == null ? null : party.units[i] }))
 	};
 }
 
@@ -224,9 +224,9 @@ function assetBundleMasters() {
 	});
 }
 
-// A character chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
+// A character, enemy or effect chip's motion (its prefab's MovieClipAsset.motion): one 64x64 cell held for 30 frames per label.
 const CHIP_LABELS = ['stay', 'walk', 'item', 'astay', 'attack', 'magic', 'down', 'up', 'run', 'fishing', 'search']
-	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f'],
+	.flatMap(m => [m + '_b', m + '_f']).concat(['start_f', 'win_f', 'down_f_end', 'search_success_f', 'default'],
 		[1, 2, 3, 4, 5, 6].flatMap(i => ['win_f_' + i, 'astay_b_' + i, 'astay_f_' + i, 'attack_b_' + i, 'magic_b_' + i]));
 function chipMotion(name) {
 	return {
@@ -303,7 +303,7 @@ route('GET', '/api/players/check_player_created\\.json', { auth: true }, c => ({
 }));
 route('GET', '/api/players\\.json', { auth: true, player: true }, c => playerJson(c.user));
 route('GET', '/api/players/info\\.json', { auth: true, player: true }, c => ({ player: playerJson(c.user) }));
-route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, () => ({ can_solo_restart: false, can_raid_restart: false }));
+route('GET', '/api/players/can_restart\\.json', { auth: true, player: true }, c => ({ can_solo_restart: !!c.user.solo_run, can_raid_restart: false }));
 route('GET', '/api/players/mypage_new_arrival\\.json', { auth: true, player: true }, c => {
 	const latest = data.informations.map(i => i.date).sort().pop();
 	return Object.assign({
@@ -406,7 +406,7 @@ function handle(req, res, rawBody) {
 		const name = decodeURIComponent(rest.join('/'));
 		if (name === platform) return sendJson(res, 200, { manifest: platform, asset_bundles: assetBundleMasters().map(v => v.asset_bundle_name) });
 		const vo = assetBundleMasters().find(v => v.asset_bundle_name === name);
-		if (vo && name.startsWith('gameobject/char_chip/')) vo.motion = chipMotion(vo.asset_name);
+		if (vo && /^gameobject\/(char|enemy|boss|effect)_chip\//.test(name)) vo.motion = chipMotion(vo.asset_name);
 		if (vo && name.startsWith('gameobject/bgm/')) vo.components = ['BGMData'];
 		if (vo && name.startsWith('gameobject/se/')) vo.components = ['SEData'];
 		return vo ? sendJson(res, 200, vo) : send(res, 404, 'text/plain', 'no such asset bundle: ' + name);

@@ -75,8 +75,10 @@ namespace Jalriren.SceneController
 
         public void BuildLoadAsseBundleNameList(ExpeditionResultVO expeditionResultVO)
         {
+            // The papers too: the inherited SetPartyUnitInfo shows each result unit on its paper.
             foreach(var vo in expeditionResultVO.levelUpResultUnitVOs){
                 loadAssetBundleNameList.Add (vo.unitVO.face_icon_image_path);
+                loadAssetBundleNameList.Add (vo.unitVO.face_paper_image_path);
             }
 
             // Face icons of units not owned by the player are loaded too, since they also appear
