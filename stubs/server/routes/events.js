@@ -1,7 +1,8 @@
 // Stand-in for the game server's event routes: the ranking event (data.json "ranking_event": its rewards by points
 // and by rank, rival rows; each player's kept event points, user.event_point, are ranked with them), the event quest's
 // exchange counter (data.json "event_quest": its info, event item and exchanges; the count traded per player in
-// user.event_exchanges) and the one-unit catalog detail the ranking rewards open.
+// user.exchanges_traded, which the trade of routes/exchanges.js keeps) and the one-unit catalog detail the ranking
+// rewards open.
 'use strict';
 module.exports = s => {
 	const ev = () => s.data.ranking_event;
@@ -22,7 +23,7 @@ module.exports = s => {
 	// The event quest's counter: each exchange gives its reward for require_count event items, up to exchenge_limit times.
 	const eq = () => s.data.event_quest;
 	const held = (u, code) => (u.bag.find(x => x.code === code) || { num: 0 }).num;
-	const traded = (u, code) => (u.event_exchanges || (u.event_exchanges = {}))[code] || 0;
+	const traded = (u, code) => (u.exchanges_traded || {})[code] || 0;
 	function exchangeJson(u, x) {
 		const need = s.itemOf(x.require_item_code), reward = s.itemOf(x.reward_item_code) || { name: x.reward_type === 9 ? '神力' : '文' };
 		return {
@@ -37,16 +38,4 @@ module.exports = s => {
 		event_info: Object.assign({}, eq().info, { event_item_num: held(c.user, eq().event_item_code) }),
 		event_item: s.itemOf(eq().event_item_code)
 	}));
-	s.route('GET', '/api/item_exchanges/exchange_item\\.json', { auth: true, player: true }, c => {
-		const u = c.user, x = eq().exchanges.find(e => e.code === +c.query.code), count = +c.query.count;
-		if (!x || !(count > 0)) throw new s.ApiError(1, '交換できません。');
-		if (held(u, x.require_item_code) < x.require_count * count) throw new s.ApiError(1, s.itemOf(x.require_item_code).name + 'が足りません。');
-		if (x.exchenge_limit && traded(u, x.code) + count > x.exchenge_limit) throw new s.ApiError(1, '交換回数の上限を超えています。');
-		s.addItem(u.bag, x.require_item_code, -x.require_count * count);
-		u.event_exchanges[x.code] = traded(u, x.code) + count;
-		if (x.reward_type === 9) u.player.point += x.reward_item_count * count;
-		else if (x.reward_type === 10) u.player.money += x.reward_item_count * count;
-		else s.addItem(u.bag, x.reward_item_code, x.reward_item_count * count);
-		return { exchanges: { reward_item_count: x.reward_item_count }, player_update_flag: x.reward_type >= 9 };
-	});
 };
