@@ -1,13 +1,15 @@
 // Stand-in for Unity's player: the program that starts the game. Unity would load the scene list of the build,
 // open the first scene (Initialize) with what its scene file holds, and drive frames while the user taps. Here:
-//  - the scene table is every non-abstract scene controller class, by its sceneName;
+//  - the scene table is every non-abstract scene controller class, by its sceneName (where a subclass shares its base's
+//    name, the subclass, which the scene file holds);
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
 //    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
 //    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
 //    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
 //    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the crib
 //    notes' category tabs, 3; a result screen's party slots, 4 (12 where a carrier shows three parties); UnitDetail: a
-//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1)
+//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1; ActiveAbilityChange:
+//    an icon per AI strategy, 6; PassiveAbilityChange: a frame per passive slot, 3)
 //    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
 //    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
 //    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
@@ -22,6 +24,8 @@
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
 //      type NAME TEXT        type TEXT into the active InputField named NAME (its end-of-edit event runs)
+//      drag NAME [#N] X Y    long-press the active object NAME (its press handler, e.g. a LongTap), move the held pointer
+//                            to the screen point X Y (0 0 bottom left, 640 1136 top right) and let go
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
 //      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
 //      screen                print what the screen shows, one line each:
@@ -70,6 +74,7 @@ public static class Program {
 			case "hold": Hold(rest); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
+			case "drag": Drag(rest); Settle(); break;
 			case "slide": Slide(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "wait": Wait(rest); break;
 			case "screen": Screen(); break;
@@ -86,9 +91,11 @@ public static class Program {
 		return game.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name);
 	}
 
+	static int Depth (System.Type t) { return t.BaseType == null ? 0 : 1 + Depth(t.BaseType); }
+
 	// The scene table and the first scene, as the player's build settings and Initialize's scene file give them.
 	static void Start () {
-		foreach (System.Type t in game.GetTypes()) {
+		foreach (System.Type t in game.GetTypes().OrderBy(Depth)) {
 			if (t.IsAbstract || !typeof(SceneControllerBase).IsAssignableFrom(t)) continue;
 			string sceneName = ((SceneControllerBase)RuntimeHelpers.GetUninitializedObject(t)).sceneName;
 			if (!string.IsNullOrEmpty(sceneName)) Engine.RegisterScene(sceneName, t);
@@ -96,6 +103,8 @@ public static class Program {
 		Engine.SetArrayLength(typeof(MainMenuSceneController), "_charChipsOnDiscs", 3);
 		Engine.SetArrayLength(typeof(CharChipsOnDisc), "_charChips", 4);
 		Engine.SetArrayLength(typeof(PlayerCreateSceneController), "_jobDescriptionGOs", 6);
+		Engine.SetArrayLength(typeof(ActiveAbilityChangeSceneController), "_strategyIcons", 6);
+		Engine.SetArrayLength(typeof(PassiveAbilityChangeSceneController), "_emptyListItems", 3);
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_activeAbilityGOs", 12);
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_passiveAbilityGOs", 5);
 		Engine.SetArrayLength(typeof(UnitDetailSceneController), "_statusBoards", 4);
@@ -112,6 +121,8 @@ public static class Program {
 		Engine.SetFieldValue("_partyCarouselRect", typeof(Jalriren.UI.CarouselRect), "m_Vertical", false);
 		Engine.SetFieldValue("FriendListScrollView.cellBase", typeof(Scenes.FriendMenu.FriendList.FriendListItem));
 		Engine.SetFieldValue("OfferdListScrollView.cellBase", typeof(Scenes.FriendMenu.OfferdList.OfferdListItem));
+		Engine.SetFieldValue("EquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.EquipmentsList.EquipmentsListItem));
+		Engine.SetFieldValue("ProducableEquipmentsListScrollView.cellBase", typeof(Scenes.EquipmentMenu.ProducableEquipmentsList.ProducableEquipmentsListItem));
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
@@ -119,6 +130,10 @@ public static class Program {
 		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
 		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
 		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
+		foreach (string effect in new[] { "_enchantEffectPrefab", "_openSlotEffetPrefab", "_produceEffectPrefab" }) {
+			Engine.SetAnimatorStates(effect, "is_start", "Effect");
+			Engine.SetAnimatorEvent(effect, "Effect", "OnMotionFinish", "effect");
+		}
 		foreach (string effect in new[] { "_itemSummonEffectPrefab", "_skillBookSummonEffectPrefab" }) {
 			Engine.SetAnimatorStates(effect, "is_start", "Idle", "Summon");
 			Engine.SetAnimatorEvent(effect, "Summon", "OnMotionFinish", "summon");
@@ -186,6 +201,23 @@ public static class Program {
 		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n) || n < 1) return 0;
 		name = name.Substring(0, hash).Trim();
 		return n - 1;
+	}
+
+	static void Drag (string args) {
+		string[] words = args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		float x, y;
+		if (words.Length < 3 || !float.TryParse(words[words.Length - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			|| !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) { Console.WriteLine("drag: NAME [#N] X Y"); return; }
+		string name = string.Join(" ", words.Take(words.Length - 2));
+		int nth = Nth(ref name);
+		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		if (target == null) { Console.WriteLine("drag: no active press handler named " + name); return; }
+		Engine.SetPointer(Vector2.zero, true);
+		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		Wait("1");
+		Engine.SetPointer(new Vector2(x, y), true);
+		Wait("0.2");
+		Engine.SetPointer(new Vector2(x, y), false);
 	}
 
 	static void Tap (string name) {

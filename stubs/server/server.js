@@ -56,7 +56,40 @@ function slotOf(party, unitId) {
 	return party ? party.units.indexOf(unitId) : -1;
 }
 
-function unitJson(u, unit) {
+// Equipment: masters in data.equipments, a player's pieces in u.equipments ({ id, code, unit_id (0: unworn),
+// max_enchant_count, enchants: [enchant code] }); an enchant (data.enchants) adds its stats to the piece.
+const EQUIP_KEYS = [null, 'weapon', 'shield', 'armor', 'arm', 'lower_part', 'accessory'];
+const equipOf = code => data.equipments.find(e => e.code === code);
+const enchantOf = code => data.enchants.find(e => e.code === code);
+
+function equipJson(u, e) {
+	const unit = e.unit_id ? u.units.find(x => x.id === e.unit_id) : null;
+	const enchants = (e.enchants || []).map(enchantOf);
+	const json = Object.assign({}, equipOf(e.code), {
+		id: e.id, player_id: u.player.id, unit_id: unit ? unit.id : 0, tradable: false, trashable: true,
+		enchant_count: enchants.length, max_enchant_count: e.max_enchant_count || 0,
+		enchant_description: enchants.map(x => x.description).join('\n'),
+		enchant_info: enchants.map((x, i) => ({ id: i + 1, ratio: x.ratio, description: x.description }))
+	});
+	for (const x of enchants) for (const k in x.params) json[k] = (json[k] || 0) + x.params[k];
+	if (unit) {
+		const uj = unitJson(u, unit, true);
+		json.unit_info = { name: uj.name, job_kind: uj.job_kind, face_icon_image_path: 'c_' + uj.face_name + '_0001', player_unit_flg: uj.player_unit_flg };
+	}
+	return json;
+}
+
+// Abilities: active masters in masters.active_ability_masters, passive ones in data.passive_abilities; what each unit has learned in
+// u.unit_abilities[unit id] ({ id, code, exp, index: its slot, 0 when not set }) and u.unit_passives ({ id, code, exp, is_set }).
+function abilityLevel(table, exp) {
+	const reached = masters[table].filter(r => r.base_exp <= exp);
+	const next = masters[table].find(r => r.base_exp > exp);
+	return { level: Math.max(1, reached.length), exp: exp, next_exp: next ? next.base_exp : 0, max_level_flg: !next };
+}
+const activeJson = a => Object.assign({}, masters.active_ability_masters.find(m => m.code === a.code), abilityLevel('active_ability_exp_masters', a.exp || 0), { id: a.id, index: a.index || 0, is_set: !!a.index });
+const passiveJson = p => Object.assign({}, data.passive_abilities.find(m => m.code === p.code), abilityLevel('passive_ability_exp_masters', p.exp || 0), { id: p.id, is_set: !!p.is_set, unit_owner: true });
+
+function unitJson(u, unit, plain) {
 	const job = jobOf(unit.job_code);
 	const level = unit.job_level || 1;
 	const face = faceName(unit);
@@ -73,7 +106,7 @@ function unitJson(u, unit) {
 		description: job.description || '', flavor_text: job.flavor_text || '', guide_serif: job.guide_serif || '',
 		is_summon_new: false, in_mikoshi: false, story_master_code: 0, release_level_cap_story_master_code: 0,
 		magic_limit_count: 3, skill_limit_count: 3, passive_limit_count: 3,
-		active_abilities: [], passive_abilities: []
+		active_abilities: ((u.unit_abilities || {})[unit.id] || []).map(activeJson), passive_abilities: ((u.unit_passives || {})[unit.id] || []).map(passiveJson)
 	};
 	for (const k of STATS) {
 		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
@@ -83,6 +116,18 @@ function unitJson(u, unit) {
 	}
 	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
 	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
+	if (plain) return json;
+	const types = (data.equipable_types || {})[job.kind] || {};
+	json.equipable_weapon_types = types.weapon || null; json.equipable_shield_types = types.shield || null; json.equipable_armor_types = types.armor || null;
+	for (const key of EQUIP_KEYS.slice(1)) json[key] = null;
+	for (const k of ['offense', 'defense', 'resistance']) for (const n of [1, 2, 3, 10, 11, 12, 20, 21]) json['total_' + k + '_attr' + n] = 0;
+	for (const e of u.equipments || []) if (e.unit_id && e.unit_id === unit.id) {
+		const ej = json[EQUIP_KEYS[equipOf(e.code).type]] = equipJson(u, e);
+		for (const k of Object.keys(ej).filter(k => STATS.includes(k) || /^(offense|defense|resistance)_attr\d+$/.test(k))) {
+			const key = k === 'hp' || k === 'mp' ? 'max_' + k : 'total_' + k;
+			json[key] = (json[key] || 0) + ej[k];
+		}
+	}
 	return json;
 }
 
@@ -213,6 +258,7 @@ function assetBundleMasters() {
 	for (const j of masters.job_masters) if (j.shikihime) faces.push('0_' + j.code);
 	for (const f of faces) for (const dir of ['texture2d/face_icon/', 'gameobject/face_scene/', 'gameobject/char_chip/', 'texture2d/face_paper/']) names.add(dir + 'c_' + f + '_0001');
 	for (const i of data.items.concat(masters.soul_items)) if (i.icon_path) names.add('texture2d/item_icon/' + path.basename(i.icon_path, '.png'));
+	for (const a of masters.active_ability_masters) names.add('texture2d/skill_icon/' + a.icon_name);
 	for (const s of data.stories) {
 		if (s.bg_code > 0) names.add('gameobject/story_bg/' + s.bg_code);
 		for (const sc of s.scenes) { names.add('gameobject/story_bg/' + sc.story_master_code); if (sc.bgm_name) names.add('gameobject/bgm/' + sc.bgm_name); }
@@ -330,6 +376,7 @@ route('GET', '/api/units/party_units\\.json', { auth: true, player: true }, c =>
 	c.user.units.filter(x => c.user.parties.some(p => slotOf(p, x.id) >= 0)).map(x => unitJson(c.user, x)));
 route('GET', '/api/units/party\\.json', { auth: true, player: true }, c => c.user.parties.map(p => partyJson(c.user, p)));
 
+const equipsOfType = (u, type) => (u.equipments || []).filter(e => equipOf(e.code).type === type).map(e => equipJson(u, e));
 route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 	const u = c.user;
 	const bagLimit = 50, cellarLimit = 200;
@@ -337,7 +384,8 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 		bag: { real_limit_quantity: bagLimit, used_space: u.bag.length, free_space: bagLimit - u.bag.length, items_without_zero: u.bag.filter(s => s.num > 0).map(itemJson) },
 		cellar: {
 			real_limit_quantity: cellarLimit, used_space: u.cellar.length, free_space: cellarLimit - u.cellar.length,
-			weapons: [], shields: [], armors: [], arms: [], lower_parts: [], accessories: [], items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
+			weapons: equipsOfType(u, 1), shields: equipsOfType(u, 2), armors: equipsOfType(u, 3), arms: equipsOfType(u, 4), lower_parts: equipsOfType(u, 5),
+			accessories: equipsOfType(u, 6), items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
 		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
 	};
@@ -346,7 +394,7 @@ route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => 
 route('GET', '/api/shops/all_shop_items\\.json', { auth: true, player: true }, () => data.shop_items.map(s => {
 	const json = Object.assign({}, s);
 	delete json.code;
-	json.master = itemOf(s.code);
+	json.master = s.item_type === 7 ? itemOf(s.code) : equipOf(s.code);
 	return json;
 }));
 route('GET', '/api/passives\\.json', { auth: true, player: true }, () => ({ passive_abilities: [], passive_statuses: [] }));
@@ -371,6 +419,7 @@ module.exports = {
 	data, masters, host, route, watch, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
+Object.assign(module.exports, { equipOf, enchantOf, equipJson });
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 

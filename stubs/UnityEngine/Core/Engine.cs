@@ -16,7 +16,8 @@
 //   Engine.AddSceneObject(string name, params Type[] components)   a root object of the loaded scene that the code
 //        finds by name (e.g. "App"): it is open (see Open.cs) like the objects made for scenes; returns it.
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
-//   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array
+//   Engine.SetPointer(Vector2 position, bool held)   the pointer (Input.mousePosition) at a screen point, held or let go.
+//   Engine.SetArrayLength(Type, string field, int length)   what scene and prefab files hold for a serialized array or list
 //        field of Type that the code indexes (e.g. one disc per party): open objects get that many blanks there.
 //   Engine.SetChildCount(string name, Type component, int count)   what scene files hold under an object of that name
 //        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
@@ -92,6 +93,12 @@ namespace UnityEngine {
 		public static void SetAbsentComponent (Type component) { Open.absent.Add(component); }
 		public static void SetStartsInactive (Type component) { Open.startsInactive.Add(component); }
 		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }
+
+		public static void SetPointer (Vector2 position, bool held) {
+			if (Input.held && !held) Input.releaseFrame = Time.frameCount + 1;
+			Input.pointer = position;
+			Input.held = held;
+		}
 		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
