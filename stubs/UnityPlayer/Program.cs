@@ -35,7 +35,7 @@
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
-//                              scene NAME (the one in front) | window TYPE | text NAME "TEXT" | toggle NAME on|off |
+//                              scene NAME (the one in front) | window TYPE | panel NAME | text NAME "TEXT" | toggle NAME on|off |
 //                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
 //                              buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
@@ -328,6 +328,8 @@ public static class Program {
 			foreach (Transform w in windows.transform)
 				if (w.gameObject.activeInHierarchy) foreach (WindowBase c in w.GetComponents<WindowBase>()) Console.WriteLine("window " + c.GetType().Name);
 		foreach (GameObject g in Active()) {
+			// The tutorial's guide panels (Resources prefabs, blank here) by name.
+			if (g.transform.parent != null && g.transform.parent.name == "_tutorialStepPanelGO") Console.WriteLine("panel " + g.name);
 			foreach (Component c in g.GetComponents<Component>()) {
 				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));
