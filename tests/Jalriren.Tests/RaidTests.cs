@@ -26,7 +26,7 @@ namespace Jalriren.Tests
 				string device = Player.TransferredDevice(server.Port, Ren, RenPass);
 				try {
 					string output = Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nscreen\n"
-						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\nscreen\nsleep 20\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\nscreen\nsleep 35\nscreen\n"
 						+ "call RaidResultSceneController.OnClickNextButton\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 						+ "call RaidFriendsApplicationSceneController.OnClickNextButton\nscreen\nquit\n", server.Port, device);
 					Clean(output);
