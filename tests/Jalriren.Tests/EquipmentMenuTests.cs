@@ -46,11 +46,11 @@ namespace Jalriren.Tests
 		[Fact]
 		public void EnchantOpenSlotAndDisenchant() {
 			Run(ToMenu + "call EquipmentMenuSceneController.OnClickEnchantListButton\ntap _button #2\ntap _enchantButton\ntap _button #2\nscreen\n"
-				+ "call BeforeEnchantSceneController.OnClickEnchantButton\ntap _yesButton\nscreen\ncall EnchantResultWindow.OnClickCloseButton\nscreen\n"
+				+ "call BeforeEnchantSceneController.OnClickEnchantButton\ntap _yesButton\nwait 2\nscreen\ncall EnchantResultWindow.OnClickCloseButton\nscreen\n"
 				+ "call EnchantSelectSceneController.OnClickOpenEnchantSlotButton\ntap _button #1\ncall OpenEnchantSlotSceneController.OnClickOpenEnchantSlotButton\n"
-				+ "tap _yesButton\nscreen\ntap _closeButton\nscreen\ntap ReturnButton\nscreen\ntap ReturnButton\ntap ReturnButton\n"
+				+ "tap _yesButton\nwait 2\nscreen\ntap _closeButton\nscreen\ntap ReturnButton\nscreen\ntap ReturnButton\ntap ReturnButton\n"
 				+ "call EquipmentMenuSceneController.OnClickDisenchantListButton\ntap _button #1\ntap _disenchantTargetsListItemPrefab(Clone)\n"
-				+ "call BeforeDisenchantSceneController.OnClickDisenchantButton\nscreen\nquit\n", (output, server, device) => {
+				+ "call BeforeDisenchantSceneController.OnClickDisenchantButton\nwait 2\nscreen\nquit\n", (output, server, device) => {
 				EquipChangeTests.Shows(Player.Screen(output, 0), "text RateValue \"50.5%\"", "text DescriptionText \"精神+2\"", "text DescriptionText \"知力+2\"");
 				string got = Player.Screen(output, 1).Split('\n').First(l => l.StartsWith("text Text \"") && l.EndsWith("+2\""));
 				EquipChangeTests.Shows(Player.Screen(output, 1), "window EnchantResultWindow");
