@@ -3,22 +3,27 @@
 //  - the scene table is every non-abstract scene controller class, by its sceneName (where a subclass shares its base's
 //    name, the subclass, which the scene file holds);
 //  - the first scene's persistent objects are an open root "App" carrying App, with WindowManager, ToolTipManager,
-//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under it; what the
-//    code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
-//    stubs/UnityEngine/Core/Open.cs); the lengths the scene files give the arrays the code indexes (the home screen:
-//    one disc per party, 3, each with a chip per party slot, 4; PlayerCreate: a description per job, 6; the crib
-//    notes' category tabs, 3; a result screen's party slots, 4 (12 where a carrier shows three parties); UnitDetail: a
-//    status board per detail tab, 4, and the level-bonus on/off buttons, 2; a sound effect holder: its sound, 1; ActiveAbilityChange:
-//    an icon per AI strategy, 6; PassiveAbilityChange: a frame per passive slot, 3)
-//    are given by Engine.SetArrayLength; the tabs the code takes by position (UnitDetail's page and detail-status
-//    tabs) and the objects it finds by name (FriendSearch's id field), by Engine.SetChildNames; the page counts of PartyList's indicator prefabs (one per party shown), its
-//    carousel's one scroll direction and the row kinds of the friend lists, by Engine.SetFieldValue; the summon animations (one per rarity, 6) by Engine.SetArrayLength too, the
-//    summon tabs (gold, skill book, item) by Engine.SetChildNames too, the sounds of a sound container (a select sound
-//    and the summon rarity sounds) by Engine.SetArrayAssets, and the states of the summon animations' controllers by
-//    Engine.SetAnimatorStates (the item summons' clips end with an event, Engine.SetAnimatorEvent); the row class of each scene's list by Engine.SetComponentType;
-//  - for the raid: JoinRoomList's slots for the party, 3, by Engine.SetArrayLength; the rows of the raid lists and
-//    windows by Engine.SetComponentType; a raid boss's motions (the states of its "Base" animator) end with
-//    EventRegister.OnMotionFinish, by Engine.SetAnimatorEvent;
+//    EffectManager, AssetBundleManager (its Update drives the bundle downloads), EventSystem and WebViewManager under
+//    it; what the code looks up under App by name (SceneLoader, canvases, managers, ...) is found as open blanks (see
+//    stubs/UnityEngine/Core/Open.cs);
+//  - what the absent scene and prefab files hold, where the code depends on it (see Start below):
+//      Engine.SetArrayLength   the arrays the code indexes: the home screen's discs (one per party, 3) and their chips
+//                              (one per party slot, 4); PlayerCreate's job descriptions, 6; the crib notes' tabs, 3;
+//                              a result screen's party slots, 4 (12 where a carrier shows three parties); UnitDetail's
+//                              status boards, 4, and level-bonus buttons, 2; the AI strategy icons, 6; the passive
+//                              frames, 3; the summon animations, one per rarity, 6; the battle faces, 5; JoinRoomList's
+//                              party slots, 3;
+//      Engine.SetChildNames / SetChildCount   the children the code takes by position or name (UnitDetail's tabs,
+//                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob);
+//      Engine.SetFieldValue    values on prefabs (PartyList's page counts, its carousel's one scroll direction, the
+//                              row kinds of the friend and equipment lists);
+//      Engine.SetComponentType the row class of each scene's list;
+//      Engine.SetArrayAssets   the sounds of a sound container (a select sound and the summon rarity sounds);
+//      Engine.SetAnimatorStates / SetAnimatorEvent   the states of the animations the code waits for (summons,
+//                              enchant and produce effects, battle encounters, a raid boss's motions) and the events
+//                              their clips end with;
+//      Engine.SetPrefabComponents / SetAbsentComponent / SetStartsInactive   the field map's unit actor, the battle's
+//                              party effect and boss gauge;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
@@ -35,9 +40,9 @@
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
-//                              scene NAME (the one in front) | window TYPE | panel NAME | text NAME "TEXT" | toggle NAME on|off |
-//                              input NAME "TEXT" | slider NAME VALUE | button NAME        (texts that are empty and
-//                              buttons that are not interactable are left out)
+//                              scene NAME (the one in front) | window TYPE | panel NAME (a tutorial guide panel) |
+//                              text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" | slider NAME VALUE |
+//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
