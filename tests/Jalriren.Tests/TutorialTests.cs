@@ -40,7 +40,7 @@ namespace Jalriren.Tests
 		const string Party = Tap + "call TutorialManager.execStep\ntap FormationButton\n" + Tap + "tap PartyUnit #3\ntap UnitFaceIcon(Clone) #3\n";
 		// The heroine's abilities, the strategy tab, 味方への回復・支援を重視 (4), back home.
 		const string Strategy = Tap + "tap SkillButton #1\ncall ActiveAbilityChangeSceneController.MoveToOptionalIndex 2\ntap _button #5\n" + Tap + Tap + Tap;
-		const string LaterStart = "call TapStartSceneController.OnClick\nscreen\nquit\n";
+		const string LaterStart = Player.ToHome + "screen\nquit\n";
 
 		readonly GameServer server;
 
