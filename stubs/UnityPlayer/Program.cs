@@ -25,7 +25,8 @@
 //      Engine.SetPrefabComponents / SetAbsentComponent / SetStartsInactive   the field map's unit actor, the battle's
 //                              party effect and boss gauge;
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
-//      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler); with
+//      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler, else its
+//                            press and release handlers); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
 //      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
@@ -164,6 +165,13 @@ public static class Program {
 		Engine.SetArrayLength(typeof(ExpeditionResultExpCarrierSceneController), "_partyUnitGOs", 12);
 		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));
 		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.BossHPGauge));
+		// The battle's target manager sits on its unit manager's object (it takes the unit manager with GetComponent).
+		Engine.SetFieldPath(typeof(Jalriren.Battle.UI.BattleUIManager), "targetManager", "battleUnitManager");
+		// A face's selected frame shows once its unit is selected; the tutorial battle waits for the second face's
+		// selected frame and for its skill panel (a skill set for that unit).
+		Engine.SetStartsInactive(typeof(Jalriren.Battle.UI.Face), "iconSelectedFrame");
+		Engine.SetFieldPath(typeof(TutorialSoloBattleScene), "targetActiveFrame", "uiManager.faceManager.faces.1.iconSelectedFrame");
+		Engine.SetFieldPath(typeof(TutorialSoloBattleScene), "targetSkillPanel", "uiManager.faceManager.faces.1.skillPanel");
 		foreach (string effect in new[] { "_battleEncountEffectPrefab", "_soloBattleAchieveEffectPrefab", "_lostEffectPrefab" }) {
 			Engine.SetAnimatorStates(effect, "", "Play");
 			Engine.SetAnimatorEvent(effect, "Play", "OnMotionFinish", "end");
@@ -256,6 +264,13 @@ public static class Program {
 		GameObject[] named = Active().Where(g => g.name == name).ToArray();
 		GameObject target = named.Where(g => g.GetComponents<Component>().Any(c => Clickable(c) && (c is Button || c is Toggle))).Skip(nth).FirstOrDefault()
 			?? named.Where(g => g.GetComponents<Component>().Any(Clickable)).Skip(nth).FirstOrDefault();
+		// Else an object that takes a press and its release (a battle face, a skill button).
+		GameObject pressed = target == null ? named.Where(g => g.GetComponents<Component>().Any(c => c is IPointerUpHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault() : null;
+		if (pressed != null) {
+			ExecuteEvents.Execute(pressed, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(pressed, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
+			return;
+		}
 		if (target == null) { Console.WriteLine("tap: no active button, toggle or click handler named " + name); return; }
 		Selectable s = Live<Selectable>(target);
 		if (s != null && !s.IsInteractable()) { Console.WriteLine("tap: " + name + " is not interactable"); return; }

@@ -95,6 +95,9 @@ function unitJson(u, unit, plain) {
 	const face = faceName(unit);
 	const current = u.parties.find(p => p.index === u.current_party);
 	const slot = slotOf(current, unit.id);
+	// A weapon skill is usable with a weapon of its type; one of type 0 (a spell) with any.
+	const weapon = (u.equipments || []).map(e => e.unit_id === unit.id && equipOf(e.code)).find(m => m && m.type === 1);
+	const useable = a => { const j = activeJson(a); j.equip_useable = !j.equipment_type || !!weapon && weapon.equipment_type === j.equipment_type; return j; };
 	const json = {
 		id: unit.id, player_id: u.player.id, name: unit.player_unit ? u.player.name : (unit.name || job.name),
 		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
@@ -106,7 +109,7 @@ function unitJson(u, unit, plain) {
 		description: job.description || '', flavor_text: job.flavor_text || '', guide_serif: job.guide_serif || '',
 		is_summon_new: false, in_mikoshi: false, story_master_code: 0, release_level_cap_story_master_code: 0,
 		magic_limit_count: 3, skill_limit_count: 3, passive_limit_count: 3,
-		active_abilities: ((u.unit_abilities || {})[unit.id] || []).map(activeJson), passive_abilities: ((u.unit_passives || {})[unit.id] || []).map(passiveJson)
+		active_abilities: ((u.unit_abilities || {})[unit.id] || []).map(useable), passive_abilities: ((u.unit_passives || {})[unit.id] || []).map(passiveJson)
 	};
 	for (const k of STATS) {
 		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
@@ -236,6 +239,9 @@ function createPlayer(u, body) {
 		.concat(tpl.shikihime.map((code, i) => ({ id: unitId + 1 + i, job_code: code, job_level: 1, exp: 0 })));
 	u.parties = [0, 1, 2].map(i => ({ index: i, units: i === 0 ? u.units.map(x => x.id).concat([null, null, null]).slice(0, 4) : [null, null, null, null], support_unit_id: 0 }));
 	u.current_party = 0;
+	let abilityId = nextId(x => Object.values(x.unit_abilities || {}).flat());
+	u.unit_abilities = {};
+	u.units.forEach((unit, i) => { u.unit_abilities[unit.id] = (tpl.abilities[i] || []).map(a => Object.assign({ id: abilityId++, exp: 0 }, a)); });
 	u.bag = tpl.bag.map(s => Object.assign({}, s));
 	u.cellar = [];
 	u.souls = (tpl.souls || []).map(x => Object.assign({}, x));

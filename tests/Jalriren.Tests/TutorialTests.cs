@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Jalriren.Tests
 {
 	// J4, the tutorial (issue 22): a new player's steps, each played as its scene opens (TutorialManager.execStep: the
 	// step's guide panel Tutorial_<step>_<sub>, its sub-steps tapped through), from the tutorial story to the home
-	// screen: the solo expedition with a rental and its battle (steps 1-9), the select summon (10-14), the summoned unit
+	// screen: the solo expedition with a rental and its battle, with the battle's own guide (steps 1-9), the select summon (10-14), the summoned unit
 	// put in the party (15-18), the heroine's strategy (19-21) and the home screen's last guide (22), which ends the
 	// tutorial. The server keeps the step at the calls that end a part of it, so a later start resumes there
 	// (TutorialManager.LoadSceneByStep) and, once the tutorial has ended, lands on the home screen.
@@ -26,10 +27,14 @@ namespace Jalriren.Tests
 			+ "tap _skipButtonGO\ntap YesButton\ntap _skipButtonGO\ntap YesButton\ncall LoginBonusWindow.OnClickCloseButton\ncall LoginBonusWindow.OnClickCloseButton\n";
 		// Step 0's sub-steps; its last panel's button (wired to execStep) shows step 1, which points at SOLO.
 		const string Step0 = Tap + Tap + Tap + Tap + Tap + "call TutorialManager.execStep\n";
+		// The field's battle, which stops for its guide: step 0's sub-steps, step 1 (the second face), the second face
+		// selected (step 2), its skill set (the battle goes on), the skill used (step 3 and its sub-steps); it is won.
+		static readonly string Battle = "tap 1012\nscreen\n" + string.Concat(Enumerable.Repeat(Tap, 13)) + "screen\ntap faces1\nscreen\n"
+			+ "tap prefabActionButton(Clone) #1\nscreen\n" + Tap + Tap + Tap + Tap + "wait 5\n";
 		// After SOLO: a region, its first area, the first rental, the party; on the field the battle, the harvest and the
 		// goal; the results.
-		const string Expedition = "tap buttonPrefab(Clone) #2\ntap woodButton #1\n" + Tap + "tap cellBase(Clone) #1\n" + Tap + Tap
-			+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\ntap 1013\nwait 5\ntap 1014\nwait 10\n"
+		static readonly string Expedition = "tap buttonPrefab(Clone) #2\ntap woodButton #1\n" + Tap + "tap cellBase(Clone) #1\n" + Tap + Tap
+			+ "call SelectPartySceneController.OnClickEnterAreaButton\n" + Battle + "tap 1013\nwait 5\ntap 1014\nwait 10\n"
 			+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\ncall ExpeditionResultDropSceneController.OnClickNextPage\nwait 5\n"
 			+ "call FriendApplicationSceneController.OnClickApplicationButton\ntap ConfirmButton\nwait 3\n";
 		// The home screen's summon guide, the select summon's first unit paid with the new player's item and souls, its story.
@@ -51,14 +56,8 @@ namespace Jalriren.Tests
 			foreach (string line in lines) Assert.True(Player.Has(screen, line), line + "\n" + screen);
 		}
 
-		// No error, and no exception but one known gap: the tutorial battle's own guidance (TutorialSoloBattleScene freezes
-		// the battle and goes on when its scene's active frame and skill panel show, then waits for the player party's
-		// attack 7001) rests on scene objects the engine stand-in plays as blanks, shown from the start; the battle goes
-		// on at once and is won with two of the scene's waits unmet, which UniRx reports when the scene goes.
 		static void Clean(string output) {
-			string[] parts = output.Split("[Exception] ");
-			Assert.True(parts.Length == 1 || (parts.Length == 2 && parts[1].StartsWith("InvalidOperationException: sequence is empty")
-				&& parts[1].Contains("ObservableUpdateTrigger.OnDestroy")), output);
+			Assert.DoesNotContain("[Exception]", output);
 			Assert.DoesNotContain("[Error]", output);
 		}
 
@@ -73,12 +72,13 @@ namespace Jalriren.Tests
 				Shows(output, 0, "scene MainMenu", "panel Tutorial_0_0(Clone)", "button _tutorialSubStepPanelGO");
 				Shows(output, 1, "scene MainMenu", "panel Tutorial_1_0(Clone)");
 				Shows(output, 2, "scene SoloBattleRegionList", "panel Tutorial_2_0(Clone)");
-				Shows(output, 3, "scene MainMenu", "panel Tutorial_10_0(Clone)");
-				Shows(output, 4, "scene SelectList", "panel Tutorial_14_0(Clone)");
+				for (int step = 0; step <= 3; step++) Shows(output, 3 + step, "scene TutorialSoloBattle", "panel TutorialSoloBattle_" + step + "_0");
+				Shows(output, 7, "scene MainMenu", "panel Tutorial_10_0(Clone)");
+				Shows(output, 8, "scene SelectList", "panel Tutorial_14_0(Clone)");
 				// The summoned 太刀の式姫 in the party's third slot.
-				Shows(output, 5, "scene PartyList", "panel Tutorial_18_0(Clone)", "text CharNameText \"太\\n刀\\nの\\n式\\n姫\"");
-				Shows(output, 6, "scene MainMenu", "panel Tutorial_22_0(Clone)");
-				string end = Player.Screen(output, 7);
+				Shows(output, 9, "scene PartyList", "panel Tutorial_18_0(Clone)", "text CharNameText \"太\\n刀\\nの\\n式\\n姫\"");
+				Shows(output, 10, "scene MainMenu", "panel Tutorial_22_0(Clone)");
+				string end = Player.Screen(output, 11);
 				Assert.True(Player.Has(end, "scene MainMenu") && !end.Contains("panel ") && !end.Contains("_tutorialSubStepPanelGO"), end);
 				string home = Player.Screen(later, 0);
 				Assert.True(Player.Has(home, "scene MainMenu") && !home.Contains("panel ") && !home.Contains("window "), home);

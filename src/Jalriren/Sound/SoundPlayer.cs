@@ -229,7 +229,8 @@ namespace Jalriren.Sound
 
         public virtual void UnPauseAll()
         {
-            _pauseSoundList.ForEach(sound =>
+            // UnPause moves the sound to the playing list, so the loop runs over a copy.
+            _pauseSoundList.ToList().ForEach(sound =>
             {
                 sound.UnPause();
             });
@@ -237,7 +238,8 @@ namespace Jalriren.Sound
 
         public virtual void PauseAll()
         {
-            _playingSoundList.ForEach(sound =>
+            // Pause moves the sound to the pause list, so the loop runs over a copy.
+            _playingSoundList.ToList().ForEach(sound =>
             {
                 sound.Pause();
             });

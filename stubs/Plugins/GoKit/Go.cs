@@ -1,6 +1,6 @@
 // Stand-in for GoKit's Go: starts tweens and keeps the live ones, which a hidden driver component (on a
 // DontDestroyOnLoad GameObject made on first use) steps by Time.deltaTime in every frame's Update. While a
-// tween that ends is running, the engine does not count as idle.
+// tween that ends is running (and time runs), the engine does not count as idle.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,7 +47,7 @@ public static class Go {
 			driver.AddComponent<GoKitDriver>();
 			Object.DontDestroyOnLoad(driver);
 			// The engine is not idle while a tween that ends is still running.
-			Engine.AddBusyCheck(() => tweens.Exists(t => t.state == GoTweenState.Running && !float.IsInfinity(t.totalDuration)));
+			Engine.AddBusyCheck(() => Time.timeScale > 0 && tweens.Exists(t => t.state == GoTweenState.Running && !float.IsInfinity(t.totalDuration)));
 		}
 		if (!tweens.Contains(tween)) {
 			tweens.Add(tween);

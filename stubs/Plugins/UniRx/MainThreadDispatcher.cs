@@ -1,7 +1,7 @@
 // Stand-in for the UniRx plug-in: its MainThreadDispatcher, a hidden MonoBehaviour (on a
 // DontDestroyOnLoad GameObject made on first use) whose Update drives the time-based operators
 // and which runs the plug-in's coroutines. A pending one-shot wait (Timer, Delay, DelaySubscription)
-// holds the engine's Idle off; repeating ones (Interval, ObserveEveryValueChanged) do not.
+// holds the engine's Idle off while time runs; repeating ones (Interval, ObserveEveryValueChanged) do not.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -234,7 +234,7 @@ namespace UniRx {
 					while (queue.Count > 0 && queue.Peek().Key <= Time.time) o.OnNext(queue.Dequeue().Value);
 					if (completed && queue.Count == 0) { o.OnCompleted(); return false; }
 					return true;
-				}, () => queue.Count > 0);
+				}, () => queue.Count > 0 && Time.timeScale > 0);
 				IDisposable subscription = source.Subscribe(x => queue.Enqueue(new KeyValuePair<float, T>(Time.time + delay, x)),
 					o.OnError, () => completed = true);
 				return Disposable.Create(() => { ticker.Dispose(); subscription.Dispose(); });

@@ -12,7 +12,8 @@
 //        (false). While HTTP is in flight it waits for it, at most one FrameStep of real time per frame.
 //   Engine.Idle                              nothing pending: no unfinished WWW/AsyncOperation, no coroutine waiting
 //        on time or on those, no pending Start/timed Destroy, no busy check (AddBusyCheck) saying busy.
-//        A coroutine past its 10th WaitForSeconds is taken as a repeating timer and does not count as pending.
+//        A coroutine past its 10th WaitForSeconds is taken as a repeating timer and does not count as pending; while
+//        Time.timeScale is 0 (the game stopped its time), no wait on game time does.
 //   Engine.AddSceneObject(string name, params Type[] components)   a root object of the loaded scene that the code
 //        finds by name (e.g. "App"): it is open (see Open.cs) like the objects made for scenes; returns it.
 //   Engine.AddBusyCheck(Func<bool>)          lets a plug-in stand-in (tweens) hold Idle off while it runs.
@@ -34,6 +35,10 @@
 //        states[0] until the bool startBool is set, then each next state for one state length; the last one holds.
 //   Engine.SetAnimatorEvent(string prefab, string state, string function, string argument)   an animation event of
 //        that state's clip: when the state has played one state length, function(argument) of the object's scripts.
+//   Engine.SetStartsInactive(Type owner, string field)   a serialized field's object that the scene file holds inactive.
+//   Engine.SetFieldPath(Type owner, string field, string path)   a serialized field that the scene file wires to an
+//        object elsewhere in the scene: the one at that path of fields from the component ("a.b.1.c", 1 an element),
+//        or the component of the field's type on that object.
 //   Engine.SetComponentType(Type requested, string sceneName, Type given)   the subclass that the objects of a scene
 //        carry where the code asks for a base (e.g. a list's row class): a blank component asked for there is a given.
 //   Engine.Reset()                           destroys every object, coroutine and request; Time back to 0 (for tests);
@@ -92,6 +97,8 @@ namespace UnityEngine {
 		public static void SetArrayLength (Type type, string field, int length) { Open.arrayLengths[(type, field)] = length; }
 		public static void SetAbsentComponent (Type component) { Open.absent.Add(component); }
 		public static void SetStartsInactive (Type component) { Open.startsInactive.Add(component); }
+		public static void SetStartsInactive (Type owner, string field) { Open.inactiveFields.Add(owner.Name + "." + field); }
+		public static void SetFieldPath (Type owner, string field, string path) { Open.fieldPaths[(owner, field)] = path; }
 		public static void SetPrefabComponents (Type type, string field, params Type[] components) { Open.prefabComponents[(type, field)] = components; }
 
 		public static void SetPointer (Vector2 position, bool held) {
@@ -128,7 +135,7 @@ namespace UnityEngine {
 			get {
 				if (operations.Count > 0 || destroyQueue.Count > 0) return false;
 				foreach (MonoBehaviour mb in pendingStart) if (mb.isActiveAndEnabled && !mb.started) return false;
-				foreach (Coroutine c in coroutines) if ((c.wait is WaitForSeconds && c.timeWaits <= 10) || c.wait is AsyncOperation || c.wait is WWW) return false;
+				foreach (Coroutine c in coroutines) if ((c.wait is WaitForSeconds && c.timeWaits <= 10 && Time.timeScale > 0) || c.wait is AsyncOperation || c.wait is WWW) return false;
 				foreach (Func<bool> b in busyChecks) if (Safe(b)) return false;
 				return true;
 			}
