@@ -249,7 +249,7 @@ public static class Program {
 			|| !float.TryParse(words[words.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)) { Console.WriteLine("drag: NAME [#N] X Y"); return; }
 		string name = string.Join(" ", words.Take(words.Length - 2));
 		int nth = Nth(ref name);
-		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		GameObject target = Pressable(name, nth);
 		if (target == null) { Console.WriteLine("drag: no active press handler named " + name); return; }
 		Engine.SetPointer(Vector2.zero, true);
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
@@ -259,13 +259,18 @@ public static class Program {
 		Engine.SetPointer(new Vector2(x, y), false);
 	}
 
+	// The N-th active object named so that takes a press.
+	static GameObject Pressable (string name, int nth) {
+		return Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+	}
+
 	static void Tap (string name) {
 		int nth = Nth(ref name);
 		GameObject[] named = Active().Where(g => g.name == name).ToArray();
 		GameObject target = named.Where(g => g.GetComponents<Component>().Any(c => Clickable(c) && (c is Button || c is Toggle))).Skip(nth).FirstOrDefault()
 			?? named.Where(g => g.GetComponents<Component>().Any(Clickable)).Skip(nth).FirstOrDefault();
 		// Else an object that takes a press and its release (a battle face, a skill button).
-		GameObject pressed = target == null ? named.Where(g => g.GetComponents<Component>().Any(c => c is IPointerUpHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault() : null;
+		GameObject pressed = target == null ? Pressable(name, nth) : null;
 		if (pressed != null) {
 			ExecuteEvents.Execute(pressed, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
 			ExecuteEvents.Execute(pressed, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
@@ -279,7 +284,7 @@ public static class Program {
 
 	static void Hold (string name) {
 		int nth = Nth(ref name);
-		GameObject target = Active().Where(g => g.name == name && g.GetComponents<Component>().Any(c => c is IPointerDownHandler && (!(c is Behaviour b) || b.isActiveAndEnabled))).Skip(nth).FirstOrDefault();
+		GameObject target = Pressable(name, nth);
 		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
 	}
