@@ -37,7 +37,8 @@ namespace Jalriren.Tests
 					Assert.True(Player.Has(rooms, "scene JoinRoomList") && Player.Has(rooms, "text _recruitNumText \"0\""), rooms);
 					Assert.True(Player.Has(room, "scene RecruitRoom") && Player.Has(room, "text PlayerNameText \"レン\""), room);
 					string battle = Player.Screen(output, 3);
-					Assert.True(Player.Has(battle, "scene RaidBattle") && Player.Has(battle, "text unitName \"大トバリ・鬼火\""), battle);
+					// The boss gauge's name: the boss's own label fades with it, which a busy machine may reach within the 2 s.
+					Assert.True(Player.Has(battle, "scene RaidBattle") && Player.Has(battle, "text Name \"大トバリ・鬼火\""), battle);
 					Assert.True(Player.Has(battle, "text charaName \"剣の式姫\""), battle);
 					string result = Player.Screen(output, 4), drops = Player.Screen(output, 5), after = Player.Screen(output, 6);
 					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
