@@ -123,6 +123,20 @@ namespace Jalriren.Tests
 			Assert.True(Player.Has(again, "button LeftArrow") && !Player.Has(again, "button RightArrow"), again);
 		}
 
+		// The back buttons of a slot's picker, the support picker and a party unit's detail (a long tap) return to the
+		// party pages as they were.
+		[Fact]
+		public void BackFromPickersAndDetailShowsTheParty() {
+			string output = seeded.Run("tap FormationButton\nscreen\ntap PartyUnit #7\nscreen\ntap ReturnButton\nscreen\ntap _unitFaceIcon\nscreen\n"
+				+ "tap ReturnButton\nscreen\nhold PartyUnit #1\nscreen\ntap ReturnButton\nscreen\n");
+			string party = Player.Screen(output, 0);
+			Assert.True(Player.Has(party, "text CharNameText \"ハ\\nル\""), party);
+			Assert.True(Player.Has(Player.Screen(output, 1), "scene PartyUnitSelect"), output);
+			Assert.True(Player.Has(Player.Screen(output, 3), "scene SupportUnitSelect"), output);
+			Assert.True(Player.Has(Player.Screen(output, 5), "text CharNameText \"ハル\""), output);
+			foreach (int n in new[] { 2, 4, 6 }) Assert.Equal(party, Player.Screen(output, n));
+		}
+
 		[Fact]
 		public void AvatarIsWornAndPutOff() {
 			string output = seeded.Run("tap FormationButton\ntap AvatarButton #1\ncall AvatarChangeIntroWindow.OnClickCloseButton\nscreen\n"

@@ -609,7 +609,7 @@ namespace Jalriren.SceneController
 					(controller) => {
 						var partyListSceneController = controller as PartyListSceneController;
 						partyListSceneController.BuildLoadAsseBundleNameListFromParty();
-					});
+					}, null);
 			});
 		}
 

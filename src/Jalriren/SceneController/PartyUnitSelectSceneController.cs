@@ -90,7 +90,7 @@ namespace Jalriren.SceneController
 			SceneLoader.Instance.LoadSceneAsync("PartyList", (controller) => {
 				PartyListSceneController plsc = controller as PartyListSceneController;
 				plsc.BuildLoadAsseBundleNameList(this._partyVOList);
-			});
+			}, null);
 		}
 
 		/// <summary>

@@ -233,7 +233,7 @@ namespace Jalriren.SceneController
 					{
 						var loadController = controller as PartyListSceneController;
 						loadController.BuildLoadAsseBundleNameListFromParty();
-					});
+					}, null);
 			});
 		}
 

@@ -31,7 +31,7 @@ namespace Jalriren.SceneController
 			SceneLoader.Instance.LoadSceneAsync("PartyList", (controller) => {
 				PartyListSceneController plsc = controller as PartyListSceneController;
 				plsc.BuildLoadAsseBundleNameList(this._partyVOList);
-			});
+			}, null);
 		}
 
 		protected override void CheckAndSetIconDisable(UnitFaceIcon unitFaceIcon)
