@@ -62,10 +62,11 @@ namespace Jalriren.Tests
 			});
 		}
 
-		// 打刀 becomes 太刀 for 800 money and two 玉鋼: the success window, then the list holds two 太刀 and no 打刀.
+		// 打刀 (worn by ハル) becomes 太刀 for 800 money and two 玉鋼: a recipe's confirm screen returns to the recipes, then
+		// the success window, then the list holds two 太刀 and no 打刀.
 		[Fact]
 		public void ProduceTurnsAPieceIntoTheRecipesProduct() {
-			Run(ToRecipes + "screen\ntap _button #1\nscreen\ncall ProduceEquipmentConfirmSceneController.OnClickProduceButton\ntap YesButton\nwait 2\nscreen\n"
+			Run(ToRecipes + "tap _button #1\ntap ReturnButton\nscreen\ntap _button #1\nscreen\ncall ProduceEquipmentConfirmSceneController.OnClickProduceButton\ntap YesButton\nwait 2\nscreen\n"
 				+ "call ProduceSuccessWindow.OnClickCloseButton\ntap ReturnButton\ncall EquipmentMenuSceneController.OnClickListButton\nscreen\nquit\n", (output, server, device) => {
 				EquipChangeTests.Shows(Player.Screen(output, 0), "scene ProducableEquipmentList", "text EquipmentNameText \"太刀\"", "text EquipmentNameText \"長槍\"");
 				EquipChangeTests.Shows(Player.Screen(output, 1), "text RequireMonValue \"800\"", "text RequireItemHaveNumValue \"5 / 2\"", "button ButtonMain");

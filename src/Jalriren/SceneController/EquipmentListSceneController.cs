@@ -31,7 +31,7 @@ namespace Jalriren.SceneController
 								(controller)=>{
 										var targetController = controller as EquipmentListSceneController;
 										targetController.BuildLoadAsseBundleNameList();
-								}
+								}, null
 						);
 				}
 

@@ -97,7 +97,7 @@ namespace Jalriren.SceneController
                         var sceneController = controller as ProducableEquipmentListSceneController;
                         sceneController.BuildLoadAsseBundleNameList(_unitVO.face_icon_image_path);
                     }
-                });
+                }, null);
             };
         }
 
