@@ -83,7 +83,7 @@ namespace Jalriren.Tests
 		public void ExpeditionLeftAfterABattleIsRestartedFromTheHomeScreen() {
 			string device = Player.TransferredDevice(server.Port);
 			try {
-				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #1\n"
+				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #2\n"
 					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nwait 5\nquit\n", server.Port, device);
 				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\nscreen\n"
 					+ "tap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
@@ -92,7 +92,8 @@ namespace Jalriren.Tests
 				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
 				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
 				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
-				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
+				// The rental, フユ's 弓の式姫 (a job the party lacks), shows on the result.
+				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"", "text JobNameText \"弓の式姫\"");
 				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
 				Assert.DoesNotContain("[Exception]", output);
 			} finally {
