@@ -14,9 +14,13 @@
 //                              frames, 3; the summon animations, one per rarity, 6; the battle faces, 5; JoinRoomList's
 //                              party slots, 3;
 //      Engine.SetChildNames / SetChildCount   the children the code takes by position or name (UnitDetail's tabs,
-//                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob);
+//                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob, EquipChange's
+//                              slot tabs, types 1-6) or gathers by component (PlayerCreate's toggles: one per job a new
+//                              player may choose, 6, and per hair style and colour, 6 each, as its preloaded
+//                              appearance codes; the field's party panel faces, 8: two parties of 4);
 //      Engine.SetFieldValue    values on prefabs (PartyList's page counts, its carousel's one scroll direction, the
-//                              row kinds of the friend and equipment lists);
+//                              row kinds of the friend and equipment lists) and components on scene objects
+//                              (EquipChange's tab row keeps one tab selected);
 //      Engine.SetComponentType the row class of each scene's list;
 //      Engine.SetArrayAssets   the sounds of a sound container (a select sound and the summon rarity sounds);
 //      Engine.SetAnimatorStates / SetAnimatorEvent   the states of the animations the code waits for (summons,
@@ -128,6 +132,11 @@ public static class Program {
 		Engine.SetChildNames("UnitDetail", "Tabs", "Equip", "Status");
 		Engine.SetChildNames("UnitDetail", "TabGroup", "Base", "Offense", "Defense", "Resistance");
 		Engine.SetChildNames("FriendSearch", "FriendSearch", "DisplayIdField");
+		Engine.SetChildNames("PlayerCreate", "_jobTogglesGroup", typeof(Toggle), "Job1", "Job2", "Job3", "Job4", "Job5", "Job6");
+		Engine.SetChildNames("PlayerCreate", "_hairStyleTogglesGroup", typeof(Toggle), "HairStyle1", "HairStyle2", "HairStyle3", "HairStyle4", "HairStyle5", "HairStyle6");
+		Engine.SetChildNames("PlayerCreate", "_hairColorTogglesGroup", typeof(Toggle), "HairColor1", "HairColor2", "HairColor3", "HairColor4", "HairColor5", "HairColor6");
+		Engine.SetChildNames("EquipChange", "_selectedEquipmentTabGO", typeof(Jalriren.UI.SpriteChangeTab), "Weapon", "Shield", "Armor", "Arm", "LowerPart", "Accessory");
+		Engine.SetFieldValue("EquipChangeSceneController._selectedEquipmentTabGO", typeof(Jalriren.UI.TabGroup));
 		Engine.SetFieldValue("_uiIndicator1Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 1);
 		Engine.SetFieldValue("_uiIndicator2Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 2);
 		Engine.SetFieldValue("_uiIndicator3Prefab", typeof(Jalriren.UI.UIIndicator), "_pageNum", 3);
@@ -161,6 +170,7 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.PlayerRentalVO>), "PlayerRentalList", typeof(Scenes.ExpeditionMenu.Solo.PlayerRentalListItem));
 		Engine.SetPrefabComponents(typeof(Scenes.ExpeditionMenu.Solo.FieldMap), "_unitActorPrefab", typeof(Scenes.ExpeditionMenu.Solo.PointMove));
 		Engine.SetArrayLength(typeof(Jalriren.Battle.UI.FaceManager), "faces", 5);
+		Engine.SetChildCount("faceListGO", typeof(Scenes.ExpeditionMenu.Solo.Face), 8);
 		Engine.SetArrayLength(typeof(ExpeditionResultExpSceneController), "_partyUnitGOs", 4);
 		Engine.SetArrayLength(typeof(ExpeditionResultExpCarrierSceneController), "_partyUnitGOs", 12);
 		Engine.SetAbsentComponent(typeof(Jalriren.Battle.Unit.OwnPartyEffect));

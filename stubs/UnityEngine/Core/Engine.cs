@@ -24,7 +24,10 @@
 //        whose children the code gathers by component (e.g. a carousel's pages): that many blank children.
 //   Engine.SetChildNames(string sceneName, string objectName, params string[] names)   the children a scene file
 //        gives an object that the code takes by position (GetChild, e.g. tabs): open, named in that order; for the
-//        scene's own object (objectName = sceneName), made with it (objects the code finds with GameObject.Find).
+//        scene's own object (objectName = sceneName) or the object of a serialized field (objectName = the field's
+//        name), made with it (objects the code finds with GameObject.Find, or counts with childCount).
+//   Engine.SetChildNames(string sceneName, string objectName, Type component, params string[] names)   the same, each
+//        child carrying a component (e.g. the toggles of a toggle group, gathered with GetComponentsInChildren).
 //   Engine.SetFieldValue(string fieldName, Type type, string field = null, object value = null)   what a scene or
 //        prefab file holds on the object a serialized field of that name (or "OwnerType.field") refers to: a Type
 //        component (with that value, e.g. a page count), put on the blank made for the field (and so on its clones).
@@ -109,6 +112,10 @@ namespace UnityEngine {
 		public static void SetChildCount (string objectName, Type component, int count) { Open.childCounts[(objectName, component)] = count; }
 
 		public static void SetChildNames (string sceneName, string objectName, params string[] names) { Open.childNames[(sceneName, objectName)] = names; }
+		public static void SetChildNames (string sceneName, string objectName, Type component, params string[] names) {
+			SetChildNames(sceneName, objectName, names);
+			Open.childComponents[(sceneName, objectName)] = component;
+		}
 
 		public static void SetFieldValue (string fieldName, Type type, string field = null, object value = null) { Open.fieldValues[(fieldName, type, field)] = value; }
 
