@@ -8,6 +8,7 @@ namespace Jalriren.Tests
 	// there hair, job and name are chosen (a name under two characters is refused), and deciding in the confirmation
 	// registers the user, creates the player, polls until it exists, logs in and plays the opening story, then the
 	// tutorial story. A server under maintenance (status 102) sends the user back to the title.
+	// The player here takes the second job (槍術師), hair style 2 and colour 3 (the face scene c_203 is previewed).
 	public class StartNewPlayerTests
 	{
 		const string ToPlayerCreate = "call TapStartSceneController.OnClick\ncall TermsWindow.OnClickAgreeButton\ntap YesButton\n";
@@ -16,15 +17,17 @@ namespace Jalriren.Tests
 		public void NewPlayerIsCreatedAndTheTutorialStoryPlays() {
 			using (var server = new GameServer()) {
 				string output = Player.Run(ToPlayerCreate + "screen\n"
-					+ "tap _hairStyleTogglesGroup\ntap _hairColorTogglesGroup\ncall PlayerCreateSceneController.CharSelectToJobSelect\n"
-					+ "tap _jobTogglesGroup\ncall PlayerCreateSceneController.CharSelectToNameInput\ntype _inputField 晴明\n"
+					+ "tap HairStyle2\ntap HairColor3\ncall PlayerCreateSceneController.CharSelectToJobSelect\n"
+					+ "tap Job2\ncall PlayerCreateSceneController.CharSelectToNameInput\ntype _inputField 晴明\n"
 					+ "call PlayerCreateSceneController.OpenPlayerCreateConfirmWindow\nscreen\n"
 					+ "call PlayerCreateConfirmWindow.OnClickDecideButton\nscreen\ntap _skipButtonGO\ntap YesButton\nscreen\nquit\n", server.Port);
 
 				string create = Player.Screen(output, 0), confirm = Player.Screen(output, 1), story = Player.Screen(output, 2), tutorial = Player.Screen(output, 3);
 				Assert.True(Player.Has(create, "scene PlayerCreate") && Player.Has(create, "input _inputField \"\""), output);
 				Assert.True(Player.Has(confirm, "window PlayerCreateConfirmWindow") && Player.Has(confirm, "text _playerNameText \"晴明\""), output);
-				Assert.True(Player.Has(confirm, "text _jobNameText \"武士\""), output);
+				Assert.True(Player.Has(confirm, "text _jobNameText \"槍術師\""), output);
+				Assert.True(Player.Has(confirm, "toggle Job2 on") && Player.Has(confirm, "toggle HairStyle2 on") && Player.Has(confirm, "toggle HairColor3 on"), output);
+				Assert.Contains("GET /asset_bundles/Android/gameobject/face_scene/c_203_0_0001 200", server.Output);
 				Assert.True(Player.Has(story, "scene PlayTutorialStory"), output);
 				Assert.True(Player.Has(story, "text SerifText \"遠い昔、式姫と呼ばれる者たちがいた。\""), output);
 				// Skipping the opening story downloads the bundles; TutorialManager.LoadSceneByStep (step 0) then plays the
