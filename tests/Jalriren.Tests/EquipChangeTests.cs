@@ -22,18 +22,29 @@ namespace Jalriren.Tests
 		}
 
 		// From UnitDetail, the free 太刀 goes to 剣の式姫: UnitDetail names it and adds its 14 strength, then and at the next start.
+		// By the slot tabs 剣の式姫 also takes 胴丸 and 数珠, and the heroine 狩衣 and 根付 (the armour and accessory lists'
+		// second rows), which both units' UnitDetail names then and at the next start.
 		[Fact]
-		public void UnitWearsAFreeWeaponAndUnitDetailShowsIt() {
+		public void UnitsWearFreePiecesAndUnitDetailShowsThem() {
 			WithDevice((server, device) => {
+				const string Armour = "call UnitDetailSceneController.OnClickChangeEquipmentButton\ntap Armor\ntap _button #";
+				const string Accessory = "call EquipChangeWindow.OnClickEquipButton\ntap Accessory\ntap _button #";
 				string output = Player.Run(ToUnit + "call UnitDetailSceneController.OnClickChangeEquipmentButton\ntap _button #2\nscreen\n"
-					+ "call EquipChangeWindow.OnClickEquipButton\ntap ReturnButton\nscreen\nquit\n", server.Port, device);
+					+ "call EquipChangeWindow.OnClickEquipButton\ntap ReturnButton\nscreen\n" + Armour + "1\n" + Accessory + "1\n"
+					+ "call EquipChangeWindow.OnClickEquipButton\ntap ReturnButton\nscreen\ntap ReturnButton\ntap UnitFaceIcon(Clone) #1\n"
+					+ Armour + "2\n" + Accessory + "2\nscreen\ncall EquipChangeWindow.OnClickEquipButton\ntap ReturnButton\nscreen\nquit\n", server.Port, device);
 				Shows(Player.Screen(output, 0), "text EquipmentNameText \"太刀\"", "text _equipUnitNameText \"装備者なし\"");
 				Shows(Player.Screen(output, 1), "scene UnitDetail", "text Name \"太刀\"", "text Value \"40\"", "text Equip \"14\"");
+				Shows(Player.Screen(output, 2), "text CharNameText \"剣の式姫\"", "text Name \"胴丸\"", "text Name \"数珠\"");
+				Shows(Player.Screen(output, 3), "window EquipChangeWindow", "text Title \"装飾の変更\"", "text EquipmentNameText \"根付\"");
+				Shows(Player.Screen(output, 4), "text CharNameText \"ハル\"", "text Name \"狩衣\"", "text Name \"根付\"");
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
 
-				string again = Player.Run("call TapStartSceneController.OnClick\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\nscreen\nquit\n", server.Port, device);
-				Shows(Player.Screen(again, 0), "text Name \"太刀\"", "text Equip \"14\"");
+				string again = Player.Run("call TapStartSceneController.OnClick\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\nscreen\n"
+					+ "tap ReturnButton\ntap UnitFaceIcon(Clone) #1\nscreen\nquit\n", server.Port, device);
+				Shows(Player.Screen(again, 0), "text Name \"太刀\"", "text Equip \"14\"", "text Name \"胴丸\"", "text Name \"数珠\"");
+				Shows(Player.Screen(again, 1), "text CharNameText \"ハル\"", "text Name \"狩衣\"", "text Name \"根付\"");
 			});
 		}
 
