@@ -43,7 +43,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void AreaIsClearedThroughABattleWonAndTheResults() {
 			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #3\nscreen\n"
-				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
+				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\ntap carrierButton\nscreen\ntap carrierCloseButton\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
 				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
 				+ "tap woodButton #1\ntap cellBase(Clone) #2\nscreen\n");
@@ -56,6 +56,8 @@ namespace Jalriren.Tests
 				"text friendPoint \"フレンド召喚P 5\"");
 			// The won battle's money and exp, then the harvest's money and item, counted on the field.
 			Shows(Player.Screen(output, 4), "text _expText \"40\"", "text _moneyText \"30\"");
+			// The party panel (the heroine holds one carrier item): the second party's unit not on the field, its HP and MP.
+			Shows(Player.Screen(output, 4), "button carrierCloseButton", "text CharNameText \"弓の式姫\"", "text HpText \"125\"", "text MpText \"55\"");
 			Shows(Player.Screen(output, 5), "text _moneyText \"130\"", "text _itemNumText \"1\"");
 			Shows(Player.Screen(output, 6), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の入口\"", "text _expText \"100\"",
 				"text _rankExpText \"10\"", "text _addedPointText \"x5\"");

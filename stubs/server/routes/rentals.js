@@ -29,14 +29,21 @@ module.exports = s => {
 		u.field_party = { party_index: party.index, rental_player_id: owner.player.id, rental_unit_id: c.body.rental_unit_id, area_code: c.body.area_code };
 		return s.fieldPartyJson(u);
 	});
-	// The units the field party takes: the player's party and the rented unit (in the party's fifth slot).
+	// The units the field party takes: the player's party and the rented unit (in the party's fifth slot); with a
+	// carrier item (game_info's carrier_one_code / carrier_two_code) held, the second (and third) party's other units.
 	s.fieldPartyJson = u => {
 		const fp = u.field_party, owner = ownerOf(fp.rental_unit_id);
 		const party = u.parties.find(p => p.index === fp.party_index);
-		return {
-			my_unit: party.units.filter(id => id != null).map(id => fieldUnitJson(u, u.units.find(x => x.id === id))),
+		const held = code => (u.important_items || []).some(x => x.code === code && x.num > 0);
+		const units = ids => ids.filter(id => id != null).map(id => fieldUnitJson(u, u.units.find(x => x.id === id)));
+		const carrier = i => units(u.parties.find(p => p.index === i).units.filter(id => !party.units.includes(id)));
+		const json = {
+			my_unit: units(party.units),
 			rental_unit: Object.assign(fieldUnitJson(owner, owner.units.find(x => x.id === fp.rental_unit_id)), { current_party_index: 5 })
 		};
+		if (held(s.masters.game_info.carrier_one_code) || held(s.masters.game_info.carrier_two_code)) json.carrier1_unit = carrier(1);
+		if (held(s.masters.game_info.carrier_two_code)) json.carrier2_unit = carrier(2);
+		return json;
 	};
 	s.ownerOf = ownerOf;
 	s.areFriends = areFriends;
