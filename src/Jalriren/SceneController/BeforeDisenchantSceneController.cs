@@ -14,6 +14,7 @@ namespace Jalriren.SceneController{
 
 		private EquipmentVO _equipmentVO;
 		private UnitVO _unitVO;
+		private ItemVO _disenchantItemVO;
 		
 		[SerializeField]
 		private GameObject _disenchantResultWindowPrefab;
@@ -89,9 +90,10 @@ namespace Jalriren.SceneController{
 		/// unitVO is null when no unit has this equipment equipped; Disenchant then skips the face
 		/// icon.
 		/// </summary>
-		public void Initialize (EquipmentVO equipmentVO, UnitVO unitVO = null) {
+		public void Initialize (EquipmentVO equipmentVO, UnitVO unitVO = null, ItemVO disenchantItemVO = null) {
 			_equipmentVO = equipmentVO;
 			_unitVO = unitVO;
+			_disenchantItemVO = disenchantItemVO;
 		}
 
 		private void SetSelectedEquipment () {
@@ -109,8 +111,9 @@ namespace Jalriren.SceneController{
 			errorMessage.SetActive (!ableToDisEnchant);
 		}
 		
+		// Whether the disenchant material (equip_info's disenchant_item) is held, as ConfirmDisenchantWindow counts it.
 		private bool AbleToDisEnchant () {
-			return false;
+			return _disenchantItemVO != null && _disenchantItemVO.num > 0;
 		}
 		
 		/// <summary>

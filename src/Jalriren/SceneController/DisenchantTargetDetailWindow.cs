@@ -30,7 +30,7 @@ namespace Jalriren.SceneController{
 					}
 				}, (controller) => {
 					var c = (controller as BeforeDisenchantSceneController);
-					c.Initialize (argEquipmentVO, unitVO);
+					c.Initialize (argEquipmentVO, unitVO, argDisenchantItemVO);
 				}, true);
 			});
 		}
