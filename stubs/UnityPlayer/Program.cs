@@ -24,6 +24,11 @@
 //                              their clips end with;
 //      Engine.SetPrefabComponents / SetAbsentComponent / SetStartsInactive   the field map's unit actor, the battle's
 //                              party effect and boss gauge;
+//      marks / covers          objects whose look, not text, tells the user something (a lack-material logo, an
+//                              error message, a filter that locks an entry), which `screen` shows by name while they
+//                              are active; a filter covers the entry a scene file wires to a handler (the equipment
+//                              menu's enchant entry under _disableEnchantFilter): `call` of that handler is refused
+//                              while it is active (the tap lands on the filter);
 //  - the user's taps are commands, one a line, from standard input or the file given as the argument:
 //      tap NAME [#N]         press the active Button/Toggle named NAME (else the object's IPointerClickHandler, else its
 //                            press and release handlers); with
@@ -43,7 +48,8 @@
 //      screen                print what the screen shows, one line each:
 //                              scene NAME (the one in front) | window TYPE | panel NAME (a tutorial guide panel) |
 //                              text NAME "TEXT" | toggle NAME on|off | input NAME "TEXT" | slider NAME VALUE |
-//                              button NAME        (texts that are empty and buttons that are not interactable are left out)
+//                              button NAME | mark NAME (see marks)
+//                                                 (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
 //    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
@@ -67,6 +73,11 @@ using UnityEngine.UI;
 public static class Program {
 	const float SettleSeconds = 60f;
 	static readonly Assembly game = typeof(App).Assembly;
+	static readonly string[] marks = { "_disableEnchantFilter", "LackMaterialLogo", "ErrorMessage" };
+	// The handlers whose entry a filter covers, and the filter.
+	static readonly Dictionary<string, string> covers = new Dictionary<string, string> {
+		{ "EquipmentMenuSceneController.OnClickEnchantListButton", "_disableEnchantFilter" },
+	};
 
 	public static int Main (string[] args) {
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
@@ -296,6 +307,8 @@ public static class Program {
 		System.Type type = dot > 0 ? Find(typeName) : null;
 		if (type == null) { Console.WriteLine("call: no class " + typeName); return; }
 		string methodName = what.Substring(dot + 1);
+		string cover;
+		if (covers.TryGetValue(type.Name + "." + methodName, out cover) && Active().Any(g => g.name == cover)) { Console.WriteLine("call: " + what + " is covered by " + cover); return; }
 		foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy)) {
 			ParameterInfo[] ps = m.GetParameters();
 			if (m.Name != methodName || args.Length > ps.Length || args.Length < ps.Count(p => !p.IsOptional)) continue;
@@ -355,6 +368,7 @@ public static class Program {
 		foreach (GameObject g in Active()) {
 			// The tutorial's guide panels (Resources prefabs, blank here) by name.
 			if (g.transform.parent != null && g.transform.parent.name == "_tutorialStepPanelGO") Console.WriteLine("panel " + g.name);
+			if (marks.Contains(g.name)) Console.WriteLine("mark " + g.name);
 			foreach (Component c in g.GetComponents<Component>()) {
 				if (c is Behaviour b && !b.isActiveAndEnabled) continue;
 				if (c is Text t && t.text != "") Console.WriteLine("text " + g.name + " " + Quote(t.text));

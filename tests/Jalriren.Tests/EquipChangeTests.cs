@@ -10,9 +10,9 @@ namespace Jalriren.Tests
 		const string ToUnit = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap UnitMenuButton\ntap UnitFaceIcon(Clone) #2\n";
 
 		// A fresh server and a device holding its seeded player (also for the other equipment and ability tests).
-		internal static void WithDevice(System.Action<GameServer, string> test) {
+		internal static void WithDevice(System.Action<GameServer, string> test, string code = "12345678", string password = "pass1234") {
 			using (var server = new GameServer()) {
-				string device = Player.TransferredDevice(server.Port);
+				string device = Player.TransferredDevice(server.Port, code, password);
 				try { test(server, device); } finally { Directory.Delete(device, true); }
 			}
 		}
