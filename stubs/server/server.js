@@ -89,6 +89,15 @@ function abilityLevel(table, exp) {
 const activeJson = a => Object.assign({}, masters.active_ability_masters.find(m => m.code === a.code), abilityLevel('active_ability_exp_masters', a.exp || 0), { id: a.id, index: a.index || 0, is_set: !!a.index });
 const passiveJson = p => Object.assign({}, data.passive_abilities.find(m => m.code === p.code), abilityLevel('passive_ability_exp_masters', p.exp || 0), { id: p.id, is_set: !!p.is_set, unit_owner: true });
 
+// Proficiency of an attribute (unit.attr_exp['offense_attr2'], cumulative): the levels of masters.proficient_level_masters
+// (kind 1 offense, 2 defense) whose summed require_exp it reaches; attrMaxExp: the sum over all of them.
+const proficiencyOf = attr => (masters.proficient_level_masters || []).filter(r => r.kind === (attr.startsWith('offense') ? 1 : 2)).sort((a, b) => a.level - b.level);
+const attrMaxExp = attr => proficiencyOf(attr).reduce((sum, r) => sum + r.require_exp, 0);
+function attrLevel(attr, exp) {
+	let sum = 0;
+	return proficiencyOf(attr).filter(r => (sum += r.require_exp) <= exp).length;
+}
+
 function unitJson(u, unit, plain) {
 	const job = jobOf(unit.job_code);
 	const level = unit.job_level || 1;
@@ -103,7 +112,7 @@ function unitJson(u, unit, plain) {
 		job_code: unit.job_code, job_kind: job.kind, job_level: level, job_name: job.name, job_name_avatar: jobOf(unit.avatar_code || unit.job_code).name,
 		face_name: face, face_name_avatar: unit.avatar_code ? '0_' + unit.avatar_code : face, rarity: job.rarity || 1,
 		exp: unit.exp || 0, next_exp: nextExp(job.exp_group, level), merit_exp: unit.merit_exp || 0, merit_exp_max: data.merit ? data.merit.exp_max : 0,
-		level_cap: masters.game_info.level_cap, bonus_total: 0, bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
+		level_cap: masters.game_info.level_cap, bonus_total: Object.values(unit.bonus || {}).reduce((a, b) => a + b, 0), bonus_total_cap: job.total_cap || 0, sp: 0, ai_type: unit.ai_type || 1,
 		in_party: u.parties.some(p => slotOf(p, unit.id) >= 0), in_current_party: slot >= 0, current_party_index: slot + 1,
 		player_unit_flg: !!unit.player_unit, deletion_lock: !!unit.deletion_lock, traveling: false, returnable: false, left_sec: 0,
 		description: job.description || '', flavor_text: job.flavor_text || '', guide_serif: job.guide_serif || '',
@@ -112,11 +121,12 @@ function unitJson(u, unit, plain) {
 		active_abilities: ((u.unit_abilities || {})[unit.id] || []).map(useable), passive_abilities: ((u.unit_passives || {})[unit.id] || []).map(passiveJson)
 	};
 	for (const k of STATS) {
-		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2);
-		json[k] = 0;	// the bonus part (the client adds it to base_ for total_)
+		const v = (job[k] || 0) + (level - 1) * (k === 'hp' || k === 'mp' ? 10 : 2), b = (unit.bonus || {})[k] || 0;
+		json[k] = b;	// the bonus part, raised by doping items (the client adds it to base_ for total_)
 		json['base_' + k] = v;
-		if (k === 'hp' || k === 'mp') { json['max_' + k] = v; json['real_' + k] = v; } else json['total_' + k] = v;
+		if (k === 'hp' || k === 'mp') { json['max_' + k] = v + b; json['real_' + k] = v + b; } else json['total_' + k] = v + b;
 	}
+	for (const k of MERIT_ATTRS.slice(STATS.length)) { const exp = (unit.attr_exp || {})[k] || 0; json[k + '_exp'] = exp; json[k + '_level'] = attrLevel(k, exp); }
 	const caps = masters.job_merit_masters.find(m => m.job_code === unit.job_code) || {};
 	for (const k of MERIT_ATTRS) { json['merit_' + k] = (unit.merit || {})[k] || 0; json['merit_' + k + '_cap'] = caps[k + '_cap'] || 0; }
 	if (plain) return json;
@@ -424,7 +434,7 @@ module.exports = {
 	data, masters, host, route, watch, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
-Object.assign(module.exports, { equipOf, enchantOf, equipJson });
+Object.assign(module.exports, { equipOf, enchantOf, equipJson, attrMaxExp });
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 

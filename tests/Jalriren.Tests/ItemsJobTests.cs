@@ -15,15 +15,15 @@ namespace Jalriren.Tests
 
 		public void Dispose() { Server.Dispose(); }
 
-		// The seeded player's record as the server keeps it (GET /api/players.json), read on a device of its own.
-		public JsonElement SeededPlayer() {
+		// The seeded player's record as the server keeps it (GET /api/players.json, or another GET), read on a device of its own.
+		public JsonElement SeededPlayer(string path = "/api/players.json") {
 			using (var http = new HttpClient { BaseAddress = new Uri(Server.Url) }) {
 				Func<string, object, JsonElement> post = (path, body) => JsonDocument.Parse(http.PostAsync(path,
 					new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result).RootElement;
 				post("/api/users/hang_over.json", new { uuid = "probe", code = "12345678", password = "pass1234" });
 				string token = post("/api/users/login", new { uuid = "probe" }).GetProperty("response").GetProperty("body").GetProperty("access_token").GetString();
 				http.DefaultRequestHeaders.Add("token", token);
-				return JsonDocument.Parse(http.GetStringAsync("/api/players.json").Result).RootElement.GetProperty("response").GetProperty("body");
+				return JsonDocument.Parse(http.GetStringAsync(path).Result).RootElement.GetProperty("response").GetProperty("body");
 			}
 		}
 
@@ -39,19 +39,26 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J18: the item menu (overlay ITEM) lists the bag; items are used on a unit (class exp; merit points on the heroine)
-	// or on the player (action points, item packs), and sold for money.
+	// J18: the item menu (overlay ITEM) lists the bag; items are used on a unit (class exp; an attribute's proficiency;
+	// merit points and fixed doping on the heroine, random doping on a 式姫) or on the player (action points, item packs),
+	// and sold for money.
 	public class ItemMenuTests : IClassFixture<SharedGameServer>
 	{
 		readonly SharedGameServer shared;
 
 		public ItemMenuTests(SharedGameServer shared) { this.shared = shared; }
 
+		// 修練の書 raises 剣の式姫's class level; two 斬撃の修練札 raise her slash proficiency to Lv.2 (60 of 120 exp, as the
+		// target list then shows it) and a 火除けの修練札 ハル's fire defense to Lv.1.
 		[Fact]
-		public void AnExpItemUsedOnAUnitRaisesItsLevel() {
+		public void ExpAndProficiencyItemsUsedOnAUnitRaiseItsLevels() {
+			const string Use = "call UseItemToUnitConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\n";
 			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #1\nscreen\n"
 				+ "tap _button #2\ncall UseItemToUnitConfirmSceneController.OnClickPlusButton 1\ncall UseItemToUnitConfirmSceneController.OnClickUseButton\nscreen\n"
-				+ "tap YesButton\nscreen\ncall LevelUpWindow.OnClickCloseButton\ncall UseItemToUnitResultWindow.OnClickCloseButton\nscreen\n");
+				+ "tap YesButton\nscreen\ncall LevelUpWindow.OnClickCloseButton\ncall UseItemToUnitResultWindow.OnClickCloseButton\nscreen\n"
+				+ "tap _button #8\ntap _button #2\ncall UseItemToUnitConfirmSceneController.OnClickPlusButton 1\nscreen\n" + Use
+				+ "call UseItemToUnitResultWindow.OnClickCloseButton\ntap _button #9\ntap _button #1\n" + Use
+				+ "call UseItemToUnitResultWindow.OnClickCloseButton\ntap _button #8\nscreen\n");
 
 			Assert.True(Player.Has(Player.Screen(output, 0), "text _parameterValue \"1200/1400\""), output);
 			Assert.True(Player.Has(Player.Screen(output, 1), "text MainText \"修練の書を2個使用しますか？\""), output);
@@ -61,20 +68,41 @@ namespace Jalriren.Tests
 			Assert.True(Player.Has(result, "text ExpValue \"0/1900\""), output);
 			string list = Player.Screen(output, 3);
 			Assert.True(Player.Has(list, "scene UseItemList") && list.Contains("text ItemNameText \"修練の書\"\ntext ItemNumValue \"x1\""), output);
+			EquipChangeTests.Shows(Player.Screen(output, 4), "text _parameterTitleText \"攻撃ー斬撃 Lv.\"", "text _procificientLevelText \"2\"", "text _totalExpText \"60\"", "text _maxExpText \"120\"");
+			EquipChangeTests.Shows(Player.Screen(output, 5), "window UseItemToUnitResultWindow", "text _descriptionText \"攻撃ー斬撃の属性経験値が60増加しました。\"",
+				"text _proficientLevelGO \"2\"", "text _totalParameterValue \"60\"", "text _maxParameterValue \"/120\"");
+			EquipChangeTests.Shows(Player.Screen(output, 6), "text _descriptionText \"防御ー火の属性経験値が30増加しました。\"", "text _proficientLevelGO \"1\"", "text _totalParameterValue \"30\"");
+			string again = Player.Screen(output, 7);
+			Assert.Contains("text ItemNameText \"斬撃の修練札\"\ntext ItemNumValue \"x1\"", again);
+			EquipChangeTests.Shows(again, "text _parameterValue \"2 60/120\"");
 			Assert.DoesNotContain("[Exception]", output);
 			Assert.DoesNotContain("[Error]", output);
 		}
 
+		// 心技体の札 and 剛力の秘薬 go to the heroine alone (a 式姫's row takes no tap), 霊妙の秘薬 to a 式姫 alone: ハル's merit
+		// points rise by 50 and her 筋力 from 39 to 41; one of 剣の式姫's stats rises by 3, her bonus as the server keeps it.
 		[Fact]
-		public void AMeritItemIsOfferedToTheHeroineAloneAndRaisesHerMeritPoints() {
+		public void MeritAndDopingItemsGoToTheirOwnUnitsAndRaiseThem() {
+			const string Use = "call UseItemToUnitConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ncall UseItemToUnitResultWindow.OnClickCloseButton\n";
 			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #3\nscreen\n"
-				+ "tap _button #1\ncall UseItemToUnitConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\n");
+				+ "tap _button #1\n" + Use + "tap _button #10\ntap _button #2\nscreen\ntap _button #1\nscreen\n" + Use
+				+ "tap _button #11\ntap _button #2\n" + Use + "tap _button #10\nscreen\n");
 
 			string targets = Player.Screen(output, 0);
 			Assert.True(Player.Has(targets, "text _parameterValue \"200/9999\"") && !Player.Has(targets, "text _labelText \"式姫\""), output);
 			string result = Player.Screen(output, 1);
 			Assert.True(Player.Has(result, "text _descriptionText \"心技体ポイントが50増加しました。\""), output);
 			Assert.True(Player.Has(result, "text _totalParameterValue \"250\""), output);
+			EquipChangeTests.Shows(Player.Screen(output, 2), "scene UseItemTargetSelect", "text _parameterTitleText \"筋力\"", "text _parameterValue \"39\"");
+			EquipChangeTests.Shows(Player.Screen(output, 3), "scene UseItemToUnitConfirm", "text _currentStatusText \"39\"");
+			EquipChangeTests.Shows(Player.Screen(output, 4), "text _descriptionText \"筋力が2増加しました。\"", "text _totalParameterValue \"41\"", "text _gainParameterValue \"+2\"");
+			Assert.Matches("(?m)^text _descriptionText \"(HP|MP|筋力|知力|素早さ|精神力|器用さ)が3増加しました。\"$", Player.Screen(output, 5));
+			string again = Player.Screen(output, 6);
+			Assert.Contains("text ItemNameText \"剛力の秘薬\"\ntext ItemNumValue \"x1\"", again);
+			EquipChangeTests.Shows(again, "text _parameterValue \"41\"");
+			JsonElement units = shared.SeededPlayer("/api/units.json");
+			for (int i = 0; i < units.GetArrayLength(); i++)
+				if (units[i].GetProperty("id").GetInt32() == 2) Assert.Equal(3, units[i].GetProperty("bonus_total").GetInt32());
 			Assert.DoesNotContain("[Exception]", output);
 			Assert.DoesNotContain("[Error]", output);
 		}
@@ -83,7 +111,7 @@ namespace Jalriren.Tests
 		public void AnItemForThePlayerAndAnItemPackAreUsed() {
 			string output = shared.Run("tap ItemMenuButton\ncall ItemMenuSceneController.OnClickUseItemListButton\ntap _button #6\n"
 				+ "call UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ntap ConfirmButton\n"
-				+ "tap _button #9\ncall UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ncall ItemPackResultWindow.OnClickCloseButton\nscreen\n");
+				+ "tap _button #13\ncall UseItemToPlayerConfirmSceneController.OnClickUseButton\ntap YesButton\nscreen\ncall ItemPackResultWindow.OnClickCloseButton\nscreen\n");
 
 			Assert.True(Player.Has(Player.Screen(output, 0), "text MainText \"行動力の霊薬を使用しました\""), output);
 			string pack = Player.Screen(output, 1);

@@ -236,6 +236,7 @@ namespace Jalriren.Proxy{
 				BuildAbleToEvoloveJobCode(json["job_evolve_masters"]);
 				BuildActiveAbilityExpMasters(json["active_ability_exp_masters"]);
 				BuildPassiveAbilityExpMasters(json["passive_ability_exp_masters"]);
+				BuildProficientLevelMasters(json["proficient_level_masters"]);
 				// hairJobMasters, jobImageMasters and jobCapMasters are appended to, not replaced,
 				// so calling Masters twice duplicates their entries.
 				BuildJobMasters(json["job_masters"], json["unit_hair_styles"], json["unit_hair_colors"]);

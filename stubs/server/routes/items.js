@@ -1,8 +1,12 @@
-// Using items (the item menu): on a unit (class experience; merit points on the heroine), on the player (action
-// points, past the maximum), item packs (their contents).
+// Using items (the item menu): on a unit (class experience; merit points on the heroine; an attribute's proficiency
+// (105, exp_type 1 offense / 2 defense, exp_attr) up to the proficiency table's last level; doping (90) raises the
+// heroine's stat of its doping_type by the item's doping_value, random doping (91) a random stat of a 式姫 by it, both
+// in the unit's bonus, the random one within the job's bonus cap), on the player (action points, past the maximum),
+// item packs (their contents).
 'use strict';
 module.exports = s => {
 	const { route, ApiError, STATS, jobOf, itemOf, nextExp, unitJson, addItem } = s;
+	const DOPING = [null, 'hp', 'mp', 'strength', 'dexterity', 'intellect', 'agility', 'mind'];
 
 	// Takes num of the item from the bag; refuses when the bag holds fewer.
 	function takeFromBag(u, code, num) {
@@ -37,10 +41,27 @@ module.exports = s => {
 		if (unitId != null && unitId !== -1) {
 			const unit = u.units.find(x => x.id === unitId);
 			if (!unit) throw new ApiError(1, 'ユニットが見つかりません。');
-			if (!item || (item.item_type !== 100 && item.item_type !== 101)) throw new ApiError(1, 'このアイテムはユニットに使えません。');
-			if (item.item_type === 101 && !unit.player_unit) throw new ApiError(1, '主人公にのみ使えます。');
+			if (!item || ![100, 101, 105, 90, 91].includes(item.item_type)) throw new ApiError(1, 'このアイテムはユニットに使えません。');
+			if ((item.item_type === 101 || item.item_type === 90) && !unit.player_unit) throw new ApiError(1, '主人公にのみ使えます。');
+			if (item.item_type === 91 && unit.player_unit) throw new ApiError(1, '式姫にのみ使えます。');
 			const num = b.item_num || 1;
+			const attr = (item.exp_type === 1 ? 'offense_attr' : 'defense_attr') + item.exp_attr, attrs = unit.attr_exp || (unit.attr_exp = {});
+			if (item.item_type === 105 && (attrs[attr] || 0) >= s.attrMaxExp(attr)) throw new ApiError(1, '熟練度が最大です。');
+			const bonus = unit.bonus || (unit.bonus = {}), room = () => (jobOf(unit.job_code).total_cap || 0) - unitJson(u, unit).bonus_total;
+			if (item.item_type === 91 && room() <= 0) throw new ApiError(1, 'ボーナス値が上限です。');
 			takeFromBag(u, b.code, num);
+			if (item.item_type === 105) {
+				const gain = Math.min(item.exp_value * num, s.attrMaxExp(attr) - (attrs[attr] || 0));
+				attrs[attr] = (attrs[attr] || 0) + gain;
+				return { units: [unitJson(u, unit)], exp: gain };
+			}
+			if (item.item_type === 90 || item.item_type === 91) {
+				for (let i = 0; i < num; i++) {
+					const k = item.item_type === 90 ? DOPING[item.doping_type] : STATS[Math.floor(Math.random() * STATS.length)];
+					bonus[k] = (bonus[k] || 0) + (item.item_type === 90 ? item.doping_value : Math.min(item.doping_value, room()));
+				}
+				return { units: [unitJson(u, unit)] };
+			}
 			if (item.item_type === 101) {
 				// Merit points, up to the unit's maximum.
 				const merit = unit.merit_exp || 0, gain = Math.max(0, Math.min(item.exp_value * num, unitJson(u, unit).merit_exp_max - merit));
