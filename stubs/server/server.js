@@ -403,7 +403,7 @@ route('GET', '/api/inventories\\.json', { auth: true, player: true }, c => {
 			weapons: equipsOfType(u, 1), shields: equipsOfType(u, 2), armors: equipsOfType(u, 3), arms: equipsOfType(u, 4), lower_parts: equipsOfType(u, 5),
 			accessories: equipsOfType(u, 6), items_without_zero: u.cellar.filter(s => s.num > 0).map(itemJson)
 		},
-		important_items: (u.important_items || []).map(itemJson), trades: [], souls: u.souls.map(itemJson)
+		important_items: (u.important_items || []).map(itemJson).filter(i => i.num > 0), trades: [], souls: u.souls.map(itemJson)
 	};
 });
 route('GET', '/api/summons/lot_list\\.json', { auth: true, player: true }, c => data.lots[c.query.kind] || []);

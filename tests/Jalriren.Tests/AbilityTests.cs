@@ -51,22 +51,24 @@ namespace Jalriren.Tests
 
 		const string ToBooks = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\n";
 
-		// A 火炎の書 used from the item list on 剣の式姫: she learns it (the success window), one book is spent, and
-		// the target list then shows her 火炎 at Lv.2.
+		// A 火炎の書 used from the item list on 剣の式姫: she learns it (the success window, her skill level sum SLv:3 as her
+		// unit then shows it), and the target list shows her 火炎 at Lv.2; the second book raises it (after a confirmation)
+		// and, used up, 火炎の書 leaves the list.
 		[Fact]
 		public void SkillBookTeachesItsAbility() {
 			EquipChangeTests.WithDevice((server, device) => {
 				string output = Player.Run(ToBooks + "tap _button #7\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\ntap _button #2\nscreen\n"
-					+ "tap acquireButton\nscreen\nquit\n", server.Port, device);
+					+ "tap acquireButton\nscreen\ncall AcquireSuccessWindow.OnClickCloseButton\ntap _button #4\nscreen\n"
+					+ "tap _button #2\ntap levelUpButton\ntap YesButton\nscreen\ncall AcquireSuccessWindow.OnClickCloseButton\nscreen\nquit\n", server.Port, device);
 				EquipChangeTests.Shows(Player.Screen(output, 0), "text ItemNumValue \"x2\"", "text _parameterValue \"SLv:1 / 術 未習得\"");
 				EquipChangeTests.Shows(Player.Screen(output, 1), "scene UseSkillItemToUnitConfirm", "text unitName \"剣の式姫\"");
-				EquipChangeTests.Shows(Player.Screen(output, 2), "window AcquireSuccessWindow", "text descriptionText \"火炎の書を使用しました\"");
+				EquipChangeTests.Shows(Player.Screen(output, 2), "window AcquireSuccessWindow", "text descriptionText \"火炎の書を使用しました\"", "text _skillLevelSum \"SLv:3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 3), "text ItemNumValue \"x1\"", "text _parameterValue \"SLv:3 / 術 Lv.2\"");
+				EquipChangeTests.Shows(Player.Screen(output, 4), "window AcquireSuccessWindow", "text _skillLevelSum \"SLv:3\"");
+				EquipChangeTests.Shows(Player.Screen(output, 5), "scene UseItemList", "text ItemNameText \"槍の書\"");
+				Assert.DoesNotContain("火炎の書", Player.Screen(output, 5));
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
-
-				string again = Player.Screen(Player.Run("call TapStartSceneController.OnClick\ntap ItemMenuButton\ncall ItemMenuSceneController.OnClickItemListButton\n"
-					+ "tap _button #7\ncall SkillItemDetailWindow.OnClickUseButton\nscreen\nquit\n", server.Port, device), 0);
-				EquipChangeTests.Shows(again, "text ItemNumValue \"x1\"", "text _parameterValue \"SLv:3 / 術 Lv.2\"");
 			});
 		}
 

@@ -138,9 +138,9 @@ namespace Jalriren.SceneController
                 skillLevelTo.gameObject.SetActive(false);
                 skillLevelArrow.SetActive(false);
                 newCherry.SetActive(true);
-                // The unit's level sum does not count a new skill yet, so its whole level is
-                // added.
-                _skillLevelSum.text = "SLv:" + (unitVO.GetActiveAbilityLevelSum() + masterVO.level);
+                // UnitProxy.UseAcquireBook has rebuilt the unit from the reply, so its level sum
+                // already counts the new skill.
+                _skillLevelSum.text = "SLv:" + unitVO.GetActiveAbilityLevelSum();
             }
             else
             {
