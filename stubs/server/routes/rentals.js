@@ -8,7 +8,7 @@ module.exports = s => {
 	// A unit as the solo battle reads it: its weapon's attribute and the offense and defense its stats give.
 	const fieldUnitJson = (u, unit) => {
 		const json = s.unitJson(u, unit);
-		const attr = ['attr1', 'attr1', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12'][json.job_kind] || 'attr1';
+		const attr = ['attr1', 'attr2', 'attr2', 'attr3', 'attr10', 'attr11', 'attr12'][json.job_kind] || 'attr1';
 		json.weapon_attr = attr;
 		json.battle_index = unit.id;
 		json.battle_effects = s.data.solo.battle_effects;
