@@ -81,11 +81,12 @@ namespace Jalriren.SceneController
                 loadAssetBundleNameList.Add (vo.unitVO.face_paper_image_path);
             }
 
-            // Face icons of units not owned by the player are loaded too, since they also appear
-            // in the party list.
+            // Face icons and papers of units not owned by the player are loaded too, since they
+            // also appear in the party list and the inherited SetPartyUnitInfo shows the rental's paper.
             var friendUnitVO = App.core.fieldPartyUnitVOs.Where(unitVO => !unitVO.isOwn);
             friendUnitVO.ForEach(unitVO => {
                 loadAssetBundleNameList.Add(unitVO.face_icon_image_path);
+                loadAssetBundleNameList.Add(unitVO.face_paper_image_path);
             });
         }
     }
