@@ -191,6 +191,7 @@ function grantReward(u, r) {
 	if (r.reward_type === 11) u.player.money += r.reward_count;
 	else if (r.reward_type === 10) u.player.point += r.reward_count;
 	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+	else if (r.reward_type === 8) u.units.push({ id: nextId(x => x.units), job_code: r.reward_job_code, job_level: 1, exp: 0 });
 }
 
 // The beginner and special calendars, when the data holds them: one reward a day through their list, then no more.

@@ -97,9 +97,9 @@ namespace Jalriren.Tests
 			}
 		}
 
-		// A player who has not had the beginner calendar gets its first day after the day's normal bonus; the event
-		// banner opens its page in the web view, and so does the notice button; a disc's chip shows its unit; a calendar's
-		// shikihime opens the catalog.
+		// The day's calendar's shikihime (day 4) opens her catalog page, and closing it comes back to the calendar; a
+		// player who has not had the beginner calendar gets its first day after the day's normal bonus; the event banner
+		// opens its page in the web view, and so does the notice button; a disc's chip shows its unit.
 		[Fact]
 		public void TheHomeScreenShowsTheBeginnerCalendarBannersAndNotices() {
 			JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(GameServer.RepositoryRoot(), "stubs", "server", "data.json")));
@@ -110,21 +110,22 @@ namespace Jalriren.Tests
 				using (var beginner = new GameServer("--data", file)) {
 					string device = Player.TransferredDevice(beginner.Port);
 					try {
-						string output = Player.Run(Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\nscreen\ncall LoginBonusWindow.OnClickCloseButton\n"
+						string output = Player.Run(Player.ToHome + "tap IconBg #2\nscreen\ncall ShikihimeCatalogDetailSceneController.onClickCloseButton\nscreen\n"
+							+ "call LoginBonusWindow.OnClickCloseButton\nscreen\ncall LoginBonusWindow.OnClickCloseButton\n"
 							+ "tap _bannerPrefab(Clone)\nscreen\ncall MainMenuSceneController.OnClickNoticeButton\nscreen\n"
-							+ "call MainMenuSceneController.OnClickDiscCallBack 0 1\nscreen\ncall MainMenuSceneController.OnClickLoginBonusShikihimeIcon 12\nscreen\n"
-							+ "call ShikihimeCatalogDetailSceneController.onClickCloseButton\nscreen\nquit\n", beginner.Port, device);
-						string calendar = Player.Screen(output, 0);
+							+ "call MainMenuSceneController.OnClickDiscCallBack 0 1\nscreen\nquit\n", beginner.Port, device);
+						// The second cell that answers a tap (the first is day 2's item; money and 神力 answer none).
+						Assert.True(Player.Has(Player.Screen(output, 0), "scene ShikihimeCatalogDetail") && Player.Has(Player.Screen(output, 0), "text SerifText \"……参る。\""), output);
+						string back = Player.Screen(output, 1);
+						Assert.True(Player.Has(back, "scene MainMenu") && Player.Has(back, "window LoginBonusWindow") && Player.Has(back, "text DateText \"4日目\""), output);
+						string calendar = Player.Screen(output, 2);
 						Assert.True(Player.Has(calendar, "window LoginBonusWindow") && Player.Has(calendar, "text _messageText \"ようこそ学園へ。\""), output);
 						Assert.True(Player.Has(calendar, "text DateText \"2日目\"") && !Player.Has(calendar, "text DateText \"3日目\""), output);
-						Assert.True(Player.Has(Player.Screen(output, 1), "text HeaderText \"イベント\""), output);
-						Assert.True(Player.Has(Player.Screen(output, 2), "text HeaderText \"お知らせ\""), output);
+						Assert.True(Player.Has(Player.Screen(output, 3), "text HeaderText \"イベント\""), output);
+						Assert.True(Player.Has(Player.Screen(output, 4), "text HeaderText \"お知らせ\""), output);
 						Assert.Contains("GET /informations/15 200", beginner.Output);
-						string disc = Player.Screen(output, 3);
+						string disc = Player.Screen(output, 5);
 						Assert.True(Player.Has(disc, "text _unitNameText \"剣の式姫\"") && Player.Has(disc, "text _unitLevelText \"Lv.6\""), output);
-						// A calendar's shikihime opens her catalog page, and closing it comes back home.
-						Assert.True(Player.Has(Player.Screen(output, 4), "scene ShikihimeCatalogDetail") && Player.Has(Player.Screen(output, 4), "text SerifText \"よろしくお願いします。\""), output);
-						Assert.True(Player.Has(Player.Screen(output, 5), "scene MainMenu"), output);
 					} finally {
 						Directory.Delete(device, true);
 					}
