@@ -42,7 +42,7 @@ namespace Jalriren.Tests
 					Assert.True(Player.Has(battle, "text charaName \"剣の式姫\""), battle);
 					string result = Player.Screen(output, 4), drops = Player.Screen(output, 5), after = Player.Screen(output, 6);
 					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
-					Assert.True(Player.Has(result, "text ExpValue \"2660/3200\""), result);
+					Assert.True(Player.Has(result, "text ExpValue \"2680/3200\""), result);
 					Assert.True(Player.Has(drops, "text _itemNameText \"鬼火の欠片\"") && Player.Has(drops, "text _moneyText \"300\""), drops);
 					// Back at the boss list, one of the two required items is used up.
 					Assert.True(Player.Has(after, "scene JoinBossList") && Player.Has(after, "text _haveNumValue \"1\""), after);

@@ -154,7 +154,7 @@ module.exports = s => {
 	}
 
 	// The battle is decided: the result goes to everyone once the last blow has been played out (RESULT_DELAY_MS), the
-	// winners keep the drops and the money.
+	// winners keep the drops, the money and their units' exp, as the boss's seed gives them.
 	function finish(b, result) {
 		if (b.mode === 10) return;
 		clearInterval(b.timer);
@@ -166,7 +166,7 @@ module.exports = s => {
 			if (result !== 1 || p.party_index <= 0) continue;
 			p.user.player.money += b.money;
 			for (const d of b.drops) s.addItem(p.user.bag, d.code, d.num);
-			for (const x of p.units) { const unit = p.user.units.find(y => y.id === x.id); unit.exp = (unit.exp || 0) + 60; }
+			for (const x of p.units) { const unit = p.user.units.find(y => y.id === x.id); unit.exp = (unit.exp || 0) + b.boss.exp; }
 		}
 		setTimeout(() => publishResult(b), RESULT_DELAY_MS);
 	}
@@ -297,7 +297,7 @@ module.exports = s => {
 		return {
 			response_result: 1, battle_result: b.result, goto_home: false, exp_chain: false, is_lot: false, lot_timer: 0, money: won ? b.money : 0,
 			units: p.units.map(x => s.unitJson(u, u.units.find(y => y.id === x.id))),
-			unit_exps: p.units.map(x => ({ unit_id: x.id, exp: won ? 60 : 0, chain_exp: 0 })),
+			unit_exps: p.units.map(x => ({ unit_id: x.id, exp: won ? b.boss.exp : 0, chain_exp: 0 })),
 			items: won ? b.drops.map((d, i) => Object.assign(s.itemJson(d, i), { is_rank_bonus: false })) : [],
 			achievement: { take: ranked('given'), give: ranked('taken') }
 		};
