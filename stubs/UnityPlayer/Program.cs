@@ -18,7 +18,8 @@
 //      Engine.SetFieldValue    values on prefabs (PartyList's page counts, its carousel's one scroll direction, the
 //                              row kinds of the friend and equipment lists);
 //      Engine.SetComponentType the row class of each scene's list;
-//      Engine.SetArrayAssets   the sounds of a sound container (a select sound and the summon rarity sounds);
+//      Engine.SetArrayAssets   the sounds of a sound container (a select sound, the summon rarity sounds, a reward
+//                              window's RankUp and cancel);
 //      Engine.SetAnimatorStates / SetAnimatorEvent   the states of the animations the code waits for (summons,
 //                              enchant and produce effects, battle encounters, a raid boss's motions) and the events
 //                              their clips end with;
@@ -139,7 +140,7 @@ public static class Program {
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_lotteryAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(SingleSummonAnimation), "_resultBackGroundAnimationPrefab", 6);
 		Engine.SetArrayLength(typeof(ChainSummonSceneController), "_resultBackGroundAnimationPrefab", 6);
-		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur");
+		Engine.SetArrayAssets(typeof(Jalriren.Sound.SEContainer), "seDatum", "select", "summon_bg_c", "summon_bg_uc", "summon_bg_r", "summon_bg_sr", "summon_bg_ur", "RankUp", "cancel");
 		Engine.SetChildNames("SummonIntroduction", "Types", "Gold", "Skill", "Item");
 		Engine.SetAnimatorStates("_lotteryAnimationPrefab", "is_start", "Idle", "Playing", "Flashing");
 		Engine.SetAnimatorStates("_chainAnimationPrefab", "is_start", "IdleChain", "Falling", "FlashEnd", "RarityPoint", "PopShikihime", "ChainPoint");
