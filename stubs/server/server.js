@@ -426,6 +426,7 @@ module.exports = {
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
 Object.assign(module.exports, { equipOf, enchantOf, equipJson });
+module.exports.grantReward = grantReward;
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 

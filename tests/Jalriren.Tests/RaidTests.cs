@@ -44,8 +44,9 @@ namespace Jalriren.Tests
 					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
 					Assert.True(Player.Has(result, "text ExpValue \"2680/3200\""), result);
 					Assert.True(Player.Has(drops, "text _itemNameText \"鬼火の欠片\"") && Player.Has(drops, "text _moneyText \"300\""), drops);
-					// Back at the boss list, one of the two required items is used up.
+					// Back at the boss list, one of the two required items is used up; the boss's event points are told.
 					Assert.True(Player.Has(after, "scene JoinBossList") && Player.Has(after, "text _haveNumValue \"1\""), after);
+					Assert.True(Player.Has(after, "text MainText \"大トバリ・鬼火 : 300P × 1\\n\\n\\n合計300P獲得！\""), after);
 				} finally {
 					Directory.Delete(device, true);
 				}

@@ -28,10 +28,11 @@ namespace Jalriren.Tests
 			server = shared.game;
 		}
 
-		string Run(string commands) {
-			string device = Player.TransferredDevice(server.Port);
+		string Run(string commands, GameServer on = null) {
+			on = on ?? server;
+			string device = Player.TransferredDevice(on.Port);
 			try {
-				string output = Player.Run(ToSchool + commands + "quit\n", server.Port, device);
+				string output = Player.Run(ToSchool + commands + "quit\n", on.Port, device);
 				Assert.DoesNotContain("[Exception]", output);
 				Assert.DoesNotContain("[Error]", output);
 				return output;
@@ -171,15 +172,41 @@ namespace Jalriren.Tests
 			AssertHas(Player.Screen(output, 5), "scene EventQuest", "text _eventItemNum \"25\"", "text _limitText \"1\"");
 		}
 
-		[Fact]
-		public void RankingEventRanksThePlayersPointsAndOpensAUnitCard() {
-			string output = Run("call SchoolSceneController.OnClickEventRanking\nscreen\ntap IconBg #1\nscreen\n");
+		// A won battle in the event's region (its first area, the {0}th rental) against the event's enemies (桜鬼火 100P,
+		// 化け狸 40P twice): the point window, and what follows it.
+		const string EventBattle = "tap woodButton #1\ntap cellBase(Clone) #{0}\ncall SelectPartySceneController.OnClickEnterAreaButton\n"
+			+ "tap 3012\nwait\ntap 3013\nwait 5\ntap 3014\nwait 10\ncall ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\n"
+			+ "call ExpeditionResultDropSceneController.OnClickNextPage\nwait 5\nscreen\ntap ConfirmButton\nscreen\n";
 
-			string ranking = Player.Screen(output, 0);
-			AssertHas(ranking, "scene RankingEventInfo", "text _myPointText \"1200P\"", "text _requireText \"1位\"", "text _itemName \"剣の式姫\"",
-				"text _requireText \"2位〜10位\"", "text _requireText \"1000P\"", "text _itemName \"霊水 × 5\"");
-			Assert.Matches(new Regex("text PlayerName \"ナツ\"\ntext Point \"3400P\"\ntext PlayerName \"ハル\"\ntext Point \"1200P\"\ntext PlayerName \"アキ\""), ranking);
-			AssertHas(Player.Screen(output, 1), "scene ShikihimeCatalogDetail", "text HpValue \"140\"");
+		// The ranking's banner leads to the event's region; two battles there add their points to ハル's, the second
+		// reaching the 1000P reward, and the ranking ranks the players' kept points. Its own server: the battles' exp and
+		// AP would move what the class's other tests see.
+		[Fact]
+		public void RankingEventPointsWonInBattlesReachARewardAndRankThePlayer() {
+			using (var own = new SharedGameServer()) {
+				string output = Run("call SchoolSceneController.OnClickEventRanking\nscreen\ncall RankingEventInfoSceneController.OnClickEventRegionButton\n"
+					+ "tap buttonPrefab(Clone) #1\n" + string.Format(EventBattle, 1) + string.Format(EventBattle, 2)
+					+ "call GetEventRewardWindow.OnClickCloseButton\ntap SchoolMenuButton\ncall SchoolSceneController.OnClickEventRanking\nscreen\ntap IconBg #1\nscreen\n", own.Server);
+
+				string before = Player.Screen(output, 0);
+				AssertHas(before, "scene RankingEventInfo", "text _myPointText \"700P\"", "text _requireText \"1位\"", "text _itemName \"剣の式姫\"",
+					"text _requireText \"2位〜10位\"", "text _requireText \"1000P\"", "text _itemName \"霊水 × 5\"");
+				Assert.Matches(new Regex("text PlayerName \"ナツ\"\ntext Point \"3400P\"\ntext PlayerName \"アキ\"\ntext Point \"800P\"\ntext PlayerName \"ハル\"\ntext Point \"700P\""), before);
+				for (int n = 1; n <= 3; n += 2)
+					AssertHas(Player.Screen(output, n), "window ConfirmWindow", "text TitleText \"討伐ポイント獲得\"", "text MainText \"桜鬼火 : 100P × 1\\n化け狸 : 40P × 2\\n\\n\\n合計180P獲得！\"");
+				// 700 + 180 stays short of 1000; the second battle's 1060 reaches it.
+				AssertHas(Player.Screen(output, 2), "scene SoloBattleAreaList");
+				Assert.DoesNotContain("window ", Player.Screen(output, 2));
+				AssertHas(Player.Screen(output, 4), "window GetEventRewardWindow", "text _infoText \"おめでとうございます！\\n累計1000Pを達成したため、\\n以下の報酬を獲得しました！\"",
+					"text _itemName \"霊水 × 5\"");
+				// The kept points rank ハル above アキ; ナツ has her one row.
+				string after = Player.Screen(output, 5);
+				AssertHas(after, "text _myPointText \"1060P\"");
+				Assert.Matches(new Regex("text PlayerName \"ナツ\"\ntext Point \"3400P\"\ntext PlayerName \"ハル\"\ntext Point \"1060P\"\ntext PlayerName \"アキ\"\ntext Point \"800P\""), after);
+				Assert.Single(Regex.Matches(after, "^text PlayerName \"ナツ\"$", RegexOptions.Multiline));
+				Assert.Equal(1060, own.SeededPlayer().GetProperty("current_event_point").GetInt32());
+				AssertHas(Player.Screen(output, 6), "scene ShikihimeCatalogDetail", "text HpValue \"140\"");
+			}
 		}
 
 		[Fact]

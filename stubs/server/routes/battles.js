@@ -154,7 +154,7 @@ module.exports = s => {
 	}
 
 	// The battle is decided: the result goes to everyone once the last blow has been played out (RESULT_DELAY_MS), the
-	// winners keep the drops, the money and their units' exp, as the boss's seed gives them.
+	// winners keep the drops, the money, their units' exp and the event points, as the boss's seed gives them.
 	function finish(b, result) {
 		if (b.mode === 10) return;
 		clearInterval(b.timer);
@@ -167,6 +167,7 @@ module.exports = s => {
 			p.user.player.money += b.money;
 			for (const d of b.drops) s.addItem(p.user.bag, d.code, d.num);
 			for (const x of p.units) { const unit = p.user.units.find(y => y.id === x.id); unit.exp = (unit.exp || 0) + b.boss.exp; }
+			p.event = s.eventPoints(p.user, [b.boss]);
 		}
 		setTimeout(() => publishResult(b), RESULT_DELAY_MS);
 	}
@@ -299,7 +300,7 @@ module.exports = s => {
 			units: p.units.map(x => s.unitJson(u, u.units.find(y => y.id === x.id))),
 			unit_exps: p.units.map(x => ({ unit_id: x.id, exp: won ? b.boss.exp : 0, chain_exp: 0 })),
 			items: won ? b.drops.map((d, i) => Object.assign(s.itemJson(d, i), { is_rank_bonus: false })) : [],
-			achievement: { take: ranked('given'), give: ranked('taken') }
+			achievement: { take: ranked('given'), give: ranked('taken') }, ...(won ? p.event : {})
 		};
 	});
 	// After a raid: the other members of the battle, to ask for friendship (data.friends, data.friend_offers as the

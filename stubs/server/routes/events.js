@@ -1,5 +1,6 @@
 // Stand-in for the game server's event routes: the ranking event (data.json "ranking_event": its rewards by points
-// and by rank, rival rows; each player's kept event points, user.event_point, are ranked with them), the event quest's
+// and by rank; the players' kept event points, user.event_point, are ranked; a won battle adds the points of its
+// enemies that carry event_point in the seed and gives the point rewards newly reached), the event quest's
 // exchange counter (data.json "event_quest": its info, event item and exchanges; the count traded per player in
 // user.exchanges_traded, which the trade of routes/exchanges.js keeps) and the one-unit catalog detail the ranking
 // rewards open.
@@ -15,10 +16,26 @@ module.exports = s => {
 	}
 	s.route('GET', '/api/ranking_events/event_info\\.json', { auth: true, player: true }, () => ({ rewards: ev().rewards.map(rewardJson), info: ev().info }));
 	s.route('GET', '/api/ranking_events/ranking\\.json', { auth: true, player: true }, () => {
-		const rows = (ev().rivals || []).concat(Object.values(s.data.players).filter(u => u.player && u.event_point > 0)
-			.map(u => ({ player_name: u.player.name, point: u.event_point })));
+		const rows = Object.values(s.data.players).filter(u => u.player && u.event_point > 0)
+			.map(u => ({ player_name: u.player.name, point: u.event_point }));
 		return { ranking: rows.sort((a, b) => b.point - a.point), updated_time: ev().updated_time };
 	});
+	// What a won battle's enemies earn the player (a battle result's event_point, per enemy name, and
+	// event_reward_info); nothing when none of them carries points.
+	s.eventPoints = (u, enemies) => {
+		const rows = [];
+		for (const e of enemies.filter(x => x.event_point > 0)) {
+			const row = rows.find(r => r.enemy_name === e.name);
+			if (row) row.count++;
+			else rows.push({ enemy_name: e.name, point: e.event_point, count: 1 });
+		}
+		if (!rows.length) return {};
+		const before = u.event_point || 0;
+		u.event_point = before + rows.reduce((t, r) => t + r.point * r.count, 0);
+		const reached = ev().rewards.filter(r => r.kind === 1 && r.require_point > before && r.require_point <= u.event_point);
+		for (const r of reached) for (const i of r.items) s.grantReward(u, { reward_type: i.reward_item_type, reward_item_code: i.code, reward_job_code: i.reward_job_code, reward_count: i.reward_count });
+		return { event_point: rows, event_reward_info: { current_point: u.event_point, achieved_reward_list: reached.map(rewardJson) } };
+	};
 
 	// The event quest's counter: each exchange gives its reward for require_count event items, up to exchenge_limit times.
 	const eq = () => s.data.event_quest;

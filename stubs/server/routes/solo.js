@@ -61,7 +61,7 @@ module.exports = s => {
 	const runJson = (u, area) => ({ player: s.playerJson(u), field: fieldJson(u, area), reward: rewardJson(area), items: itemsJson(u) });
 
 	// The results of an area left through its goal (or skipped): the rewards of the cleared points, exp for
-	// the own units of the field party, rank exp, and the area's progress.
+	// the own units of the field party, rank exp, the area's progress and the event points of the enemies beaten.
 	function finish(u, area, pointCodes, battleTime) {
 		const fp = u.field_party, owner = s.ownerOf(fp.rental_unit_id);
 		const region = solo.regions.find(r => r.code === area.region_code);
@@ -96,12 +96,13 @@ module.exports = s => {
 				learned_active_abilities: null, learned_passive_abilities: null, learned_heroine_passive_abilities: null
 			};
 		});
+		const beaten = points(area).filter(p => p.kind === 3 && pointCodes.includes(p.code)).flatMap(() => groupOf(area).enemy_units);
 		delete u.solo_run;
 		return {
 			map_name: area.name, region_name: region.name, region_id: region.id, view_type: region.view_type, money: money, rank_exp: rankExp,
 			up_rank_num: upRank, up_max_ap: 0, exp: exp, bonus_exp: 0, is_achieve_reward: first, first_achievement_point_bonus: bonus,
 			rental_owner_is_friend: s.areFriends(u, owner), rental_owner_rank: owner.player.rank, rental_owner_name: owner.player.name,
-			time_attack_result: null, is_great_success: false, units: units, items: drops, open: []
+			time_attack_result: null, is_great_success: false, units: units, items: drops, open: [], ...s.eventPoints(u, beaten)
 		};
 	}
 
