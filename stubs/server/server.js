@@ -201,6 +201,7 @@ function grantReward(u, r) {
 	if (r.reward_type === 11) u.player.money += r.reward_count;
 	else if (r.reward_type === 10) u.player.point += r.reward_count;
 	else if (r.reward_type === 7) addItem(u.bag, r.reward_item_code, r.reward_count);
+	else if (r.reward_type === 8) u.units.push({ id: nextId(x => x.units), job_code: r.reward_job_code, job_level: 1, exp: 0 });
 }
 
 // The beginner and special calendars, when the data holds them: one reward a day through their list, then no more.
@@ -434,7 +435,7 @@ module.exports = {
 	data, masters, host, route, watch, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
-Object.assign(module.exports, { equipOf, enchantOf, equipJson, attrMaxExp });
+Object.assign(module.exports, { equipOf, enchantOf, equipJson, attrMaxExp, grantReward });
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 
