@@ -29,6 +29,8 @@
 //                            press and release handlers); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
 //      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
+//      release NAME [#N]     let go of the held object NAME (its IPointerUpHandler, e.g. a skill button whose target
+//                            the user picked while holding it)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
@@ -37,7 +39,8 @@
 //      drag NAME [#N] X Y    long-press the active object NAME (its press handler, e.g. a LongTap), move the held pointer
 //                            to the screen point X Y (0 0 bottom left, 640 1136 top right) and let go
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
-//      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
+//      wait [SECONDS]        run frames until nothing is pending (a running battle to its end), or for SECONDS of
+//                            game time
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
@@ -46,8 +49,10 @@
 //                              button NAME        (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
-//    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
-//    printed by the engine stand-in ("[Error] ...", "[Exception] ..."), go to standard output in their place.
+//    screen to settle), or while a battle runs (time going) for one frame: a step that starts a battle returns once
+//    its screen is up, and the battle (with a window opened meanwhile) goes on only while the user waits. Commands
+//    read from a file or pipe are echoed as "> COMMAND". The errors the game logs, printed by the engine stand-in
+//    ("[Error] ...", "[Exception] ..."), go to standard output in their place.
 // Servers are reached only through UNITY_HOST_MAP (stubs/UnityEngine/Core/WWW.cs); data stays in UNITY_DATA_DIR.
 using System;
 using System.Collections.Generic;
@@ -84,6 +89,7 @@ public static class Program {
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
 			case "hold": Hold(rest); Settle(); break;
+			case "release": Hold(rest, false); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "drag": Drag(rest); Settle(); break;
@@ -195,13 +201,22 @@ public static class Program {
 		Engine.LoadScene("Initialize");
 	}
 
-	static void Settle () {
-		if (!Engine.RunUntilIdle(SettleSeconds)) Console.WriteLine("still busy after " + SettleSeconds + " s");
+	// A step returns once the screen has settled, or once a battle runs (its screen up, time going): the battle goes on
+	// only while the user waits.
+	static void Settle (bool battle = true) {
+		if (!Engine.RunUntilIdle(SettleSeconds, battle ? Battling : (Func<bool>)null)) Console.WriteLine("still busy after " + SettleSeconds + " s");
+	}
+
+	static readonly FieldInfo battleMode = typeof(Jalriren.Battle.BaseBattle).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Instance);
+
+	static bool Battling () {
+		Jalriren.Battle.BaseBattle battle = App.core.currentBattleVO != null ? App.core.currentBattle : null;
+		return battle != null && Time.timeScale > 0 && battleMode.GetValue(battle).ToString() == "BATTLE_LOOP";
 	}
 
 	static void Wait (string seconds) {
 		float s;
-		if (seconds == "") { Settle(); return; }
+		if (seconds == "") { Settle(false); return; }
 		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("wait: not a number of seconds: " + seconds); return; }
 		for (float end = Time.realtimeSinceStartup + s; Time.realtimeSinceStartup < end; ) Engine.RunUntilIdle(end - Time.realtimeSinceStartup);
 	}
@@ -282,11 +297,12 @@ public static class Program {
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 	}
 
-	static void Hold (string name) {
+	static void Hold (string name, bool down = true) {
 		int nth = Nth(ref name);
 		GameObject target = Pressable(name, nth);
-		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
-		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		if (target == null) { Console.WriteLine((down ? "hold" : "release") + ": no active press handler named " + name); return; }
+		if (down) ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		else ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 	}
 
 	static void Call (string what, string[] args) {

@@ -53,14 +53,15 @@ namespace Jalriren.Tests
 		}
 
 		// The second boss asks for two items the host lacks, so its upper item is used (UseRaidItemConfirmWindow); the host
-		// withdraws (SurrenderButton): the battle is lost, a raid tip shows on the boss list, no reward, the item is gone.
+		// withdraws (SurrenderButton, once its window is open): the battle is lost, a raid tip shows on the boss list, no
+		// reward, the item is gone.
 		[Fact]
 		public void HostWithdrawsAndLosesTheUpperItem() {
 			using (var server = new GameServer()) {
 				string device = Player.TransferredDevice(server.Port, Ren, RenPass);
 				try {
 					string output = Player.Run(Player.ToHome + CloseBonuses + "tap RaidButton\ntap _button #2\ncall JoinRoomListSceneController.OnClickRecruitButton\n"
-						+ "screen\ntap _yesButton\ncall RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\ncall SurrenderButton.OnClick\n"
+						+ "screen\ntap _yesButton\ncall RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\ncall SurrenderButton.OnClick\nsleep 1\n"
 						+ "tap YesButton\nsleep 12\nscreen\nquit\n", server.Port, device);
 					Clean(output);
 					string confirm = Player.Screen(output, 0), lost = Player.Screen(output, 1);

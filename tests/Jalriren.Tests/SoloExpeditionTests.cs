@@ -43,7 +43,7 @@ namespace Jalriren.Tests
 		[Fact]
 		public void AreaIsClearedThroughABattleWonAndTheResults() {
 			string output = Run("screen\ntap buttonPrefab(Clone) #2\nscreen\ntap woodButton #1\nscreen\ntap cellBase(Clone) #3\nscreen\n"
-				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait 5\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
+				+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1012\nwait\nscreen\ntap 1013\nwait 5\nscreen\ntap 1014\nwait 10\nscreen\n"
 				+ "call ExpeditionResultExpSceneController.OnClickNextButton\nwait 5\nscreen\ncall ExpeditionResultDropSceneController.OnClickNextPage\n"
 				+ "wait 5\ncall FriendApplicationSceneController.OnClickApplicationButton\nscreen\ntap ConfirmButton\nwait 3\n"
 				+ "tap woodButton #1\ntap cellBase(Clone) #2\nscreen\n");

@@ -27,10 +27,11 @@ namespace Jalriren.Tests
 			+ "tap _skipButtonGO\ntap YesButton\ntap _skipButtonGO\ntap YesButton\ncall LoginBonusWindow.OnClickCloseButton\ncall LoginBonusWindow.OnClickCloseButton\n";
 		// Step 0's sub-steps; its last panel's button (wired to execStep) shows step 1, which points at SOLO.
 		const string Step0 = Tap + Tap + Tap + Tap + Tap + "call TutorialManager.execStep\n";
-		// The field's battle, which stops for its guide: step 0's sub-steps, step 1 (the second face), the second face
-		// selected (step 2), its skill set (the battle goes on), the skill used (step 3 and its sub-steps); it is won.
-		static readonly string Battle = "tap 1012\nscreen\n" + string.Concat(Enumerable.Repeat(Tap, 13)) + "screen\ntap faces1\nscreen\n"
-			+ "tap prefabActionButton(Clone) #1\nscreen\n" + Tap + Tap + Tap + Tap + "wait 5\n";
+		// The field's battle, which stops for its guide (the user waits till it does): step 0's sub-steps, step 1 (the
+		// second face), the second face selected (step 2), its skill set (the battle goes on), the skill used (step 3 and
+		// its sub-steps); it is waited out and won.
+		static readonly string Battle = "tap 1012\nwait\nscreen\n" + string.Concat(Enumerable.Repeat(Tap, 13)) + "screen\ntap faces1\nscreen\n"
+			+ "tap prefabActionButton(Clone) #1\nwait\nscreen\n" + Tap + Tap + Tap + Tap + "wait\n";
 		// After SOLO: a region, its first area, the first rental, the party; on the field the battle, the harvest and the
 		// goal; the results.
 		static readonly string Expedition = "tap buttonPrefab(Clone) #2\ntap woodButton #1\n" + Tap + "tap cellBase(Clone) #1\n" + Tap + Tap

@@ -7,9 +7,10 @@
 //        and a root "EventSystem" when none is left.
 //   Engine.LoadScene(string sceneName)       loads the first scene at once (as the player does at launch).
 //   Engine.Frame()                           runs one frame: Time advances by Engine.FrameStep (default 1/30 s).
-//   Engine.RunUntilIdle(float maxSeconds)    runs frames until Idle held for Engine.SettleFrames frames in a row
-//        (default 30, so `yield return null` loops get to finish) (true), or maxSeconds of game or real time passed
-//        (false). While HTTP is in flight it waits for it, at most one FrameStep of real time per frame.
+//   Engine.RunUntilIdle(float maxSeconds, Func<bool> stop = null)   runs frames until Idle held for Engine.SettleFrames
+//        frames in a row (default 30, so `yield return null` loops get to finish) or stop() holds after a frame (true),
+//        or maxSeconds of game or real time passed (false). While HTTP is in flight it waits for it, at most one
+//        FrameStep of real time per frame.
 //   Engine.Idle                              nothing pending: no unfinished WWW/AsyncOperation, no coroutine waiting
 //        on time or on those, no pending Start/timed Destroy, no busy check (AddBusyCheck) saying busy.
 //        A coroutine past its 10th WaitForSeconds is taken as a repeating timer and does not count as pending; while
@@ -164,14 +165,14 @@ namespace UnityEngine {
 			ProcessDestroys();
 		}
 
-		public static bool RunUntilIdle (float maxSeconds) {
+		public static bool RunUntilIdle (float maxSeconds, Func<bool> stop = null) {
 			float start = Time.time;
 			Stopwatch sw = Stopwatch.StartNew();
 			int idleFrames = 0;
 			while (true) {
 				Frame();
 				idleFrames = Idle ? idleFrames + 1 : 0;
-				if (idleFrames >= SettleFrames) return true;
+				if (idleFrames >= SettleFrames || (stop != null && stop())) return true;
 				if (Time.time - start >= maxSeconds || sw.Elapsed.TotalSeconds >= maxSeconds) return false;
 				bool io = false;
 				foreach (IPending op in operations) io |= op.InFlight;
