@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -10,8 +11,9 @@ namespace Jalriren.Tests
 	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
 	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
 	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
-	// up on the field surrenders and goes home; an expedition left after a battle is offered again at the next start;
-	// an area cleared before is skipped with a skip ticket.
+	// up on the field or in a battle surrenders and goes home; in a battle the user picks a face's skill and its target
+	// and sets the AI off and on; an expedition left after a battle is offered again at the next start; an area cleared
+	// before is skipped with a skip ticket.
 	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
 	{
 		public sealed class Server : IDisposable
@@ -83,17 +85,56 @@ namespace Jalriren.Tests
 		public void ExpeditionLeftAfterABattleIsRestartedFromTheHomeScreen() {
 			string device = Player.TransferredDevice(server.Port);
 			try {
+				// The battle of 森の奥 (大猪 and 子猪, whose HP the boss gauge shows) runs while the user acts: with the AI off
+				// ハル's 居合斬り waits; held, aimed at 子猪 and let go it fells it; tapped after its recast it strikes the
+				// auto target; with the AI on again the AI uses it after the next recast. Then the battle is waited out.
 				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #1\n"
-					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nwait 5\nquit\n", server.Port, device);
+					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nscreen\ncall BattleUIManager.unsetAICmd\nwait 3\nscreen\n"
+					+ "hold prefabActionButton(Clone) #1\nwait 0.5\ncall TargetSelector.EnterRight\nscreen\nrelease prefabActionButton(Clone) #1\nwait 1.5\nscreen\n"
+					+ "wait 10\ntap prefabActionButton(Clone) #1\nscreen\nwait 1.5\nscreen\ncall BattleUIManager.SetAICmd\nwait 12\nscreen\nwait\nscreen\nquit\n",
+					server.Port, device);
 				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\nscreen\n"
 					+ "tap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
 
 				Assert.DoesNotContain("[Exception]", left);
+				// ハル's MP (the first face's): 5 for each use of 居合斬り, none while the AI is off.
+				Func<int, string> haruMp = n => Regex.Match(Player.Screen(left, n), "^text mpText \"(\\d+)\"$", RegexOptions.Multiline).Groups[1].Value;
+				Shows(Player.Screen(left, 0), "scene SoloBattle", "text unitName \"大猪\"", "text Name \"子猪\"", "text Num \"400\"");
+				Assert.Equal(new[] { "90", "90", "90", "85", "85", "80", "75" }, Enumerable.Range(0, 7).Select(haruMp));
+				Shows(Player.Screen(left, 2), "text skillName \"居合斬り\"", "text targetName \"子猪\"");
+				Shows(Player.Screen(left, 3), "text Num \"0\"");
+				// The face shows the skill set (its kind) until the unit acts.
+				Shows(Player.Screen(left, 4), "text skillName \"技\"");
+				Shows(Player.Screen(left, 7), "scene SoloBattleField", "text _expText \"80\"");
 				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
 				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
 				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
 				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"");
 				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
+				Assert.DoesNotContain("[Exception]", output);
+			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		[Fact]
+		public void SurrenderingMidBattleGoesHome() {
+			// レン, whose AP this test spends (and whose transfer keeps the rentals' order, レン's being the last): the
+			// battle's suspend button opens the field menu, whose give-up surrenders.
+			string device = Player.TransferredDevice(server.Port, "19191919", "pass1919");
+			try {
+				string output = Player.Run(Player.ToHome + RaidTests.CloseBonuses + "tap SoloButton\ntap buttonPrefab(Clone) #2\ntap woodButton #2\n"
+					+ "tap cellBase(Clone) #1\ncall SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nwait 3\nscreen\n"
+					+ "call SoloBattleScene.SuspendAndOpenMenu\ncall SoloBattleFieldMenuWindow.OnClickGiveUpButton\nscreen\ntap YesButton\nscreen\nquit\n",
+					server.Port, device);
+				string later = Player.Run("call TapStartSceneController.OnClick\nscreen\nquit\n", server.Port, device);
+
+				Shows(Player.Screen(output, 0), "scene SoloBattle", "text unitName \"大猪\"", "text charaName \"レン\"");
+				Shows(Player.Screen(output, 1), "window YesNoWindow", "text title \"東の森 森の奥\"", "text MainText \"ここで取得したものは全て失われます\\n本当に諦めますか？\"");
+				Shows(Player.Screen(output, 2), "scene MainMenu", "text _unitNameText \"レン\"");
+				// The server has dropped the expedition: the next start offers no restart.
+				Shows(Player.Screen(later, 0), "scene MainMenu");
+				Assert.DoesNotContain("中断した所から再開しますか？", Player.Screen(later, 0));
 				Assert.DoesNotContain("[Exception]", output);
 			} finally {
 				Directory.Delete(device, true);

@@ -172,7 +172,7 @@ namespace Jalriren.Battle.Solo
 
 		public bool IsActionEnable(double time)
 		{
-			return time >= next_action_at;
+			return IsAlive && time >= next_action_at;
 		}
 
 		public int UntilNextTurnMsec(double time)
