@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -52,19 +54,26 @@ namespace Jalriren.Tests
 			}
 		}
 
-		// The second boss asks for two items the host lacks, so its upper item is used (UseRaidItemConfirmWindow); the host
-		// withdraws (SurrenderButton, once its window is open): the battle is lost, a raid tip shows on the boss list, no
-		// reward, the item is gone.
+		// The second boss asks for two items the host lacks, so its upper item is used (UseRaidItemConfirmWindow). In the
+		// battle the host has its 癒しの式姫 cast 快癒 on an ally (ability_player) and its own unit the esoterica 奥義・桜花の陣
+		// on the party; each goes out under its name (the caption over the unit, shown for 2 s from the unit's next turn,
+		// so three looks a second apart) and costs its MP. Then it withdraws (SurrenderButton, once its window is open):
+		// the battle is lost, a raid tip shows on the boss list, no reward, the item is gone.
 		[Fact]
 		public void HostWithdrawsAndLosesTheUpperItem() {
 			using (var server = new GameServer()) {
 				string device = Player.TransferredDevice(server.Port, Ren, RenPass);
 				try {
+					const string Looks = "sleep 1\nscreen\nsleep 1\nscreen\nsleep 1\nscreen\n";
 					string output = Player.Run(Player.ToHome + CloseBonuses + "tap RaidButton\ntap _button #2\ncall JoinRoomListSceneController.OnClickRecruitButton\n"
-						+ "screen\ntap _yesButton\ncall RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\ncall SurrenderButton.OnClick\nsleep 1\n"
-						+ "tap YesButton\nsleep 12\nscreen\nquit\n", server.Port, device);
+						+ "screen\ntap _yesButton\ncall RecruitRoomSceneController.OnClickBattleStartButton\nsleep 2\n"
+						+ "tap faces2\ntap prefabActionButton(Clone) #5\n" + Looks + "tap faces0\ntap prefabEsotericaButton(Clone) #1\n" + Looks
+						+ "call SurrenderButton.OnClick\nsleep 1\ntap YesButton\nsleep 12\nscreen\nquit\n", server.Port, device);
 					Clean(output);
-					string confirm = Player.Screen(output, 0), lost = Player.Screen(output, 1);
+					string confirm = Player.Screen(output, 0), lost = Player.Screen(output, 7);
+					Func<int, string, bool> seen = (from, line) => Enumerable.Range(from, 3).Any(n => Player.Has(Player.Screen(output, n), line));
+					Assert.True(seen(1, "text text \"快癒\"") && Player.Has(Player.Screen(output, 3), "text mpText \"102\""), output);
+					Assert.True(seen(4, "text text \"奥義・桜花の陣\"") && Player.Has(Player.Screen(output, 6), "text mpText \"70\""), output);
 					Assert.True(Player.Has(confirm, "window UseRaidItemConfirmWindow") && Player.Has(confirm, "text _requireUpperItemText \"土蜘蛛の上証\""), confirm);
 					Assert.True(Player.Has(lost, "scene JoinBossList") && Player.Has(lost, "text TitleText \"協力戦のヒント\""), lost);
 					Assert.True(Player.Has(lost, "text _requireItemNameText \"土蜘蛛の上証\"") && Player.Has(lost, "text _haveNumValue \"0\""), lost);

@@ -2,7 +2,8 @@
 // (match_join), and the fight runs here in real time on the /battle Faye mount. The clients publish their commands on
 // /battle/{id}/command; what they cause goes out on /battle/{id}/info (actions, the result) and on each player's
 // private channel (sync_all, battle_finished). Every unit acts when its turn comes round (sooner with more agility):
-// a player unit by its player's last command, else with a normal attack on the boss; the boss hits a player unit.
+// a player unit by its player's last command (an item, an ability), else by its party's AI or with a normal attack on
+// the boss; the boss hits a player unit.
 // Damage comes from the units' and the boss's stats. The battle ends when the boss or every party falls, or the host
 // withdraws; the winners' drops and money are kept, and finish.json reports them.
 'use strict';
@@ -28,7 +29,8 @@ module.exports = s => {
 				unit_type: 1, id: id, battle_index: first + i, player_id: u.player.id, name: json.name, level: json.job_level,
 				max_hp: json.max_hp, real_hp: json.max_hp, max_mp: json.max_mp, real_mp: json.max_mp,
 				strength: json.total_strength, intellect: json.total_intellect, mind: json.total_mind, agility: json.total_agility,
-				turn: turnMs(json.total_agility), next_at: 0, command: null, given: 0, taken: 0
+				turn: turnMs(json.total_agility), next_at: 0, command: null, given: 0, taken: 0,
+				abilities: json.active_abilities.filter(a => a.is_set && a.equip_useable).map(a => a.code), recast: {}
 			};
 		});
 	}
@@ -130,6 +132,41 @@ module.exports = s => {
 		return true;
 	}
 
+	// An ability the player chose for the unit's turn (ability_enemy / ability_player as the client sends them) or that
+	// the AI picked: the seed's master gives its MP, recast and target (ability_player: the unit of target_index, 0 the
+	// party); its power is damage1_ratio times the unit's plain blow (a heal: times its mind). It goes out under its own
+	// name and code.
+	function useAbility(b, x, cmd, now) {
+		const a = cmd && cmd.ability_code && s.masters.active_ability_masters.find(m => m.code === cmd.ability_code);
+		if (!a || !x.abilities.includes(a.code) || x.real_mp < a.mp || (x.recast[a.code] || 0) > now) return false;
+		x.real_mp -= a.mp;
+		x.recast[a.code] = now + a.recast_sec * 1000;
+		const heal = cmd.command_type === 'ability_player', ratio = a.damage1_ratio || 1;
+		const targets = heal ? fighters(b).filter(y => alive(y) && (cmd.target_index ? y.battle_index === cmd.target_index : partyOf(b, y) === partyOf(b, x))) : [b.enemy];
+		const value = heal ? Math.round(x.mind * ratio) : Math.max(1, Math.round((a.magic_flg ? x.intellect * 3 : x.strength * 2) * ratio) + x.level * 2 - b.boss.defense);
+		for (const y of targets) y.real_hp = heal ? Math.min(y.max_hp, y.real_hp + value) : Math.max(0, y.real_hp - value);
+		if (!heal) { x.given += value; b.enemy.taken = (b.enemy.taken || 0) + value; }
+		const effect = { effect_name: heal ? 'hp_auto_recovery' : a.magic_flg ? '00_magic' : '00_ws', hp_value: [value], mp_value: [], hp_type: heal ? 1 : 2, mp_type: 0, name: a.name, ability_kind: a.ability_kind, critical: false, miss: false };
+		publish('/battle/' + b.id + '/info', {
+			info_type: 'action',
+			info: {
+				action: { action: 'ability', name: a.name, code: a.code, kind: 0, ability_kind: a.ability_kind, magic_flg: !!a.magic_flg, target_kind: a.target_kind, use_sp: false, stance: false },
+				targets: targets.map(y => unitInfo(b, y, effect)), actor: unitInfo(b, x)
+			}
+		});
+		return true;
+	}
+
+	// With the AI on, as the solo engine's full attacker (the units' AI type) against the one boss: the unit's usable
+	// attack ability on an enemy with the longest recast, unless a plain blow fells the boss.
+	function aiCommand(b, x, now) {
+		if (x.strength * 2 + x.level * 2 - b.boss.defense >= b.enemy.real_hp) return null;
+		const usable = x.abilities.map(code => s.masters.active_ability_masters.find(m => m.code === code))
+			.filter(a => a.ability_kind === 1 && a.target_kind === 10 && x.real_mp >= a.mp && (x.recast[a.code] || 0) <= now);
+		const a = usable.sort((p, q) => q.recast_sec - p.recast_sec)[0];
+		return a ? { command_type: 'ability_enemy', ability_code: a.code } : null;
+	}
+
 	function tick(b) {
 		const now = Date.now();
 		const boss = b.enemy;
@@ -139,6 +176,7 @@ module.exports = s => {
 			const cmd = x.command;
 			x.command = null;
 			if (cmd && cmd.command_type === 'battle_item' && useItem(b, x, cmd)) continue;
+			if (useAbility(b, x, cmd || (partyOf(b, x).ai !== false ? aiCommand(b, x, now) : null), now)) continue;
 			const magic = cmd && cmd.command_type === 'ability_enemy';
 			const power = magic ? x.intellect * 3 : x.strength * 2;
 			act(b, x, boss, magic ? '術' : '攻撃', Math.max(1, power + x.level * 2 - b.boss.defense), magic ? '00_magic' : '00_ws');
@@ -204,6 +242,8 @@ module.exports = s => {
 				} else if (data.command_type === 'mode') publish(ch, { info_type: 'mode', info: { mode: b.mode } });
 				else if (data.command_type === 'player_ids') publish(ch, { info_type: 'player_ids', info: b.parties.map(x => x.user.player.id) });
 				else if (data.command_type === 'set_auto_target') publish(ch, { info_type: 'next_auto_target', info: { player_id: p.user.player.id, target_index: data.target_index } });
+				// The AI plays the units of a party that have no command; it is on until its player sets it off.
+				else if (data.command_type === 'set_ai' || data.command_type === 'unset_ai') p.ai = data.command_type === 'set_ai';
 				else if (['battle_command', 'ability_enemy', 'ability_player', 'battle_item'].includes(data.command_type)) {
 					const x = p.units.find(y => y.battle_index === data.battle_index);
 					if (x) x.command = data;
