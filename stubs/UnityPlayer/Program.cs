@@ -14,7 +14,8 @@
 //                              frames, 3; the summon animations, one per rarity, 6; the battle faces, 5; JoinRoomList's
 //                              party slots, 3;
 //      Engine.SetChildNames / SetChildCount   the children the code takes by position or name (UnitDetail's tabs,
-//                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob);
+//                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob, the raid's
+//                              stamp buttons);
 //      Engine.SetFieldValue    values on prefabs (PartyList's page counts, its carousel's one scroll direction, the
 //                              row kinds of the friend and equipment lists);
 //      Engine.SetComponentType the row class of each scene's list;
@@ -192,6 +193,8 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.JoinRoomsListItemVO>), "JoinRoomList", typeof(Scenes.School.Raidmatching.JoinRoomsListItem));
 		foreach (string room in new[] { "RecruitRoom", "JoinRoom" })
 			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.RoomMembersListItemVO>), room, typeof(Scenes.School.Raidmatching.RoomMembersListItem));
+		// The stamp buttons of a raid room's stamp panel and of the raid battle's speak panel, one per slot of a stamp page.
+		foreach (string panel in new[] { "StampListPanel", "speakPanel" }) Engine.SetChildCount(panel, typeof(Button), 8);
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.SelectableFriendsListItemVO>), null, typeof(Scenes.ExpeditionMenu.SelectableFriendsList.SelectableFriendsListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.FriendCandidatesListItemVO>), "RaidFriendsApplication", typeof(Scenes.ExpeditionMenu.Result.FriendCandidatesListItem));
 		foreach (string motion in new[] { "attack_f", "magic_f" }) Engine.SetAnimatorEvent("Base", motion, "OnMotionFinish", motion);

@@ -88,9 +88,12 @@ namespace Jalriren.Tests
 			using (var server = new GameServer()) {
 				string host = Player.TransferredDevice(server.Port, Ren, RenPass), guest = Player.TransferredDevice(server.Port, "87654321", "pass5678");
 				try {
+					// In the room the guest sends a stamp (ありがとう, its stamp panel's second), which the host's room shows
+					// with the guest's name; after the boss falls the host sends one from the battle's speak panel, which its
+					// stamp log shows.
 					Task<string> hosting = Task.Run(() => Player.Run(ToRoomList + "call JoinRoomListSceneController.OnClickRecruitButton\nsleep 40\nscreen\n"
-						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 35\nscreen\nquit\n", server.Port, host));
-					string joined = Player.Run("sleep 12\n" + ToRoomList + "call JoinRoomsListItem.OnClickButton\nsleep 2\nscreen\nsleep 60\nscreen\n"
+						+ "call RecruitRoomSceneController.OnClickBattleStartButton\nsleep 4\ntap Button0\nsleep 1\nscreen\nsleep 30\nscreen\nquit\n", server.Port, host));
+					string joined = Player.Run("sleep 12\n" + ToRoomList + "call JoinRoomsListItem.OnClickButton\nsleep 2\nscreen\ntap Button1\nsleep 60\nscreen\n"
 						+ "call RaidResultSceneController.OnClickNextButton\ncall ExpeditionResultDropSceneController.OnClickNextPage\nscreen\n"
 						+ "call FriendCandidatesListItem.OnClickButton\ncall RaidFriendsApplicationSceneController.OnClickApplicationButton\nscreen\nquit\n",
 						server.Port, guest);
@@ -101,8 +104,11 @@ namespace Jalriren.Tests
 					Assert.True(Player.Has(rooms, "text _recruitNumText \"1\"") && Player.Has(rooms, "text PlayerNameText \"レン\""), rooms);
 					Assert.True(Player.Has(room, "scene JoinRoom") && Player.Has(room, "text PlayerNameText \"ナツ\""), room);
 					string recruit = Player.Screen(hosted, 2);
-					Assert.True(Player.Has(recruit, "scene RecruitRoom") && Player.Has(recruit, "text PlayerNameText \"ナツ\""), recruit);
-					Assert.True(Player.Has(Player.Screen(hosted, 3), "scene RaidResult"), hosted);
+					Assert.True(Player.Has(recruit, "scene RecruitRoom") && Player.Has(recruit, "text PlayerNameText \"ナツ\"") && Player.Has(recruit, "text playerName \"ナツ\""), recruit);
+					string won = Player.Screen(hosted, 3);
+					Assert.True(Player.Has(won, "button Button7") && Player.Has(won, "text Name \"レン\""), won);
+					Assert.True(Player.Has(Player.Screen(hosted, 4), "scene RaidResult"), hosted);
+					Assert.Contains("POST /api/matchings/stamp.json 200", server.Output);
 					string result = Player.Screen(joined, 3), friends = Player.Screen(joined, 4), offered = Player.Screen(joined, 5);
 					Assert.True(Player.Has(result, "scene RaidResult") && Player.Has(result, "text _mapNameText \"大トバリ・鬼火\""), result);
 					Assert.True(Player.Has(friends, "scene RaidFriendsApplication") && Player.Has(friends, "text _playerNameText \"レン\""), friends);

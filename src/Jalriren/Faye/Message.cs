@@ -8,7 +8,10 @@ namespace Jalriren.Faye {
 	/// </summary>
 	public class Message : Dictionary<string, object> {
 		public string ToJson() {
-			return JsonMapper.ToJson(this);
+			// Through a writer of its own, so a JsonData value (a list) keeps the writer's place.
+			JsonWriter writer = new JsonWriter();
+			JsonMapper.ToJson(this, writer);
+			return writer.ToString();
 		}
 	}
 }

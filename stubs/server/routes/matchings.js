@@ -158,6 +158,12 @@ module.exports = s => {
 		} else if (room) leave(c.user, room);
 		return {};
 	});
+	// A stamp a member sends in the room (the master id): every member's device shows it with the sender's name.
+	s.route('POST', '/api/matchings/stamp\\.json', { auth: true, player: true }, c => {
+		const room = roomOf(c.user);
+		if (room) publish('/matching/' + room.id, { command_type: 'stamp', player_id: c.user.player.id, stamp_id: c.body.stamp_id });
+		return {};
+	});
 	s.route('POST', '/api/matchings/kick\\.json', { auth: true, player: true }, c => {
 		const room = roomOf(c.user);
 		if (!room || room.owner !== c.user) throw new s.ApiError(1, '部屋の主催者ではありません。');
