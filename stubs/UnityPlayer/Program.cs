@@ -15,9 +15,9 @@
 //                              party slots, 3;
 //      Engine.SetChildNames / SetChildCount   the children the code takes by position or name (UnitDetail's tabs,
 //                              FriendSearch's id field, the summon tabs, the class pages of ChangeJob, EquipChange's
-//                              slot tabs, types 1-6) or gathers by component (PlayerCreate's toggles: one per job a new
-//                              player may choose, 6, and per hair style and colour, 6 each, as its preloaded
-//                              appearance codes; the field's party panel faces, 8: two parties of 4);
+//                              slot tabs, types 1-6, the raid's stamp buttons) or gathers by component (PlayerCreate's
+//                              toggles: one per job a new player may choose, 6, and per hair style and colour, 6 each,
+//                              as its preloaded appearance codes; the field's party panel faces, 8: two parties of 4);
 //      Engine.SetFieldValue    values on prefabs (PartyList's page counts, its carousel's one scroll direction, the
 //                              row kinds of the friend and equipment lists) and components on scene objects
 //                              (EquipChange's tab row keeps one tab selected);
@@ -39,6 +39,8 @@
 //                            press and release handlers); with
 //                            #N the N-th such one (1-based, in screen order), for rows of a list that share a name
 //      hold NAME [#N]        press and hold the active object named NAME (its IPointerDownHandler, e.g. a long tap)
+//      release NAME [#N]     let go of the held object NAME (its IPointerUpHandler, e.g. a skill button whose target
+//                            the user picked while holding it)
 //      call TYPE[#N].METHOD ARGS  a public method of the active TYPE component (the N-th one with #N), or a static
 //                            one (what a scene file would have wired to a button); arguments are converted to the
 //                            parameter types
@@ -47,7 +49,8 @@
 //      drag NAME [#N] X Y    long-press the active object NAME (its press handler, e.g. a LongTap), move the held pointer
 //                            to the screen point X Y (0 0 bottom left, 640 1136 top right) and let go
 //      slide NAME VALUE      drag the active Slider named NAME to VALUE (its value-changed event runs)
-//      wait [SECONDS]        run frames until nothing is pending, or for SECONDS of game time
+//      wait [SECONDS]        run frames until nothing is pending (a running battle to its end), or for SECONDS of
+//                            game time
 //      sleep SECONDS         run frames for SECONDS of real time, the game's clock keeping pace (as a user waits for
 //                            other players or a server that lives in real time, e.g. a raid battle)
 //      screen                print what the screen shows, one line each:
@@ -57,8 +60,10 @@
 //                                                 (texts that are empty and buttons that are not interactable are left out)
 //      quit                  end (so does the end of the input); lines starting with # are comments
 //    After the start and after each tap/call/type, frames run until nothing is pending (as a user waits for the
-//    screen to settle). Commands read from a file or pipe are echoed as "> COMMAND". The errors the game logs,
-//    printed by the engine stand-in ("[Error] ...", "[Exception] ..."), go to standard output in their place.
+//    screen to settle), or while a battle runs (time going) for one frame: a step that starts a battle returns once
+//    its screen is up, and the battle (with a window opened meanwhile) goes on only while the user waits. Commands
+//    read from a file or pipe are echoed as "> COMMAND". The errors the game logs, printed by the engine stand-in
+//    ("[Error] ...", "[Exception] ..."), go to standard output in their place.
 // Servers are reached only through UNITY_HOST_MAP (stubs/UnityEngine/Core/WWW.cs); data stays in UNITY_DATA_DIR.
 using System;
 using System.Collections.Generic;
@@ -100,6 +105,7 @@ public static class Program {
 			switch (words[0]) {
 			case "tap": Tap(rest); Settle(); break;
 			case "hold": Hold(rest); Settle(); break;
+			case "release": Hold(rest, false); Settle(); break;
 			case "call": Call(words.Length > 1 ? words[1] : "", line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Skip(2).ToArray()); Settle(); break;
 			case "type": Type(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : ""); Settle(); break;
 			case "drag": Drag(rest); Settle(); break;
@@ -208,6 +214,8 @@ public static class Program {
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.JoinRoomsListItemVO>), "JoinRoomList", typeof(Scenes.School.Raidmatching.JoinRoomsListItem));
 		foreach (string room in new[] { "RecruitRoom", "JoinRoom" })
 			Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.RoomMembersListItemVO>), room, typeof(Scenes.School.Raidmatching.RoomMembersListItem));
+		// The stamp buttons of a raid room's stamp panel and of the raid battle's speak panel, one per slot of a stamp page.
+		foreach (string panel in new[] { "StampListPanel", "speakPanel" }) Engine.SetChildCount(panel, typeof(Button), 8);
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.SelectableFriendsListItemVO>), null, typeof(Scenes.ExpeditionMenu.SelectableFriendsList.SelectableFriendsListItem));
 		Engine.SetComponentType(typeof(Jalriren.UI.TableViewCell<Jalriren.VO.FriendCandidatesListItemVO>), "RaidFriendsApplication", typeof(Scenes.ExpeditionMenu.Result.FriendCandidatesListItem));
 		foreach (string motion in new[] { "attack_f", "magic_f" }) Engine.SetAnimatorEvent("Base", motion, "OnMotionFinish", motion);
@@ -217,13 +225,22 @@ public static class Program {
 		Engine.LoadScene("Initialize");
 	}
 
-	static void Settle () {
-		if (!Engine.RunUntilIdle(SettleSeconds)) Console.WriteLine("still busy after " + SettleSeconds + " s");
+	// A step returns once the screen has settled, or once a battle runs (its screen up, time going): the battle goes on
+	// only while the user waits.
+	static void Settle (bool battle = true) {
+		if (!Engine.RunUntilIdle(SettleSeconds, battle ? Battling : (Func<bool>)null)) Console.WriteLine("still busy after " + SettleSeconds + " s");
+	}
+
+	static readonly FieldInfo battleMode = typeof(Jalriren.Battle.BaseBattle).GetField("_mode", BindingFlags.NonPublic | BindingFlags.Instance);
+
+	static bool Battling () {
+		Jalriren.Battle.BaseBattle battle = App.core.currentBattleVO != null ? App.core.currentBattle : null;
+		return battle != null && Time.timeScale > 0 && battleMode.GetValue(battle).ToString() == "BATTLE_LOOP";
 	}
 
 	static void Wait (string seconds) {
 		float s;
-		if (seconds == "") { Settle(); return; }
+		if (seconds == "") { Settle(false); return; }
 		if (!float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) { Console.WriteLine("wait: not a number of seconds: " + seconds); return; }
 		for (float end = Time.realtimeSinceStartup + s; Time.realtimeSinceStartup < end; ) Engine.RunUntilIdle(end - Time.realtimeSinceStartup);
 	}
@@ -304,11 +321,12 @@ public static class Program {
 		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 	}
 
-	static void Hold (string name) {
+	static void Hold (string name, bool down = true) {
 		int nth = Nth(ref name);
 		GameObject target = Pressable(name, nth);
-		if (target == null) { Console.WriteLine("hold: no active press handler named " + name); return; }
-		ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		if (target == null) { Console.WriteLine((down ? "hold" : "release") + ": no active press handler named " + name); return; }
+		if (down) ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerDownHandler);
+		else ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.pointerUpHandler);
 	}
 
 	static void Call (string what, string[] args) {
