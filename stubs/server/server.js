@@ -33,6 +33,17 @@ class ApiError extends Error {
 // ---------------------------------------------------------------- state helpers
 
 const jobOf = code => masters.job_masters.find(j => j.code === code) || { code: code, name: '', kind: 0 };
+// A player's own unit or piece of equipment by its id; else the call is refused.
+function ownUnit(u, id) {
+	const unit = u.units.find(x => x.id === +id);
+	if (!unit) throw new ApiError(1, '式姫が見つかりません。');
+	return unit;
+}
+function ownPiece(u, id) {
+	const e = u.equipments.find(x => x.id === +id);
+	if (!e) throw new ApiError(1, '装備が見つかりません。');
+	return e;
+}
 const itemOf = code => data.items.find(i => i.code === code) || masters.soul_items.find(i => i.code === code);
 const randomHex = n => crypto.randomBytes(n).toString('hex');
 const jstDate = () => new Date(Date.now() + 9 * 3600e3).toISOString().slice(0, 10);
@@ -435,7 +446,7 @@ module.exports = {
 	data, masters, host, route, watch, ApiError, STATS, MERIT_ATTRS, bayeux, login, jobOf, itemOf, randomHex, jstDate, nextId, faceName, nextExp, slotOf,
 	unitJson, partyJson, playerJson, itemJson, addItem, storyJson
 };
-Object.assign(module.exports, { equipOf, enchantOf, equipJson, attrMaxExp, grantReward });
+Object.assign(module.exports, { equipOf, enchantOf, equipJson, attrMaxExp, grantReward, ownUnit, ownPiece });
 const routesDir = path.join(__dirname, 'routes');
 if (fs.existsSync(routesDir)) for (const f of fs.readdirSync(routesDir).filter(f => f.endsWith('.js')).sort()) require(path.join(routesDir, f))(module.exports);
 

@@ -2,16 +2,11 @@
 // learning abilities from skill books (one, or several at once).
 'use strict';
 module.exports = s => {
-	const unitOf = (c, id) => {
-		const unit = c.user.units.find(x => x.id === +id);
-		if (!unit) throw new s.ApiError(1, 'ユニットが見つかりません。');
-		return unit;
-	};
 	const actives = (c, unit) => (c.user.unit_abilities || (c.user.unit_abilities = {}))[unit.id] || (c.user.unit_abilities[unit.id] = []);
 	const passives = (c, unit) => (c.user.unit_passives || (c.user.unit_passives = {}))[unit.id] || (c.user.unit_passives[unit.id] = []);
 	const unitReply = (c, unit) => ({ unit: s.unitJson(c.user, unit), passive_abilities: [] });
 	const unitRoute = (name, handler) => s.route('POST', '/api/units/(\\d+)/' + name + '\\.json', { auth: true, player: true }, c => {
-		const unit = unitOf(c, c.params[0]);
+		const unit = s.ownUnit(c.user, c.params[0]);
 		handler(c, unit);
 		return unitReply(c, unit);
 	});
@@ -27,7 +22,7 @@ module.exports = s => {
 	unitRoute('set_all_passive_ability', (c, unit) => { for (const p of passives(c, unit)) p.is_set = (c.body.set_ability || []).includes(p.code); });
 	unitRoute('unset_all_passive_abilities', (c, unit) => { for (const p of passives(c, unit)) p.is_set = false; });
 	s.route('POST', '/api/units/(\\d+)/set_ai_type\\.json', { auth: true, player: true }, c => {
-		unitOf(c, c.params[0]).ai_type = c.body.ai_type;
+		s.ownUnit(c.user, c.params[0]).ai_type = c.body.ai_type;
 		return {};
 	});
 
@@ -56,19 +51,19 @@ module.exports = s => {
 		} };
 	};
 	s.route('POST', '/api/units/confirm_acquire_book\\.json', { auth: true, player: true }, c => {
-		const unit = unitOf(c, c.body.base_unit_id);
+		const unit = s.ownUnit(c.user, c.body.base_unit_id);
 		const r = study(c, unit, bookOf(c, c.body.material_item_id).code, 1);
 		return { learn_active_ability_master: r.master, is_new_active_ability: !r.had, exp: r.exp };
 	});
 	s.route('POST', '/api/units/use_acquire_book\\.json', { auth: true, player: true }, c => {
-		const unit = unitOf(c, c.body.base_unit_id);
+		const unit = s.ownUnit(c.user, c.body.base_unit_id);
 		const book = bookOf(c, c.body.material_item_id);
 		const r = study(c, unit, book.code, 1);
 		if (r.learnable) { r.apply(); book.num--; }
 		return { is_success: r.learnable, learn_active_ability_master: r.master, is_new_active_ability: !r.had, unit: s.unitJson(c.user, unit) };
 	});
 	s.route('POST', '/api/units/bulk_acquire\\.json', { auth: true, player: true }, c => {
-		const unit = unitOf(c, c.body.unit_id);
+		const unit = s.ownUnit(c.user, c.body.unit_id);
 		const codes = c.body.use_item_codes || [], counts = c.body.use_item_counts || [];
 		const stacks = codes.map((code, i) => {
 			const stack = books(c).find(x => x.code === code && s.itemOf(code).item_type === 190);

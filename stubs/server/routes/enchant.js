@@ -3,11 +3,6 @@
 // and taking an enchant off with the disenchant item. The items come from the bag.
 'use strict';
 module.exports = s => {
-	const equipOf = (c, id) => {
-		const e = c.user.equipments.find(x => x.id === +id);
-		if (!e) throw new s.ApiError(1, '装備が見つかりません。');
-		return e;
-	};
 	const stackOf = (c, code) => {
 		const stack = c.user.bag.find(x => x.code === +code && x.num > 0);
 		if (!stack) throw new s.ApiError(1, s.itemOf(+code) ? s.itemOf(+code).name + 'を所持していません。' : 'アイテムがありません。');
@@ -22,16 +17,16 @@ module.exports = s => {
 	const reply = (c, e, enchant) => ({ equip: s.equipJson(c.user, e), enchant: enchant, equiped_unit: wearer(c, e) });
 
 	s.route('GET', '/api/enchants/candidates\\.json', { auth: true, player: true }, c => {
-		equipOf(c, c.query.id);
+		s.ownPiece(c.user, c.query.id);
 		return held(c, i => i.item_type === 160).map(i => ({ item: i, enchant_info: s.data.enchants.filter(x => x.item_code === i.code).map(infoJson) }));
 	});
 	s.route('GET', '/api/enchants/equip_info\\.json', { auth: true, player: true }, c => {
 		const code = s.data.disenchant_item_code;
 		const stack = c.user.bag.find(x => x.code === code);
-		return { equipment: s.equipJson(c.user, equipOf(c, c.query.equip_id)), disenchant_item: stack ? s.itemJson(stack, c.user.bag.indexOf(stack)) : Object.assign({ num: 0 }, s.itemOf(code)) };
+		return { equipment: s.equipJson(c.user, s.ownPiece(c.user, c.query.equip_id)), disenchant_item: stack ? s.itemJson(stack, c.user.bag.indexOf(stack)) : Object.assign({ num: 0 }, s.itemOf(code)) };
 	});
 	s.route('POST', '/api/enchants/enchant\\.json', { auth: true, player: true }, c => {
-		const e = equipOf(c, c.body.equip_id);
+		const e = s.ownPiece(c.user, c.body.equip_id);
 		if (e.enchants.length >= (e.max_enchant_count || 0)) throw new s.ApiError(1, '付与枠に空きがありません。');
 		const stack = stackOf(c, c.body.item_code);
 		const table = s.data.enchants.filter(x => x.item_code === stack.code);
@@ -42,7 +37,7 @@ module.exports = s => {
 		return reply(c, e, infoJson(got, e.enchants.length - 1));
 	});
 	s.route('POST', '/api/enchants/disenchant\\.json', { auth: true, player: true }, c => {
-		const e = equipOf(c, c.body.equip_id);
+		const e = s.ownPiece(c.user, c.body.equip_id);
 		const i = +c.body.enchant_id - 1;
 		if (!(i >= 0 && i < e.enchants.length)) throw new s.ApiError(1, '付与が見つかりません。');
 		stackOf(c, s.data.disenchant_item_code).num--;
@@ -50,11 +45,11 @@ module.exports = s => {
 		return reply(c, e, gone);
 	});
 	s.route('GET', '/api/enchants/open_slot_items\\.json', { auth: true, player: true }, c => {
-		equipOf(c, c.query.equip_id);
+		s.ownPiece(c.user, c.query.equip_id);
 		return held(c, i => i.open_slot_ratio > 0).map(i => ({ success_ratio: i.open_slot_ratio, item: i }));
 	});
 	s.route('POST', '/api/enchants/open_slot\\.json', { auth: true, player: true }, c => {
-		const e = equipOf(c, c.body.equip_id);
+		const e = s.ownPiece(c.user, c.body.equip_id);
 		if ((e.max_enchant_count || 0) >= (s.equipOf(e.code).limit_enchant_count || 0)) throw new s.ApiError(1, 'これ以上付与枠を開けられません。');
 		const stack = stackOf(c, c.body.open_item_code);
 		if (!(s.itemOf(stack.code).open_slot_ratio > 0)) throw new s.ApiError(1, 'このアイテムでは付与枠を開けられません。');

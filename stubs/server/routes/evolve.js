@@ -4,8 +4,7 @@
 'use strict';
 module.exports = s => {
 	function evolveOf(u, id) {
-		const unit = u.units.find(x => x.id === +id);
-		if (!unit) throw new s.ApiError(1, '式姫が見つかりません。');
+		const unit = s.ownUnit(u, id);
 		const evolve = unit.player_unit ? null : s.data.evolves.find(e => e.job_code === unit.job_code);
 		if (!evolve) throw new s.ApiError(1, 'この式姫は進化できません。');
 		return { unit: unit, evolve: evolve, job: s.jobOf(evolve.success_job_code) };

@@ -7,12 +7,6 @@ module.exports = s => {
 	const conf = () => s.data.merit;
 	const statusCost = (unit, attr) => conf().status_cost * (((unit.merit || {})[attr] || 0) + 1);
 
-	function unitOf(u, id) {
-		const unit = u.units.find(x => x.id === +id);
-		if (!unit) throw new s.ApiError(1, '式姫が見つかりません。');
-		return unit;
-	}
-
 	function spend(unit, cost) {
 		if ((unit.merit_exp || 0) < cost) throw new s.ApiError(1, '心技体ポイントが足りません。');
 		unit.merit_exp -= cost;
@@ -50,9 +44,9 @@ module.exports = s => {
 		return { a: a, key: key, levels: levels, level: levels[key] || 0, heroine: u.units.find(x => x.player_unit) };
 	}
 
-	s.route('GET', '/api/units/(\\d+)/merit_bonus\\.json', { auth: true, player: true }, c => bonusJson(unitOf(c.user, c.params[0])));
+	s.route('GET', '/api/units/(\\d+)/merit_bonus\\.json', { auth: true, player: true }, c => bonusJson(s.ownUnit(c.user, c.params[0])));
 	s.route('POST', '/api/units/(\\d+)/gain_merit_bonus\\.json', { auth: true, player: true }, c => {
-		const unit = unitOf(c.user, c.params[0]), attr = c.body.attr;
+		const unit = s.ownUnit(c.user, c.params[0]), attr = c.body.attr;
 		if (!s.MERIT_ATTRS.includes(attr)) throw new s.ApiError(1, '能力が正しくありません。');
 		const merit = unit.merit || (unit.merit = {});
 		if ((merit[attr] || 0) >= (s.unitJson(c.user, unit)['merit_' + attr + '_cap'])) throw new s.ApiError(1, 'これ以上上げられません。');

@@ -3,15 +3,10 @@
 // recipe's product (result 1), stays (2) or is lost (3).
 'use strict';
 module.exports = s => {
-	const equipOf = (c, id) => {
-		const e = c.user.equipments.find(x => x.id === +id);
-		if (!e) throw new s.ApiError(1, '装備が見つかりません。');
-		return e;
-	};
 	const owned = (c, code) => c.user.bag.filter(x => x.code === code).reduce((n, x) => n + x.num, 0);
 
 	s.route('GET', '/api/productions/(\\d+)\\.json', { auth: true, player: true }, c => {
-		const e = equipOf(c, c.params[0]);
+		const e = s.ownPiece(c.user, c.params[0]);
 		return s.data.productions.filter(r => r.base_code === e.code).map(r => Object.assign({}, r, {
 			required_profession_level: 0, can_produce_level: true, reequipment: e.unit_id ? 1 : 0, enable_item: false,
 			success_master: Object.assign({}, s.equipOf(r.success_code), { enchant_count: 0 }), enchant_params: [],
@@ -19,7 +14,7 @@ module.exports = s => {
 		}));
 	});
 	s.route('POST', '/api/productions/(\\d+)/produce\\.json', { auth: true, player: true }, c => {
-		const u = c.user, e = equipOf(c, c.params[0]);
+		const u = c.user, e = s.ownPiece(c.user, c.params[0]);
 		const r = s.data.productions.find(x => x.code === c.body.code && x.base_code === e.code);
 		if (!r) throw new s.ApiError(1, '製造できません。');
 		if (u.player.money < r.required_money) throw new s.ApiError(1, '文が足りません。');
