@@ -12,7 +12,7 @@ namespace Jalriren.Tests
 	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.
 	// An area that needs more AP than the player has offers recovery with 神力, refused when there are too few; giving
 	// up on the field or in a battle surrenders and goes home; in a battle the user picks a face's skill and its target
-	// and sets the AI off and on; an expedition left after a battle is offered again at the next start; an area cleared
+	// and sets the AI off and on; an expedition left in a battle is offered again at the next start; an area cleared
 	// before is skipped with a skip ticket.
 	public class SoloExpeditionTests : IClassFixture<SoloExpeditionTests.Server>
 	{
@@ -84,19 +84,25 @@ namespace Jalriren.Tests
 		}
 
 		[Fact]
-		public void ExpeditionLeftAfterABattleIsRestartedFromTheHomeScreen() {
+		public void ExpeditionLeftInABattleIsRestartedFromTheHomeScreen() {
 			string device = Player.TransferredDevice(server.Port);
+			// A debug build, whose log tells each unit's action.
+			Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", "1");
+			Environment.SetEnvironmentVariable("UNITY_LOG", "all");
 			try {
 				// The battle of 森の奥 (大猪 and 子猪, whose HP the boss gauge shows) runs while the user acts: with the AI off
 				// ハル's 居合斬り waits; held, aimed at 子猪 and let go it fells it; tapped after its recast it strikes the
-				// auto target; with the AI on again the AI uses it after the next recast. Then the battle is waited out.
+				// auto target; with the AI on again the AI uses it after the next recast. Then the game is left mid-battle.
 				string left = Player.Run(ToRegions + "tap buttonPrefab(Clone) #2\ntap woodButton #2\ntap cellBase(Clone) #2\n"
 					+ "call SelectPartySceneController.OnClickEnterAreaButton\ntap 1022\nscreen\ncall BattleUIManager.unsetAICmd\nwait 3\nscreen\n"
 					+ "hold prefabActionButton(Clone) #1\nwait 0.5\ncall TargetSelector.EnterRight\nscreen\nrelease prefabActionButton(Clone) #1\nwait 1.5\nscreen\n"
-					+ "wait 10\ntap prefabActionButton(Clone) #1\nscreen\nwait 1.5\nscreen\ncall BattleUIManager.SetAICmd\nwait 12\nscreen\nwait\nscreen\nquit\n",
+					+ "wait 10\ntap prefabActionButton(Clone) #1\nscreen\nwait 1.5\nscreen\ncall BattleUIManager.SetAICmd\nwait 12\nscreen\nquit\n",
 					server.Port, device);
-				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\nscreen\n"
-					+ "tap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
+				Environment.SetEnvironmentVariable("UNITY_LOG", null);
+				Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
+				string output = Player.Run("call TapStartSceneController.OnClick\nscreen\ntap YesButton\nwait 5\ntap carrierButton\nscreen\n"
+					+ "tap carrierCloseButton\ntap 1022\nscreen\nhold prefabActionButton(Clone) #1\nwait 0.5\ncall TargetSelector.EnterRight\n"
+					+ "release prefabActionButton(Clone) #1\nwait\nscreen\ntap 1023\nwait 5\ntap 1024\nwait 10\nscreen\nquit\n", server.Port, device);
 
 				Assert.DoesNotContain("[Exception]", left);
 				// ハル's MP (the first face's): 5 for each use of 居合斬り, none while the AI is off.
@@ -104,18 +110,27 @@ namespace Jalriren.Tests
 				Shows(Player.Screen(left, 0), "scene SoloBattle", "text unitName \"大猪\"", "text Name \"子猪\"", "text Num \"400\"");
 				Assert.Equal(new[] { "90", "90", "90", "85", "85", "80", "75" }, Enumerable.Range(0, 7).Select(haruMp));
 				Shows(Player.Screen(left, 2), "text skillName \"居合斬り\"", "text targetName \"子猪\"");
+				// 子猪 falls to the skill's own damage, before any other attack on it.
 				Shows(Player.Screen(left, 3), "text Num \"0\"");
+				Assert.Contains("ハルが子猪に技発動", left);
+				Assert.DoesNotContain("が子猪に-", left);
 				// The face shows the skill set (its kind) until the unit acts.
 				Shows(Player.Screen(left, 4), "text skillName \"技\"");
-				Shows(Player.Screen(left, 7), "scene SoloBattleField", "text _expText \"80\"");
 				Shows(Player.Screen(output, 0), "scene MainMenu", "text MainText \"中断した所から再開しますか？\"");
-				// The field comes back with the won battle's rewards (大猪: exp 80, money 60) and goes on to the goal.
-				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
+				// The field comes back before the battle: the party panel holds the second party (弓の式姫 alone), and
+				// the battle is fought again by the first, the heroine in it, her 居合斬り felling 子猪 again.
+				Shows(Player.Screen(output, 1), "scene SoloBattleField", "text _expText \"0\"", "text CharNameText \"弓の式姫\"");
+				Assert.False(Player.Has(Player.Screen(output, 1), "text CharNameText \"ハル\""), output);
+				Shows(Player.Screen(output, 2), "scene SoloBattle", "text charaName \"ハル\"", "text charaName \"剣の式姫\"");
+				// The won battle's rewards (大猪: exp 80, money 60), then the goal.
+				Shows(Player.Screen(output, 3), "scene SoloBattleField", "text _expText \"80\"", "text _moneyText \"60\"");
 				// The rental, フユ's 弓の式姫 (a job the party lacks), shows on the result.
-				Shows(Player.Screen(output, 2), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"", "text JobNameText \"弓の式姫\"");
+				Shows(Player.Screen(output, 4), "scene ExpeditionResultExpCarrier", "text _mapNameText \"森の奥\"", "text _expText \"170\"", "text JobNameText \"弓の式姫\"");
 				Assert.Contains("POST /api/solo_battles/restart.json 200", server.Output);
 				Assert.DoesNotContain("[Exception]", output);
 			} finally {
+				Environment.SetEnvironmentVariable("UNITY_LOG", null);
+				Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
 				Directory.Delete(device, true);
 			}
 		}
