@@ -173,7 +173,9 @@ namespace Jalriren.Battle.Solo
         {
             get
             {
-                // Unlike bonus2 and bonus3, an empty bonus1_attrs list makes First throw here.
+                // As with bonus2 and bonus3, an empty bonus1_attrs list gives an empty string.
+                if (bonus1_attrs.Count() == 0)
+                    return string.Empty;
                 return AttrToString(bonus1_attrs.First());
             }
         }
