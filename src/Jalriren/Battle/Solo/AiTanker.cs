@@ -97,9 +97,9 @@ namespace Jalriren.Battle.Solo
                 ActiveAbility ability6 = base.availables(usableActiveAbility, new Func<ActiveAbility, bool>(this.kind_heal), 1, new Func<ActiveAbility, int>(this.order_recast_sec), false);
                 if (ability6 != null)
                 {
-                    // real_hp / max_hp is integer division, so every ally below full HP scores 0
-                    // and the order among them is just list order; 40/100 and 90/100 both give 0.
-                    targetUnit = list3.OrderByDescending<PlayerUnit, int>(x => x.real_hp / x.max_hp).FirstOrDefault<PlayerUnit>();
+                    // real_hp / max_hp is taken as a float ratio, so the ally with the lowest
+                    // HP fraction comes first; 40/100 is chosen before 90/100.
+                    targetUnit = list3.OrderBy<PlayerUnit, float>(x => (float)x.real_hp / x.max_hp).FirstOrDefault<PlayerUnit>();
                     return ability6;
                 }
             }
