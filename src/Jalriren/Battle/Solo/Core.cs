@@ -48,13 +48,13 @@ namespace Jalriren.Battle.Solo
 			EnemyUnit originUnit = battle.FindEnemyUnit(mutantInfo.target_battle_index);
 			if(originUnit == null) {
 				Utils.LogError("origin_unit not found: mutant_info=" + mutantInfo);
+				return;
 			}
 			
 			Mutant mutant = new Mutant(mutantUnit, mutantInfo);
 
 			if(mutant.IsHpMutant) {
-				// Stops with a NullReferenceException here when the origin unit was not found
-				// above.
+				// The origin unit was found above, as a missing one returns early.
 				originUnit.enemy_unit_mutant_manager.hpMutants.Add(mutant);
 			}
 			else if(mutant.IsTimeMutant) {
