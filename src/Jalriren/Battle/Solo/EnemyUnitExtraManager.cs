@@ -33,8 +33,8 @@ namespace Jalriren.Battle.Solo
 		private EnemyUnit targetEnemy;
 		
 		/// <summary>
-		/// Under pattern 1, the watched enemy is looked up once here, so it must already exist in
-		/// the battle.
+		/// Under pattern 1, the watched enemy is looked up here; while the battle's enemies are
+		/// still being made it is not found yet, and CheckHpRatio looks it up again.
 		/// </summary>
 		public EnemyUnitExtraManager(SoloBattleServer battle, EnemyUnit enemyUnit, int pattern, int hpRatio, int afterSec, int targetBattleIndex, int popLimitter)
 		{
@@ -106,9 +106,13 @@ namespace Jalriren.Battle.Solo
 		
 		private void CheckHpRatio()
 		{
-			if (pattern == 1 || popCount >= popLimitter)
+			if (pattern != 1 || popCount >= popLimitter)
 			{
 				return;
+			}
+			if (targetEnemy == null)
+			{
+				targetEnemy = battle.FindEnemyUnit(targetBattleIndex);
 			}
 			// HP percent of the watched enemy. For example, 300 out of 1000 gives 30, which
 			// triggers when hpRatio is 40.
