@@ -178,6 +178,8 @@ namespace Jalriren.Battle.Solo {
 
         void AutoAttack() {
             var target = battle.TargetEnemy(player.auto_target_battle_index);
+            if (target == null)
+                return;
             var ts = AttackProc(target);
             // The first entry of the AttackProc result is the attacked enemy. When its HP reaches
             // zero, the auto target moves on.
@@ -214,6 +216,8 @@ namespace Jalriren.Battle.Solo {
         }
         void TargetAttack() {
             var target = battle.TargetEnemy(target_battle_index);
+            if (target == null)
+                return;
             var ts = AttackProc(target);
             if (ts.First().real_hp <= 0)
                 battle.NextAutoTargetChange();
@@ -781,7 +785,7 @@ namespace Jalriren.Battle.Solo {
             }
             else {
                 ao2 = OffensivePower(attr2, ability.bonus2);
-                dp2 = target.DefensePower(attr1);
+                dp2 = target.DefensePower(attr2);
             }
 
             var attr3 = ability.bonus3_attr_str;
