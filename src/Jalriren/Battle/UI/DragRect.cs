@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 namespace Jalriren.Battle.UI {
 	public class DragRect : MonoBehaviour, IDragHandler {
 		float angleX = 0;
-		float angleY = 0;
+		float angleY = 30;
 		
 		void Start() {}
 
