@@ -142,6 +142,9 @@ namespace Jalriren.Battle.UI {
 					resistGo.SetActive(false);
 				}
 			}
+			for (int j = nextIndex; j < 8; j++) {
+				weakPoint.transform.GetChild (j).gameObject.SetActive(false);
+			}
 		}
 
 		/// <summary>
