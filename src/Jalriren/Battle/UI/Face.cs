@@ -132,8 +132,8 @@ public class Face : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, U
 		hpGauge.fillAmount = unitInfo.real_hp / (float)unitInfo.max_hp;
 		mpGauge.fillAmount = unitInfo.real_mp / (float)unitInfo.max_mp;
 		charaName.text = a_unitInfo.name;					// キャラ名
-		// The buff frame's handler is added here, but ClearSlot and Dispose drop the frame without
-		// removing the handler.
+		// The buff frame's handler is added here, and ClearSlot and Dispose remove it when they
+		// drop the frame.
 		unitInfo.OnBuffNotify += _buffFrame.BuffNotify;
 
 		colorFrame.color = UIConstValues.COLOR_JOB[a_unitInfo.job_kind];	// キャラのジョブカラー
@@ -149,6 +149,8 @@ public class Face : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, U
 
 		if (_buffFrame != null)
 		{
+			if (unitInfo != null)
+				unitInfo.OnBuffNotify -= _buffFrame.BuffNotify;
 			_buffFrame.Dispose();
 			_buffFrame = null;
 		}
@@ -176,6 +178,8 @@ public class Face : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, U
 
 		if (_buffFrame != null)
 		{
+			if (unitInfo != null)
+				unitInfo.OnBuffNotify -= _buffFrame.BuffNotify;
 			_buffFrame.Dispose();
 			_buffFrame = null;
 		}
@@ -254,6 +258,8 @@ public class Face : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, U
 	public void OnPointerDown(UnityEngine.EventSystems.PointerEventData eventData)
 	{
 		// Units on the field cannot be tapped, so no click fires for them.
+		if (unitInfo == null)
+			return;
 		if (unitInfo.current_party_index == 0) // 戦闘中
 			return;
 		pressed = true;
@@ -397,6 +403,8 @@ public class Face : MonoBehaviour, UnityEngine.EventSystems.IBeginDragHandler, U
 		// eventData.pointerDrag is the card the drag started on. A drop from an object without a
 		// Face component would make src null.
 		var src = eventData.pointerDrag.GetComponent < Face > ();
+		if (src == null)
+			return;
 		if (src.slotNo == 0)
 			return;
 
