@@ -380,7 +380,6 @@ namespace Jalriren.Battle.Unit
                     if (battlePartyVO.unitVOs.Count == 1)
                     {
                         App.core.currentBattleVO.p_active_unitVOs.Add(battlePartyVO.unitVOs[0]);
-                        App.core.currentBattleVO.p_active_unitVOs.Add(battlePartyVO.unitVOs[0]);
                     }
                     else if (battlePartyVO.unitVOs.Count == 2)
                     {
@@ -711,15 +710,15 @@ namespace Jalriren.Battle.Unit
                     unitEnemy.SetDamageNum(a_info.value, string.Empty, unitEnemy.enemyUnitVO.name, 12, false, 1, 0, false, false, true);
                 }
             }
-            // If the lookup failed, the name read below has no unit to read from.
+            // If the lookup failed, an empty name is logged.
             string name;
             if (unitType == 1)
             {
-                name = unitPlayer.unitVO.name;
+                name = unitPlayer != null ? unitPlayer.unitVO.name : string.Empty;
             }
             else
             {
-                name = unitEnemy.enemyUnitVO.name;
+                name = unitEnemy != null ? unitEnemy.enemyUnitVO.name : string.Empty;
             }
             Debug.logger.Log("DOT: " + name + "が" + a_info.value + "ダメージ\n");
         }
@@ -1089,34 +1088,58 @@ namespace Jalriren.Battle.Unit
             {
                 _carrierBattleUnitList.Remove(ownBattleUnit1);
                 _ownBattleUnitList.Remove(ownBattleUnit2);
-                _carrierBattleUnitList.Add(ownBattleUnit2);
-                _ownBattleUnitList.Add(ownBattleUnit1);
-                ownBattleUnit1.gameObject.SetActive(true);
-                ownBattleUnit2.gameObject.SetActive(false);
+                if (ownBattleUnit2 != null)
+                {
+                    _carrierBattleUnitList.Add(ownBattleUnit2);
+                    ownBattleUnit2.gameObject.SetActive(false);
+                }
+                if (ownBattleUnit1 != null)
+                {
+                    _ownBattleUnitList.Add(ownBattleUnit1);
+                    ownBattleUnit1.gameObject.SetActive(true);
+                }
                 // The UnitVO lists are moved the same way as the view lists, so that the next
                 // lookup by battle_index finds each unit on its new side.
                 UnitVO unitVO1 = carrierUnitVOList.FirstOrDefault(u => u.battle_index == battle_index1);
                 UnitVO unitVO2 = unitVOList.FirstOrDefault(u => u.battle_index == battle_index2);
                 carrierUnitVOList.Remove(unitVO1);
                 unitVOList.Remove(unitVO2);
-                carrierUnitVOList.Add(unitVO2);
-                unitVOList.Add(unitVO1);
+                if (unitVO2 != null)
+                {
+                    carrierUnitVOList.Add(unitVO2);
+                }
+                if (unitVO1 != null)
+                {
+                    unitVOList.Add(unitVO1);
+                }
             }
             // パーティー交代なら
             else
             {
                 _ownBattleUnitList.Remove(ownBattleUnit1);
                 _carrierBattleUnitList.Remove(ownBattleUnit2);
-                _ownBattleUnitList.Add(ownBattleUnit2);
-                _carrierBattleUnitList.Add(ownBattleUnit1);
-                ownBattleUnit1.gameObject.SetActive(true);
-                ownBattleUnit2.gameObject.SetActive(false);
+                if (ownBattleUnit2 != null)
+                {
+                    _ownBattleUnitList.Add(ownBattleUnit2);
+                    ownBattleUnit2.gameObject.SetActive(true);
+                }
+                if (ownBattleUnit1 != null)
+                {
+                    _carrierBattleUnitList.Add(ownBattleUnit1);
+                    ownBattleUnit1.gameObject.SetActive(false);
+                }
                 UnitVO unitVO1 = unitVOList.FirstOrDefault(u => u.battle_index == battle_index1);
                 UnitVO unitVO2 = carrierUnitVOList.FirstOrDefault(u => u.battle_index == battle_index2);
                 unitVOList.Remove(unitVO1);
                 carrierUnitVOList.Remove(unitVO2);
-                unitVOList.Add(unitVO2);
-                carrierUnitVOList.Add(unitVO1);
+                if (unitVO2 != null)
+                {
+                    unitVOList.Add(unitVO2);
+                }
+                if (unitVO1 != null)
+                {
+                    carrierUnitVOList.Add(unitVO1);
+                }
             }
         }
     }
