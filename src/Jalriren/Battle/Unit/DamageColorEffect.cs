@@ -124,10 +124,9 @@ namespace Jalriren.Battle.Unit
 		private void SetOffsetColor(){
 			MeshRenderer renderer =  this.gameObject.GetComponent<MeshRenderer>();
 			if (renderer!= null){
-				// Writes the shared material, so every renderer using it changes too, unlike
-				// SetMaskColor which uses a per-renderer copy.
-				renderer.sharedMaterial.SetColor("_OffsetColor", _offsetColor);
-				renderer.sharedMaterial.SetColor("_Color", _AllOneColor);
+				// Writes a per-renderer copy of the material, as SetMaskColor does.
+				renderer.material.SetColor("_OffsetColor", _offsetColor);
+				renderer.material.SetColor("_Color", _AllOneColor);
 				return;
 			}
 
