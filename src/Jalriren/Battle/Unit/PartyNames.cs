@@ -31,6 +31,7 @@ namespace Jalriren.Battle.Unit
 			base.gameObject.SetActive(true);
 
 			for (int i = 0; i < this.texts.Length; i++){
+				this.texts[i].color = new Color(this.texts[i].color.r, this.texts[i].color.g, this.texts[i].color.b, 1f);
 				Go.to(this.texts[i], 5f, this._config);
 			}
 		}
