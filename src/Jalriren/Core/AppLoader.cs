@@ -118,9 +118,8 @@ namespace Jalriren.Core
 			
 			// JSON文字列へ変換し、それをバイナリ化
 			string jsonStr = JsonMapper.ToJson(msg);
-			// Encoding.Default depends on the platform, so non-ASCII JSON may not be sent as UTF-8
-			// even though the header declares UTF-8.
-			byte[] postBytes = System.Text.Encoding.Default.GetBytes(jsonStr);
+			// Encoded as UTF-8 to match the header.
+			byte[] postBytes = System.Text.Encoding.UTF8.GetBytes(jsonStr);
 
 			// ヘッダ付加
 			var header = AddHeader();
@@ -419,8 +418,8 @@ namespace Jalriren.Core
 				// Any number outside the enum matches no case, so nothing happens and no callback
 				// is called.
 				ACCESS_POINT_STATUS status = (ACCESS_POINT_STATUS)(int)jsonData["status_num"];
-				// If "message" is absent, LitJson's indexer may throw rather than return null.
-				var message = jsonData["message"] == null ? string.Empty : (string)jsonData["message"];
+				// If "message" is absent or null, an empty string is used.
+				var message = (jsonData.Keys.Contains("message") == false || jsonData["message"] == null) ? string.Empty : (string)jsonData["message"];
 				switch (status) {
 				case ACCESS_POINT_STATUS.OFFICIAL:
 				case ACCESS_POINT_STATUS.STAGING:
