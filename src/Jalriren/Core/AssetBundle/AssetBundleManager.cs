@@ -381,7 +381,7 @@ namespace Jalriren.Core.AssetBundle
 					var key = m_DownloadingErrors.Keys.ToArray().First();
 					var vo = m_DownloadingErrors.Values.ToArray().First();
 					m_DownloadingErrors.Remove(key);
-					operations.Add(DownloadAssetBundleAsync(vo));
+					operations.Add(vo == null ? DownloadAssetBundleManifestAsync() : DownloadAssetBundleAsync(vo));
 				}
 				return operations.ToArray();
 			}
@@ -431,7 +431,7 @@ namespace Jalriren.Core.AssetBundle
 						if(App.Instance.IsDevelopmentBuild){
 							UnityEngine.Debug.Log("Downloading AssetBundle '" + assetBundleName + "' is done at frame " + UnityEngine.Time.frameCount);
 						}
-						m_DownloadCompletes.Add (assetBundleName, container);
+						m_DownloadCompletes[assetBundleName] = container;
 						finishedList.Add (assetBundleName);
 					}
 				}
@@ -629,6 +629,9 @@ namespace Jalriren.Core.AssetBundle
 
 			public static AssetBundleLoadAssetOperation LoadAssetAsync (string assetBundleName, string assetName, Type type, Action<string> OnError)
 			{
+				// Remap the asset bundle name if it is a variant, so that the lookup uses the stored name.
+				assetBundleName = RemapVariantName(assetBundleName);
+
 				// Call this method if a dependent file has to be loaded. For example, in the case of prefab.
 				LoadAssetBundleWithDependenciesIfPossible(assetBundleName);
 
