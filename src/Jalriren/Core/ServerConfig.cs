@@ -58,7 +58,7 @@ namespace Jalriren.Core
 		/// </summary>
 		public void SetConfig(JsonData json)
 		{
-			if (json ["game_type"] == null) {
+			if (!json.Keys.Contains("game_type") || json ["game_type"] == null) {
 				game_type = 0;
 			} else {
 				game_type = (int)json ["game_type"];
