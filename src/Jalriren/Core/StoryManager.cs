@@ -154,8 +154,7 @@ namespace Jalriren.Core
 		/// <param name="skip_dialog_fig">If set to <c>true</c> skip dialog fig.</param>
 		private void OnClickSkipButton(Action callback, bool skip_dialog_fig) {
 			
-			// The skip path calls the story callback directly, before Dispose; the normal end path
-			// calls it after Dispose.
+			// Both the skip path and the normal end path call the story callback after Dispose.
 			onSkipButtonClick = callback;
 			
 			var button = _skipButtonGO.GetComponent<Button>();
@@ -184,12 +183,14 @@ namespace Jalriren.Core
 			//フェードインをかける
 			FadeIn();
 			
-			if (onSkipButtonClick != null)
-			{
-				onSkipButtonClick();
-			}
+			var skipCallback = onSkipButtonClick;
 			
 			Dispose();
+			
+			if (skipCallback != null)
+			{
+				skipCallback();
+			}
 		}
 		
 		private void FadeIn()
