@@ -255,8 +255,10 @@ namespace Jalriren.Core
 				this._tutorialSubStepPanelGO.GetComponent<Button>().onClick.AddListener(()=>{
 					// Ends the whole tutorial by setting END_STEP and then hides the dummy
 					// overlay.
-					onClickSubStepPanel(END_SUB_STEP, this.endStep);
-					this._dummyPanelGO.SetActive(false);
+					onClickSubStepPanel(END_SUB_STEP, () => {
+						this.endStep();
+						this._dummyPanelGO.SetActive(false);
+					});
 				});
 				break;
 			}
