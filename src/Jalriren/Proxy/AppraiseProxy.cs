@@ -15,9 +15,18 @@ namespace Jalriren.Proxy
 		public void HasNotReceiveAppraise(Action<Boolean> callback, AppLoader.ErrorCallback error_callback = null)
 		{
 			loader.GetJSON("/api/appraisements/has_not_receive_appraise.json", null, callback: (JsonData json) => {
-				// Any non-empty response body counts as true; only an empty string reports nothing
-				// pending.
-				bool count = !string.IsNullOrEmpty(json.ToString());
+				// A boolean or numeric body is read by its value; any other non-empty body counts as
+				// true, and an empty string reports nothing pending.
+				bool count;
+				if( json.IsBoolean ) {
+					count = (bool)json;
+				} else if( json.IsInt ) {
+					count = (int)json != 0;
+				} else if( json.IsLong ) {
+					count = (long)json != 0;
+				} else {
+					count = !string.IsNullOrEmpty(json.ToString());
+				}
 				callback(count);
 			}, errorCallback: error_callback);			
 		}
