@@ -136,13 +136,15 @@ namespace Jalriren.Proxy
                 delegate(JsonData json) {
 
                 // The callback runs on both success and error, so the caller moves on whatever the
-                // result. Its default is null, and calling this with no callback throws when the
+                // result. Its default is null, in which case nothing is called when the
                 // response arrives.
-                callback();
+                if (callback != null)
+                    callback();
             },
                 delegate(WWW www) {
                 
-                callback();
+                if (callback != null)
+                    callback();
             });
         }
 
@@ -202,11 +204,11 @@ namespace Jalriren.Proxy
 
         public void EnemyPop(int enemy_pop_code, int member_num, Action<int> callback, Action<WWW> errorCallbackAction)
         {
-            // Both matching channels are closed before the request. CloseMatchingCh reads
-            // currentMatchingVO.id without a null check, unlike MatchJoin, so there must be a
-            // current matching here.
+            // Both matching channels are closed before the request. As in MatchJoin, the
+            // matching channel is only closed when there is a current matching.
             App.proxy.fayeProxy.CloseMatchingListCh();
-            App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
+            if (App.core.currentMatchingVO != null)
+                App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
             JsonData postData = new JsonData();
             postData["code"] = enemy_pop_code;
             postData["member_num"] = member_num;
