@@ -182,8 +182,8 @@ namespace Jalriren.Proxy
             var vo = new FishingVO();
             json2vo(vo, json);
             vo.start_position = new Vector2((float)(long)json["start_position"]["x"], (float)(long)json["start_position"]["y"]);
-            // end_position is built from start_position, so both hold the same point.
-            vo.end_position = new Vector2((float)(long)json["start_position"]["x"], (float)(long)json["start_position"]["y"]);
+            // end_position is built from its own end_position entry.
+            vo.end_position = new Vector2((float)(long)json["end_position"]["x"], (float)(long)json["end_position"]["y"]);
             return vo;
         }
 
