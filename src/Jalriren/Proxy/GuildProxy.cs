@@ -65,7 +65,7 @@ namespace Jalriren.Proxy
                 {
                     callback(guildVOs, applyingGuildVO, pagerVO);
                 });
-            });
+            }, error_callback);
         }
 
 		// GET /api/guilds/*.json
@@ -88,7 +88,7 @@ namespace Jalriren.Proxy
                 }
                 vo.applications = applications;
                 callback(vo);
-            });
+            }, error_callback);
 		}
 
 		// GET /api/guilds/permit_item.json
@@ -100,7 +100,7 @@ namespace Jalriren.Proxy
 				var name = (string)json["name"];
 				var result = (bool)json["result"];
 				callback(name, result);
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds.json
@@ -137,7 +137,7 @@ namespace Jalriren.Proxy
 				// the callback runs.
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 		
 		// POST /api/guilds/break_up.json
@@ -166,7 +166,7 @@ namespace Jalriren.Proxy
 		{
 			this.loader.PostJSON ("/api/guilds/cancel_application.json", null, (json) => {
 				App.proxy.playerProxy.LoadSelf(callback);
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/leave.json
@@ -177,7 +177,7 @@ namespace Jalriren.Proxy
 				// a second request.
 				App.proxy.playerProxy.UpdateSelfPlayerVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/allow_application.json
@@ -190,7 +190,7 @@ namespace Jalriren.Proxy
 				// rebuilt rather than patched.
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/reject_application.json
@@ -201,7 +201,7 @@ namespace Jalriren.Proxy
 			this.loader.PostJSON ("/api/guilds/reject_application.json", param, (json) => {
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/change_guild_master.json
@@ -212,7 +212,7 @@ namespace Jalriren.Proxy
 			this.loader.PostJSON ("/api/guilds/change_guild_master.json", param, (json) => {
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/assign_sub_guild_master.json
@@ -223,7 +223,7 @@ namespace Jalriren.Proxy
 			this.loader.PostJSON ("/api/guilds/assign_sub_guild_master.json", param, (json) => {
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/resign_sub_guild_master.json
@@ -234,7 +234,7 @@ namespace Jalriren.Proxy
 			this.loader.PostJSON ("/api/guilds/resign_sub_guild_master.json", param, (json) => {
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		// POST /api/guilds/dismiss_member.json
@@ -245,7 +245,7 @@ namespace Jalriren.Proxy
 			this.loader.PostJSON ("/api/guilds/dismiss_member.json", param, (json) => {
 				this.UpdateSelfGuildVO(json);
 				callback();
-            });
+            }, error_callback);
 		}
 
 		/// <summary>
