@@ -18,12 +18,12 @@ namespace Jalriren.Proxy
         // ゲスト置ける仲間一覧を返す
         public void List(Action<List<PlayerRentalVO>> callback, AppLoader.ErrorCallback error_callback = null)
         {
-            // The error_callback argument is never passed to the loader, so a failed list request
-            // never reaches the caller.
+            // The error_callback argument is passed to the loader, so a failed list request
+            // reaches the caller.
             loader.GetJSON("/api/player_rentals/list.json", null, (json) =>
             {
                 callback(BuildPlayerRentalVOs(json));
-            }, null, null, true, true);
+            }, error_callback, null, true, true);
         }
 
         // マップへ持ち込むパーティーを変更します
@@ -44,7 +44,7 @@ namespace Jalriren.Proxy
                 // already sees the new party.
                 App.core.fieldPartyUnitVOs = unitVOs;
                 callback(unitVOs);
-            }, null, false, null, true, true);
+            }, error_callback, false, null, true, true);
         }
 
         private PlayerRentalVO BuildPlayerRentalVO(JsonData json)
