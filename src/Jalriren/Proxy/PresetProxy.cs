@@ -42,8 +42,9 @@ namespace Jalriren.Proxy
 			string url = "/api/units/"+unit_id.ToString()+"/presets/"+(1+slot).ToString()+"/apply.json";
 			// Only the force argument is sent; isForce is not read here.
 			var param = force ? new System.Collections.Generic.Dictionary<string, string>() { { "force", true.ToString() } } : new System.Collections.Generic.Dictionary<string, string>();
-			// The success handler is empty, so completeCallback is never invoked after applying.
+			// completeCallback is invoked once the preset has been applied.
 			loader.GetJSON(url, param, (json) => {
+				completeCallback();
 			}, errorCallback, null, true, true);
 		}
 
@@ -63,9 +64,9 @@ namespace Jalriren.Proxy
 			// まず装備
             for (int i = 0; i < 6; ++i)
             {
-                if (json.Keys.Contains("id"))
+                if (json["equipments"][i].Keys.Contains("id"))
                 {
-					// An entry is built only when the top-level object has an "id" key; otherwise
+					// An entry is built only when the equipment entry has an "id" key; otherwise
 					// a null keeps the six positions aligned.
 					result.equipments.Add(BuildEquipmentVO(json["equipments"][i] ));
                 }
@@ -74,15 +75,13 @@ namespace Jalriren.Proxy
 					result.equipments.Add(null);
 				}
 
-				// The lists are cleared on every pass, so only the sixth equipment's error levels
-				// and messages remain afterwards.
-				result.errorLevels.Clear();
+				// The lists are not cleared between passes, so the error levels and messages of all
+				// six equipments remain afterwards.
 				for (int j = 0; j < json["equipments"][i]["error_level"].Count; ++j)
 				{
 					result.errorLevels.Add((int)json["equipments"][i]["error_level"][j]);
 				}
 
-				result.errorMessages.Clear();
 				for (int j = 0; j < json["equipments"][i]["message"].Count; ++j)
 				{
 					result.errorMessages.Add((string)json["equipments"][i]["message"][j]);
