@@ -116,13 +116,15 @@ namespace Jalriren.Proxy
 			foreach (Battle.Solo.UnitData unitData in saveData.unitDatas) {
 				JsonData unit_data = new JsonData ();
 				unit_data ["id"] = unitData.id;
-				// Each exp list starts as a fresh JsonData, so an empty list is never turned into
-				// an array here.
+				// Each exp list starts as a fresh JsonData typed as an array, so an empty list is
+				// sent as an empty array.
 				unit_data ["oexp"] = new JsonData ();
+				unit_data ["oexp"].SetJsonType (JsonType.Array);
 				foreach (int exp in unitData.offense_exps) {
 					unit_data ["oexp"].Add (exp);
 				}
 				unit_data ["dexp"] = new JsonData ();
+				unit_data ["dexp"].SetJsonType (JsonType.Array);
 				foreach (int exp in unitData.defense_exps) {
 					unit_data ["dexp"].Add (exp);
 				}
