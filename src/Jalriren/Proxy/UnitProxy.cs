@@ -59,7 +59,7 @@ namespace Jalriren.Proxy
 				, (json) => {
 					callback(this.BuildPartyVOs(json));
 				}
-				, null, null, true, true);
+				, error_callback, null, true, true);
 		}
 		
 		/// <summary>
