@@ -964,6 +964,7 @@ namespace Jalriren.SceneController
 		{
 			if (unitVO.active_abilities == null)
 			{
+				_currentLoadEndNum++;
 				yield break;
 			}
 
