@@ -436,7 +436,7 @@ namespace Jalriren.SceneController {
                 expGaugeGO.GetComponent<Image>().fillAmount = (float)_evolveVO.accident_job_exp / _evolveVO.accident_job_next_exp;
 
                 var jobKindIconGO = _accidentEvolveUnitGO.FindDeep("JobKindIcon", false);
-                jobKindIconGO.GetComponent<JobKindIcon>().SetJobKindIconFromJobKind(_evolveVO.success_job_kind);
+                jobKindIconGO.GetComponent<JobKindIcon>().SetJobKindIconFromJobKind(_evolveVO.accident_job_kind);
 
                 var rarityStarsGO = _accidentEvolveUnitGO.FindDeep("RarityStars", false);
                 rarityStarsGO.GetComponent<RarityStars>().InstantiateRarityStars(_evolveVO.accident_job_rarity);
