@@ -172,6 +172,7 @@ namespace Jalriren.SceneController
                     var overCount = (int)(overExp / (double)_expMasterDic[_masterVO.level]);
                     _afterExp = _expMasterDic[_afterLevel];
                     _count -= overCount;
+                    _afterActiveAbilityVO.exp = _count * _expMasterDic[_masterVO.level];
                 }
                 _skillLevelFrom.text = _originalActiveAbilityVO.level_label;
                 if (_afterLevel > _originalActiveAbilityVO.level) {
@@ -196,6 +197,7 @@ namespace Jalriren.SceneController
                     var overCount = (int)(overExp / (double)_expMasterDic[_masterVO.level]);
                     _afterExp = _expMasterDic[_afterLevel];
                     _count -= overCount;
+                    _afterActiveAbilityVO.exp = _count * _expMasterDic[_masterVO.level];
                 }
                 _skillLevelFrom.text = "Lv." + _afterLevel.ToString();
                 _skillLevelTo.gameObject.SetActive(false);
