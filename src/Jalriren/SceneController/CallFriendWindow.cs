@@ -53,9 +53,9 @@ namespace Jalriren.SceneController
 
 		void UpdateScrollView(List<FriendVO> friendVOs)
 		{
-			// Builds from _friendVOs, not the list passed in, so the list handed to this callback
-			// by the sort button does not change what is shown.
-			_scrollView.Init(BuildFriendScrollView(_friendVOs));
+			// Builds from the list passed in, so the order handed to this callback by the sort
+			// button is what is shown.
+			_scrollView.Init(BuildFriendScrollView(friendVOs));
 		}
 
 		List<SelectableFriendsListItemVO> BuildFriendScrollView (List<FriendVO> friendVOs)
@@ -66,9 +66,9 @@ namespace Jalriren.SceneController
 			{
 				var item = new SelectableFriendsListItemVO();
 				item.friendVO = friendVO;
-				// Every rebuild starts items unselected even if _selectedFriendVOs still holds
-				// them, so the shown marks and the count can disagree after a rebuild.
-				item.isSelected = false;
+				// Each rebuild marks items that _selectedFriendVOs still holds, so the shown marks
+				// and the count agree after a rebuild.
+				item.isSelected = _selectedFriendVOs.Contains(friendVO);
 				item.onClick = OnClickFiendsListItem;
 				
 				items.Add(item);
