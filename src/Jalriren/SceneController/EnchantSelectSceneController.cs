@@ -167,7 +167,7 @@ namespace Jalriren.SceneController
 			// arrives.
 			App.proxy.enchantProxy.Disenchant(_equipmentVO, enchantInfoVO, (EquipmentVO newEquiupmentVO, EnchantInfoVO deletedEnchantInfoVO) =>
 			{
-				if (_unitVO != null)
+				if (_unitVO != null && assetBundleNameToAssetMap.Keys.Contains(_unitVO.face_icon_image_path))
 				{
 					window.Initialize(_equipmentVO, newEquiupmentVO, deletedEnchantInfoVO, _equipmentIconTextures, assetBundleNameToAssetMap[_unitVO.face_icon_image_path] as Texture2D);
 				}
