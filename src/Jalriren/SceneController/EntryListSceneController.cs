@@ -55,7 +55,7 @@ namespace Jalriren.SceneController {
 			// drawn by scrollView.
 			vo.players.ObserveAdd ().Subscribe (e => {
 				addItem (e.Value);
-			});
+			}).AddTo (this);
 
 			// The owner alone can start the battle, and only while the ready flag is true; other
 			// players wait for inBattle.
