@@ -383,9 +383,9 @@ namespace Jalriren.SceneController
 				((dragIcon.activeAbilityVO.magic_flg && SLOT_INDEX_MC_START <= slotIndex && slotIndex <= SLOT_INDEX_MC_END)
 					|| (!dragIcon.activeAbilityVO.magic_flg && SLOT_INDEX_SC_START <= slotIndex && slotIndex <= SLOT_INDEX_SC_END)))
 			{
-				// An icon that is already equipped anywhere may move within its group, since
-				// moving does not change the count.
-				if (_equipActiveAbilityIconDictionary.ContainsValue(dragIcon))
+				// An icon that is already equipped in a normal slot may move within its group,
+				// since moving does not change the count.
+				if (_equipActiveAbilityIconDictionary.Any(dic => dic.Value == dragIcon && dic.Key <= SLOT_INDEX_MC_END))
 				{
 					return true;
 				}
