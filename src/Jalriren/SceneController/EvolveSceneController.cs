@@ -20,6 +20,8 @@ namespace Jalriren.SceneController
 
 		StoryVO _storyVO;
 
+		Coroutine _effectCoroutine;
+
 		[SerializeField]
 		Transform _effectParent;
 
@@ -45,7 +47,7 @@ namespace Jalriren.SceneController
 			base.Awake();
 
 			this.onBeforeEnter += () => {
-				StartCoroutine(AllEffectAnimationsCoroutine());
+				_effectCoroutine = StartCoroutine(AllEffectAnimationsCoroutine());
 			};
 		}
 
@@ -59,8 +61,8 @@ namespace Jalriren.SceneController
 		{
 			yield return EffectAnimationCoroutine(_evolvePrefab, _effectParent);
 			yield return EffectAnimationCoroutine(_evolveSuccessPrefab, _effectParent);
-			// Reached only after both effects have finished. If the skip button was pressed first,
-			// this loads the result scene a second time.
+			// Reached only after both effects have finished. The skip button stops this coroutine,
+			// so the result scene is not loaded a second time.
 			SequenceEvolveResultScene();
 		}
 
@@ -96,6 +98,12 @@ namespace Jalriren.SceneController
 		{
 			// Stops effect sounds that are still playing, since the animations are cut short.
 			SoundManager.Instance.sePlayer.StopAll();
+
+			if (_effectCoroutine != null)
+			{
+				StopCoroutine(_effectCoroutine);
+				_effectCoroutine = null;
+			}
 
 			SequenceEvolveResultScene();
 		}
