@@ -292,10 +292,11 @@ namespace Jalriren.SceneController
 				_tweenState = FIRST_CLEAR_CUTIN;
 				_addedPointText.text = "x" + _expeditionResultVO.first_achievement_point_bonus;
 				_firstClearCutinTweenChain = new GoTweenChain();
+				var firstClearCutOutTween = CreateCutOutTween(_firstClearAnchoredPosX);
 				_firstClearCutinTweenChain.append(CreateCutInTween(_firstClearAnchoredPosX));
 				_firstClearCutinTweenChain.append(_firstClearUIBright.GetBrightTween());
 				_firstClearCutinTweenChain.appendDelay(1.0f);
-				_firstClearCutinTweenChain.append(CreateCutOutTween(_firstClearAnchoredPosX));
+				_firstClearCutinTweenChain.append(firstClearCutOutTween);
 				_firstClearCutinTweenChain.setOnCompleteHandler(tween =>
 				{
 					_tweenState = EXP_CUTIN;
