@@ -271,7 +271,7 @@ namespace Jalriren.SceneController
 		{
 			base.OnApplicationPause(pauseStatus);
 			
-			if(_state == State.UNCONNECTED)
+			if(_state == State.UNCONNECTED || _state == State.SLEEP)
 			{
 				return;
 			}
@@ -281,7 +281,10 @@ namespace Jalriren.SceneController
 				// Going to background leaves the room; over_suspend lets leaving go ahead even if
 				// the cancel request fails.
 				_state = State.SLEEP;
-				App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
+				if (App.core.currentMatchingVO != null)
+				{
+					App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
+				}
 				Cancel("パーティを抜けました。", false, true);
 			} 
 		}
@@ -502,6 +505,9 @@ namespace Jalriren.SceneController
 							}
 							else
 							{
+								// 退室できなかったので購読とポーリングを再開
+								CreateSubscription();
+								SetPollTimer();
 								//エラー通知ウィンドウ表示
 								WindowManager.OpenWithModal(
 								ConfirmWindow.Build(
