@@ -631,7 +631,7 @@ namespace Jalriren.SceneController
 			bool isRepeat = false;
 			// Indexed by unit_index, so every unit_index in unit_info is expected to be in
 			// 0..MAX_MY_UNIT_NUM-1.
-			int[] compareJobCode = new int[MAX_MY_UNIT_NUM];
+			int[] compareJobCode = Enumerable.Repeat(-1, MAX_MY_UNIT_NUM).ToArray();
 
 			PartyVO partyVO = GetSelectPartyVO ();
 			foreach (Dictionary<string,int> unit_info in partyVO.unit_info) {
@@ -640,7 +640,7 @@ namespace Jalriren.SceneController
 					if (unit_info.ContainsKey("unit_id") && unit_info["unit_id"] == vo.id) {
 
 						// 既に見比べ済みのjobCodeの中に含まれているか
-						if(System.Array.IndexOf(compareJobCode, vo.job_code) > 0) {
+						if(System.Array.IndexOf(compareJobCode, vo.job_code) >= 0) {
 							isRepeat = true;
 							break;
 						}
