@@ -124,7 +124,7 @@ namespace Jalriren.Tests
 		}
 
 		// The back buttons of a slot's picker, the support picker and a party unit's detail (a long tap) return to the
-		// party pages as they were.
+		// party pages as they were. The picker of the second party's slot leaves free units of the first party's jobs free.
 		[Fact]
 		public void BackFromPickersAndDetailShowsTheParty() {
 			string output = seeded.Run("tap FormationButton\nscreen\ntap PartyUnit #7\nscreen\ntap ReturnButton\nscreen\ntap _unitFaceIcon\nscreen\n"
@@ -132,6 +132,7 @@ namespace Jalriren.Tests
 			string party = Player.Screen(output, 0);
 			Assert.True(Player.Has(party, "text CharNameText \"ハ\\nル\""), party);
 			Assert.True(Player.Has(Player.Screen(output, 1), "scene PartyUnitSelect"), output);
+			Assert.DoesNotContain("同種族が", Player.Screen(output, 1));
 			Assert.True(Player.Has(Player.Screen(output, 3), "scene SupportUnitSelect"), output);
 			Assert.True(Player.Has(Player.Screen(output, 5), "text CharNameText \"ハル\""), output);
 			foreach (int n in new[] { 2, 4, 6 }) Assert.Equal(party, Player.Screen(output, n));

@@ -121,7 +121,7 @@ namespace Jalriren.SceneController
 					// 職が同じ
 					} else {
 						UnitVO inUnitVO = UnitVO.FindBy(this._inPartyUnitIds[i]);
-						if(inUnitVO == null) {
+						if(inUnitVO == null || !this._selectPartyVO.unit_info.Exists((dic) => dic.ContainsKey("unit_id") && dic["unit_id"] == inUnitVO.id)) {
 							continue;
 						}
 						if(inUnitVO.job_code == unitFaceIcon.unitVO.job_code){
