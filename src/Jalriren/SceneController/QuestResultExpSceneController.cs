@@ -321,6 +321,8 @@ namespace Jalriren.SceneController
         /// </summary>
         void OpenLearnedAbilitiesDialog()
         {
+            if (_expeditionResultVO == null) return;
+
             LevelUpResultUnitVO levelUpResultUnitVO = null;
             foreach (var vo in _expeditionResultVO.levelUpResultUnitVOs)
             {
