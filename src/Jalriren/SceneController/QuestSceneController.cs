@@ -160,6 +160,8 @@ namespace Jalriren.SceneController
             if (_subjugationScrollView != null) _subjugationScrollView.Dispose();
             if (_achievementScrollView != null) _achievementScrollView.Dispose();
 
+            DisposeTimerSubscription();
+
             base.Dispose();
         }
         #endregion
