@@ -99,7 +99,8 @@ namespace Jalriren.SceneController
                 .Subscribe(a =>
                 {
                     _applyButton.interactable = a > 0;
-                });
+                })
+                .AddTo(this);
 
             // Runs on each entry, so the list and counter reflect whatever Initialize last stored.
             onBeforeEnter += () =>
