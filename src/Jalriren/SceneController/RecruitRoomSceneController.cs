@@ -259,8 +259,9 @@ namespace Jalriren.SceneController
         {
             base.OnApplicationPause(pauseStatus);
 
-            // After a disconnect the room has already been left, so pausing does nothing more.
-            if (_state == State.UNCONNECTED) 
+            // After a disconnect, an earlier pause or a quit already under way, the room is being
+            // left, so pausing does nothing more.
+            if (_state == State.UNCONNECTED || _state == State.SLEEP || !_forceQuited)
             {
                 return;
             }
@@ -268,9 +269,11 @@ namespace Jalriren.SceneController
             if (pauseStatus)
             {
                 _state = State.SLEEP;
-                // Reads App.core.currentMatchingVO.id without a null check, so it expects the
-                // matching to still be set when the pause happens.
-                App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
+                // The matching may already have been cleared, so the channel is closed only if set.
+                if (App.core.currentMatchingVO != null)
+                {
+                    App.proxy.fayeProxy.CloseMatchingCh(App.core.currentMatchingVO.id);
+                }
                 this.QuitRoom("パーティが解散されました。");
             }
         }
