@@ -46,6 +46,7 @@ namespace Jalriren.SceneController
 		private SceneControllerBase _controller;
 		private System.Action _callback;
 		private GoTweenChain _goTweenChain;
+		private System.IDisposable _flashSubscription;
 
 
 		void Awake ()
@@ -81,8 +82,12 @@ namespace Jalriren.SceneController
 
 		public void OnClickSkipButton ()
 		{
-			// Skipping jumps straight to the result; the delayed flash subscription can still fire
-			// later.
+			// Skipping jumps straight to the result; the delayed flash subscription is cancelled
+			// so it does not fire later.
+			if (null != _flashSubscription) {
+				_flashSubscription.Dispose ();
+				_flashSubscription = null;
+			}
 			PlayUnitEnterAnimation ();
 		}
 		
@@ -97,7 +102,7 @@ namespace Jalriren.SceneController
 			_animator = _lotteryAnimationGO.GetComponent<Animator> ();
 		
 			//ユニットがフラッシュしだす瞬間をトリガーに
-			_animator
+			_flashSubscription = _animator
 				.GetBehaviour <UniRx.Triggers.ObservableStateMachineTrigger>()
 				.OnStateUpdateAsObservable ()
 				.Where (info => info.StateInfo.IsName (State.Flashing.ToString ()))
