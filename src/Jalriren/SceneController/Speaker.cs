@@ -204,7 +204,7 @@ namespace Jalriren.SceneController
 
             config.onBegin((_tween) =>
             {
-                _currentTween = _newLineTween;
+                _currentTween = isHighSpeed ? _newLineHighSpeedTween : _newLineTween;
                 mode = Mode.NewLineMoveStart;
             });
 
