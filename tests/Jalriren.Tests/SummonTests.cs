@@ -150,7 +150,7 @@ namespace Jalriren.Tests
 			Counts(output, 0, "text Text \"仮押さえ\"", 5);
 			Counts(output, 1, "text Text \"仮押さえ\"", 4);
 			Shows(output, 2, "scene ShikihimeCatalogDetail", "text JobNameText \"太刀の式姫\"", "text _flavorText \"寡黙な剣豪。\"");
-			Shows(output, 3, "text SpeakerNameText \"太刀の式姫\"", "text SerifText \"……私を呼んだのは、お前か。\"");
+			Shows(output, 3, "text SpeakerNameText \"太刀の式姫\"", "text _nameText \"太刀の式姫\"", "text SerifText \"……私を呼んだのは、お前か。\"");
 			Shows(output, 4, "scene ShikihimeCatalogDetail");
 			Counts(output, 4, "text SpeakerNameText .*", 0);
 			Shows(output, 5, "scene ShikihimeCatalogList");

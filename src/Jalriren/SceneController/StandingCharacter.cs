@@ -117,6 +117,7 @@ namespace Jalriren.SceneController
 
         public void UpdateNameAndGameObject(string name, GameObject faceSceneGO, bool reverse)
         {
+            _nameText.text = name;
 
 		   	var rectTransform = _characterImage.GetComponent<RectTransform>();
             var scale = rectTransform.localScale;
