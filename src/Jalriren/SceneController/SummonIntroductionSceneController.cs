@@ -927,12 +927,12 @@ namespace Jalriren.SceneController
 
                         // The icon comes from the bundles loaded for this scene. Its path is
                         // registered in BuildLoadAssetBundleNameList only for item_type 190.
-                        var skillIcon = FindAsset<Texture2D>(AssetBundlePaths.skill_icon_path + avo.icon_name);
+                        var skillIcon = avo == null ? null : FindAsset<Texture2D>(AssetBundlePaths.skill_icon_path + avo.icon_name);
 
                         var item = Instantiate(_skillBookSummonListItemPrefabGO).transform;
 
                         item.GetComponent<SkillBookSummonListItem>().SetData(gacha, OnClickSummonListItem);
-                        item.GetComponent<SkillBookSummonListItem>().SetSkillIcon(avo, skillIcon);
+                        if (avo != null) item.GetComponent<SkillBookSummonListItem>().SetSkillIcon(avo, skillIcon);
                         item.FindDeep("SkillBookInfo",false).GetComponent<ItemInfoGameObject>().SetData(gacha.itemVO);
                         // The row is parented after it is set up. Passing false keeps its local
                         // layout values instead of its world position.
