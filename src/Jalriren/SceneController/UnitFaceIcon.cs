@@ -55,7 +55,7 @@ namespace Jalriren.SceneController
 
         public System.Action onLongTap {
             get { return longTap.onLongTap; }
-            set { longTap.onLongTap = value; }
+            set { longTap.onLongTap = value; longTap.onLongTap += () => longTapInvoked = true; }
         }
 
         public System.Action onClick;
