@@ -191,7 +191,8 @@ namespace Jalriren.SceneController
 
 		public void OnClickPlusButton(int value)
 		{
-			// Asking for more than is owned clamps the selection to the owned count.
+			// Asking for more than is owned is limited to the owned count, then checked against the cap.
+			value = Math.Min(value, _itemVO.num - _currentSelectedNum.Value);
 			if(_currentSelectedNum.Value + value > _itemVO.num)
 			{
 				_currentSelectedNum.Value = _itemVO.num;
