@@ -63,7 +63,7 @@ namespace Jalriren.Sound {
             }
 
             // AudioSource があん分使われていた場合にはプライオリティが低いSEに乗っ取って再生する
-            var playingSmallPriorityAudioSe = playingSoundList.Cast<SE>().FirstOrDefault(se => se.data.priority <= data.priority);
+            var playingSmallPriorityAudioSe = playingSoundList.Cast<SE>().FirstOrDefault(se => se.data.priority >= data.priority);
             if (playingSmallPriorityAudioSe != null) {
                 // 古いSEを止めるとsourceがnullになるので、先に退避しておく
                 var resuableAudioSource = playingSmallPriorityAudioSe.source;
