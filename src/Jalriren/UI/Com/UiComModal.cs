@@ -140,8 +140,8 @@ namespace Jalriren.UI.Com
 				}
 			} else if (type == TYPE_YES_NO) {
 				// 次へ、戻る
-				yesButton.transform.position = new Vector3 (-100, -125, 0);
-				noButton.transform.position = new Vector3 (100, -125, 0);
+				yesButton.transform.localPosition = new Vector3 (-100, -125, 0);
+				noButton.transform.localPosition = new Vector3 (100, -125, 0);
 				if (yesLabel != null) {
 					yesButton.FindDeep("Text").GetComponent<Text>().text = yesLabel;
 				}
@@ -166,19 +166,20 @@ namespace Jalriren.UI.Com
 		}
 		
 		/// <summary>
-		/// Cancel answers ANSWER_NO, then clears both statics.
+		/// Cancel clears both statics, then answers ANSWER_NO.
 		/// </summary>
 		public void Cancel () {
 			if (_dialog != null) {
 				Destroy (_dialog);
 			}
-			if (_callback != null) {
-				_callback (UiComModal.ANSWER_NO);
-			}
-			// Cleared after the callback runs, so a callback that opens a new dialog loses its new
-			// callback here.
+			System.Action<int> callback = _callback;
+			// Cleared before the callback runs, so a callback that opens a new dialog keeps its new
+			// callback.
 			_callback = null;
 			_dialog = null;
+			if (callback != null) {
+				callback (UiComModal.ANSWER_NO);
+			}
 		}
 		
 		public void SetCallback(System.Action<int> callback) {
