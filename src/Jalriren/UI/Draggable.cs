@@ -92,6 +92,7 @@ namespace Jalriren.UI
         {
             Debug.Log("OnDragStart");
             onStartDrag(point);
+            if (!_dragging) return;
 			SetPositionFromScreenPoint(point);
         }
 
