@@ -48,6 +48,8 @@ namespace Jalriren.UI
 
 		private Queue<KeyValuePair<string, RawImage>> iconsMap = new Queue<KeyValuePair<string, RawImage>>();
 		private bool load_flg = false;
+		// The path each image was last asked to show while its load is queued.
+		private Dictionary<RawImage, string> iconRequestMap = new Dictionary<RawImage, string>();
 
 		void Awake() {
 			this._rairtyBackArray = new Texture2D[] {
@@ -178,9 +180,11 @@ namespace Jalriren.UI
 			Texture2D cachedTexture = !keys.Contains(path) ? null : itemIconTexturesMap[path];
 			if (cachedTexture != null) {
 				icon.texture = cachedTexture;
+				this.iconRequestMap.Remove(icon);
 				return;
 			} else {
 				icon.texture = _question;
+				this.iconRequestMap[icon] = path;
 			}
 
 			var pair = new KeyValuePair<string, RawImage>(path, icon);
@@ -213,8 +217,12 @@ namespace Jalriren.UI
 		private IEnumerator SetItemIconTexture(RawImage icon, string path) {
 			yield return LoadAssetBundleAsync (path);
 			// load完了の段階でキャッシュに存在しているかチェック
-			if(this.itemIconTexturesMap.Keys.Contains(path)) {
-				icon.texture = this.itemIconTexturesMap[path];
+			string latestPath;
+			if(this.iconRequestMap.TryGetValue(icon, out latestPath) && latestPath == path) {
+				this.iconRequestMap.Remove(icon);
+				if(icon != null && this.itemIconTexturesMap.Keys.Contains(path)) {
+					icon.texture = this.itemIconTexturesMap[path];
+				}
 			}
 		}
 		
