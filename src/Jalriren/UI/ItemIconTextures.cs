@@ -495,13 +495,17 @@ namespace Jalriren.UI {
 			// 強心丸アイテム画像
 			this._texDictionary[ICON_PATH_MED_HP_PILL02] = this._medHpPill02;
 			// 清芯薬草アイテム画像
-			this._texDictionary[ICON_PATH_MED_MP_POWDER] = this._medHpHerb;
+			this._texDictionary[ICON_PATH_MED_HP_HERB] = this._medHpHerb;
+			// 芳香粉末アイテム画像
+			this._texDictionary[ICON_PATH_MED_MP_POWDER] = this._medMpPowder;
 			// 精神水アイテム画像
 			this._texDictionary[ICON_PATH_MED_MP_ELIXIRL] = this._medMpElixirl;
 			// 芳香薬草アイテム画像
-			this._texDictionary[ICON_PATH_MED_POTION_RED] = this._medMpHerb;
+			this._texDictionary[ICON_PATH_MED_MP_HERB] = this._medMpHerb;
 			// 丹頂アイテム画像
-			this._texDictionary[ICON_PATH_MED_POTION_BLUE] = this._medPotionRed;
+			this._texDictionary[ICON_PATH_MED_POTION_RED] = this._medPotionRed;
+			// 青玉アイテム画像
+			this._texDictionary[ICON_PATH_MED_POTION_BLUE] = this._medPotionBlue;
 			// 体力回復用霧吹きアイテム画像
 			this._texDictionary[ICON_PATH_MED_HP_MIST] = this._medHpMist;
 			// 気力回復用霧吹きアイテム画像
