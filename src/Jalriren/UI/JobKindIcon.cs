@@ -19,6 +19,9 @@ namespace Jalriren.UI
 		}
 
 		public void SetJobKindIcon(UnitVO unitVO) {
+			if(this._iconImage == null) {
+				this._iconImage = this.GetComponent<RawImage>();
+			}
 			if(unitVO == null) {
 				this._iconImage.enabled = false;
 				return;
