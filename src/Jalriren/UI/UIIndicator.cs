@@ -94,7 +94,20 @@ namespace Jalriren.UI
 		public void setTotalPage(int totalPage)
 		{
 			_pageNum = totalPage;
+			if (_pageOn != null && _pageOn.transform.IsChildOf(_pages.transform))
+				_pageOn.transform.SetParent(_pages.transform.parent, false);
+			for (int i = _pages.transform.childCount - 1; i >= 0; i--)
+			{
+				Transform tOldPage = _pages.transform.GetChild(i);
+				tOldPage.SetParent(null, false);
+				Destroy(tOldPage.gameObject);
+			}
 			setStartPage();
+			if (!_hidePages && _pageOn != null && _currentPage >= 0 && _currentPage < _pageNum)
+			{
+				_pageOn.transform.SetParent(_pages.transform.GetChild(_currentPage), false);
+				(_pageOn.transform as RectTransform).anchoredPosition = Vector2.zero;
+			}
 		}
 
         public void UpdateCurrentPage(int page)

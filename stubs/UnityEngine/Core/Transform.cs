@@ -15,6 +15,7 @@ namespace UnityEngine {
 		internal Vector3 localSc = Vector3.one;
 
 		public Transform parent { get { return parentTf; } set { SetParent(value, true); } }
+		public bool IsChildOf (Transform p) { for (Transform t = this; t != null; t = t.parentTf) if (t == p) return true; return false; }
 		public Transform root { get { Transform t = this; while (t.parentTf != null) t = t.parentTf; return t; } }
 		public int childCount { get { return children.Count; } }
 
