@@ -10,6 +10,8 @@ using Jalriren.Core;
 namespace Jalriren.UI {
     public class WWWTexture : MonoBehaviour
     {
+        private Texture2D loadedTexture;
+        private Sprite loadedSprite;
         /// <summary>
         /// The download runs asynchronously; the sprite spans the whole texture with a centred
         /// pivot, and a failed request is only logged.
@@ -20,7 +22,12 @@ namespace Jalriren.UI {
                        .Subscribe(
                            ((Action<WWW>)((www) =>
                             {
-                                GetComponent<Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0.0f, (float)www.texture.width, (float)www.texture.height), new Vector2(0.5f, 0.5f));
+                                var texture = www.texture;
+                                if (loadedSprite != null) Destroy(loadedSprite);
+                                if (loadedTexture != null) Destroy(loadedTexture);
+                                loadedTexture = texture;
+                                loadedSprite = Sprite.Create(texture, new Rect(0f, 0.0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+                                GetComponent<Image>().sprite = loadedSprite;
                             })),
                            ((Action<Exception>)((WWWErrorException) =>
                             {
