@@ -26,7 +26,7 @@ namespace Jalriren.VO{
             _face_cutin_image_path = "/assets/face/cutin/c_" + _face_name + "_0001.png";
             _face_paper_image_path = "/assets/face/paper/c_" + _face_name + "_0001.png";
             _face_summon_image_path = "/assets/face/summon/c_" + _face_name + "_0001.png";
-            _face_scene_image_path = "/assets/face/scene/c_" + _face_name + "_0001.cpng";
+            _face_scene_image_path = "/assets/face/scene/c_" + _face_name + "_0001.png";
             _face_head_image_path = "/assets/face/head/c_" + _face_name + "_0001.png";
         }
 
