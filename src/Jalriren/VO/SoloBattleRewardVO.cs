@@ -78,9 +78,9 @@ namespace Jalriren.VO
                 if (rewardList.Any(r => r.code == item.code))
                 {
                     var r = rewardList.First(rd => rd.code == item.code);
-                    // The merged amount is item.num even for non-soul items, so a second drop of a
-                    // plain item adds its full count to a starting count of 1.
-                    r.AddNum(item.num);
+                    // Soul items add their drop count; other items add 1 per drop, matching their
+                    // starting count of 1.
+                    r.AddNum(r.kind == Kind.soul ? item.num : 1);
                 }else
                 {
                     Reward reward = null;
