@@ -229,7 +229,7 @@ public class NVCharChip3d : NVObject3d {
 			// 視認距離より遠くなったか
 			if (DistanceSqr() > 3f*3f) {
 				// 移動権限取得
-				_agent.updatePosition = true;
+				EnableUpdatePosition(true);
 				// 基盤移行
 				_aiState = AIState.Walk;
 			} else {
