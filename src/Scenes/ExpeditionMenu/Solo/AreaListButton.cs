@@ -138,10 +138,11 @@ namespace Scenes.ExpeditionMenu.Solo
 
                 //ボタン処理
                 Button iconButton = icon.GetComponent<Button>();
-                // Listeners on the icon button are added without removing old ones, so calling
-                // Init again on the same row adds another toggle.
+                // Old listeners on the icon button are removed first, so calling Init again on
+                // the same row keeps a single toggle.
                 if (iconButton != null)
                 {
+                    iconButton.onClick.RemoveAllListeners();
                     iconButton.onClick.AddListener(() =>
                     {
                         if (detailState)
