@@ -130,10 +130,6 @@ namespace Scenes.ExpeditionMenu.Solo
                     }
                 });
             }
-            else
-            {
-                point.text = "消費行動力 " + _areaVO.required_ap + "ポイント";
-            }
 
             // 敵名
             if (enemy != null)
