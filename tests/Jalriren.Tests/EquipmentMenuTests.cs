@@ -136,14 +136,16 @@ namespace Jalriren.Tests
 			});
 		}
 
-		// The buy button is off when the pieces cost more than the money: eleven 太刀 (13,200) against 13,000.
+		// The buy button is off when the pieces cost more than the money: eleven 太刀 (13,200) against 13,000. The arrow to
+		// the cheaper piece before it prices the eleven anew (5,500) and turns the button on.
 		[Fact]
 		public void ShopRefusesWhatCostsMoreThanTheMoney() {
 			Run(ToShop + "call EquipmentShopMenuSceneController.OnClickBuyButton\ntap _buyEquipmentsListItemPrefab(Clone) #2\n"
-				+ string.Concat(Enumerable.Repeat("call BuyEquipmentWindow.OnClickPlusButton\n", 10)) + "screen\nquit\n", (output, server, device) => {
+				+ string.Concat(Enumerable.Repeat("call BuyEquipmentWindow.OnClickPlusButton\n", 10)) + "screen\ncall BuyEquipmentWindow.OnClickLeftArrow\nscreen\nquit\n", (output, server, device) => {
 				string screen = Player.Screen(output, 0);
 				EquipChangeTests.Shows(screen, "text _haveMoneyText \"13000\"", "text _totalBuyPriceText \"13200\"");
 				Assert.False(Player.Has(screen, "button _buyButton"), screen);
+				EquipChangeTests.Shows(Player.Screen(output, 1), "text _totalBuyPriceText \"5500\"", "button _buyButton");
 			});
 		}
 	}

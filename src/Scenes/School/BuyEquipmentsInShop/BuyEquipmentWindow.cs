@@ -140,6 +140,7 @@ namespace Scenes.School.BuyEquipmentsInShop
 			// Both text fields show the same owned count for the selected equipment.
 			this._haveEquipmentNumText2.text = (this._haveEquipmentNumText1.text = App.proxy.inventoryProxy.GetEquipmentNum(this._equipmentVOs[this._selectedIndex]).ToString());
 			this.SetAbsoluteDetailStatuses();
+			this.UpdateTotalBuyPrice();
 		}
 
 		private void SetAbsoluteDetailStatuses()
