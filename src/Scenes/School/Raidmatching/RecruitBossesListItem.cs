@@ -63,7 +63,7 @@ namespace Scenes.School.Raidmatching
 				_popBossesListItemVO.onClick(_popBossesListItemVO.matchingVO);
 			});
 
-			// With no drops the reward text is left unchanged, so a recycled cell keeps the
+			// With no drops the reward text is cleared, so a recycled cell does not keep the
 			// previous boss's reward.
 			if (matchingVO.enemyPopVO.drop_items.Count > 0)
 			{
@@ -75,6 +75,10 @@ namespace Scenes.School.Raidmatching
 				{
 					_rewardItemText.text = matchingVO.enemyPopVO.drop_items[0].name + "...他";
 				}
+			}
+			else
+			{
+				_rewardItemText.text = string.Empty;
 			}
 
 			SetRequireItem();
