@@ -56,6 +56,10 @@ namespace Shared
                 // sent as an empty value.
                 _webView.SetHeaderField("token", Jalriren.Core.ServerConfig.Instance.accessToken ?? string.Empty);
             }
+            else
+            {
+                _webView.SetHeaderField("token", null);
+            }
             _webView.Load(url);
 
             // The modal is hidden in OnLoadComplete whether the load succeeds or fails.
