@@ -65,10 +65,9 @@ namespace Jalriren.Battle.Solo
 				var heal = availables(usableAbilities, kind_heal, ally_one, order_recast_sec, false);
 				if (heal != null)
 				{
-					// real_hp / max_hp uses the types of those members; if both are integers the
-					// division truncates, so most ratios become 0 and ties fall back to list
-					// order.
-					targetUnit = safeUnits.OrderByDescending(x => x.real_hp / x.max_hp).FirstOrDefault();
+					// real_hp / max_hp is taken as a float ratio, so the ally with the lowest HP
+					// fraction comes first.
+					targetUnit = safeUnits.OrderBy(x => (float)x.real_hp / x.max_hp).FirstOrDefault();
 					return heal;
 				}
 			}
