@@ -168,7 +168,7 @@ namespace Jalriren.SceneController{
 				// The face texture is taken from the loaded bundles by its path, so
 				// BuildLoadAsseBundleNameList must have been given that path before the scene
 				// loaded.
-				if(_unitVO != null) {
+				if(_unitVO != null && assetBundleNameToAssetMap.Keys.Contains(_unitVO.face_icon_image_path)) {
 					window.Initialize (_equipmentVO, newEquiupmentVO, deletedEnchantInfoVO, _equipmentIconTextures, (Texture2D)assetBundleNameToAssetMap[_unitVO.face_icon_image_path]);
 				} else {
 					window.Initialize (_equipmentVO, newEquiupmentVO, deletedEnchantInfoVO, _equipmentIconTextures);
