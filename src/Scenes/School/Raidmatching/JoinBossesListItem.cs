@@ -144,6 +144,10 @@ namespace Scenes.School.Raidmatching
 					_rewardItemText.text = text + "...他";
 				}
 			}
+			else
+			{
+				_rewardItemText.text = string.Empty;
+			}
 			_requirePlayerLamps.InstantiatePlayerLamps(matchingVO, 0, _popBossesListItemVO.lampTextures);
 			SetRequireItem();
 			if (SavableSingleton<RaidWatchCodes>.Instance.codes.Contains(matchingVO.enemyPopVO.code))
