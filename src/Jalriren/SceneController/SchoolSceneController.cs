@@ -150,7 +150,8 @@ namespace Jalriren.SceneController
 					{
 						ConnectionErrorCallback();
 					}
-				});
+				})
+				.AddTo(this);
 			// The reconnect timer starts on each enter and is disposed in Dispose, so a scene that
 			// is entered again gets a new subscription.
 			onBeforeEnter += () =>
