@@ -19,7 +19,7 @@ namespace Jalriren.Proxy
             loader.GetJSON("/api/mail_messages/inbox.json", null, (JsonData json) =>
             {
                 callback (BuildMailVOs(json));
-            }, null, null, true, true);
+            }, error_callback, null, true, true);
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Jalriren.Proxy
             loader.GetJSON("/api/mail_messages/outbox.json", null, (JsonData json) =>
             {
                 callback (BuildMailVOs(json));
-            }, null, null, true, true);
+            }, error_callback, null, true, true);
         }
 
 		/*********************************
@@ -58,7 +58,7 @@ namespace Jalriren.Proxy
 			post_params ["body"] = body;
 			post_params ["important"] = important;
 
-			this.SendPrivateMail (post_params, callback, null);
+			this.SendPrivateMail (post_params, callback, error_callback);
 		}
 
 		/// <summary>
