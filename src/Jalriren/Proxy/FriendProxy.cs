@@ -20,14 +20,13 @@ namespace Jalriren.Proxy
                 List<FriendVO> vos = BuildFriendVOs(json);
 
                 callback(vos);
-            });
+            }, error_callback);
         }
 		
 		//フレンド申請一覧取得
 		public void OfferdList(Action<List<FriendOfferdVO>, int, int> callback, AppLoader.ErrorCallback error_callback = null)
 		{
-			// error_callback is not passed on; the callback also receives the current friend count
-			// and the maximum.
+			// The callback also receives the current friend count and the maximum.
 			loader.GetJSON("/api/friends/offerd_list.json", null, (json) =>
             {
                 int friend_count = (int)json["friend_count"];
@@ -36,7 +35,7 @@ namespace Jalriren.Proxy
                 List<FriendOfferdVO> vos = BuildFriendOfferdVOs(json["offerd_list"]);
 
                 callback(vos, friend_count, friend_max_count);
-            });
+            }, error_callback);
 		}
 		
 		//フレンド申請送信
@@ -45,8 +44,7 @@ namespace Jalriren.Proxy
 			JsonData param = new JsonData();
 			param["send_offer_player_id"] = friendPlayerId;
 			
-			// Unlike the list calls, error_callback is forwarded here together with the extra
-			// false flag.
+			// error_callback is forwarded here together with the extra false flag.
 			loader.PostJSON("/api/friends/send_offer.json", param, (json) =>
             {
                 callback();
