@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// A unit's abilities (issue 12, J10), from UnitDetail: ActiveAbilityChange takes off every set skill
+	// A unit's abilities, from UnitDetail: ActiveAbilityChange takes off every set skill
 	// (unset_all_active_ability), sets one again by dragging it into a slot and picks another AI strategy, saved when the
 	// passive screen opens; there a learned passive is set, saved on leaving (set_all_passive_ability). Bulk learning
 	// spends skill books (important items) on the heroine (bulk_acquire).

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// Changing a unit's equipment (issue 12, J9): the EquipChange scene lists the weapons the unit's job can wear; a row
+	// Changing a unit's equipment: the EquipChange scene lists the weapons the unit's job can wear; a row
 	// opens EquipChangeWindow, whose equip button sends equip.json. UnitDetail then shows the piece and the stats with it.
 	public class EquipChangeTests
 	{

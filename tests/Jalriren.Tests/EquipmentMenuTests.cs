@@ -3,8 +3,8 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The equipment menu and shop (issue 14): the equipment list and selling (J15), enchanting, opening a slot and
-	// disenchanting (J16, issue 28: past the scenario that opens it), producing (J17) and the School's equipment shop (J25).
+	// The equipment menu and shop: the equipment list and selling, enchanting, opening a slot and
+	// disenchanting (past the scenario that opens it), producing and the School's equipment shop.
 	public class EquipmentMenuTests
 	{
 		const string ToMenu = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap EquipmentButton\n";

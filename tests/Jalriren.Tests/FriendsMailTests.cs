@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// J30: home → FriendMenu: the friend list (アキ, フユ; a long tap shows a friend's unit), a search by display id and an offer, which the other player
+	// Home → FriendMenu: the friend list (アキ, フユ; a long tap shows a friend's unit), a search by display id and an offer, which the other player
 	// (ナツ, on her own device) finds among her offers and accepts; then each is on the other's list, and a friend
 	// can be removed; the list sorts by rank.
 	public class FriendsTests : SeededDeviceTests
@@ -59,7 +59,7 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J31: home (2 unread) → the inbox → the attachment mail (received once: the button is gone when it is opened
+	// Home (2 unread) → the inbox → the attachment mail (received once: the button is gone when it is opened
 	// again) → アキ's mail → a reply, which アキ (on her own device) finds unread in her inbox and reads.
 	public class MailTests : SeededDeviceTests
 	{

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The heroine's profile (issue 13): from the overlay's HEROINE button, the comment, the player's name (shown on the
+	// The heroine's profile: from the overlay's HEROINE button, the comment, the player's name (shown on the
 	// home screen) and the heroine's class; the class screen is also reached from the heroine's unit detail. The seeded
 	// player holds the tokens of 武士 (her class), 槍術師 and まじない師.
 	public class HeroineProfileTests

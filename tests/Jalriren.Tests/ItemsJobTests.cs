@@ -39,7 +39,7 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J18: the item menu (overlay ITEM) lists the bag; items are used on a unit (class exp; an attribute's proficiency;
+	// The item menu (overlay ITEM) lists the bag; items are used on a unit (class exp; an attribute's proficiency;
 	// merit points and fixed doping on the heroine, random doping on a 式姫) or on the player (action points, item packs),
 	// and sold for money.
 	public class ItemMenuTests : IClassFixture<SharedGameServer>
@@ -143,7 +143,7 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J24: the School's item shops sell for money (npc 201) and for 神力 (npc 202); the server refuses what the
+	// The School's item shops sell for money (npc 201) and for 神力 (npc 202); the server refuses what the
 	// player cannot pay.
 	public class ItemShopTests : IClassFixture<SharedGameServer>
 	{
@@ -185,7 +185,7 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J26: the School's exchange counters trade required items for rewards; a trade limited per player runs out.
+	// The School's exchange counters trade required items for rewards; a trade limited per player runs out.
 	public class ExchangeTests : IClassFixture<SharedGameServer>
 	{
 		readonly SharedGameServer shared;

@@ -5,9 +5,9 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The other menu and the home screen (issue 21): the transfer code (J33) that moves the account to another device,
-	// the partner take-over code, settings kept across starts and the sound test (J34), the production facilities
-	// (J36), the banners, notices and the beginner calendar (J5, J6), and the debug builds' log-in by player id.
+	// The other menu and the home screen: the transfer code that moves the account to another device,
+	// the partner take-over code, settings kept across starts and the sound test, the production facilities,
+	// the banners, notices and the beginner calendar, and the debug builds' log-in by player id.
 	public class OtherMenuTests : IDisposable
 	{
 		const string ToOtherMenu = "call LoginBonusWindow.OnClickCloseButton\ntap OtherMenuButton\n";

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The payment shop (issue 21, J32): ShopMenu → PowerConfirm (the packs, the age band) → PowerShop → a pack →
+	// The payment shop: ShopMenu → PowerConfirm (the packs, the age band) → PowerShop → a pack →
 	// prepare_payment → the store. The billing stand-in answers unpaid, so the client's failure path runs and no 神力 is
 	// added; only this test's own call makes a purchase succeed, after which the receipt adds the pack's points
 	// (BuyInformation shows the bought and free parts). 神力 are spent on cap expansions, refused when too few.

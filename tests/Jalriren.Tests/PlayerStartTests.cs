@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The start (J1): the player loads the first scene, Initialize, which hands on to the title scene TapStart;
+	// The start: the player loads the first scene, Initialize, which hands on to the title scene TapStart;
 	// the title shows the client's version as "version(build)", and nothing on the way logs an error.
 	public class PlayerStartTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The raid job (issue 19, J29). レン (19191919) holds the bosses' required items; ナツ (87654321) and ハル (12345678)
+	// The raid. レン (19191919) holds the bosses' required items; ナツ (87654321) and ハル (12345678)
 	// none. From the home screen's RAID button: the boss list, a boss's room list, recruiting (the room), the battle the
 	// stand-in fights in real time over Faye (sleep: real seconds), the raid result, the drops, the members to befriend
 	// and the boss list again.

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The School hub and what its NPCs open (issue 17): world chat over Faye, crib notes, quests and level-cap
+	// The School hub and what its NPCs open: world chat over Faye, crib notes, quests and level-cap
 	// quests, the event exchange, the ranking event and the enemy catalog. Each test takes the seeded player to a
 	// new device and goes from the title through the home screen (its login bonus window closed) to the School.
 	public class SchoolJobsTests : IClassFixture<SchoolJobsTests.Server>

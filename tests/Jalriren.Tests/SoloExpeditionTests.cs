@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The solo expedition (issue 18): from the home screen's SOLO button the region list, a region's areas, the
+	// The solo expedition: from the home screen's SOLO button the region list, a region's areas, the
 	// rentals of two other players and the party; entering the area takes AP and opens the field, where the party walks
 	// to a battle point (the battle runs inside the client against the area's enemy group), a harvest point and the
 	// goal; leaving reports the cleared points and shows the exp, the drops and the friend offer to the rental's owner.

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The start job for a returning player (issue 8). On a new device the seeded player's transfer code moves the
+	// The start for a returning player. On a new device the seeded player's transfer code moves the
 	// account to this device's uuid (TapStart's transfer window); at the next start the title's tap logs in with that
 	// uuid (access point, login, init, player, units, inventories, lots, party, masters, Faye), downloads the asset
 	// bundles and runs MainMenu's loads: the home screen shows the heroine (named like the player) with her level,

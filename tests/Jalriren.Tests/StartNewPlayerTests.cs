@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The start job for a device with no player yet (issue 8): at the title the start tap opens the terms, agreeing
+	// The start for a device with no player yet: at the title the start tap opens the terms, agreeing
 	// asks about data transfer, "yes" resolves the access point and the asset-bundle masters and opens PlayerCreate;
 	// there hair, job and name are chosen (a name under two characters is refused), and deciding in the confirmation
 	// registers the user, creates the player, polls until it exists, logs in and plays the opening story, then the

@@ -5,10 +5,10 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// The summon job (issue 16): the overlay's summon menu opens SummonIntroduction; gold lots are paid from 神力 and their
+	// Summoning: the overlay's summon menu opens SummonIntroduction; gold lots are paid from 神力 and their
 	// units join the unit list, skill-book lots from 神力 too, item lots once a day free and else from friend points; the
 	// select summon turns a summon item and souls into the chosen unit; the rates, the law and rule pages, and the home
-	// screen's friend point window lead there too. The unit catalog (issue 16) knows the summoned unit and plays its story.
+	// screen's friend point window lead there too. The unit catalog knows the summoned unit and plays its story.
 	// Each test has its own server, with data.json's summoner (ミナ: 60 神力, 700 friend points, 3 summon items, 6 souls).
 	public class SummonTests
 	{

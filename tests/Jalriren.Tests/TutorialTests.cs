@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// J4, the tutorial (issue 22): a new player's steps, each played as its scene opens (TutorialManager.execStep: the
+	// The tutorial: a new player's steps, each played as its scene opens (TutorialManager.execStep: the
 	// step's guide panel Tutorial_<step>_<sub>, its sub-steps tapped through), from the tutorial story to the home
 	// screen: the solo expedition with a rental and its battle, with the battle's own guide (steps 1-9), the select summon (10-14), the summoned unit
 	// put in the party (15-18), the heroine's strategy (19-21) and the home screen's last guide (22), which ends the

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Jalriren.Tests
 {
-	// Compose, evolve and merits (issue 13), from the title through the unit list and a unit's detail. The seeded
+	// Compose, evolve and merits, from the title through the unit list and a unit's detail. The seeded
 	// player's units, in the list's order: 1 the heroine ハル, 2 剣の式姫 Lv.6 (party), 3 剣の式姫 Lv.3 (exp 300, merit
 	// exp 120), 4 剣の式姫 Lv.1, 5 癒しの式姫 Lv.2 (merit exp 5), 6 癒しの式姫 Lv.1 (locked), 7 癒しの式姫 Lv.4 (party).
 	// Each test has its own server, as each changes what the next would find.

@@ -47,7 +47,7 @@ namespace Jalriren.Tests
 		protected SeededDeviceTests(SeededDevice seeded) { this.seeded = seeded; }
 	}
 
-	// J7: UNIT → the unit list → a row → the unit's detail (tabs), a rename for 神力 and the deletion lock; the list's
+	// UNIT → the unit list → a row → the unit's detail (tabs), a rename for 神力 and the deletion lock; the list's
 	// sort window and show-type button.
 	public class UnitsTests : SeededDeviceTests
 	{
@@ -100,7 +100,7 @@ namespace Jalriren.Tests
 		}
 	}
 
-	// J8: FORMATION → the party pages: a slot's unit, the support unit, the current party (kept when leaving by
+	// FORMATION → the party pages: a slot's unit, the support unit, the current party (kept when leaving by
 	// the overlay) and a unit's avatar (an obtained one worn, a missing one marked 未入手, then put off).
 	public class PartyTests : SeededDeviceTests
 	{
