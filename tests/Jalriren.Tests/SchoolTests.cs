@@ -12,7 +12,7 @@ namespace Jalriren.Tests
 	// The School hub and what its NPCs open: world chat over Faye, crib notes, quests and level-cap
 	// quests, the event exchange, the ranking event and the enemy catalog. Each test takes the seeded player to a
 	// new device and goes from the title through the home screen (its login bonus window closed) to the School.
-	public class SchoolJobsTests : IClassFixture<SchoolJobsTests.Server>
+	public class SchoolTests : IClassFixture<SchoolTests.Server>
 	{
 		// The server the tests of the class share.
 		public sealed class Server : IDisposable
@@ -24,7 +24,7 @@ namespace Jalriren.Tests
 		const string ToSchool = Player.ToHome + "call LoginBonusWindow.OnClickCloseButton\ntap SchoolMenuButton\n";
 		readonly GameServer server;
 
-		public SchoolJobsTests(Server shared) {
+		public SchoolTests(Server shared) {
 			server = shared.game;
 		}
 
