@@ -12,12 +12,11 @@ namespace Jalriren.Proxy
 		// 合成情報を取得
 		public void Info( System.Action<int> callback )
 		{
-			// The callback receives the server's "secret_item_quantity" value as an int, despite
-			// the local name.
+			// The callback receives the server's "secret_item_quantity" value as an int.
 			loader.GetJSON( "/api/composes/info.json", null, delegate( JsonData json )
 			{
-				int danger_ratio = ( int ) json[ "secret_item_quantity" ];
-				callback( danger_ratio );
+				int secretItemQuantity = ( int ) json[ "secret_item_quantity" ];
+				callback( secretItemQuantity );
 			}, null, null, true, true );
 		}
 		

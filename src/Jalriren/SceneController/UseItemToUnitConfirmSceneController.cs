@@ -133,7 +133,7 @@ namespace Jalriren.SceneController
 			_unitVO = unitVO;
 
 			//総合値レベルの時の場合
-			if(_itemVO.item_type == ItemType.ITEM_TO_CENTERING_RINGS)
+			if(_itemVO.item_type == ItemType.PROFICIENT_EXP_ITEM)
 			{
 				_parameterTitleText.text = _itemVO.GetItemTargetParameterTitle() + " Lv.";
 				_parameterTitleText.color = Color.black;
@@ -172,7 +172,7 @@ namespace Jalriren.SceneController
 					_baseTotalParameter = 0;
 					_maxExp.Value = 0;
 					break;
-				case Jalriren.VO.ItemType.ITEM_TO_CENTERING_RINGS:
+				case Jalriren.VO.ItemType.PROFICIENT_EXP_ITEM:
 					_baseTotalParameter = _unitVO.attr_exp(_itemVO.target_kind, _itemVO.exp_attr);
 					_maxExp.Value = _unitVO.attr_req_exp(_itemVO.target_kind, _itemVO.exp_attr);
 					break;
@@ -276,7 +276,7 @@ namespace Jalriren.SceneController
 			{
 				preJobLevel = _unitVO.job_level;
 			}
-			if(_itemVO.item_type == ItemType.ITEM_TO_CENTERING_RINGS)
+			if(_itemVO.item_type == ItemType.PROFICIENT_EXP_ITEM)
 			{
 				preAttrLevel = _unitVO.attr_level(_itemVO.target_kind, _itemVO.exp_attr);
 			}
@@ -288,7 +288,7 @@ namespace Jalriren.SceneController
 				{
 					levelUp = _unitVO.job_level > preJobLevel;
 				}
-				if(_itemVO.item_type == ItemType.ITEM_TO_CENTERING_RINGS)
+				if(_itemVO.item_type == ItemType.PROFICIENT_EXP_ITEM)
 				{
 					levelUp = _unitVO.attr_level(_itemVO.target_kind, _itemVO.exp_attr) > preAttrLevel;
 				}
@@ -367,7 +367,7 @@ namespace Jalriren.SceneController
 				//現在経験値
 				_totalExp.Value = resultUnitValues["exp"];
 			}
-			else if(_itemVO.item_type == Jalriren.VO.ItemType.ITEM_TO_CENTERING_RINGS){
+			else if(_itemVO.item_type == Jalriren.VO.ItemType.PROFICIENT_EXP_ITEM){
 				Dictionary<string,int> resultUnitValues = _unitVO.EstimateAttrValues(_itemVO.exp_type, _itemVO.exp_attr, value);
 
 				var _blinker = _procificientLevelText.GetComponent<BlinkGraphic> ();
@@ -412,7 +412,7 @@ namespace Jalriren.SceneController
 				_plusButton.interactable = _interactable;
 			}
 			//技巧アイテム
-			else if(_itemVO.item_type == Jalriren.VO.ItemType.ITEM_TO_CENTERING_RINGS)
+			else if(_itemVO.item_type == Jalriren.VO.ItemType.PROFICIENT_EXP_ITEM)
 			{
 				// Plus is disabled once the predicted level is already the maximum.
 				var _interactable = (_itemVO.num > _currentSelectedNum.Value && !_unitVO.IsAttrLevelMax(_itemVO.exp_type, _procificientLevel.Value));
@@ -449,7 +449,7 @@ namespace Jalriren.SceneController
 				return (_itemVO.num > _currentSelectedNum.Value && (_baseTotalParameter + (_currentSelectedNum.Value + PlusNum) * _itemVO.exp_value) < _maxExp.Value);
 			}
 			//技巧アイテム
-			else if(_itemVO.item_type == Jalriren.VO.ItemType.ITEM_TO_CENTERING_RINGS)
+			else if(_itemVO.item_type == Jalriren.VO.ItemType.PROFICIENT_EXP_ITEM)
 			{
 				var attrData = _unitVO.EstimateAttrValues(_itemVO.exp_type, _itemVO.exp_attr, (_currentSelectedNum.Value + PlusNum) * _itemVO.exp_value);
 				var att_lv = attrData["level"];

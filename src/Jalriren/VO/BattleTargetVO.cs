@@ -75,24 +75,24 @@ namespace Jalriren.VO
             var effectNum = a_target.effect_infos.Count;
             for( int i = 0; i < effectNum; i++ ){
 
-                var todo = a_target.effect_infos[i];
+                var effectInfo = a_target.effect_infos[i];
 
                 EffectInfos _effect_infos = new EffectInfos();
 
-                foreach(var hp_val in todo.hp_value){
+                foreach(var hp_val in effectInfo.hp_value){
                     _effect_infos.hp_value.Add(hp_val);
                 }
 
-                foreach (var mp_val in todo.mp_value){
+                foreach (var mp_val in effectInfo.mp_value){
                     _effect_infos.mp_value.Add(mp_val);
                 }				
 
-                _effect_infos.hp_type = todo.hp_type;
-                _effect_infos.mp_type = todo.mp_type;				
-                _effect_infos.critical = todo.critical;
-                _effect_infos.miss = todo.miss;					
-                _effect_infos.effectName = todo.effect_name;
-                _effect_infos.ability_kind = todo.ability_kind;
+                _effect_infos.hp_type = effectInfo.hp_type;
+                _effect_infos.mp_type = effectInfo.mp_type;				
+                _effect_infos.critical = effectInfo.critical;
+                _effect_infos.miss = effectInfo.miss;					
+                _effect_infos.effectName = effectInfo.effect_name;
+                _effect_infos.ability_kind = effectInfo.ability_kind;
 
                 this.effect_infos.Add( _effect_infos );
             }

@@ -16,7 +16,7 @@ namespace Jalriren.VO
         /// <summary>
         /// Proficiency experience of one attribute (target_kind, exp_attr).
         /// </summary>
-        public const int ITEM_TO_CENTERING_RINGS = ItemVO.ITEM_TYPE_EXP_PROFICIENT;
+        public const int PROFICIENT_EXP_ITEM = ItemVO.ITEM_TYPE_EXP_PROFICIENT;
         public const int EXP_ITEM = ItemVO.ITEM_TYPE_EXP_JOB;
         public const int MERIT_EXP_ITEM = ItemVO.ITEM_TYPE_EXP_MERIT;
         public const int ITEM_PACK = ItemVO.ITEM_TYPE_ITEM_PACK;

@@ -71,8 +71,8 @@ namespace Jalriren.UI.Battle
 			fellow.Update( a_player );
 			for ( var k = 0; k < _uiBattleFellowListLow.Count; k++ )
 			{
-				var kluiBattleFellowListLow = _uiBattleFellowListLow[ k ];
-				if ( kluiBattleFellowListLow.battlePartyVO.player_id != App.core.playerVO.id )
+				var fellowListLow = _uiBattleFellowListLow[ k ];
+				if ( fellowListLow.battlePartyVO.player_id != App.core.playerVO.id )
 					break;
 			}
 		}
