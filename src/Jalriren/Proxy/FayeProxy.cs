@@ -1005,8 +1005,7 @@ namespace Jalriren.Proxy
         /// </summary>
         public int BattleChangeUnitCmd(int slotNo1, int a_battle_index, int slotNo2, int b_battle_index)
         {
-            int timer = Utils.GetTimer();
-            return timer;
+            return Utils.GetTimer();
         }
 
 		/// <summary>

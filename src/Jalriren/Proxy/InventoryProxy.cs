@@ -36,8 +36,8 @@ namespace Jalriren.Proxy {
     // バッグを倉庫に移動する
     public void PubBagItemsToCellarBag(int item_code ,int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/put_bag_items_to_cellar.json", postData,
          delegate(LitJson.JsonData json) {
            // Only the server is updated here; App.core.bagVO and cellarVO keep their old contents
@@ -51,8 +51,8 @@ namespace Jalriren.Proxy {
     }
     public void PubCellearItemsToBag(int item_code, int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/put_cellar_items_to_bag.json", postData,
                       delegate(LitJson.JsonData json) {
                         callback();
@@ -76,8 +76,8 @@ namespace Jalriren.Proxy {
     //アイテム破棄
     public void TrashItemsInBag(int item_code, int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/trash_items_in_bag.json", postData,
                       delegate(LitJson.JsonData json) {
                         // Discarding reloads the whole inventory before the callback, unlike the
@@ -93,8 +93,8 @@ namespace Jalriren.Proxy {
     //アイテム破棄（倉庫）
     public void TrashItemsInCellar(int item_code, int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/trash_items_in_cellar.json", postData,
                       delegate(LitJson.JsonData json) {
                         LoadInventory(callback);
@@ -107,8 +107,8 @@ namespace Jalriren.Proxy {
     //大切なアイテム破棄
     public void TrashImportantItems(int item_code, int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/trash_important_items.json", postData,
                       delegate(LitJson.JsonData json) {
                         LoadInventory(callback);
@@ -122,8 +122,8 @@ namespace Jalriren.Proxy {
     //箱庭置物破棄
     public void TrashGardenObjectItems(int item_code, int count, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["code"] = (int)item_code;
-      postData["count"] = (int)count;
+      postData["code"] = item_code;
+      postData["count"] = count;
       loader.PostJSON("/api/inventories/trash_garden_object_items.json", postData,
                       delegate(LitJson.JsonData json) {
                         LoadInventory(callback);
@@ -137,8 +137,8 @@ namespace Jalriren.Proxy {
     //装備アイテム破棄
     public void TrashEquipment(int type , int equipment_id, Action callback, Action error_callback = null) {
       LitJson.JsonData postData = new LitJson.JsonData();
-      postData["type"] = (int)type;
-      postData["id"] = (int)equipment_id;
+      postData["type"] = type;
+      postData["id"] = equipment_id;
       loader.PostJSON("/api/inventories/trash_equipment.json", postData,
                       delegate(LitJson.JsonData json) {
                         // Local lists such as all_equipmentVOs and cellarVO are not changed here;

@@ -729,7 +729,7 @@ namespace Jalriren.SceneController
 			case 0:
 
 				// Party1
-				innerScrollViews[0] = (GameObject)_innerScrollView1GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[0] = _innerScrollView1GO;	// anchor変更後のinnerScrollView
 				_innerScrollView1GO.SetActive(true);
 
 				// Party2
@@ -740,41 +740,41 @@ namespace Jalriren.SceneController
 				innerScrollViews[2] = null;
 				_innerScrollView3GO.SetActive(false);
 
-				uiIndicator = (GameObject)GameObject.Instantiate(_uiIndicator1Prefab);
+				uiIndicator = GameObject.Instantiate(_uiIndicator1Prefab);
 				break;
 			case 1:
 				// 【 課金パターン1 】
 
 				// Party1
-				innerScrollViews[0] = (GameObject)_innerScrollView1GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[0] = _innerScrollView1GO;	// anchor変更後のinnerScrollView
 				_innerScrollView1GO.SetActive(true);
 
 				// Party2
-				innerScrollViews[1] = (GameObject)_innerScrollView2GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[1] = _innerScrollView2GO;	// anchor変更後のinnerScrollView
 				_innerScrollView2GO.SetActive(true);
 
 				// Party3
 				innerScrollViews[2] = null;
 				_innerScrollView3GO.SetActive(false);
 
-				uiIndicator = (GameObject)GameObject.Instantiate(_uiIndicator2Prefab);
+				uiIndicator = GameObject.Instantiate(_uiIndicator2Prefab);
 				break;
 			case 2:
 				// 【 課金パターン2 】
 
 				// Party1
-				innerScrollViews[0] = (GameObject)_innerScrollView1GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[0] = _innerScrollView1GO;	// anchor変更後のinnerScrollView
 				_innerScrollView1GO.SetActive(true);
 
 				// Party2
-				innerScrollViews[1] = (GameObject)_innerScrollView2GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[1] = _innerScrollView2GO;	// anchor変更後のinnerScrollView
 				_innerScrollView2GO.SetActive(true);
 
 				// Party3
-				innerScrollViews[2] = (GameObject)_innerScrollView3GO;	// anchor変更後のinnerScrollView
+				innerScrollViews[2] = _innerScrollView3GO;	// anchor変更後のinnerScrollView
 				_innerScrollView3GO.SetActive(true);
 
-				uiIndicator = (GameObject)GameObject.Instantiate(_uiIndicator3Prefab);
+				uiIndicator = GameObject.Instantiate(_uiIndicator3Prefab);
 				break;
 			}
 

@@ -84,8 +84,7 @@ namespace Jalriren.Util {
         /// </summary>
         public static int GetTimer()
         {
-            var timer = (int)(Time.time * 1000);
-            return timer;
+            return (int)(Time.time * 1000);
         }
 
         public enum LogLevel { INFO, WARN, ERROR }
