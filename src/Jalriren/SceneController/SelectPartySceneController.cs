@@ -225,7 +225,7 @@ namespace Jalriren.SceneController
 			// A unit_num of 5 means the full party size, so no limit note is shown. Otherwise the
 			// note states the own-unit limit, one fewer than unit_num: for example 4 becomes
 			// "3人まで".
-			if (_areaVO.unit_num == 5)
+			if (_areaVO.unit_num == MAX_PARTY_MEMBER)
 			{
 				unitNum.text = string.Empty;
 			}
@@ -835,14 +835,14 @@ namespace Jalriren.SceneController
 			}
 
             //表示順を合わせる
-			GameObject[] unitGOs = new GameObject[5];
+			GameObject[] unitGOs = new GameObject[MAX_PARTY_MEMBER];
 
 			// パーティ1
 			unitGOs[0] = innerScrollViewGOs[0].transform.FindDeep("Unit3");
 			unitGOs[1] = innerScrollViewGOs[0].transform.FindDeep("Unit4");
 			unitGOs[2] = innerScrollViewGOs[0].transform.FindDeep("Unit2");
 			unitGOs[3] = innerScrollViewGOs[0].transform.FindDeep("Unit5");
-			unitGOs[4] = innerScrollViewGOs[0].transform.FindDeep("Unit1");
+			unitGOs[RENTAL_UNIT_INDEX] = innerScrollViewGOs[0].transform.FindDeep("Unit1");
 
 			_parties.Add(unitGOs);
 
@@ -851,7 +851,7 @@ namespace Jalriren.SceneController
                 // Each party gets its own array even when it is not unlocked, so _parties always
                 // holds MAX_PARTY entries and _parties[party.index] in SetParty stays in range.
                 // Slot 4 stays null outside party 1 because only party 1 takes the rental unit.
-                unitGOs = new GameObject[5];
+                unitGOs = new GameObject[MAX_PARTY_MEMBER];
 
                 // 開放されていないパーティは処理を飛ばす
                 if (innerScrollViewGOs[i] != null)
@@ -860,7 +860,7 @@ namespace Jalriren.SceneController
                     unitGOs[1] = innerScrollViewGOs[i].transform.FindDeep("Unit2");
                     unitGOs[2] = innerScrollViewGOs[i].transform.FindDeep("Unit3");
                     unitGOs[3] = innerScrollViewGOs[i].transform.FindDeep("Unit4");
-                    unitGOs[4] = null;
+                    unitGOs[RENTAL_UNIT_INDEX] = null;
                 }
 
                 //開放されていなくてもnullで追加する

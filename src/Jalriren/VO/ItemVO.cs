@@ -440,16 +440,16 @@ namespace Jalriren.VO
 			{
 				switch (this.item_type)
 				{
-				case 6:
-				case 20:
-				case 21:
-				case 90:
-				case 91:
-				case 100:
-				case 101:
-				case 105:
-				case 180:
-				case 190:
+				case ITEM_TYPE_HEAL_AP:
+				case ITEM_TYPE_EXP_UP:
+				case ITEM_TYPE_PROFICIENT_EXP_UP:
+				case ITEM_TYPE_DOPING:
+				case ITEM_TYPE_DOPING_RANDOM:
+				case ITEM_TYPE_EXP_JOB:
+				case ITEM_TYPE_EXP_MERIT:
+				case ITEM_TYPE_EXP_PROFICIENT:
+				case ITEM_TYPE_ITEM_PACK:
+				case ITEM_TYPE_ACQUIRE_BOOK:
 					return true;
 				default:
 					return false;
@@ -463,12 +463,12 @@ namespace Jalriren.VO
 			{
 				switch (this.item_type)
 				{
-				case 90:
-				case 91:
-				case 100:
-				case 101:
-				case 105:
-				case 190:
+				case ITEM_TYPE_DOPING:
+				case ITEM_TYPE_DOPING_RANDOM:
+				case ITEM_TYPE_EXP_JOB:
+				case ITEM_TYPE_EXP_MERIT:
+				case ITEM_TYPE_EXP_PROFICIENT:
+				case ITEM_TYPE_ACQUIRE_BOOK:
 					return true;
 				default:
 					return false;

@@ -115,14 +115,13 @@ namespace Jalriren.Battle.Solo
 
 		protected bool kind_resist_up(ActiveAbility ability)
 		{
-			// This kind is matched by its raw number, and the sign of bonus1 tells up from down; a
-			// bonus1 of zero matches neither.
-			return ability.ability_kind == 2 && ability.bonus1 > 0;
+			// The sign of bonus1 tells up from down; a bonus1 of zero matches neither.
+			return ability.ability_kind == (int)ActiveAbilityConst.ABILITY_KIND.resist && ability.bonus1 > 0;
 		}
 
 		protected bool kind_resist_down(ActiveAbility ability)
 		{
-			return ability.ability_kind == 2 && ability.bonus1 < 0;
+			return ability.ability_kind == (int)ActiveAbilityConst.ABILITY_KIND.resist && ability.bonus1 < 0;
 		}
 
 		protected bool kind_heal(ActiveAbility ability)
@@ -142,12 +141,12 @@ namespace Jalriren.Battle.Solo
 
 		protected bool kind_haste(ActiveAbility ability)
 		{
-			return ability.ability_kind == 8 && ability.bonus1 > 0;
+			return ability.ability_kind == (int)ActiveAbilityConst.ABILITY_KIND.speed && ability.bonus1 > 0;
 		}
 
 		protected bool kind_slow(ActiveAbility ability)
 		{
-			return ability.ability_kind == 8 && ability.bonus1 < 0;
+			return ability.ability_kind == (int)ActiveAbilityConst.ABILITY_KIND.speed && ability.bonus1 < 0;
 		}
 
 		protected bool kind_offence_up(ActiveAbility ability)

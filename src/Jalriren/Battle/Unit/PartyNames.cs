@@ -8,7 +8,7 @@ namespace Jalriren.Battle.Unit
 	{
 		private const int PARTY_NUM = 3;
 
-		public Text[] texts = new Text[3];
+		public Text[] texts = new Text[PARTY_NUM];
 
 		private GoTweenConfig _config = new GoTweenConfig();
 
