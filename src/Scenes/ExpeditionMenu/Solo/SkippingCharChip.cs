@@ -56,8 +56,7 @@ namespace Scenes.ExpeditionMenu.Solo {
 				_shikihimeMovieClip.GotoAndPlay(animeName);
 			}
 			_animationFlg = true;
-			// Stored so ResetPosition can return here; it is set in world space but restored as a
-			// local position.
+			// Stored so ResetPosition can return here; the caller passes the chip's local position.
 			_startPosition = startPosition;
 		}
 
