@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -106,10 +107,12 @@ namespace Jalriren.Tests
 
 		[Fact]
 		public void AnEmptyChatLineIsRefused() {
-			string output = Run("call SchoolSceneController.OnClickWorldChatButton\ntype _input  \nscreen\n");
+			string output = Run("call SchoolSceneController.OnClickWorldChatButton\nscreen\ntype _input  \nscreen\n");
 
-			AssertHas(Player.Screen(output, 0), "window ConfirmWindow", "text MainText \"メッセージを入力してください。\"");
-			Assert.DoesNotContain("text _contentText", Player.Screen(output, 0));
+			AssertHas(Player.Screen(output, 1), "window ConfirmWindow", "text MainText \"メッセージを入力してください。\"");
+			// The history is as it was before: no line was sent (another test of this class may have sent one earlier).
+			Func<string, string[]> lines = screen => screen.Split('\n').Where(l => l.StartsWith("text _contentText")).ToArray();
+			Assert.Equal(lines(Player.Screen(output, 0)), lines(Player.Screen(output, 1)));
 		}
 
 		[Fact]
