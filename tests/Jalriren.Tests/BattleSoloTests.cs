@@ -180,23 +180,32 @@ namespace Jalriren.Tests
 			unit.active_abilities.Add(ability);
 			var master = new ActiveAbilityMasterVO { code = 900, name = "blade", kind_name = "blade", effect = "slash", mp = 10, attack_count = 1, ability_kind = ActiveAbilityDef.ABILITY_KIND_ATTACK, damage1_ratio = 1.5, target_kind = 10, recast_sec = 5 };
 			master.bonus1_attrs.Add(1);
-			var server = StartBattle(unit, EnemyMaster(Bite()), master);
+			var enemy = EnemyMaster(Bite());
+			enemy.max_hp = 1000;
+			var server = StartBattle(unit, enemy, master);
 			PlayerUnit ally = server.player_units.Single();
 			EnemyUnit slime = server.enemy_units.Single();
 
-			// The command is taken once the clock runs; the ally's next turn (1 s) casts it:
-			// offense 300 * 1.5 = 450, (450 - 100/2) * 80% = 320.
+			// Aimed at an ally, the enemy ability is refused, and the ally's first turn (1 s) is a
+			// plain attack: (300 - 100/2) * 80% = 200.
 			RunSeconds(0.1f);
+			App.proxy.realtimeBattleProxy.BattleAbilityOneCommandCmd(unit, unit, ability);
+			RunSeconds(1f);
+			Assert.Equal(800, slime.real_hp);
+			Assert.Equal(50, ally.real_mp);
+
+			// Aimed at the enemy, the next turn (2 s) casts it: offense 300 * 1.5 = 450,
+			// (450 - 100/2) * 80% = 320.
 			App.proxy.realtimeBattleProxy.BattleAbilityEnemyOneCommandCmd(unit, App.core.currentBattleVO.enemy_unitVOs.Single(), ability);
 			RunSeconds(1f);
-			Assert.Equal(180, slime.real_hp);
+			Assert.Equal(480, slime.real_hp);
 			Assert.Equal(40, ally.real_mp);
 			Assert.InRange(ally.Info(true).ability_info.Single().left_msec, 4800, 5000);
 
 			// In its recast the ability is refused, and the next turn is a plain attack.
 			App.proxy.realtimeBattleProxy.BattleAbilityEnemyOneCommandCmd(unit, App.core.currentBattleVO.enemy_unitVOs.Single(), ability);
 			RunSeconds(1f);
-			Assert.Equal(0, slime.real_hp);
+			Assert.Equal(280, slime.real_hp);
 			Assert.Equal(40, ally.real_mp);
 		}
 

@@ -434,6 +434,8 @@ namespace Jalriren.Battle
         {
             if (IsEnemyDefeated) return;
             var t = SelectAutoTarget();
+            // Enemies that are alive but not yet active give no target.
+            if (t == null) return;
             foreach(Player p in players)
             {
                 SetPlayerAutoTarget(p, t.battle_index);
@@ -532,11 +534,9 @@ namespace Jalriren.Battle
                             soloBattleClient.BattleCommandFailedNotify(ActionUtil.GenerateFailed(pl_unit, $"{battle_index} -> {target_kind}: {target_index}({enemy_index}) [{ability_code}]", "AbilityForFrontOnly"));
 				return;
 			}
-			pl_unit.use_active_ability = aa;
-			pl_unit.battle_command = PlayerUnit.CMD_ABILITY;
-			pl_unit.battle_message_id = message_id;
                 	// A target index of -1 means none was given. The target kind must match both
-                	// the request and the ability, or the command is refused as an invalid target.
+                	// the request and the ability, or the command is refused as an invalid target
+                	// and the unit keeps its earlier command.
                 	if (target_kind == "player" && aa.IsTargetPlayer && target_index != -1)
 			{
 				pl_unit.target_battle_index = target_index;
@@ -551,6 +551,9 @@ namespace Jalriren.Battle
                             soloBattleClient.BattleCommandFailedNotify(ActionUtil.GenerateFailed(pl_unit, $"{battle_index} -> {target_kind}: {target_index}({enemy_index}) [{ability_code}]", "InvalidTarget"));
 				return;
 			}
+			pl_unit.use_active_ability = aa;
+			pl_unit.battle_command = PlayerUnit.CMD_ABILITY;
+			pl_unit.battle_message_id = message_id;
 		}
 
 		public void SetPlayerAutoTarget(Player player, int battle_index)
