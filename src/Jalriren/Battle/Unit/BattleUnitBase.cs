@@ -844,13 +844,12 @@ namespace Jalriren.Battle.Unit
                         // Hits are sent to targets before the motion starts, so damage numbers
                         // come out with the swing rather than after it.
                         _battleUnitManager.AttackTargets(_battleTargets, _self);
+                        // Set before Attack, as WALK_FORWARD is: Attack may call back at once and
+                        // set ATTACK_BACK within this call.
+                        SetMode(MODE.ATTACK_LOOP);
                         Attack(() => {
                             SetMode(MODE.ATTACK_BACK);
                         });
-                        // Set after Attack. If Attack calls back at once, ATTACK_LOOP overwrites
-                        // ATTACK_BACK, and the unit stays in ATTACK_LOOP until some later SetMode
-                        // call.
-                        SetMode(MODE.ATTACK_LOOP);
                     }
                     break;
                 case MODE.ATTACK_LOOP: break;
@@ -870,12 +869,11 @@ namespace Jalriren.Battle.Unit
                         if(_abilityName != string.Empty)
                             _battleSkillWord.ShowAndFadeOut(_abilityName, 0, false, 0, null);
                         _battleUnitManager.AttackTargets(_battleTargets, _self);
+                        // Same order as ATTACK, so an immediate Magic callback's LOOP stands.
+                        SetMode(MODE.MAGIC_LOOP);
                         Magic(() => {
                             SetMode(MODE.LOOP);
                         });
-                        // Same order as ATTACK. An immediate Magic callback is overwritten by
-                        // MAGIC_LOOP.
-                        SetMode(MODE.MAGIC_LOOP);
                     }
                     break;
                 case MODE.MAGIC_LOOP: break;
@@ -909,11 +907,11 @@ namespace Jalriren.Battle.Unit
                         _battleUnitManager.AttackTargets(_battleTargets, _self);
                         if (_abilityName != string.Empty)
                             _battleSkillWord.ShowAndFadeOut(_abilityName, 0, false, 0, null);
+                        SetMode(MODE.ABILITY_LOOP);
                         Ability(() =>
                         {
                             SetMode(MODE.ABILITY_BACK);
                         });
-                        SetMode(MODE.ABILITY_LOOP);
                     }
                     break;
                 case MODE.ABILITY_LOOP:
