@@ -1,5 +1,8 @@
 using System.IO;
+using System.Net;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Jalriren.Tests
@@ -31,6 +34,41 @@ namespace Jalriren.Tests
 					Assert.DoesNotContain("[Error]", output);
 				}
 			} finally {
+				Directory.Delete(device, true);
+			}
+		}
+
+		// A log-in that the server answers with no JSON (a gateway's error page) shows the failure, whose close goes back
+		// to the title.
+		[Fact]
+		public void ALogInAnsweredWithAnErrorPageShowsTheFailure() {
+			string device;
+			using (var server = new GameServer()) device = Player.TransferredDevice(server.Port);
+			int port = Player.FreePort();
+			var gateway = new HttpListener();
+			gateway.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			gateway.Start();
+			Task.Run(() => {
+				while (gateway.IsListening) {
+					HttpListenerContext c;
+					try { c = gateway.GetContext(); } catch (HttpListenerException) { return; }
+					bool accessPoint = c.Request.Url.AbsolutePath.StartsWith("/api/access_points/");
+					byte[] body = Encoding.UTF8.GetBytes(accessPoint ? "{\"status_num\":1,\"message\":\"\",\"url\":\"http://127.0.0.1:" + port + "\",\"asset_url\":\"\"}"
+						: "<html><body>Bad Gateway</body></html>");
+					c.Response.StatusCode = accessPoint ? 200 : 502;
+					c.Response.OutputStream.Write(body, 0, body.Length);
+					c.Response.Close();
+				}
+			});
+			try {
+				string output = Player.Run(Player.ToHome + "screen\ntap ConfirmButton\nscreen\nquit\n", port, device);
+
+				string failed = Player.Screen(output, 0);
+				Assert.True(Player.Has(failed, "text TitleText \"ログイン失敗\"") && Player.Has(failed, "text MainText \"ログインできませんでした。\\nタイトル画面に戻ります。\""), output);
+				Assert.True(Player.Has(Player.Screen(output, 1), "scene TapStart"), output);
+				Assert.DoesNotContain("[Exception]", output);
+			} finally {
+				gateway.Close();
 				Directory.Delete(device, true);
 			}
 		}

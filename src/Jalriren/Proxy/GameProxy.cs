@@ -75,14 +75,12 @@ namespace Jalriren.Proxy{
                 },
                     (WWW www) => {
                         WindowManager.CloseAllWindow();
-                        // The error body must be JSON with response.head, or this parse throws
-                        // inside the error handler.
-                        var json = JsonMapper.ToObject(www.text);
-                        var response = json["response"];
-                        var head = response["head"];
+                        // A network error or a body that is not the JSON envelope has no head.
+                        JsonData head = null;
+                        try { head = JsonMapper.ToObject(www.text)["response"]["head"]; } catch (Exception) { }
                         // The server's own message is shown if the error body has one. Otherwise
                         // the player is sent back to the title scene on close.
-                        if (head.Keys.Contains("message"))
+                        if (head != null && head.Keys.Contains("message"))
                         {
                             var message = (string)head ["message"];
                             WindowManager.OpenWithModal (ConfirmWindow.Build ("確認", message, null, "閉じる"), true);
