@@ -259,9 +259,22 @@ namespace Jalriren.SceneController
 				// Initialize is called with no callback, so it clears _openEventEnemyPointWindow
 				// and re-prunes watch codes against the new list.
 				Initialize(matchingVO);
-				List<PopBossesListItemVO> list = BuildPopBossesListItemVO();
-				_scrollView.Init(list);
+				StartCoroutine(LoadIconsAndInitScrollView());
 			});
+		}
+
+		/// <summary>
+		/// A boss that appeared since the scene loaded brings an icon that is not loaded yet; the
+		/// rows are built once every icon is in assetBundleNameToAssetMap.
+		/// </summary>
+		private System.Collections.IEnumerator LoadIconsAndInitScrollView()
+		{
+			foreach (MatchingVO vo in _matchingVOs)
+			{
+				yield return RecruitRoomSceneController.LoadAssetBundleAsyncDynamic(vo.enemyUnitVO.icon_path, assetBundleNameToAssetMap);
+			}
+			List<PopBossesListItemVO> list = BuildPopBossesListItemVO();
+			_scrollView.Init(list);
 		}
 
 		public void OnClickCustomizeStampButton()
