@@ -365,16 +365,19 @@ namespace Jalriren.SceneController
 
         #region AssetBundle読み込み用
         /// <summary>
-        /// Paths being loaded right now, shared across all instances. A second request for the same
-        /// path waits until the first one ends rather than loading the bundle twice.
+        /// Paths being loaded right now and their operations, shared across all instances. A second
+        /// request for the same path waits until the first one's operation ends rather than loading
+        /// the bundle twice.
         /// </summary>
-        static List<string> isLoadingAssetBundle = new List<string>();
+        static Dictionary<string, AssetBundleLoadAssetOperation> isLoadingAssetBundle = new Dictionary<string, AssetBundleLoadAssetOperation>();
         public static IEnumerator LoadAssetBundleAsyncDynamic(string path, Dictionary<string, UnityEngine.Object> assetMap)
         {
             Debug.logger.LogWarning("LoadAssetBundleAsyncDynamic", "path:" + path);
 
             AssetBundleLoadAssetOperation op = null;
-            while (isLoadingAssetBundle.Contains(path)){
+            // The wait is on the operation, which the bundle manager runs to its end even when the
+            // coroutine that started it stopped with its scene and left its path here.
+            while (isLoadingAssetBundle.TryGetValue(path, out op) && !op.IsDone()){
                 yield return null;
             }
 
@@ -386,9 +389,8 @@ namespace Jalriren.SceneController
             AssetBundleVO assetBundleVO;
             if (AssetBundleManager.FindVO(path, out assetBundleVO))
             {
-                isLoadingAssetBundle.Add(path);
-
                 op = AssetBundleManager.LoadAssetAsync(assetBundleVO);
+                isLoadingAssetBundle[path] = op;
 
                 yield return op;
             }
@@ -408,8 +410,8 @@ namespace Jalriren.SceneController
             // Only the loaded asset is kept in the map. The bundle is unloaded.
             AssetBundleManager.UnloadAssetBundle(path);
 
-            // If the path was not found in the branch above, it was never added to this list, so
-            // there is nothing to remove.
+            // If the path was not found in the branch above, it was never added here, so there is
+            // nothing to remove.
             isLoadingAssetBundle.Remove(path);
         }
         #endregion
