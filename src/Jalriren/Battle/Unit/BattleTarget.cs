@@ -43,14 +43,14 @@ namespace Jalriren.Battle.Unit
 		public bool IsEnable()
 		{
 			if(startUnitVO == null)return false;//攻撃者がいない場合は居ないと判断
-			if(activeAbilityVO == null)return false;//スキルがない場合は居ないと判断
+			if(activeAbilityVO == null && _itemVO == null)return false;//スキルもアイテムもない場合は居ないと判断
 			if(startUnitVO.real_hp == 0)return false;//攻撃者が死んでいたら無効
 			if(BattlePartyVO.BattleIn()==false)return false;//戦闘終了した
 			bool result = false;
-			// Kinds 10 and 11 only need any enemy to exist. Kinds 6 and 7 need at least one ally
-			// at 0 HP or below. Kinds 1 to 4 need any active party unit. Any other kind is
-			// invalid.
-			switch(activeAbilityVO.target_kind){
+			// The skill's target kind, or the item's when there is no skill. Kinds 10 and 11 only
+			// need any enemy to exist. Kinds 6 and 7 need at least one ally at 0 HP or below.
+			// Kinds 1 to 4 need any active party unit. Any other kind is invalid.
+			switch(activeAbilityVO != null ? activeAbilityVO.target_kind : _itemVO.target_kind){
 				case 10:
 				case 11:
 					if(App.core.currentBattleVO.enemy_unitVOs.Count > 0)result = true;
@@ -76,16 +76,15 @@ namespace Jalriren.Battle.Unit
 		public bool Create() 
 		{
 			if(startUnitVO == null)return false;//攻撃者がいない場合は居ないと判断
-			if(activeAbilityVO == null)return false;//スキルがない場合は居ないと判断
+			if(activeAbilityVO == null && _itemVO == null)return false;//スキルもアイテムもない場合は居ないと判断
 			if(startUnitVO.real_hp == 0)return false;//攻撃者が死んでいたら無効
 			if(BattlePartyVO.BattleIn()==false)return false;//戦闘終了した
 			// The list is cleared only after the guards pass, so a false return keeps the previous
 			// targets.
 			_targetLowList.Clear();
 			
-			// The item and fallback branches are reached only when activeAbilityVO is null, and
-			// the guard above already returns false then, so as written only the skill branch
-			// runs.
+			// The item branch runs for a target built for an item with no skill. The guard above
+			// returns false when neither is set, so the last fallback is never reached.
 			if(activeAbilityVO != null){
 				switch(activeAbilityVO.target_kind){
 					case 10:
