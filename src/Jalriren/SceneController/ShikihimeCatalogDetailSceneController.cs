@@ -32,7 +32,8 @@ namespace Jalriren.SceneController {
       }
     }
 
-    public void Awake() {
+    protected override void Awake() {
+      base.Awake();
       // The carousel index is forced before entering: page index 2 (skills) when only skills are
       // shown, otherwise the first page.
       onBeforeEnter += () => {
