@@ -51,13 +51,12 @@ namespace Jalriren.Sound
         }
 
         /// <summary>
-        /// Checks by data.name but stores by data.audioClip.name, so the two must match or the data
-        /// is unreachable by Play. Adding an already loaded name throws from Dictionary.Add only if
-        /// the names differ.
+        /// Checks and stores by data.audioClip.name, the name Play and the sources' clips use, so
+        /// an object named otherwise (an instantiated prefab) is found and added once.
         /// </summary>
         public virtual void AddSoundData(SoundData data)
         {
-            if (!IsLoaded(data.name))
+            if (!IsLoaded(data.audioClip.name))
             {
                 _nameToSoundData.Add(data.audioClip.name, data);
             }
